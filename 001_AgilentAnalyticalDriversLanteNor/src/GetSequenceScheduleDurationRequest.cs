@@ -1,0 +1,30 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.ServiceModel;
+using System.Xml.Serialization;
+
+namespace Agilent.Analytical.Drivers.LanteNor
+{
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped = false)]
+    public class GetSequenceScheduleDurationRequest
+    {
+
+        [System.ServiceModel.MessageHeaderAttribute(Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1")]
+        public string RequestHeader;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Name = "GetSequenceScheduleDurationRequest", Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1", Order = 0)]
+        public StorageObjectSelector GetSequenceScheduleDurationRequest1;
+
+        public GetSequenceScheduleDurationRequest()
+        {
+        }
+
+        public GetSequenceScheduleDurationRequest(string RequestHeader, StorageObjectSelector GetSequenceScheduleDurationRequest1)
+        {
+            this.RequestHeader = RequestHeader;
+            this.GetSequenceScheduleDurationRequest1 = GetSequenceScheduleDurationRequest1;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.ServiceModel;
+using System.Xml.Serialization;
+
+namespace Agilent.Analytical.Drivers.LanteNor
+{
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped = false)]
+    public class GetValveOnOffRequest
+    {
+
+        [System.ServiceModel.MessageHeaderAttribute(Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1")]
+        public string RequestHeader;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Name = "GetValveOnOffRequest", Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1", Order = 0)]
+        public object GetValveOnOffRequest1;
+
+        public GetValveOnOffRequest()
+        {
+        }
+
+        public GetValveOnOffRequest(string RequestHeader, object GetValveOnOffRequest1)
+        {
+            this.RequestHeader = RequestHeader;
+            this.GetValveOnOffRequest1 = GetValveOnOffRequest1;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.ServiceModel;
+using System.Xml.Serialization;
+
+namespace Agilent.Analytical.Drivers.LanteNor
+{
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped = false)]
+    public class GetValveStateRequest
+    {
+
+        [System.ServiceModel.MessageHeaderAttribute(Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1")]
+        public string RequestHeader;
+
+        [System.ServiceModel.MessageBodyMemberAttribute(Name = "GetValveStateRequest", Namespace = "http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1", Order = 0)]
+        public byte GetValveStateRequest1;
+
+        public GetValveStateRequest()
+        {
+        }
+
+        public GetValveStateRequest(string RequestHeader, byte GetValveStateRequest1)
+        {
+            this.RequestHeader = RequestHeader;
+            this.GetValveStateRequest1 = GetValveStateRequest1;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Agilent.Analytical.Drivers.LanteNor {
+    using System.Diagnostics;
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class PlayKeystrokesRequest {
+        [System.ServiceModel.MessageHeaderAttribute(Namespace="http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1")]
+        public string RequestHeader;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="PlayKeystrokesRequest", Namespace="http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1", Order=0)]
+        public Agilent.Analytical.Drivers.LanteNor.PlayKeystrokesRequestArgs PlayKeystrokesRequest1;
+        
+        public PlayKeystrokesRequest() {
+        }
+        
+        public PlayKeystrokesRequest(string RequestHeader, Agilent.Analytical.Drivers.LanteNor.PlayKeystrokesRequestArgs PlayKeystrokesRequest1) {
+            this.RequestHeader = RequestHeader;
+            this.PlayKeystrokesRequest1 = PlayKeystrokesRequest1;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Agilent.Analytical.Drivers.LanteNor {
+    using System.Diagnostics;
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class ResetCounterThresholdRequest {
+        [System.ServiceModel.MessageHeaderAttribute(Namespace="http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1")]
+        public string RequestHeader;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="ResetCounterThresholdRequest", Namespace="http://www.agilent.com/schemas/Analytical/Instrument/LanteNor/v1", Order=0)]
+        public Agilent.Analytical.Drivers.LanteNor.CounterSelector ResetCounterThresholdRequest1;
+        
+        public ResetCounterThresholdRequest() {
+        }
+        
+        public ResetCounterThresholdRequest(string RequestHeader, Agilent.Analytical.Drivers.LanteNor.CounterSelector ResetCounterThresholdRequest1) {
+            this.RequestHeader = RequestHeader;
+            this.ResetCounterThresholdRequest1 = ResetCounterThresholdRequest1;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Agilent.RapidControl.GenericInterfaces
+{
+	/// <summary>
+	/// Tells the host whether the control blocks other input while shown.
+	/// </summary>
+	public enum EUIMode
+	{
+		Modal,
+		NonModal
+	}
+}

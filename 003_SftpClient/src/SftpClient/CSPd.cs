@@ -1,0 +1,995 @@
+using System;
+using System.Collections.Generic;
+
+namespace SftpClient
+{
+	// These classes are thought for internal use. They are not meant to be used directly.
+
+	internal sealed class TlsExtension
+	{
+		public int Type = 0;
+		public byte[] Data = ICharsetProvider.izg;
+		public int[] ReadVersionList()
+		{
+			if (Type == 43)
+			{
+				ByteReader psi = new ByteReader(Data);
+				int[] g = new int[psi.t() / 2];
+				for (int i = 0; i < g.Length; i++)
+				{
+					g[i] = psi.C() & 0xFFFF;
+				}
+				return g;
+			}
+			else return new int[0];
+		}
+		public int ReadSelectedVersion()
+		{
+			if (Type == 43)
+			{
+				return ((Data[0] & 0xFF) << 8) | (Data[1]);
+			}
+			else return 0;
+		}
+		public String ReadProtocolNames()
+		{
+			if (Type == 16)
+			{
+				String s = "";
+				ByteReader psi = new ByteReader(Data);
+				int rem = psi.k();
+				while (rem > 0)
+				{
+					int size = psi.t();
+					if (s.Length > 0) s += ",";
+					s += StringHelper.Af(psi.VR(size));
+					rem -= size + 1;
+				}
+				return s;
+			}
+			else return "";
+		}
+	}
+
+	internal sealed class ClientHello
+	{
+		public int ProtocolVersion = 0;
+		public byte[] Random = ICharsetProvider.izg;
+		public byte[] SessionId = ICharsetProvider.izg;
+		public int[] CipherSuites = new int[0];
+		public byte[] CompressionMethods = new byte[0];
+		public CertificateList Extensions = new CertificateList();
+		public void Parse(byte[] buf, int[] ix)
+		{
+			ByteReader psi = new ByteReader(buf, ix[0], buf.Length - ix[0]);
+			ProtocolVersion = psi.k();
+			Random = psi.VR(32);
+			var id = psi.t();
+			SessionId = psi.VR(id);
+			CipherSuites = new int[psi.k() / 2];
+			for (int i = 0; i < CipherSuites.Length; i++)
+			{
+				CipherSuites[i] = psi.k();
+			}
+			CompressionMethods = new byte[psi.t()];
+			for (int i = 0; i < CompressionMethods.Length; i++)
+			{
+				CompressionMethods[i] = psi.t();
+			}
+			if (psi.V() >= 2)
+			{
+				int rem = psi.k();
+				while (rem > 0)
+				{
+					TlsExtension ext = new TlsExtension();
+					ext.Type = psi.k();
+					ext.Data = psi.VR(psi.k());
+					Extensions.Add(ext);
+					rem -= 2 + 2 + ext.Data.Length;
+				}
+			}
+			ix[0] += psi.L();
+		}
+		public static TlsExtension FindExtension(CertificateList exts, int type)
+		{
+			for (int i = 0; i < exts.Count; i++)
+			{
+				TlsExtension ext = (TlsExtension)exts[i];
+				if (ext.Type == type) return ext;
+			}
+			return null;
+		}
+		public int[] GetSupportedVersions()
+		{
+			var ext = FindExtension(Extensions, 43);
+			if (ext != null) return ext.ReadVersionList();
+			else if (ProtocolVersion >= 0x303)
+			{
+				return new int[] { 0x303, 0x302, 0x301, 0x300 }; // TLS 1.2, TLS 1.1, TLS 1.0, SSL 3.0
+			}
+			else if (ProtocolVersion == 0x302)
+			{
+				return new int[] { 0x302, 0x301, 0x300 }; // TLS 1.1, TLS 1.0, SSL 3.0
+			}
+			else if (ProtocolVersion == 0x301)
+			{
+				return new int[] { 0x301, 0x300 }; // TLS 1.0, SSL 3.0
+			}
+			else if (ProtocolVersion == 0x300)
+			{
+				return new int[] { 0x300 }; // SSL 3.0
+			}
+			else return new int[0];
+		}
+	}
+	internal sealed class ServerHello
+	{
+		public int LegacyVersion = 0;
+		public byte[] Random = ICharsetProvider.izg;
+		public byte[] SessionId = ICharsetProvider.izg;
+		public int CipherSuite = 0;
+		public byte CompressionMethod = 0;
+		public CertificateList Extensions = new CertificateList();
+		public void Parse(byte[] buf, int[] ix)
+		{
+			ByteReader psi = new ByteReader(buf, ix[0], buf.Length - ix[0]);
+			LegacyVersion = psi.k();
+			Random = psi.VR(32);
+			var sid = psi.t();
+			SessionId = psi.VR(sid);
+			CipherSuite = psi.k();
+			CompressionMethod = psi.t();
+			if (psi.V() >= 2)
+			{
+				int rem = psi.k();
+				while (rem > 0)
+				{
+					TlsExtension ext = new TlsExtension();
+					ext.Type = psi.k();
+					ext.Data = psi.VR(psi.k());
+					Extensions.Add(ext);
+					rem -= 2 + 2 + ext.Data.Length;
+				}
+			}
+			ix[0] += psi.L();
+		}
+		public int GetNegotiatedVersion()
+		{
+			var ext = ClientHello.FindExtension(Extensions, 43);
+			return ext == null ? LegacyVersion : ext.ReadSelectedVersion();
+		}
+		public String GetVersionName()
+		{
+			switch (GetNegotiatedVersion())
+			{
+				case 0x304: return "TLS1.3";
+				case 0x303: return "TLS1.2";
+				case 0x302: return "TLS1.1";
+				case 0x301: return "TLS1.0";
+				case 0x300: return "SSL3.0";
+				default: return "Unknown (" + GetNegotiatedVersion() + ")";
+			}
+		}
+		public String GetCipherName()
+		{
+			return CipherSuiteNames.e(CipherSuite);
+		}
+		public String GetAlpnProtocol()
+		{
+			var ext = ClientHello.FindExtension(Extensions, 16);
+			return ext == null ? "" : ext.ReadProtocolNames();
+		}
+	}
+	internal sealed class CertificateChainValidator
+	{
+		private String trustedRootsFile = "";
+		private String intermediateCertsFile = "";
+		private String excludedSubjects = "";
+		private String extraCertificatesFile = "";
+		private int validationFlags = 0;
+		private bool useSystemRoots = true;
+		private String validationTime = "";
+		private int revocationMode = 0;
+		private bool useNativeChainPolicy = true;
+		private bool includeCaCerts = true;
+		private bool checkCaUsage = false;
+		private String requiredPolicies = "";
+		private String ocspOption = "";
+
+		private bool keepFullChain = false;
+
+		private List<NativeCertificate> trustedRoots = null;
+		private List<NativeCertificate> intermediateCerts = null;
+		private List<NativeCertificate> extraCertificates = null;
+		private IUploadWriter fetchHandler = null;
+		private List<NativeCertificate> GetTrustedRoots()
+		{
+			if (trustedRoots == null && !StringHelper.AN(trustedRootsFile))
+			{
+				trustedRoots = CertEncoder.Do(trustedRootsFile);
+				trustedRoots.AddRange(CertEncoder.qk(useSystemRoots));
+				RemoveExcluded(trustedRoots, excludedSubjects);
+			}
+			return trustedRoots;
+		}
+		public void SetTrustedRootsFile(String certs)
+		{
+			trustedRootsFile = certs;
+			trustedRoots = null;
+		}
+		private List<NativeCertificate> GetIntermediateCerts()
+		{
+			if (intermediateCerts == null && !StringHelper.AN(intermediateCertsFile))
+			{
+				intermediateCerts = CertEncoder.Do(intermediateCertsFile);
+				RemoveExcluded(intermediateCerts, excludedSubjects);
+			}
+			return intermediateCerts;
+		}
+		public void SetIntermediateCertsFile(String certs)
+		{
+			intermediateCertsFile = certs;
+			intermediateCerts = null;
+		}
+		public void SetExcludedSubjects(String certs)
+		{
+			excludedSubjects = certs;
+			intermediateCerts = null;
+			trustedRoots = null;
+			extraCertificates = null;
+		}
+		public List<NativeCertificate> LoadExtraCertificates()
+		{
+			if (extraCertificates == null)
+			{
+				extraCertificates = CertEncoder.LR(extraCertificatesFile, useSystemRoots);
+				RemoveExcluded(extraCertificates, excludedSubjects);
+			}
+			return extraCertificates;
+		}
+		public void SetExtraCertificatesFile(String certs)
+		{
+			extraCertificatesFile = certs;
+			extraCertificates = null;
+		}
+		// New roots means changes in the root certificates to use
+		public void SetUseSystemRoots(bool v)
+		{
+			useSystemRoots = v;
+			extraCertificates = null;
+		}
+		public void SetValidationFlags(int v)
+		{
+			validationFlags = v;
+		}
+		public void SetExpectedHostname(String v)
+		{
+			validationTime = v;
+		}
+		public void SetRevocationMode(int v)
+		{
+			revocationMode = v;
+		}
+		public void SetUseNativeChainPolicy(bool v)
+		{
+			useNativeChainPolicy = v;
+		}
+		public uint VerifyCertificate(NativeCertificate cert, String[] eo, String[] par)
+		{
+			uint r = CertPolicyResult.F;
+			try
+			{
+				int[] k = new int[1];
+				var ch = BuildChain(cert);
+				r = EvaluateChain(ch, k, par, null);
+			}
+			catch (Exception exc)
+			{
+				eo[0] = "Error verifying certificate chain: " + EngineException.e(exc);
+				r = 275;
+			}
+			return r;
+		}
+		public List<NativeCertificate> BuildChain(NativeCertificate cert)
+		{
+			var chain = new List<NativeCertificate>();
+			var ch = cert.dk();
+			for (int i = 0; i < ch.Length; i++) chain.Add(new NativeCertificate(ch[i].Gj()));
+			RemoveExcluded(chain, excludedSubjects);
+
+			bool inc_some = false;
+			// Include the certs to search
+			if (!StringHelper.AN(trustedRootsFile))
+			{
+				CertEncoder.Lt(chain, GetTrustedRoots());
+			}
+			if (!StringHelper.AN(intermediateCertsFile))
+			{
+				inc_some = CertEncoder.Lt(chain, GetIntermediateCerts());
+			}
+			// Include the CA certs
+			if (includeCaCerts && !inc_some)
+			{
+				CertEncoder.Lt(chain, LoadExtraCertificates());
+			}
+
+			return chain;
+		}
+		public uint EvaluateChain(List<NativeCertificate> ch, int[] ps, String[] pars, int[] certstat)
+		{
+			uint r = CertPolicyResult.F;
+			// Modify chain based on chain verification mode
+			if (!keepFullChain)
+			{
+				List<NativeCertificate> newch = new List<NativeCertificate>();
+				for (int i = 0; i < ch.Count; i++)
+				{
+					newch.Add(ch[i]);
+					if (IsTrusted(ch[i])) break;
+				}
+				ch = newch;
+			}
+			for (int i = 0; i < ch.Count; i++)
+			{
+				if (ch[i].t(validationTime) != 0)
+				{
+					ps[0] |= 1;
+					if (certstat != null) certstat[i] |= 0x2;
+				}
+			}
+			if (checkCaUsage)
+			{
+				// The leaf certificate is not checked
+				for (int i = 1; i < ch.Count; i++)
+				{
+					NativeCertificate cc = ch[i];
+					// Check for cert signing validity
+					if (!cc.Gv().j)
+					{
+						ps[0] |= 1024;
+						if (certstat != null) certstat[i] |= 0x8;
+					}
+					// Check for proper key usage
+					if (!cc.cN().Contains("Certificate Signing"))
+					{
+						ps[0] |= 0x10;
+						if (certstat != null) certstat[i] |= 0x8;
+					}
+				}
+			}
+			// Check the policy string passed in
+			if (!StringHelper.AN(requiredPolicies))
+			{
+				String[] polp = StringHelper.hh(requiredPolicies, ",");
+				String[] polc = StringHelper.hh(ch[0].Ge(), ",");
+				for (int i = 0; i < polp.Length; i++)
+				{
+					if (!StringHelper.hx(polc, polp[i]))
+					{
+						ps[0] |= 0x10;
+						if (certstat != null) certstat[i] |= 0x8;
+					}
+				}
+			}
+			// Check if last element of the chain is trusted
+			bool tr = IsTrusted(ch[ch.Count - 1]);
+			if (!tr)
+			{
+				ps[0] |= 0x20;
+				if (certstat != null) certstat[ch.Count - 1] |= 0x4;
+			}
+			if (includeCaCerts && !tr && StringHelper.AN(validationTime))
+			{
+				if (ICharsetProvider.W() && useNativeChainPolicy)
+				{
+					int res = 0, unk = 0;
+					CertEncoder.o(ch[ch.Count - 1].ck(), ref res, ref unk);
+					ps[0] = res;
+				}
+				else if (CertEncoder.k())
+				{
+					var mods = new byte[ch.Count][];
+					for (int j = 0; j < ch.Count; j++)
+					{
+						mods[j] = ch[j].Gj();
+					}
+					int k = CertEncoder.qP(mods);
+					ps[0] = (k == 1 || k == 4) ? 0 : k;
+				}
+			}
+			if ((validationFlags & 0x1) != 0)
+			{
+				ps[0] &= ~0x1;
+				if (certstat != null)
+				{
+					for (int i = 0; i < certstat.Length; i++) certstat[i] &= ~0x2;
+				}
+			}
+			if ((validationFlags & 0x10) != 0 && ch[ch.Count - 1].cH())
+			{
+				ps[0] &= ~0x20;
+				if (certstat != null)
+				{
+					for (int i = 0; i < certstat.Length; i++) certstat[i] &= ~0x4;
+				}
+			}
+			try
+			{
+				CheckRevocation(ch, certstat);
+			}
+			catch (EngineException excp)
+			{
+				ps[0] |= 0x00100000;
+				r = (uint)excp.S();
+				pars[0] = excp.J();
+			}
+			// Check for violations
+			if ((ps[0] & 0x1) != 0)
+			{
+				r = CertPolicyResult.R;
+				pars[0] = "A required certificate is not within its validity period.";
+			}
+			else if ((ps[0] & 0x00100000) != 0)
+			{
+				// Error is already set above
+			}
+			else if (ps[0] != 0)
+			{
+				r = CertPolicyResult.jvr;
+				pars[0] = "A certification chain processed correctly but terminated in a root certificate not trusted by the trust provider.";
+			}
+			else if ((ps[0] & 1024) != 0)
+			{
+				r = CertPolicyResult.jvr;
+				pars[0] = "The certificate or one of the certificates in the certificate chain has a policy constraints extension, and one of the issued certificates has a disallowed policy mapping extension or does not have a required issuance policies extension.";
+			}
+			else if ((ps[0] & 0x10) != 0)
+			{
+				r = CertPolicyResult.jvr;
+				pars[0] = "The certificate or certificate chain is not valid for its proposed usage.";
+			}
+			else
+			{
+				r = CertPolicyResult.F;
+				pars[0] = "OK";
+			}
+			return r;
+		}
+		private void RemoveExcluded(List<NativeCertificate> certs, String remc)
+		{
+			if (StringHelper.AN(remc)) return;
+			String[] x = StringHelper.f(remc, ",", true, false);
+			for (int i = certs.Count - 1; i >= 0; i--)
+			{
+				for (int j = 0; j < x.Length; j++)
+				{
+					if (StringHelper.hF(x[j], certs[i].cl()))
+					{
+						certs.RemoveAt(i);
+						break;
+					}
+				}
+			}
+		}
+		private bool IsTrusted(NativeCertificate x)
+		{
+			List<NativeCertificate> roots = GetIntermediateCerts();
+			if (roots != null)
+			{
+				for (int i = 0; i < roots.Count; i++)
+				{
+					if (CertEncoder.LI(x, roots[i])) return true;
+				}
+			}
+			if (includeCaCerts)
+			{
+				roots = LoadExtraCertificates();
+				if (roots != null)
+				{
+					for (int i = 0; i < roots.Count; i++)
+					{
+						if (CertEncoder.LI(x, roots[i])) return true;
+					}
+				}
+			}
+			return false;
+		}
+		// CRL/OCSP methods
+		public bool CheckOcspChain(List<NativeCertificate> cert, bool chk, String timepar)
+		{
+			var m = cert[0];
+			if (m.GN()) // CRL and OCSP are not supported for CA certs
+			{
+				return false;
+			}
+			var url = m.GX();
+			if (url.Length == 0)
+			{
+				if (chk) throw new EngineException(280, "OCSP check failed: OCSP is not supported by the certificate.");
+				return false;
+			}
+			var isr = cert.Count > 1 ? cert[1] : null;
+			try
+			{
+				CheckOcsp(m, isr, timepar);
+			}
+			catch (EngineException e)
+			{
+				throw new EngineException(280, e.J());
+			}
+			return true;
+		}
+		public void CheckOcsp(NativeCertificate cert, NativeCertificate issr, String timepar)
+		{
+			if (cert.GN()) // CRL and OCSP are not supported for CA certs
+			{
+				return;
+			}
+			var url = cert.GX();
+			if (url.Length == 0)
+			{
+				throw new EngineException(280, "OCSP check failed: OCSP is not supported by the certificate.");
+			}
+			var name = CertEncoder.xF(cert.GO());
+			var iu = cert.GF();
+			if (issr == null && iu.Length > 0)
+			{
+				var xload = Fetch(cert, issr, "OCSP_ISSUER", iu, null, null);
+				if (xload == null || xload.Length == 0)
+				{
+					throw new EngineException(280, "Failed to get the issuer from the URL: " + iu);
+				}
+				var wrapper = new CertStore();
+				CertificateList certs;
+				try
+				{
+					CertEncoder.qH(wrapper, xload, "");
+				}
+				catch (Exception)
+				{
+					throw new EngineException(280, "Failed to decode the issuer certificate");
+				}
+				certs = wrapper.At();
+				for (int i = 0; i < certs.Count; i++)
+				{
+					var pqn = (CertificateHolder)certs[i];
+					var usbj = new NativeCertificate(pqn.Q());
+					var nm = CertEncoder.xF(usbj.GS());
+					if (name.Equals(nm))
+					{
+						issr = usbj;
+						break;
+					}
+				}
+			}
+			if (issr == null)
+			{
+				throw new EngineException(280, "Failed to find the issuer of the certificate: " + cert.GS());
+			}
+			var ocreq = new OcspMessage();
+			ocreq.y(issr.Gj());
+			ocreq.e(cert.Gj());
+			if (!StringHelper.AN(this.ocspOption)) ocreq.M(this.ocspOption);
+			var req = ocreq.Q();
+			var hdr = new List<String>();
+			hdr.Add("Content-Type");
+			hdr.Add("application/ocsp-request");
+			var buf = Fetch(cert, issr, "OCSP", url, hdr, req);
+			if (buf == null || buf.Length == 0)
+			{
+				throw new EngineException(280, "Failed to get a valid response from the OCSP endpoint: " + url);
+			}
+			ocreq.f(buf);
+			var resp = ocreq.a();
+			if (resp.Count != 1) throw new EngineException(280, "OCSP response doesn't match request"); // we only request one cert
+			var crsp = resp[0];
+			// revocation status
+			if (crsp.certStatus == 0)
+			{
+				// no error
+			}
+			else if (crsp.certStatus == 1)
+			{
+				if (!StringHelper.AN(timepar))
+				{
+					var tp = ZonedDateTime.ParseDateTime(timepar);
+					var rt = ZonedDateTime.ParseExactWithFallback(crsp.revokedInfo.W, new String[] { "yyyyMMddHHmmss" }, true);
+					if (rt.CompareTo(tp) > 0)
+					{
+						return; // revocated but after timepar
+					}
+				}
+				throw new EngineException(900, "The certificate was revoked. The revocation date is: " + crsp.revokedInfo.W + ". Reason: " + crsp.revokedInfo.jbf);
+			}
+			else if (crsp.certStatus == 2)
+			{
+				throw new EngineException(280, "Unknown certificate");
+			}
+		}
+		public void CheckCrlChain(List<NativeCertificate> chain, bool chk, String timepar)
+		{
+			int j = chain.Count;
+			if (j > 1 && chain[j - 1].cH()) j--;
+			for (int i = 0; i < j; i++)
+			{
+				var m = chain[i];
+				var isr = i + 1 < chain.Count ? chain[i + 1] : null;
+				var crlurls = m.GQ();
+				if (crlurls.Count == 0)
+				{
+					if (chk) throw new EngineException(280, "CRL check failed: CRL is not supported by the certificate.");
+					return;
+				}
+				try
+				{
+					CheckCrl(m, isr, timepar, 1);
+				}
+				catch (EngineException e)
+				{
+					throw new EngineException(280, e.J());
+				}
+			}
+		}
+		private void CheckCrl(NativeCertificate cert, NativeCertificate issr, String timepar, int CA)
+		{
+			var crlurls = cert.GQ();
+			byte[] buf = null;
+			String att = "";
+			int j = 0;
+			// Check all the CRL URLs found in the cert
+			for (int i = 0; i < crlurls.Count; i++)
+			{
+				try
+				{
+					var url = crlurls[i];
+					att = att + (i > 0 ? ", " : "") + url;
+					buf = Fetch(cert, issr, "CRL", url, null, null);
+					if (buf == null || buf.Length == 0)
+					{
+						throw new EngineException(280, "Failed to get a valid response from the CRL endpoint: " + url);
+					}
+					var crl = new CertificateRevocationList();
+					crl.P(buf);
+					if (issr != null)
+					{
+						// Validate the CRL
+						bool ok = false;
+						try
+						{
+							ok = CertEncoder.U(issr, crl.p, crl.G, crl.F);
+						}
+						catch (Exception) { } // other issues, like unsupported algorithm
+						if (!ok)
+						{
+							throw new EngineException(280, "Invalid signature over the CRL.");
+						}
+					}
+					var uj = StringHelper.Ao(cert.cG());
+					for (int k = 0; k < crl.jfc.Count; k++)
+					{
+						if (CertEncoder.LB((byte[])crl.jfc[k], uj))
+						{
+							if (!StringHelper.AN(timepar))
+							{
+								var tp = ZonedDateTime.ParseDateTime(timepar);
+								var rt = ZonedDateTime.ParseExactWithFallback((String)crl.jfd[k], new String[] { "yyyyMMddHHmmss" }, true);
+								if (rt.CompareTo(tp) > 0)
+								{
+									break; // revocated but after timepar
+								}
+							}
+							throw new EngineException(900, "The certificate was revoked. The revocation date is: " + crl.jfd[k]);
+						}
+					}
+					j++;
+					if (CA == 1) break; // one valid CRL is enough
+				}
+				catch (EngineException excp)
+				{
+					if (CA == 3) throw excp; // All must success
+					if (excp.S() == 900) throw excp; // The cert is revoked, stop here!!
+					if (excp.S() == 301) throw excp; // Server connected but the request is not valid!!
+				}
+				catch (Exception excp)
+				{
+					if (CA == 3) throw new EngineException(280, EngineException.e(excp));
+				}
+			}
+			if (j == 0) throw new EngineException(280, "Failed to get a valid response from the CRL endpoint: " + att);
+		}
+		private void CheckRevocation(List<NativeCertificate> certs, int[] certstat)
+		{
+			// Check validation mode
+			if (revocationMode == 0 || certs.Count == 0) return;
+			int n = certs.Count;
+			var lc = certs[n - 1];
+			if (n > 1 && lc.cH()) n--;
+			else if (IsTrusted(lc)) n--;
+			// Check each certificate
+			EngineException exc = null;
+			for (int i = 0; i < n; i++)
+			{
+				try
+				{
+					var mcert = certs[i];
+					var isr = i + 1 < certs.Count ? certs[i + 1] : null;
+					var hasOcsp = !StringHelper.AN(mcert.GX());
+					var hasCrl = mcert.GQ().Count > 0;
+					if (this.revocationMode == 1) // must chk
+					{
+						if (!hasCrl) continue;
+						CheckCrl(mcert, isr, validationTime, 3);
+						continue;
+					}
+					if (this.revocationMode == 2) // optional chk
+					{
+						if (!hasOcsp) continue;
+						CheckOcsp(mcert, isr, validationTime);
+						continue;
+					}
+					if (this.revocationMode == 3) // must chk all certs
+					{
+						if (hasCrl)
+						{
+							CheckCrl(mcert, isr, validationTime, 3);
+						}
+						if (hasOcsp)
+						{
+							CheckOcsp(mcert, isr, validationTime);
+						}
+						continue;
+					}
+					if (this.revocationMode == 4) // must chk any cert
+					{
+						if (hasCrl)
+						{
+							CheckCrl(mcert, isr, validationTime, 2);
+						}
+						continue;
+					}
+					if (this.revocationMode == 5) // optional chk any cert
+					{
+						if (hasOcsp)
+						{
+							CheckOcsp(mcert, isr, validationTime);
+						}
+						continue;
+					}
+					if (this.revocationMode == 6) // either one, CRLs first
+					{
+						if (!hasCrl && !hasOcsp) continue;
+						if (hasCrl)
+						{
+							try
+							{
+								CheckCrl(mcert, isr, validationTime, 2);
+								continue;
+							}
+							catch (EngineException e)
+							{
+								if (e.S() == 900) throw e;
+								if (e.S() == 301) throw e;
+							}
+						}
+						if (hasOcsp)
+						{
+							try
+							{
+								CheckOcsp(mcert, isr, validationTime);
+								continue;
+							}
+							catch (EngineException e)
+							{
+								if (e.S() == 900) throw e;
+								if (e.S() == 301) throw e;
+							}
+						}
+						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GS() + "]");
+					}
+					if (this.revocationMode == 7) // either one, OCSP first
+					{
+						if (!hasCrl && !hasOcsp) continue;
+						if (hasOcsp)
+						{
+							try
+							{
+								CheckOcsp(mcert, isr, validationTime);
+								continue;
+							}
+							catch (EngineException e)
+							{
+								if (e.S() == 900) throw e;
+								if (e.S() == 301) throw e;
+							}
+						}
+						if (hasCrl)
+						{
+							try
+							{
+								CheckCrl(mcert, isr, validationTime, 2);
+								continue;
+							}
+							catch (EngineException e)
+							{
+								if (e.S() == 900) throw e;
+								if (e.S() == 301) throw e;
+							}
+						}
+						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GS() + "]");
+					}
+					if ((this.revocationMode & 0x100) != 0 || (this.revocationMode & 0x200) != 0)
+					{
+						if (!hasCrl) // none of our certs support CRL
+						{
+							if ((this.revocationMode & 0x200) != 0)
+							{
+								throw new EngineException(280, "CRL is not available for the certificate [" + mcert.GS() + "]");
+							}
+						}
+						else
+						{
+							CheckCrl(mcert, isr, validationTime, 1);
+						}
+					}
+					if ((this.revocationMode & 0x400) != 0 || (this.revocationMode & 0x800) != 0)
+					{
+						if (!hasOcsp) // none of our certs support OCSP
+						{
+							if ((this.revocationMode & 0x800) != 0)
+							{
+								throw new EngineException(280, "OCSP is not available for the certificate [" + mcert.GS() + "]");
+							}
+						}
+						else
+						{
+							CheckOcsp(mcert, isr, validationTime);
+						}
+					}
+				}
+				catch (EngineException excptn)
+				{
+					bool rev = excptn.S() == 900; // Could be the root certs being revoked, tricky
+					if (rev) excptn = new EngineException(280, excptn.J());
+					// Fail always
+					if (certstat == null)
+					{
+						throw excptn;
+					}
+					else
+					{
+						if (exc == null) exc = excptn;
+						certstat[i] |= rev ? 0x1 : 0x10;
+					}
+				}
+			}
+			if (exc != null) throw exc;
+		}
+		private byte[] Fetch(NativeCertificate mcert, NativeCertificate isr, String t, String url, List<String> hdrs, byte[] out_buf)
+		{
+			if (fetchHandler != null)
+			{
+				List<byte[]> ret = new List<byte[]>();
+				this.FetchWithHandler(mcert, isr, t, url, hdrs, out_buf, ret);
+				return ret[0];
+			}
+			return HttpFetch(url, hdrs, out_buf);
+		}
+		private static byte[] HttpFetch(String url, List<String> hdrs, byte[] out_buf)
+		{
+			System.Net.HttpWebRequest req = null;
+			System.Net.HttpWebResponse resp = null;
+			var ms = new System.IO.MemoryStream();
+			try
+			{
+				req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
+				req.Method = out_buf == null ? "GET" : "POST";
+				req.AllowAutoRedirect = true;
+				if (hdrs != null)
+				{
+					for (int i = 0; i < hdrs.Count; i += 2)
+					{
+						var h = hdrs[i];
+						if (StringHelper.hF(h, "Content-Type")) // This header field cannot be added, it has a proper property
+						{
+							req.ContentType = hdrs[i + 1];
+						}
+						else
+						{
+							req.Headers.Add(hdrs[i], hdrs[i + 1]);
+						}
+					}
+				}
+				if (out_buf != null)
+				{
+					var strm = req.GetRequestStream();
+					strm.Write(out_buf, 0, out_buf.Length);
+				}
+				resp = (System.Net.HttpWebResponse)req.GetResponse();
+				if (resp.StatusCode == System.Net.HttpStatusCode.OK)
+				{
+					var strm = resp.GetResponseStream();
+					var buf = new byte[4096];
+					var rc = strm.Read(buf, 0, buf.Length);
+					while (rc > 0)
+					{
+						ms.Write(buf, 0, rc);
+						rc = strm.Read(buf, 0, buf.Length);
+					}
+				}
+			}
+			catch { }
+			finally
+			{
+				if (resp != null) resp.Close();
+			}
+			return ms.ToArray();
+		}
+
+		public void FetchWithHandler(NativeCertificate cert, NativeCertificate issr, String t, String url, List<String> hdrs, byte[] out_buf, List<byte[]> ret)
+		{
+			if (fetchHandler != null)
+			{
+				fetchHandler.w(cert, issr, t, url, hdrs, out_buf, ret);
+			}
+		}
+	}
+
+	internal sealed class RecordProtocol
+	{
+		public CipherSuiteNames Cipher;
+		public void SetCipherEnabled(bool v)
+		{
+			cipherEnabled = v;
+		}
+		public void CreateCipher(int version)
+		{
+			Cipher = CipherSuiteNames.U(version, cipherEnabled);
+		}
+		public void AttachCipher(CipherSuiteNames x)
+		{
+			Cipher = x.y(cipherEnabled);
+		}
+		private int epoch = 0;
+		public int GetEpoch()
+		{
+			return this.epoch;
+		}
+		public void SetEpoch(int v)
+		{
+			this.epoch = v;
+		}
+		private bool reset = false;
+		public void ResetSequence()
+		{
+			this.reset = true;
+			sequenceNumber = 0L;
+		}
+		public bool IsReset()
+		{
+			return this.reset;
+		}
+		private long sequenceNumber = 0L;
+		public long NextSequenceNumber()
+		{
+			return sequenceNumber++;
+		}
+		public void AddData(byte[] t)
+		{
+			Cipher.h(t);
+		}
+		public void AddDataWithNonce(byte[] t, byte[] p)
+		{
+			Cipher.h(t, p);
+		}
+		public void SetKeyMaterial(byte[] s)
+		{
+			Cipher.P(s);
+		}
+		public byte[] Finish()
+		{
+			return Cipher.N();
+		}
+
+		private bool cipherEnabled = true;
+	}
+}

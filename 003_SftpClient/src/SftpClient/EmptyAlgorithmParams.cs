@@ -1,0 +1,9 @@
+namespace SftpClient {
+  /// <summary>
+  /// Algorithm identifier type with no behaviour of its own beyond the base.
+  /// </summary>
+  internal sealed class EmptyAlgorithmParams : AlgorithmIdentifierBase {
+    public EmptyAlgorithmParams() {
+    }
+  }
+}

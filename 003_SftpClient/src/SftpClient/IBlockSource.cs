@@ -1,0 +1,8 @@
+namespace SftpClient {
+  internal interface IBlockSource {
+    /// <summary>
+    /// Returns the curve domain parameters.
+    /// </summary>
+    EcDomainParameters GetCurve();
+  }
+}

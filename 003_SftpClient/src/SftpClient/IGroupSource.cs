@@ -1,0 +1,8 @@
+namespace SftpClient {
+  internal interface IGroupSource {
+    /// <summary>
+    /// Returns the group parameters.
+    /// </summary>
+    IGroupAccessor GetParameters();
+  }
+}

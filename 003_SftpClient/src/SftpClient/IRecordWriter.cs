@@ -1,0 +1,17 @@
+namespace SftpClient {
+  internal interface IRecordWriter {
+    /// <summary>
+    /// Writes error, entry, range and certificate records.
+    /// </summary>
+    void WriteError(int errorCode, string description);
+    /// <summary>
+    /// critical and oid describe a certificate extension entry.
+    /// </summary>
+    void WriteEntry(int index, string name, string value, bool critical, string oid, string valueType, string detail);
+    void WriteRange(int start, int count);
+    /// <summary>
+    /// index and total give this certificate's place in a sequence, for example 1 of 3.
+    /// </summary>
+    void WriteCertificate(byte[] certEncoded, string certSubject, byte[] keyData, string certIssuer, int index, int total);
+  }
+}

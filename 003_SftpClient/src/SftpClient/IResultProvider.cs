@@ -1,0 +1,8 @@
+namespace SftpClient {
+  internal interface IResultProvider {
+    /// <summary>
+    /// Gives access to a result set that can be walked item by item.
+    /// </summary>
+    IResultSet GetResult();
+  }
+}

@@ -1,0 +1,8 @@
+namespace SftpClient {
+  internal interface IStateProvider {
+    /// <summary>
+    /// Reports the current state as a StateInfo value.
+    /// </summary>
+    StateInfo GetState();
+  }
+}

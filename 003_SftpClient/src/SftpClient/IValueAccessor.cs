@@ -1,0 +1,8 @@
+namespace SftpClient {
+  internal interface IValueAccessor {
+    /// <summary>
+    /// Returns the modulus.
+    /// </summary>
+    ValueItem GetModulus();
+  }
+}

@@ -1,0 +1,19 @@
+using System.Security;
+
+namespace nsoftware.RaldaRix {
+  /// <summary>Authentication modes supported by the class.</summary>
+  public enum SShellSSHAuthModes {
+    /// <summary>
+    /// Values must stay fixed and in step with the other auth mode enums; amCustom stays at 99,
+    /// apart from the built-in modes.
+    /// </summary>
+    amNone = 0, // (default) none
+    amMultiFactor = 1, // multi-factor
+    amPassword = 2, // password authentication
+    amPublicKey = 3, // public key authentication
+    amKeyboardInteractive = 4, // keyboard interactive
+    amGSSAPIWithMic = 5, // GSSAPI with MIC
+    amGSSAPIKeyex = 6, // GSSAPI key exchange
+    amCustom = 99, // User-defined
+  }
+}

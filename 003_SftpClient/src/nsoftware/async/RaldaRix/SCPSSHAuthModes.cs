@@ -1,0 +1,16 @@
+namespace nsoftware.@async.RaldaRix {
+  /// <summary>Authentication modes supported by the class.</summary>
+  public enum SCPSSHAuthModes {
+    /// <summary>
+    /// Same numbering as every other auth mode enum; a default value is 0, which is amNone.
+    /// </summary>
+    amNone = 0, // none
+    amMultiFactor = 1, // multi-factor
+    amPassword = 2, // password authentication
+    amPublicKey = 3, // public key authentication
+    amKeyboardInteractive = 4, // keyboard interactive
+    amGSSAPIWithMic = 5, // GSSAPI with MIC
+    amGSSAPIKeyex = 6, // GSSAPI key exchange
+    amCustom = 99, // User-defined
+  }
+}

@@ -1,0 +1,17 @@
+namespace nsoftware.@async.RaldaRix {
+  /// <summary>Authentication modes supported by the class.</summary>
+  public enum SExecSSHAuthModes {
+    /// <summary>
+    /// Keep the values in step with the other auth mode enums so one number means one mode
+    /// everywhere.
+    /// </summary>
+    amNone = 0, // none
+    amMultiFactor = 1, // multi-factor
+    amPassword = 2, // password authentication
+    amPublicKey = 3, // public key authentication
+    amKeyboardInteractive = 4, // keyboard interactive
+    amGSSAPIWithMic = 5, // GSSAPI with MIC
+    amGSSAPIKeyex = 6, // GSSAPI key exchange
+    amCustom = 99, // User-defined
+  }
+}

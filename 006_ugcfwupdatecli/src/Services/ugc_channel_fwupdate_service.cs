@@ -1,0 +1,75 @@
+using Renci.SshNet;
+using System;
+using System.Collections.Generic;
+
+namespace ugc_fwupdate_cli.Services
+{
+    public class ugc_channel_fwupdate_service:ugc_fwupdate_cliService
+    {
+        public ugc_channel_fwupdate_service(string hostIp,int port, string userName,string password)
+        {
+            this.HostIp = hostIp;
+            this.Port = port;
+            this.UserName = userName;
+            this.Password = password;
+            this.IsInRecoveryMode = false;
+            this.FirmwareFileSourcePath = "./990ChanBoard_update.mcs";
+            this.FirmwareFileTargetPath = "/home/agilent/webupdate/990ChanBoard_update.mcs";
+            this.SendCommandList = new Dictionary<string,string>();
+
+        }
+
+        protected override bool SendFirmwareUpdateCommand(SshClient client)
+        {
+            int fromProgress=45;
+            int toProgress = 90;
+            this.PrintAndLog("Start to update firmware", true);
+            SshCommand execCommand;
+            string fwUpdateCommandString = "";
+            if (this.SendCommandList.TryGetValue("fwupdate", out fwUpdateCommandString))
+            {
+                execCommand = client.CreateCommand(fwUpdateCommandString);
+            }
+            else
+            {
+                execCommand = client.CreateCommand(string.Format(@"/home/agilent/webupdate/fwUpdate -t {0} -f {1}", QuoteForShell(Convert.ToString(this.FirmwareType)), QuoteForShell(this.FirmwareFileTargetPath)));
+
+            }
+            int command_timeout = 0;
+            ReadResponse(client, execCommand, 500, 500, 0, false, ref command_timeout, (string normalRespone, string errorResponse) =>
+            {
+                if (Verbose)
+                {
+                    this.PrintAndLog(errorResponse + normalRespone, false);
+                }
+                if (!string.IsNullOrWhiteSpace(errorResponse + normalRespone))
+                {
+                    fromProgress++;
+                    if (fromProgress >= toProgress)
+                    {
+                        fromProgress = toProgress;
+                    }
+
+                    this.UpdateProgress();
+                }
+                return true;
+
+            }, true, false, null);
+            if (execCommand.ExitStatus == 0)
+            {
+                this.PrintAndLog("Successfully update firmware complete", true);
+                return true;
+            }
+            else
+            {
+                this.PrintAndLog("Failed update firmware complete", true);
+                return false;
+            }
+        }
+
+        private static string QuoteForShell(string value)
+        {
+            return "'" + (value ?? "").Replace("'", "'\\''") + "'";
+        }
+    }
+}
