@@ -1,0 +1,30 @@
+using ugc_fwupdate_cli.Models;
+using ugc_fwupdate_cli.Services;
+using ugc_fwupdate_cli.Utility;
+
+namespace ugc_fwupdate_cli.CommandHandler
+{
+    public class RebootCommandHandler : ComandHandler
+    {
+        public override CommandResult Execute(string[] arguments)
+        {
+            var args = ConnectionArguments.Parse(arguments);
+            CommandResult refusal = args.Refusal();
+            if (refusal != null)
+            {
+                return refusal;
+            }
+
+            var operation = new ugc_reboot_cliservice
+            {
+                HostIp = args.Ip,
+                Port = args.Port,
+                UserName = args.Account,
+                Password = "",
+                PrivateKeyFileArray = AppConfigHelper.GetPrivateKey()
+            };
+            operation.Reboot();
+            return new CommandResult { ResultCode = ResultCode.OK, Message = "Success" };
+        }
+    }
+}
