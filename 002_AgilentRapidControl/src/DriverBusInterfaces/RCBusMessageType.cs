@@ -48,7 +48,7 @@ namespace Agilent.RapidControl.DriverBusInterfaces
         {
             // If self is null, the result is true only when other is also null; otherwise it
             // delegates to Equals.
-            return self?.Equals(other) ?? other == null;
+            return self?.Equals(other) ?? ReferenceEquals(other, null);
         }
 
         public static bool operator !=(RCBusMessageType self, RCBusMessageType other)
