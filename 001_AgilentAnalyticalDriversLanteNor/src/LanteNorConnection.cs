@@ -274,7 +274,7 @@ namespace Agilent.Analytical.Drivers.LanteNor
                     // local header was cleared. The last owner key is reused instead of failing.
                     if (ClientName == resp.OwnerName) // ack!! (crossed wires)
                     {
-						m_licenseRequestArgs.PrivilegeLevel = LanteNor.PrivilegeLevel.OWNER;
+						m_licenseRequestArgs.PrivilegeLevel = PrivilegeLevel.OWNER;
 						// If this process never obtained an owner key, m_lastValidOwnerLicenseKey
 						// is still null. The header stays empty, and the next Client or LicenseKey
 						// access tries Connect again.
@@ -322,7 +322,7 @@ namespace Agilent.Analytical.Drivers.LanteNor
         /// </summary>
         /// <param name="sender">message source</param>
         /// <param name="e">code</param>
-        private void Client_Closing(object sender, EventArgs e)
+        private void Client_Closing(object sender, System.EventArgs e)
         {
             // The disconnect is reported before Close so subscribers hear of it even though Close
             // itself raises nothing.
@@ -535,7 +535,7 @@ namespace Agilent.Analytical.Drivers.LanteNor
             Connect();
             // Close released the owner license. Connect asks again at the cached OWNER level, and
             // if that is not granted, ownership is requested explicitly.
-            if (m_licenseRequestArgs != null && m_licenseRequestArgs.PrivilegeLevel == LanteNor.PrivilegeLevel.OWNER)
+            if (m_licenseRequestArgs != null && m_licenseRequestArgs.PrivilegeLevel == PrivilegeLevel.OWNER)
             {
                 // Duration is a count of seconds. It is cast to int for the TimeSpan, and
                 // RequestOwnership turns it back into seconds.
@@ -1684,7 +1684,7 @@ namespace Agilent.Analytical.Drivers.LanteNor
 				// restored.
 				if (ClientName == resp.OwnerName) // ack!! (crossed wires)
 				{
-					m_licenseRequestArgs.PrivilegeLevel = LanteNor.PrivilegeLevel.OWNER;
+					m_licenseRequestArgs.PrivilegeLevel = PrivilegeLevel.OWNER;
 					m_requestHeader = m_lastValidOwnerLicenseKey;
 				}
 				m_ownerName = resp.OwnerName;

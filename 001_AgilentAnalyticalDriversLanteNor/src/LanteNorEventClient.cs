@@ -280,7 +280,7 @@ namespace Agilent.Analytical.Drivers.LanteNor {
             base.Channel.SequencePauseEvent(request);
         }
         
-        public void SequencePauseEvent(System.EventArgs SequencePauseEventNotification) {
+        public void SequencePauseEvent(EventArgs SequencePauseEventNotification) {
             SequencePauseEvent inValue = new SequencePauseEvent();
             inValue.SequencePauseEventNotification = SequencePauseEventNotification;
             ((LanteNorEvent)(this)).SequencePauseEvent(inValue);
@@ -291,7 +291,7 @@ namespace Agilent.Analytical.Drivers.LanteNor {
             base.Channel.SequenceResumeEvent(request);
         }
         
-        public void SequenceResumeEvent(System.EventArgs SequenceResumeEventNotification) {
+        public void SequenceResumeEvent(EventArgs SequenceResumeEventNotification) {
             SequenceResumeEvent inValue = new SequenceResumeEvent();
             inValue.SequenceResumeEventNotification = SequenceResumeEventNotification;
             ((LanteNorEvent)(this)).SequenceResumeEvent(inValue);
@@ -302,7 +302,7 @@ namespace Agilent.Analytical.Drivers.LanteNor {
             base.Channel.SequenceStartEvent(request);
         }
         
-        public void SequenceStartEvent(System.EventArgs SequenceStartEventNotification) {
+        public void SequenceStartEvent(EventArgs SequenceStartEventNotification) {
             SequenceStartEvent inValue = new SequenceStartEvent();
             inValue.SequenceStartEventNotification = SequenceStartEventNotification;
             ((LanteNorEvent)(this)).SequenceStartEvent(inValue);
@@ -401,7 +401,7 @@ namespace Agilent.Analytical.Drivers.LanteNor {
             base.Channel.TickEvent(request);
         }
         
-        public void TickEvent(System.EventArgs TickEventNotification) {
+        public void TickEvent(EventArgs TickEventNotification) {
             TickEvent inValue = new TickEvent();
             inValue.TickEventNotification = TickEventNotification;
             ((LanteNorEvent)(this)).TickEvent(inValue);
