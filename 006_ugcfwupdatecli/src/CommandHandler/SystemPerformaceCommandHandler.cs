@@ -20,6 +20,7 @@ namespace ugc_fwupdate_cli.CommandHandler
             var service = new ugc_performance_service
             {
                 HostIp = args.Ip,
+                Port = args.Port,
                 UserName = args.Account,
                 PrivateKeyFileArray = AppConfigHelper.GetPrivateKey()
             };

@@ -15,7 +15,7 @@ namespace ugc_fwupdate_cli.Services
         {
             try
             {
-                using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+                using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
                     client.Connect();

@@ -356,7 +356,7 @@ namespace ugc_fwupdate_cli.Services
 
         public bool TryConnect()
         {
-            using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+            using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
             {
                 try
                 {
@@ -379,7 +379,7 @@ namespace ugc_fwupdate_cli.Services
             CommandResult commandResult = new CommandResult();
             commandResult.ResultCode = ResultCode.OK;
             MicroGC990VersionInfo gCVersionInfo = null;
-            using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+            using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
             {
                 try
                 {
@@ -417,7 +417,7 @@ namespace ugc_fwupdate_cli.Services
 
         public bool? SendCheckRevoceryModeCommand()
         {
-            using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+            using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
             {
                 try
                 {
@@ -516,7 +516,7 @@ namespace ugc_fwupdate_cli.Services
         protected void UploadFileToInstrument()
         {
             PrintAndLog("Start to upload firmware");
-            using (ScpClient client = new ScpClient(HostIp, UserName, PrivateKeyFileArray))
+            using (ScpClient client = new ScpClient(HostIp, Port, UserName, PrivateKeyFileArray))
             {
                 client.Connect();
                 client.Upload(new System.IO.FileInfo(FirmwareFileSourcePath), FirmwareFileTargetPath);
@@ -573,7 +573,7 @@ namespace ugc_fwupdate_cli.Services
             ProgressUpdate?.Invoke(this, 15);
             try
             {
-                using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+                using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
                     client.Connect();
@@ -619,7 +619,7 @@ namespace ugc_fwupdate_cli.Services
                     }
                 }
 
-                using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+                using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
                     client.Connect();
@@ -665,7 +665,7 @@ namespace ugc_fwupdate_cli.Services
             bool result2 = false;
             try
             {
-                using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+                using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
                     client.Connect();
@@ -678,7 +678,7 @@ namespace ugc_fwupdate_cli.Services
                     client.Disconnect();
                 }
 
-                using (var client = new SshClient(HostIp, UserName, PrivateKeyFileArray))
+                using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
                     client.Connect();

@@ -139,7 +139,7 @@ namespace ugc_fwupdate_cli.Services
 
         private void ClearUpdateCommand(string subCommandString)
         {
-            using (SshClient sshClient = new SshClient(this.HostIp, this.UserName, PrivateKeyFileArray))
+            using (SshClient sshClient = new SshClient(this.HostIp, this.Port, this.UserName, PrivateKeyFileArray))
             {
                 sshClient.HostKeyReceived += (object sender, HostKeyEventArgs e) =>
                 {

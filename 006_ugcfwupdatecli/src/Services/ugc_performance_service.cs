@@ -12,6 +12,7 @@ namespace ugc_fwupdate_cli.Services
     class ugc_performance_service
     {
         public string HostIp { get; set; }
+        public int Port { get; set; } = 22;
         public string UserName { get; set; }
 
         public PrivateKeyFile[] PrivateKeyFileArray { get; set; }
@@ -51,7 +52,7 @@ namespace ugc_fwupdate_cli.Services
                 try
                 {
                     Console.WriteLine("Start to connect " + HostIp);
-                    using (sshClient = new SshClient(this.HostIp, this.UserName, PrivateKeyFileArray))
+                    using (sshClient = new SshClient(this.HostIp, this.Port, this.UserName, PrivateKeyFileArray))
                     {
                         sshClient.HostKeyReceived += (object sender, Renci.SshNet.Common.HostKeyEventArgs e) =>
                         {

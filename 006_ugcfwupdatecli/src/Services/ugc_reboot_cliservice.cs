@@ -16,7 +16,7 @@ namespace ugc_fwupdate_cli.Services
         {
             try
             {
-                using (SshClient sshClient = new SshClient(this.HostIp, this.UserName, PrivateKeyFileArray))
+                using (SshClient sshClient = new SshClient(this.HostIp, this.Port, this.UserName, PrivateKeyFileArray))
                 {
                     sshClient.HostKeyReceived += (object sender, Renci.SshNet.Common.HostKeyEventArgs e) =>
                     {
