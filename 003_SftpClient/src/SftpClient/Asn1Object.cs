@@ -5,7 +5,7 @@ namespace SftpClient
 	/// Base ASN.1 element: tag, length and content. Decoding is incremental, so it can resume as
 	/// more bytes arrive.
 	/// </summary>
-	internal class Asn1Object
+	internal partial class Asn1Object
 	{
 		public static System.Collections.Hashtable OidSymbols;
 		static Asn1Object()

@@ -19,7 +19,7 @@
       }
       public Word64(byte[] input, int offset, int length)
       {
-          value = StringUtil.RS(input, offset, length);
+          value = (ulong)StringUtil.RS(input, offset, length);
       }
       public void Load(byte[] input, int offset)
       {
@@ -27,7 +27,7 @@
       }
       public void Load(byte[] input, int offset, int length)
       {
-          value = StringUtil.RS(input, offset, length);
+          value = (ulong)StringUtil.RS(input, offset, length);
       }
       public byte[] ToBytes()
       {

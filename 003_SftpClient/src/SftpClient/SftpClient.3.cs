@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 namespace SftpClient {
-internal sealed class AsnBuilder {
+internal sealed partial class AsnBuilder {
 
 	// the internal buffer
 	private BufferComparer buffer = new BufferComparer();
