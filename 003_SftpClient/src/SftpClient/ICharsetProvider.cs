@@ -14,6 +14,8 @@ namespace SftpClient {
     private string productName = "";
     private string buildNumber = "";
 
+    protected internal ICharsetProvider() : this(null) {}
+
     protected internal ICharsetProvider(object syncObject) : base(syncObject ?? new object()) {}
 
     // Shared settings and constants under their sync names.

@@ -1,5 +1,7 @@
-// A growing piece of text (the XML parser's buffers). The async parser names it DescriptionBuilder.
+// A growing piece of text (the XML parser's buffers). The async parser names it DescriptionBuilder,
+// the certificate-name parser TextBuilder2.
 global using DescriptionBuilder = SftpClient.StringAccumulator;
+global using TextBuilder2 = SftpClient.StringAccumulator;
 using System.Text;
 
 namespace SftpClient {
@@ -14,6 +16,7 @@ namespace SftpClient {
     public StringAccumulator Append(char c) { text.Append(c); return this; }
     public StringAccumulator ci(string s) { return Append(s); }
     public StringAccumulator ci(char c) { return Append(c); }
+    public StringAccumulator ci(object value) { return Append(value == null ? "" : value.ToString()); }
     public StringAccumulator Bi(string s) { return Append(s); }
 
     public int Length() { return text.Length; }

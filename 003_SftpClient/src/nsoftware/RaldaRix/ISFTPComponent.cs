@@ -1,0 +1,4 @@
+namespace nsoftware.RaldaRix {
+  /// <summary>Marks a component that drives the SFTP engine (SFTPClient).</summary>
+  public interface ISFTPComponent {}
+}
