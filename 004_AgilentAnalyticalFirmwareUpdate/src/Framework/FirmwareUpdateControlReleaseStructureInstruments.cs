@@ -49,7 +49,7 @@ namespace Agilent.Analytical.FirmwareUpdate
             m_logBox.Multiline = true;
             m_logBox.ReadOnly = true;
             m_logBox.ScrollBars = ScrollBars.Vertical;
-            m_logBox.Height = 120;
+            m_logBox.Height = 100;
             m_logBox.Dock = DockStyle.Bottom;
 
             // Docking runs from the last control added to the first: the log and the progress bar
@@ -270,7 +270,10 @@ namespace Agilent.Analytical.FirmwareUpdate
             RunOnUIThread(delegate
             {
                 m_lastLogEntry = text;
-                m_logBox.AppendText(DateTime.Now.ToString("HH:mm:ss ") + text + Environment.NewLine);
+                // Newest entry first: appending would scroll the box, and under Mono a scroll waits on
+                // the X server while a message box of the update task runs its own loop, which can
+                // block both threads.
+                m_logBox.Text = DateTime.Now.ToString("HH:mm:ss ") + text + Environment.NewLine + m_logBox.Text;
             });
         }
 
@@ -288,8 +291,6 @@ namespace Agilent.Analytical.FirmwareUpdate
 
         private Control CreateComponentRow(FirmwareComponentItem component)
         {
-            FlowLayoutPanel row = NewRow(FlowDirection.TopDown);
-
             PictureBox image = new PictureBox();
             image.Image = component.Image;
             image.Size = new Size(170, 150);
@@ -314,27 +315,25 @@ namespace Agilent.Analytical.FirmwareUpdate
                 text.Controls.Add(advanced);
             }
 
-            FlowLayoutPanel header = NewRow(FlowDirection.LeftToRight);
-            header.Controls.Add(image);
-            header.Controls.Add(text);
-            row.Controls.Add(header);
-
             if (component.AdvancedMode && component.SubComponentItems != null)
             {
                 foreach (FirmwareSubComponentItem item in component.SubComponentItems)
                 {
-                    row.Controls.Add(CreateSubComponentRow(item, component.Updatable));
+                    text.Controls.Add(CreateSubComponentRow(item, component.Updatable));
                 }
             }
 
+            FlowLayoutPanel row = NewRow(FlowDirection.LeftToRight);
+            row.Controls.Add(image);
+            row.Controls.Add(text);
             return row;
         }
 
         private Control CreateSubComponentRow(FirmwareSubComponentItem item, bool updatable)
         {
             FlowLayoutPanel row = NewRow(FlowDirection.LeftToRight);
-            row.Controls.Add(NewLabel(item.Name, 110));
-            Label version = NewLabel(item.CurrentVersion, 170);
+            row.Controls.Add(NewLabel(item.Name, 90));
+            Label version = NewLabel(item.CurrentVersion, 120);
             version.Name = "version:" + item.Name;
             row.Controls.Add(version);
 
@@ -343,7 +342,7 @@ namespace Agilent.Analytical.FirmwareUpdate
             {
                 TextBox file = new TextBox();
                 file.Name = "file:" + item.Name;
-                file.Width = 280;
+                file.Width = 220;
                 file.Enabled = updatable;
                 Button browse = NewButton("browse:" + item.Name, "...");
                 browse.Enabled = updatable;
