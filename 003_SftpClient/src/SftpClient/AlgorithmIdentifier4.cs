@@ -42,7 +42,7 @@ namespace SftpClient
 					else if (this.algorithm.Equals("1.2.840.113549.1.12.1.1") || this.algorithm.Equals("1.2.840.113549.1.12.1.2") || this.algorithm.Equals("1.2.840.113549.1.12.1.3") || this.algorithm.Equals("1.2.840.113549.1.12.1.4") || this.algorithm.Equals("1.2.840.113549.1.12.1.5") || this.algorithm.Equals("1.2.840.113549.1.12.1.6"))
 					{
 						Pkcs12PbeParameters pkcs12 = new Pkcs12PbeParameters();
-						pkcs12.y(new BerStreamReader(this.parameters));
+						pkcs12.Read(new BerStreamReader(this.parameters));
 						this.parsedParameters = pkcs12;
 					}
 				}

@@ -391,7 +391,7 @@ namespace SftpClient
 					var mods = new byte[ch.Count][];
 					for (int j = 0; j < ch.Count; j++)
 					{
-						mods[j] = ch[j].Gj();
+						mods[j] = ch[j].GetEncoded();
 					}
 					int k = CertEncoder.qP(mods);
 					ps[0] = (k == 1 || k == 4) ? 0 : k;
@@ -530,7 +530,7 @@ namespace SftpClient
 			{
 				throw new EngineException(280, "OCSP check failed: OCSP is not supported by the certificate.");
 			}
-			var name = CertEncoder.xF(cert.GO());
+			var name = CertEncoder.xF(cert.GetIssuer());
 			var iu = cert.GF();
 			if (issr == null && iu.Length > 0)
 			{
@@ -554,7 +554,7 @@ namespace SftpClient
 				{
 					var pqn = (CertificateHolder)certs[i];
 					var usbj = new NativeCertificate(pqn.Q());
-					var nm = CertEncoder.xF(usbj.GS());
+					var nm = CertEncoder.xF(usbj.GetSubject());
 					if (name.Equals(nm))
 					{
 						issr = usbj;
@@ -564,11 +564,11 @@ namespace SftpClient
 			}
 			if (issr == null)
 			{
-				throw new EngineException(280, "Failed to find the issuer of the certificate: " + cert.GS());
+				throw new EngineException(280, "Failed to find the issuer of the certificate: " + cert.GetSubject());
 			}
 			var ocreq = new OcspMessage();
-			ocreq.y(issr.Gj());
-			ocreq.e(cert.Gj());
+			ocreq.y(issr.GetEncoded());
+			ocreq.e(cert.GetEncoded());
 			if (!StringHelper.AN(this.ocspOption)) ocreq.M(this.ocspOption);
 			var req = ocreq.Q();
 			var hdr = new List<String>();
@@ -664,7 +664,7 @@ namespace SftpClient
 							throw new EngineException(280, "Invalid signature over the CRL.");
 						}
 					}
-					var uj = StringHelper.Ao(cert.cG());
+					var uj = StringHelper.Ao(cert.GetSerialNumber());
 					for (int k = 0; k < crl.jfc.Count; k++)
 					{
 						if (CertEncoder.LB((byte[])crl.jfc[k], uj))
@@ -784,7 +784,7 @@ namespace SftpClient
 								if (e.S() == 301) throw e;
 							}
 						}
-						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GS() + "]");
+						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GetSubject() + "]");
 					}
 					if (this.revocationMode == 7) // either one, OCSP first
 					{
@@ -815,7 +815,7 @@ namespace SftpClient
 								if (e.S() == 301) throw e;
 							}
 						}
-						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GS() + "]");
+						throw new EngineException(280, "CRL/OCSP check failed for the certificate [" + mcert.GetSubject() + "]");
 					}
 					if ((this.revocationMode & 0x100) != 0 || (this.revocationMode & 0x200) != 0)
 					{
@@ -823,7 +823,7 @@ namespace SftpClient
 						{
 							if ((this.revocationMode & 0x200) != 0)
 							{
-								throw new EngineException(280, "CRL is not available for the certificate [" + mcert.GS() + "]");
+								throw new EngineException(280, "CRL is not available for the certificate [" + mcert.GetSubject() + "]");
 							}
 						}
 						else
@@ -837,7 +837,7 @@ namespace SftpClient
 						{
 							if ((this.revocationMode & 0x800) != 0)
 							{
-								throw new EngineException(280, "OCSP is not available for the certificate [" + mcert.GS() + "]");
+								throw new EngineException(280, "OCSP is not available for the certificate [" + mcert.GetSubject() + "]");
 							}
 						}
 						else

@@ -351,20 +351,20 @@ namespace SftpClient {
    if (request.U()) {
     // With a certificate the key usage is read from it, without one from the pending custom
     // extensions that a later created certificate will carry.
-    byte[] ku = certificate != null ? certificate.M("2.5.29.15") : GetCustomExtension("2.5.29.15");
+    byte[] ku = certificate != null ? certificate.GetExtension("2.5.29.15") : GetCustomExtension("2.5.29.15");
     return String.Concat(CertEncoder.oD(ku));
     
    }
    if (certificate != null) {
     // The certificate's e() flag is set while the extension is changed and restored in finally, so
     // an exception cannot leave it altered.
-    bool was_answered = certificate.dj();
+    bool was_answered = certificate.IsEditable();
     try {
-     certificate.e(true);
+     certificate.SetEditable(true);
      certificate.J ( request.V());
     }
     finally {
-     certificate.e(was_answered);
+     certificate.SetEditable(was_answered);
     }
    }
    else {
@@ -380,17 +380,17 @@ namespace SftpClient {
   }
   else if (request.a("CertUsage")) {
    if (request.U()) {
-    byte[] ku = certificate != null ? certificate.M("2.5.29.15") : GetCustomExtension("2.5.29.15");
+    byte[] ku = certificate != null ? certificate.GetExtension("2.5.29.15") : GetCustomExtension("2.5.29.15");
     return CertEncoder.oP ( CertEncoder.oD(ku));
    }
    if (certificate != null) {
-    bool was_answered = certificate.dj();
+    bool was_answered = certificate.IsEditable();
     try {
-     certificate.e(true);
+     certificate.SetEditable(true);
      certificate.r (request.P());
     }
     finally {
-     certificate.e(was_answered);
+     certificate.SetEditable(was_answered);
     }
    }
    else {
@@ -407,17 +407,17 @@ namespace SftpClient {
   }
   else if (request.a("SubjectAltNames") || request.a("CertSubjectAltNames")) {
    if (request.U()) {
-    byte[] ku = certificate != null ? certificate.M("2.5.29.17") : GetCustomExtension("2.5.29.17");
+    byte[] ku = certificate != null ? certificate.GetExtension("2.5.29.17") : GetCustomExtension("2.5.29.17");
     return (ku == null) ? "" : CertEncoder.xE(ku);
    }
    if (certificate != null) {
-    bool was_answered = certificate.dj();
+    bool was_answered = certificate.IsEditable();
     try {
-     certificate.e(true);
+     certificate.SetEditable(true);
      certificate.f (request.P());
     }
     finally {
-     certificate.e(was_answered);
+     certificate.SetEditable(was_answered);
     }
    }
    else {
@@ -428,17 +428,17 @@ namespace SftpClient {
   }
   else if (request.a("CertExtendedKeyUsage")) {
    if (request.U()) {
-    byte[] ku = certificate != null ? certificate.M("2.5.29.37") : GetCustomExtension("2.5.29.37");
+    byte[] ku = certificate != null ? certificate.GetExtension("2.5.29.37") : GetCustomExtension("2.5.29.37");
     return CertEncoder.ox(ku);
    }
    if (certificate != null) {
-     bool was_answered = certificate.dj();
+     bool was_answered = certificate.IsEditable();
      try {
-      certificate.e(true);
+      certificate.SetEditable(true);
       certificate.y ( request.P());
      }
      finally {
-      certificate.e(was_answered);
+      certificate.SetEditable(was_answered);
      }
    }
    else {
@@ -447,17 +447,17 @@ namespace SftpClient {
    }
   } else if (request.a("BasicConstraints")) {
    if (request.U()) {
-    byte[] bc = certificate != null ? certificate.M("2.5.29.19") : GetCustomExtension ("2.5.29.19");
+    byte[] bc = certificate != null ? certificate.GetExtension("2.5.29.19") : GetCustomExtension ("2.5.29.19");
     return (bc != null) ? (StringHelper.AL (bc) ?? "") : "";
    }
    if (certificate != null) {
-    bool was_answered = certificate.dj();
+    bool was_answered = certificate.IsEditable();
     try {
-     certificate.e(true);
+     certificate.SetEditable(true);
      certificate.J ( "2.5.29.19", StringHelper.Ao (request.I() ) );
     }
     finally {
-     certificate.e(was_answered);
+     certificate.SetEditable(was_answered);
     }
    }
    else {
@@ -475,21 +475,21 @@ namespace SftpClient {
     return StringHelper.AI((StringHelper.z(exportedCert) ? StringHelper.k(8,exportedCert) : exportedCert));
   }
   else if (request.a("JWKAlgorithm")) {
-   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.z(), "JWK_2_alg");
+   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.GetStoreProperties(), "JWK_2_alg");
    // JWK attributes live on the certificate, so setting one without a certificate throws 202.
-   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.z(), "JWK_2_alg", request.I());
+   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.GetStoreProperties(), "JWK_2_alg", request.I());
   }
   else if (request.a("JWKKeyId")) {
-   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.z(), "JWK_2_kid");
-   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.z(), "JWK_2_kid", request.I());
+   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.GetStoreProperties(), "JWK_2_kid");
+   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.GetStoreProperties(), "JWK_2_kid", request.I());
   }
   else if (request.a("JWKKeyOps")) {
-   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.z(), "JWK_1_key_ops");
-   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.z(), "JWK_1_key_ops", request.I());
+   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.GetStoreProperties(), "JWK_1_key_ops");
+   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.GetStoreProperties(), "JWK_1_key_ops", request.I());
   }
   else if (request.a("JWKUse")) {
-   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.z(), "JWK_2_use");
-   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.z(), "JWK_2_use", request.I());
+   if (request.U()) return (certificate == null) ? "" : (String)ThreadHelper.f(certificate.GetStoreProperties(), "JWK_2_use");
+   if (certificate == null) throw new EngineException(202, "Cert must be set before attempting to set this configuration setting."); ThreadHelper.e(certificate.GetStoreProperties(), "JWK_2_use", request.I());
   }
   else if (request.a("JWKExportX5C")) {
    if (request.U()) return String.Concat(this.jwkExportX5c);
@@ -604,8 +604,8 @@ namespace SftpClient {
   else if (ICharsetProvider.W() && request.a("PKCS11ParseStore")) {
 	string[] slotArgs = StringHelper.hh(request.I(), ";");
 	NativeCertificate cert = new NativeCertificate(20, StringHelper.Ao(slotArgs[0]), slotArgs[1], "*");
-	string dllPath = (string)ThreadHelper.f(cert.z(), "PKCS11_DLL_PATH");
-	int slotId = (int)ThreadHelper.f(cert.z(), "PKCS11_SLOT_ID");
+	string dllPath = (string)ThreadHelper.f(cert.GetStoreProperties(), "PKCS11_DLL_PATH");
+	int slotId = (int)ThreadHelper.f(cert.GetStoreProperties(), "PKCS11_SLOT_ID");
 	return dllPath + ";" + slotId;
   }
   else if (ICharsetProvider.W() && request.a("PKCS11SlotId")) {
@@ -617,7 +617,7 @@ namespace SftpClient {
     	// extension.
     	bool found = certificate == null;
     	if (certificate != null) {
-      byte[] ext = certificate.M("1.3.6.1.5.5.7.1.1");
+      byte[] ext = certificate.GetExtension("1.3.6.1.5.5.7.1.1");
       		found = (ext != null) && (ext.Length > 0);
     	}
 	    return found.ToString();
@@ -625,7 +625,7 @@ namespace SftpClient {
   else if (request.a("HasCRL") && request.U()) {
 	    bool found = certificate == null;
     	if (certificate != null) {
-      		byte[] ext = certificate.M("2.5.29.31");
+      		byte[] ext = certificate.GetExtension("2.5.29.31");
       		found = (ext != null) && (ext.Length > 0);
     	}
 	    return found.ToString();
@@ -685,7 +685,7 @@ namespace SftpClient {
   Hashtable parameters = new Hashtable();
   // JWK output carries the certificate's JWK attributes; a comment is passed for formats that can
   // hold one.
-  if (StringHelper.hF("JWK", exportFormat)) ThreadHelper.e(parameters, "CertAttrs", certificate.z());
+  if (StringHelper.hF("JWK", exportFormat)) ThreadHelper.e(parameters, "CertAttrs", certificate.GetStoreProperties());
   if (certComment.Length > 0) ThreadHelper.e(parameters, "Comment", certComment);
   
   try {
@@ -825,7 +825,7 @@ namespace SftpClient {
    "\n\tSerial Number: " + serialNumber +
    "\n\tValidity Offset: " + validityOffset  + 
    "\n\tValidity Time: " + validityTime +
-   "\n\tIssuer Subject: " + certificate.GS() +
+   "\n\tIssuer Subject: " + certificate.GetSubject() +
    "\n\tCSP: " + csp + 
    "\n\tKey Length: " + keyLength + 
    "\n\tSignature Algorithm: " + this.signatureAlgorithm);
@@ -1026,7 +1026,7 @@ namespace SftpClient {
   // A TPM-held key is re-exported through the Windows store only when a private key is wanted, the
   // handle has no P() content and a migration password is set; isExported then skips the direct
   // PFX export below.
-  if ((ICharsetProvider.W() && certHandle.h() != null && (certificate.dX() == 0 || certificate.dX() == 1)) & pk && !certHandle.P() && this.tpmMigrationPassword.Length > 0)
+  if ((ICharsetProvider.W() && certHandle.h() != null && (certificate.GetStoreType() == 0 || certificate.GetStoreType() == 1)) & pk && !certHandle.P() && this.tpmMigrationPassword.Length > 0)
   {
     IFileSession store = certificate.S();
     if(store is WindowsCertStore)
@@ -1050,29 +1050,29 @@ namespace SftpClient {
       string x5cAttr = "[";
       for(int i = 0; i < chain.Length; i++) {
        if(i > 0) x5cAttr += ", ";
-       string base64_cert = StringHelper.AI(StringHelper.h(chain[i].Gj(), false));
+       string base64_cert = StringHelper.AI(StringHelper.h(chain[i].GetEncoded(), false));
        x5cAttr += "\"" + base64_cert + "\"";
       }
       x5cAttr += "]";
-      ThreadHelper.e(certificate.z(), "JWK_6_x5c", x5cAttr);
+      ThreadHelper.e(certificate.GetStoreProperties(), "JWK_6_x5c", x5cAttr);
      }
     }
     string debugstr = "";
-    IEnumerator attrs = ThreadHelper.P(certificate.z());
+    IEnumerator attrs = ThreadHelper.P(certificate.GetStoreProperties());
     while(attrs.MoveNext()) {
       // Attribute keys carry a six-character prefix such as "JWK_2_"; Substring(6) removes it for
       // logging only, while the full key stays in the table.
       String attrName = ((String)attrs.Current).Substring(6); //removing "JWK_%_" prefix
-      debugstr += "\n\t" + attrName + ": " + ThreadHelper.f(certificate.z(), attrs.Current);
+      debugstr += "\n\t" + attrName + ": " + ThreadHelper.f(certificate.GetStoreProperties(), attrs.Current);
      }
     if(debugstr.Length > 0) LogInfo(debugstr);
-    ThreadHelper.e(hosting_params, "CertAttrs", certificate.z());
+    ThreadHelper.e(hosting_params, "CertAttrs", certificate.GetStoreProperties());
    }
    if(this.certComment.Length > 0) {
     LogInfo("\n\tComment: " + this.certComment);
     ThreadHelper.e(hosting_params, "Comment", this.certComment);
    }
-   if(StringHelper.hF("PFX", exportFormat) || StringHelper.hF("PKCS12", exportFormat)) ThreadHelper.e(hosting_params, "FakeCertSubject", certificate.GS());
+   if(StringHelper.hF("PFX", exportFormat) || StringHelper.hF("PKCS12", exportFormat)) ThreadHelper.e(hosting_params, "FakeCertSubject", certificate.GetSubject());
    this.exportedCert = CertEncoder.h(certHandle, exportFormat, pk, password, hosting_params, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
   }
 
@@ -1488,9 +1488,9 @@ else {
 			for(int i = 0; i < certs.W(); i ++) {
 			   NativeCertificate item = (NativeCertificate)certs.P(i);
 			   this.FireCertList(item.dN(), 
-					item.GS(), 
-					item.GO(),
-					item.cG(),
+					item.GetSubject(), 
+					item.GetIssuer(),
+					item.GetSerialNumber(),
 					item.GB());
 			}
 		} finally {
@@ -1562,9 +1562,9 @@ else {
   CertEncoder.j(certChain, (ICharsetProvider.K && !useInternalSecurityApi), this.searchMachineStore, this.caCertFilePaths, status, errorInfo);
   foreach (NativeCertificate cert in certChain) {
    FireCertChain(cert.du(),
-    cert.GS(),
-    cert.GO(),
-    cert.cG(),
+    cert.GetSubject(),
+    cert.GetIssuer(),
+    cert.GetSerialNumber(),
     status[0], errorInfo[0]);
   }
   return output.ToString();

@@ -709,7 +709,7 @@ namespace SftpClient
       SetDhGroup (_dhPrime.GetBitLength ());
       LogInfo ("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of "
         + bits + " bits.");
-      SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreatePacket (31);
+      SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage (31);
       reply.WriteBlob (_dhPrime.ToByteArray ());
       reply.WriteBlob (_dhGenerator.ToByteArray ());
       WritePacket (reply, true);
@@ -763,7 +763,7 @@ namespace SftpClient
           // Group exchange replies with message 33, while the plain and ECDH exchanges keep 31.
           messageType = 33;
         }
-        SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreatePacket (messageType);
+        SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage (messageType);
         reply.WriteBlob (hostKey);
         if (SftpClient.SshAlgorithms.IsEcdhAlgorithm (KexAlgorithm))
         {
@@ -804,7 +804,7 @@ namespace SftpClient
     protected internal override void OnKeysEstablished ()
     {
       LogInfo ("Sending new key packet to client. Setting server keys.");
-      WritePacket (SftpClient.SshTransportBase.CreatePacket (21), true);
+      WritePacket (SftpClient.SshTransportBase.CreateMessage (21), true);
       SetOutgoingKeys (ServerEncryptionAlgorithm, _encryptionKeyServer, _ivServer, ServerMacAlgorithm, _macKeyServer, ServerCompressionAlgorithm);
       
       if (_extInfoSupported && _useWindowAdjust) // supports ext-info in kex
@@ -812,7 +812,7 @@ namespace SftpClient
         if (GetLogLevel () >= 2)
           LogInfoMessage (2, "Sending enabled public key signature algorithms.");
         
-        SftpClient.ByteReader sig_pkt = SftpClient.SshTransportBase.CreatePacket(7);
+        SftpClient.ByteReader sig_pkt = SftpClient.SshTransportBase.CreateMessage(7);
         // Holds one extension entry, which lists the signature algorithms the server accepts.
         sig_pkt.WriteUInt32(1);
         sig_pkt.WriteString("server-sig-algs");
@@ -889,7 +889,7 @@ namespace SftpClient
       {
         // Refusal carries reason code 2, or 4 when no ids are free, followed by an empty language
         // tag.
-        packet = SftpClient.SshTransportBase.CreatePacket (92);
+        packet = SftpClient.SshTransportBase.CreateMessage (92);
         packet.WriteUInt32 (senderChannel);
         if (noChannels)
         {
@@ -910,7 +910,7 @@ namespace SftpClient
         channel.SetRemoteWindow (senderChannel, windowSize, maxPacket);
         channel.SetIncomingBlocking (GetFingerprintHashAlgorithm ());
         SftpClient.ThreadHelper.SetValue (_channels, key, channel);
-        packet = SftpClient.SshTransportBase.CreatePacket (91);
+        packet = SftpClient.SshTransportBase.CreateMessage (91);
         packet.WriteUInt32 (channel.GetRecipientChannel ());
         packet.WriteUInt32 (channel.GetLocalWindowSize ());
         packet.WriteUInt32 (channel.GetRemoteWindowSize ());
@@ -927,7 +927,7 @@ namespace SftpClient
       _server.FireServiceRequest (connectionName, serviceName, accepted);
       if (accepted[0])
       {
-        SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreatePacket (6);
+        SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage (6);
         reply.WriteString (serviceName);
         SendPacket (reply);
       }
@@ -1049,7 +1049,7 @@ namespace SftpClient
               // first request is kept and used for verifying.
               if (!hasSignature)
               {
-                SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreatePacket(60);
+                SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage(60);
                 reply.WriteString (algorithm);
                 reply.WriteBlob (keyBlob);
                 packet = SendAndReceive (reply, 50);
@@ -1112,7 +1112,7 @@ namespace SftpClient
             int responseIndex = 0;
             do
             {
-              SftpClient.ByteReader request = SftpClient.SshTransportBase.CreatePacket (60);
+              SftpClient.ByteReader request = SftpClient.SshTransportBase.CreateMessage (60);
               request.WriteString ("", "UTF-8");
               request.WriteString (GetServerBanner(), "UTF-8");
               request.WriteString ("");
@@ -1169,7 +1169,7 @@ namespace SftpClient
         _delayedCompression = success[0];
         if (success[0])
         {
-          SendPacket (SftpClient.SshTransportBase.CreatePacket (52));
+          SendPacket (SftpClient.SshTransportBase.CreateMessage (52));
           // The OpenSSH delayed zlib algorithm starts compressing only after the success message
           // has been sent.
           if (ClientCompressionAlgorithm.Equals ("zlib@openssh.com"))
@@ -1204,7 +1204,7 @@ namespace SftpClient
       kerberos.SetProtocol (mechanism);
       LogInfo ("Starting GSSAPI authentication for user " + user + " using "
         + mechanism + ".");
-      SftpClient.ByteReader token = SftpClient.SshTransportBase.CreatePacket (60);
+      SftpClient.ByteReader token = SftpClient.SshTransportBase.CreateMessage (60);
       // The Kerberos mechanism identifier is used by default. Any other negotiated protocol gets
       // the alternate identifier.
       String oid = "1.2.840.113554.1.2.2";
@@ -1228,7 +1228,7 @@ namespace SftpClient
         continueNeeded = kerberos.Authenticate (target, false, true, inToken, out outToken);
         if (outToken != null && outToken.Length > 0)
         {
-          token = SftpClient.SshTransportBase.CreatePacket (61);
+          token = SftpClient.SshTransportBase.CreateMessage (61);
           token.WriteBlob (outToken);
           if (!continueNeeded)
             SendPacket (token);
@@ -1268,7 +1268,7 @@ namespace SftpClient
 
     private void SendAuthFailure (String[] methods, bool partial)
     {
-      SftpClient.ByteReader packet = SftpClient.SshTransportBase.CreatePacket (51);
+      SftpClient.ByteReader packet = SftpClient.SshTransportBase.CreateMessage (51);
       packet.WriteString (methods[0]);
       packet.WriteBoolean (partial);
       SendPacket (packet);
@@ -1290,7 +1290,7 @@ namespace SftpClient
       if (_pendingOutput.Length > 0)
       {
         if (!_pendingOutput.EndsWith("\n", System.StringComparison.Ordinal)) _pendingOutput += "\n";
-        SftpClient.ByteReader packet = SftpClient.SshTransportBase.CreatePacket (53);
+        SftpClient.ByteReader packet = SftpClient.SshTransportBase.CreateMessage (53);
         packet.WriteBlob (SftpClient.StringHelper.ToUtf8Bytes (_pendingOutput));
         packet.WriteString ("us-en");
         _pendingOutput = "";
@@ -1425,7 +1425,7 @@ namespace SftpClient
         {
           if (wantReply)
           {
-            SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreatePacket (81);
+            SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage (81);
             reply.WriteUInt32 (ports[0]);
             SendPacket (reply);
           }
@@ -1440,13 +1440,13 @@ namespace SftpClient
         CancelTcpForward (address, port);
         if (wantReply)
         {
-          SendPacket (SftpClient.SshTransportBase.CreatePacket (81));
+          SendPacket (SftpClient.SshTransportBase.CreateMessage (81));
         }
         return;
       }
       if (wantReply)
       {
-        SendPacket (SftpClient.SshTransportBase.CreatePacket (82));
+        SendPacket (SftpClient.SshTransportBase.CreateMessage (82));
       }
     }
     

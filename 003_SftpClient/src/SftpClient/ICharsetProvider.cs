@@ -52,6 +52,7 @@ namespace SftpClient {
     protected internal bool izq { get { return isDisposed; } }
 
     public object GetSyncRoot() { return syncObject; }
+    public void SetSyncRoot(object lockObject) { SetSyncObject(lockObject); }
     public object o() { return syncObject; }
     public virtual void dY(object lockObject) { SetSyncObject(lockObject); }
 

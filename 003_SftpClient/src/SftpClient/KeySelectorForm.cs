@@ -1589,7 +1589,7 @@ namespace SftpClient
 				if(value != null)
 				{
 					// Select the correct tab, then select the certificate
-					switch(value.dX())
+					switch(value.GetStoreType())
 					{
 						case 0:
 							MainTabs.SelectedTab = UserStoreTab;
@@ -1628,7 +1628,7 @@ namespace SftpClient
 				tabControl_SelectedIndexChanged(null, null);
 				if(value != null)
 				{
-					switch(value.dX())
+					switch(value.GetStoreType())
 					{
 						case 0:
 							FillListView(UserCertList, value);
@@ -1866,7 +1866,7 @@ namespace SftpClient
 				// A list row counts as the wanted certificate only when both compared values
 				// match; the row's own object is then kept in Tag in place of the object passed
 				// in.
-				if(to_cmp.GO() == cert.GO() && to_cmp.cG() == cert.cG())
+				if(to_cmp.GetIssuer() == cert.GetIssuer() && to_cmp.GetSerialNumber() == cert.GetSerialNumber())
 				{
 					item.Selected = true;
 					item.Focused = true;
@@ -1933,7 +1933,7 @@ namespace SftpClient
 		private void FillPfxFileForm(NativeCertificate cert)
 		{
 			PfxFilePathTextBox.Text = StringHelper.AV(cert.dN());
-			PfxPasswordTextBox.Text = cert.dQ();
+			PfxPasswordTextBox.Text = cert.GetStorePassword();
 			// The path and password are read back from the text boxes after being filled; setting
 			// the path raises OnPfxPathChanged, which clears the password, so the password must be
 			// set after the path, as it is here.
@@ -1949,7 +1949,7 @@ namespace SftpClient
 			// Setting the path raises OnPemPathChanged, which clears the password, key text and
 			// Tag, so those are filled afterwards.
 			PemFilePathTextBox.Text = StringHelper.AV(cert.dN());
-			PemPasswordTextBox.Text = cert.dQ();
+			PemPasswordTextBox.Text = cert.GetStorePassword();
 			PemKeyTextBox.Text = cert.Gu();
 			string key = StringHelper.AV(cert.dS());
 			if(key.Length > 0)
@@ -1962,7 +1962,7 @@ namespace SftpClient
 			// Setting the path raises OnPpkPathChanged, which clears the password, key text and
 			// Tag, so those are filled afterwards.
 			PpkFilePathTextBox.Text = StringHelper.AV(cert.dN());
-			PpkPasswordTextBox.Text = cert.dQ();
+			PpkPasswordTextBox.Text = cert.GetStorePassword();
 			PpkKeyTextBox.Text = cert.Gu();
 			string key = StringHelper.AV(cert.dS());
 			if(key.Length > 0)
@@ -1996,7 +1996,7 @@ namespace SftpClient
 			{
 				// For type 8 the file path and key data are shown separately; for other types the
 				// dN value is shown as the data and the path is left blank.
-				if (key.dX() == 8)
+				if (key.GetStoreType() == 8)
 				{
 					PublicKeyFilePathTextBox.Text = StringHelper.AV(key.dN());
 					PublicKeyDataTextBox.Text = StringHelper.AV(key.dS());
@@ -2052,14 +2052,14 @@ namespace SftpClient
 		}
 		private void FillKeyFileForm(NativeCertificate key)
 		{
-			int storeType = key.dX();
+			int storeType = key.GetStoreType();
 			// Setting the path raises OnKeyPathChanged, which clears the password, format and data
 			// boxes and the Tag, so those are filled after it.
 			KeyFilePathTextBox.Text = StringHelper.AV(key.dN());
-			KeyFilePasswordTextBox.Text = key.dQ();
+			KeyFilePasswordTextBox.Text = key.GetStorePassword();
 			if (storeType == 2)
 			{
-				KeyDataTextBox.Text = string.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", key.GS(), key.GO(), key.Gm());
+				KeyDataTextBox.Text = string.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", key.GetSubject(), key.GetIssuer(), key.Gm());
 			}
 			else
 			{
@@ -2101,7 +2101,7 @@ namespace SftpClient
 					charArray[index++] = (char)(c > 9 ? c - 10 + 'A' : c + '0');
 				}
 				//use this to get the library name and slot
-				string parseResult = this.CallGeneric("PKCS11ParseStore=" + (new string(charArray)) + ";" + key.dQ());
+				string parseResult = this.CallGeneric("PKCS11ParseStore=" + (new string(charArray)) + ";" + key.GetStorePassword());
 				// The parse result is read as "library;slot", so index 0 must be the library path
 				// and index 1 the slot number; a result without a ';' makes index 1 throw, which
 				// the catch below reports as a load failure.
@@ -2132,7 +2132,7 @@ namespace SftpClient
 				if (!dropDownLoaded)
 					throw new Exception("PKCS11 Slot doesn't match");
 
-				PkcsPinTextBox.Text = key.dQ(); //Fill password box
+				PkcsPinTextBox.Text = key.GetStorePassword(); //Fill password box
 				//Load Certs
 				buttonPkcs11Lib_Click(null, null);
 

@@ -298,7 +298,7 @@ namespace SftpClient
 		{
 			EnsureCapacity(count);
 			// Despite the name, this pads with random bytes, not zeros.
-			CryptoFacade.FillRandomBytes(data, this.position, count);
+			CryptoDispatcher.FillRandomBytes(data, this.position, count);
 			this.position += count;
 			dataLength += count;
 		}

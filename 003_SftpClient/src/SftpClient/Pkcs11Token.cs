@@ -1002,7 +1002,7 @@ namespace SftpClient
         public void LoadCertificate(NativeCertificate certificate)
         {
             if (!certificate.cR()) throw new EngineException(202, "Cannot load a non-PKCS#11 certificate");
-            ValidateAndLoadCertificate(certificate.z(), certificate.dQ());
+            ValidateAndLoadCertificate(certificate.GetStoreProperties(), certificate.GetStorePassword());
         }
 
         /// <summary>
@@ -1693,7 +1693,7 @@ namespace SftpClient
         {
             if (index >= certificates.W()) throw new EngineException(202, "CurrentKey is out of the Certificate's boundary");
             NativeCertificate certificate = (NativeCertificate)certificates.P(index);
-            ulong handle = (ulong)ThreadHelper.f(certificate.z(), "PKCS11_PRIVATE_KEY_HANDLE");
+            ulong handle = (ulong)ThreadHelper.f(certificate.GetStoreProperties(), "PKCS11_PRIVATE_KEY_HANDLE");
             if (handle == 0ul) throw new EngineException(202, "No private key is available for the current key");
             return handle;
         }

@@ -1763,8 +1763,8 @@ namespace SftpClient {
                     transfer.SetBytesExpected(this.startByte);
                     transfer.SetLocalPath(this.localFile);
                     transfer.SetFileName(this.remoteFile);
-                    transfer.pendingQueue.SetMaxOutstanding(this.maxOutstandingPackets);
-                    if (this.useFxpStat) transfer.pendingQueue.SetState(0); else transfer.pendingQueue.SetState(3);
+                    transfer.pendingQueue.SetCapacity(this.maxOutstandingPackets);
+                    if (this.useFxpStat) transfer.pendingQueue.SetMode(0); else transfer.pendingQueue.SetMode(3);
                     try {
                         if (this.downloadStream != null) {
                             transfer.AttachOutput(this.downloadStream, this.closeStreamsAfterUse);
@@ -1809,8 +1809,8 @@ namespace SftpClient {
                                     TransferState queued = new TransferState(remoteName, null);
                                     queued.SetLocalPath(localName);
                                     queued.SetFileName(remoteName);
-                                    queued.pendingQueue.SetMaxOutstanding(this.maxOutstandingPackets);
-                                    if (this.useFxpStat) queued.pendingQueue.SetState(0); else queued.pendingQueue.SetState(3);
+                                    queued.pendingQueue.SetCapacity(this.maxOutstandingPackets);
+                                    if (this.useFxpStat) queued.pendingQueue.SetMode(0); else queued.pendingQueue.SetMode(3);
                                     queued.StartDownload(localName, this.overwrite);
                                     this.OnStartTransfer(1, queued.GetLocalPath(), queued.GetFileName());
                                     if (queued != null) {
@@ -1835,18 +1835,18 @@ namespace SftpClient {
                             transfer = (TransferState)transfers[i];
 
                             if (transfer.IsClosed()) {
-                                transfer.pendingQueue.SetState(1);
+                                transfer.pendingQueue.SetMode(1);
                             } else {
                                 if (this.interrupted && !transfer.pendingQueue.IsFull()) {
-                                    if (3 < transfer.pendingQueue.GetState() && transfer.pendingQueue.GetState() < 6) {
-                                        transfer.pendingQueue.SetState(6);
+                                    if (3 < transfer.pendingQueue.GetMode() && transfer.pendingQueue.GetMode() < 6) {
+                                        transfer.pendingQueue.SetMode(6);
                                     }
-                                    else if (transfer.pendingQueue.GetState() <= 3) {
-                                        transfer.pendingQueue.SetState(10);
+                                    else if (transfer.pendingQueue.GetMode() <= 3) {
+                                        transfer.pendingQueue.SetMode(10);
                                     }
                                 }
 
-                                if (transfer.pendingQueue.GetState() == 0 && !transfer.pendingQueue.IsFull()) {
+                                if (transfer.pendingQueue.GetMode() == 0 && !transfer.pendingQueue.IsFull()) {
                                     string path;
                                     ByteReader statRequest;
                                     if (transfer.GetFileName().Length == 0) {
@@ -1863,17 +1863,17 @@ namespace SftpClient {
                                         statRequest.WriteInt32(0xFFFF);
                                     }
                                     this.WritePacket(statRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(2);
-                                } else if (transfer.pendingQueue.GetState() == 3 && !transfer.pendingQueue.IsFull()) {
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(2);
+                                } else if (transfer.pendingQueue.GetMode() == 3 && !transfer.pendingQueue.IsFull()) {
                                     ByteReader openRequest = FileHelpers.CreateRequest(this.remotePath, transfer.GetFileName(), this.currentAction, this.startByte, this.NegotiatedVersion, this.transferMode, this.overwrite, this.allowBackslash, ICharsetProvider.PathSeparator, this.GetCharset());
                                     this.WritePacket(openRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(4);
-                                } else if (transfer.pendingQueue.GetState() == 5 && !transfer.pendingQueue.IsFull()) {
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(4);
+                                } else if (transfer.pendingQueue.GetMode() == 5 && !transfer.pendingQueue.IsFull()) {
                                     long outstanding = transfer.GetBytesExpected() - transfer.GetStartByte();
                                     long offset = transfer.GetBytesExpected();
-                                    if (!((transfer.GetBytesReceived() != 0L && offset <= transfer.GetBytesReceived()) || transfer.pendingQueue.GetOutstandingCount() != 0) || (offset <= transfer.GetBytesReceived() && outstanding < this.channel.GetRemoteWindowSize())) {
+                                    if (!((transfer.GetBytesReceived() != 0L && offset <= transfer.GetBytesReceived()) || transfer.pendingQueue.GetCount() != 0) || (offset <= transfer.GetBytesReceived() && outstanding < this.channel.GetRemoteWindowSize())) {
                                         ByteReader readRequest = FileHelpers.CreateHeader(5);
                                         readRequest.WriteBlob(transfer.GetBuffer());
                                         readRequest.WriteInt64(offset);
@@ -1887,15 +1887,15 @@ namespace SftpClient {
                                         }
 
                                         this.WritePacket(readRequest);
-                                        transfer.pendingQueue.AddRequest(this.requestId);
+                                        transfer.pendingQueue.Push(this.requestId);
                                     }
                                 }
-                                else if (transfer.pendingQueue.GetState() == 6 && !transfer.pendingQueue.IsFull()) {
+                                else if (transfer.pendingQueue.GetMode() == 6 && !transfer.pendingQueue.IsFull()) {
                                     ByteReader closeRequest = FileHelpers.CreateHeader(4);
                                     closeRequest.WriteBlob(transfer.GetBuffer());
                                     this.WritePacket(closeRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(7);
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(7);
                                 }
 
                                 this.WaitUntilDeadline();
@@ -1905,29 +1905,29 @@ namespace SftpClient {
                                         int lowestId = this.requestId;
                                         for (int j = 0; j < transfers.Count; j++) {
                                             TransferState candidate = (TransferState)transfers[j];
-                                            if ((candidate.pendingQueue.GetOutstandingCount() > 0) && (candidate.pendingQueue.GetFirstRequest() < lowestId)) {
+                                            if ((candidate.pendingQueue.GetCount() > 0) && (candidate.pendingQueue.PeekHead() < lowestId)) {
                                                 transfer = candidate;
-                                                lowestId = candidate.pendingQueue.GetFirstRequest();
+                                                lowestId = candidate.pendingQueue.PeekHead();
                                             }
                                         }
                                         if (((ByteReader)this.receivedPackets[0]).GetInt32(1) > lowestId) continue;
-                                        if (transfer.pendingQueue.GetState() == 2) {
+                                        if (transfer.pendingQueue.GetMode() == 2) {
                                             ByteReader attributesResponse = this.ReceivePacket(105, 0, lowestId, "Get file properties");
-                                            transfer.pendingQueue.Attributes = new SftpAttributes(attributesResponse, this.NegotiatedVersion);
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            transfer.pendingQueue.SetState(3);
-                                        } else if (transfer.pendingQueue.GetState() == 4) {
+                                            transfer.pendingQueue.Observer = new SftpAttributes(attributesResponse, this.NegotiatedVersion);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            transfer.pendingQueue.SetMode(3);
+                                        } else if (transfer.pendingQueue.GetMode() == 4) {
                                             ByteReader handleResponse = this.ReceivePacket(102, 0, lowestId, "Open remote file");
                                             transfer.SetBuffer(handleResponse.ReadBlob());
-                                            if (transfer.pendingQueue.Attributes != null) {
-                                                transfer.SetBytesReceived(transfer.pendingQueue.Attributes.ModifiedTime);
-                                                transfer.SetOffset(transfer.pendingQueue.Attributes.AllocationSize);
-                                                transfer.SetBytesSent(transfer.pendingQueue.Attributes.Size);
-                                                transfer.SetRate(transfer.pendingQueue.Attributes.CreateTime);
+                                            if (transfer.pendingQueue.Observer != null) {
+                                                transfer.SetBytesReceived(transfer.pendingQueue.Observer.ModifiedTime);
+                                                transfer.SetOffset(transfer.pendingQueue.Observer.AllocationSize);
+                                                transfer.SetBytesSent(transfer.pendingQueue.Observer.Size);
+                                                transfer.SetRate(transfer.pendingQueue.Observer.CreateTime);
                                             }
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            transfer.pendingQueue.SetState(5);
-                                        } else if (transfer.pendingQueue.GetState() == 5) {
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            transfer.pendingQueue.SetMode(5);
+                                        } else if (transfer.pendingQueue.GetMode() == 5) {
                                             ByteReader dataResponse = null;
                                             try {
                                                 dataResponse = this.ReceivePacket(103, 1, lowestId, "Read remote file");
@@ -1939,7 +1939,7 @@ namespace SftpClient {
                                                     throw ex;
                                                 }
                                             }
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
                                             if (SshTransportBase.GetMessageType(dataResponse) == 103) {
                                                 bool limitReached = false;
                                                 byte[] data = dataResponse.ReadBlob();
@@ -1959,14 +1959,14 @@ namespace SftpClient {
                                                 bool[] cancel = new bool[] { limitReached };
                                                 this.OnTransfer(1, transfer.GetLocalPath(), transfer.GetFileName(), transfer.GetStartByte(), percent, data, cancel);
                                                 if (cancel[0]) {
-                                                    transfer.pendingQueue.SetState(6);
+                                                    transfer.pendingQueue.SetMode(6);
                                                 }
                                             } else if (SshTransportBase.GetMessageType(dataResponse) == 101) {
                                                 if ((this.lastStatusCode == 1) || ((this.lastStatusCode == 23) && (transfer.GetBytesExpected() > transfer.GetBytesReceived()))) {
-                                                    transfer.pendingQueue.SetState(6);
+                                                    transfer.pendingQueue.SetMode(6);
                                                 } 
                                             }
-                                        } else if (transfer.pendingQueue.GetState() == 7) {
+                                        } else if (transfer.pendingQueue.GetMode() == 7) {
                                             ByteReader closeResponse = null;
                                             try {
                                                 closeResponse = this.ReceivePacket(103, 1, lowestId, "Close file handle");
@@ -1975,9 +1975,9 @@ namespace SftpClient {
                                                 closeResponse = new ByteReader();
                                                 closeResponse.WriteByte((byte)101);
                                             }
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            if ((SshTransportBase.GetMessageType(closeResponse) == 101) && transfer.pendingQueue.GetOutstandingCount() == 0) {
-                                                transfer.pendingQueue.SetState(10);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            if ((SshTransportBase.GetMessageType(closeResponse) == 101) && transfer.pendingQueue.GetCount() == 0) {
+                                                transfer.pendingQueue.SetMode(10);
                                             }
                                         }
                                     }
@@ -1988,7 +1988,7 @@ namespace SftpClient {
                                     error = new EngineException(304, message);
                                 }
 
-                                if ((transfer.pendingQueue.GetState() == 10) || error != null) {
+                                if ((transfer.pendingQueue.GetMode() == 10) || error != null) {
                                     transfer.CloseStreams();
                                     if ((error != null) && (error.GetCode() == 1103)) {
                                         LocalFileInfo partialFile = new LocalFileInfo(transfer.GetLocalPath());
@@ -2013,7 +2013,7 @@ namespace SftpClient {
                         int removeIndex = 0;
                         while (removeIndex < transfers.Count) {
                             TransferState transfer = (TransferState)transfers[removeIndex];
-                            if (transfer.IsClosed() || (transfer.pendingQueue.GetState() == 10) || (transfer.pendingQueue.GetState() == 1)) {
+                            if (transfer.IsClosed() || (transfer.pendingQueue.GetMode() == 10) || (transfer.pendingQueue.GetMode() == 1)) {
                                 transfers.RemoveAt(removeIndex);
                             } else {
                                 removeIndex++;
@@ -2214,8 +2214,8 @@ namespace SftpClient {
                     transfer.SetStartByte(this.startByte);
                     transfer.SetLocalPath(this.localFile);
                     transfer.SetFileName(this.remoteFile);
-                    transfer.pendingQueue.SetMaxOutstanding(this.maxOutstandingPackets);
-                    if (this.currentAction == 4) transfer.pendingQueue.SetState(3); else if (this.currentAction == 5) transfer.pendingQueue.SetState(0);
+                    transfer.pendingQueue.SetCapacity(this.maxOutstandingPackets);
+                    if (this.currentAction == 4) transfer.pendingQueue.SetMode(3); else if (this.currentAction == 5) transfer.pendingQueue.SetMode(0);
                     try {
                         if (this.uploadStream != null) {
                             try {
@@ -2277,8 +2277,8 @@ namespace SftpClient {
                                     queued = new TransferState(remoteName, null);
                                     queued.SetLocalPath(localName);
                                     queued.SetFileName(remoteName);
-                                    queued.pendingQueue.SetMaxOutstanding(this.maxOutstandingPackets);
-                                    if (this.currentAction == 4) queued.pendingQueue.SetState(3); else if (this.currentAction == 5) queued.pendingQueue.SetState(0);
+                                    queued.pendingQueue.SetCapacity(this.maxOutstandingPackets);
+                                    if (this.currentAction == 4) queued.pendingQueue.SetMode(3); else if (this.currentAction == 5) queued.pendingQueue.SetMode(0);
                                     long[] queuedLength = new long[1];
                                     TransferStream queuedInput = null;
                                     try {
@@ -2315,17 +2315,17 @@ namespace SftpClient {
                             transfer = (TransferState)transfers[i];
 
                             if (transfer.IsClosed()) {
-                                transfer.pendingQueue.SetState(1);
+                                transfer.pendingQueue.SetMode(1);
                             } else {
                                 if (this.interrupted && !transfer.pendingQueue.IsFull()) {
-                                    if (3 < transfer.pendingQueue.GetState() && transfer.pendingQueue.GetState() < 6) {
-                                        transfer.pendingQueue.SetState(6);
-                                    } else if (transfer.pendingQueue.GetState() <= 3) {
-                                        transfer.pendingQueue.SetState(10);
+                                    if (3 < transfer.pendingQueue.GetMode() && transfer.pendingQueue.GetMode() < 6) {
+                                        transfer.pendingQueue.SetMode(6);
+                                    } else if (transfer.pendingQueue.GetMode() <= 3) {
+                                        transfer.pendingQueue.SetMode(10);
                                     }
                                 }
 
-                                if (transfer.pendingQueue.GetState() == 0 && !transfer.pendingQueue.IsFull()) {
+                                if (transfer.pendingQueue.GetMode() == 0 && !transfer.pendingQueue.IsFull()) {
                                     if (this.currentAction == 5) {
                                         string path;
                                         ByteReader statRequest;
@@ -2346,13 +2346,13 @@ namespace SftpClient {
                                         }
 
                                         this.WritePacket(statRequest);
-                                        transfer.pendingQueue.AddRequest(this.requestId);
-                                        transfer.pendingQueue.SetState(2);
+                                        transfer.pendingQueue.Push(this.requestId);
+                                        transfer.pendingQueue.SetMode(2);
                                     } else {
-                                        transfer.pendingQueue.SetState(3);
+                                        transfer.pendingQueue.SetMode(3);
                                         continue;
                                     }
-                                } else if (transfer.pendingQueue.GetState() == 3 && !transfer.pendingQueue.IsFull()) {
+                                } else if (transfer.pendingQueue.GetMode() == 3 && !transfer.pendingQueue.IsFull()) {
                                     ByteReader openRequest;
                                     if (transfer.GetFileName().Length == 0) {
                                         string message = "You must set RemoteFile before attempting a download or upload.";
@@ -2361,10 +2361,10 @@ namespace SftpClient {
 
                                     openRequest = FileHelpers.CreateRequest(this.remotePath, transfer.GetFileName(), this.currentAction, this.startByte, this.NegotiatedVersion, this.transferMode, this.overwrite, this.allowBackslash, ICharsetProvider.PathSeparator, this.GetCharset());
                                     this.WritePacket(openRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(4);
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(4);
                                 }
-                                else if (transfer.pendingQueue.GetState() == 5 && !transfer.pendingQueue.IsFull()) {
+                                else if (transfer.pendingQueue.GetMode() == 5 && !transfer.pendingQueue.IsFull()) {
                                     
                                     if (this.realTimeUpload && (transfer.GetProgress() == null)) {
                                         transfer.SetProgress(new ZonedDateTime().AddSeconds(this.realTimeUploadAgeLimit));
@@ -2376,7 +2376,7 @@ namespace SftpClient {
                                             if (this.realTimeUpload && (transfer.GetProgress().CompareWith(ZonedDateTime.CreateNow()) > 0)) {   // Real-time uploading
                                                 continue;
                                             }
-                                            if (transfer.pendingQueue.GetOutstandingCount() == 0) transfer.pendingQueue.SetState(6);
+                                            if (transfer.pendingQueue.GetCount() == 0) transfer.pendingQueue.SetMode(6);
                                         } else {
                                             ByteReader writeRequest = FileHelpers.CreateHeader(6);
                                             writeRequest.WriteBlob(transfer.GetBuffer());
@@ -2393,7 +2393,7 @@ namespace SftpClient {
                                                 StreamUtil.CopyArray(buffer, 0, sentData, 0, count);
                                             }
                                             this.WritePacket(writeRequest);
-                                            transfer.pendingQueue.AddRequest(this.requestId);
+                                            transfer.pendingQueue.Push(this.requestId);
                                             transfer.SetStartByte(transfer.GetStartByte() + count);
                                             transfer.AddTransferred(count);
                                         }
@@ -2404,17 +2404,17 @@ namespace SftpClient {
                                         error = new EngineException(305, message);
                                     }
                                 }
-                                else if (transfer.pendingQueue.GetState() == 6 && !transfer.pendingQueue.IsFull()) {
+                                else if (transfer.pendingQueue.GetMode() == 6 && !transfer.pendingQueue.IsFull()) {
                                     ByteReader closeRequest = FileHelpers.CreateHeader(4);
                                     closeRequest.WriteBlob(transfer.GetBuffer());
                                     this.WritePacket(closeRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(7);
-                                } else if (transfer.pendingQueue.GetState() == 8 && !transfer.pendingQueue.IsFull()) {
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(7);
+                                } else if (transfer.pendingQueue.GetMode() == 8 && !transfer.pendingQueue.IsFull()) {
                                     ByteReader setTimesRequest = this.CreateSetTimesPacket(transfer);
                                     this.WritePacket(setTimesRequest);
-                                    transfer.pendingQueue.AddRequest(this.requestId);
-                                    transfer.pendingQueue.SetState(9);
+                                    transfer.pendingQueue.Push(this.requestId);
+                                    transfer.pendingQueue.SetMode(9);
                                 }
 
                                 this.WaitUntilDeadline();
@@ -2424,20 +2424,20 @@ namespace SftpClient {
                                         int lowestId = this.requestId;
                                         for (int j = 0; j < transfers.Count; j++) {
                                             TransferState candidate = (TransferState)transfers[j];
-                                            if ((candidate.pendingQueue.GetOutstandingCount() > 0) && (candidate.pendingQueue.GetFirstRequest() < lowestId)) {
+                                            if ((candidate.pendingQueue.GetCount() > 0) && (candidate.pendingQueue.PeekHead() < lowestId)) {
                                                 transfer = candidate;
-                                                lowestId = candidate.pendingQueue.GetFirstRequest();
+                                                lowestId = candidate.pendingQueue.PeekHead();
                                             }
                                         }
                                         if (((ByteReader)this.receivedPackets[0]).GetInt32(1) > lowestId) continue;
-                                        if (transfer.pendingQueue.GetState() == 2) {
+                                        if (transfer.pendingQueue.GetMode() == 2) {
                                             try {
                                                 ByteReader attributesResponse = this.ReceivePacket(105, 0, lowestId, "Get file properties");
-                                                transfer.pendingQueue.Attributes = new SftpAttributes(attributesResponse, this.NegotiatedVersion);
+                                                transfer.pendingQueue.Observer = new SftpAttributes(attributesResponse, this.NegotiatedVersion);
                                             } catch (EngineException) {}
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            transfer.pendingQueue.SetState(3);
-                                        } else if (transfer.pendingQueue.GetState() == 4) {
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            transfer.pendingQueue.SetMode(3);
+                                        } else if (transfer.pendingQueue.GetMode() == 4) {
                                             ByteReader handleResponse = null;
                                             if (firstTransfer)  {
                                                 handleResponse = this.ReceivePacket(102, 0, lowestId, "Open remote file");
@@ -2450,56 +2450,56 @@ namespace SftpClient {
                                                             transfer.GetInput().Close();
                                                         } catch (System.IO.IOException) { }
                                                     }
-                                                    transfer.pendingQueue.RemoveRequest(lowestId);
-                                                    transfer.pendingQueue.SetState(10);
+                                                    transfer.pendingQueue.RemoveHead(lowestId);
+                                                    transfer.pendingQueue.SetMode(10);
                                                     this.ReportTransferError(ex.GetCode(), ex.GetMessageText(), transfer.GetLocalPath(), transfer.GetFileName());
                                                     continue;
                                                 }
                                             }
                                             if (error == null) {
                                                 transfer.SetBuffer(handleResponse.ReadBlob());
-                                                if (this.currentAction == 5 && transfer.pendingQueue.Attributes != null) {
-                                                    transfer.SetStartByte(transfer.pendingQueue.Attributes.ModifiedTime);
+                                                if (this.currentAction == 5 && transfer.pendingQueue.Observer != null) {
+                                                    transfer.SetStartByte(transfer.pendingQueue.Observer.ModifiedTime);
                                                 }
-                                                transfer.pendingQueue.SetState(5);
+                                                transfer.pendingQueue.SetMode(5);
                                             }
                                             this.startByte = 0L;
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                        } else if (transfer.pendingQueue.GetState() == 5) {
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                        } else if (transfer.pendingQueue.GetMode() == 5) {
                                             try {
                                                 this.ReceivePacket(101, 0, lowestId, "Write remote file");
                                             } catch (EngineException ex) {
                                                 if (ex.GetCode() == 1103) {
-                                                    transfer.pendingQueue.RemoveRequest(lowestId);
-                                                    if (transfer.pendingQueue.GetOutstandingCount() > 0) {
-                                                        transfer.pendingQueue.SetMaxOutstanding(transfer.pendingQueue.GetOutstandingCount());
+                                                    transfer.pendingQueue.RemoveHead(lowestId);
+                                                    if (transfer.pendingQueue.GetCount() > 0) {
+                                                        transfer.pendingQueue.SetCapacity(transfer.pendingQueue.GetCount());
                                                         continue;
                                                     }
                                                 }
                                                 throw ex;
                                             }
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
 
                                             int percent = (transfer.GetBytesReceived() != 0L) && !this.realTimeUpload ? (int)(((double)transfer.GetTransferred() / (double)transfer.GetBytesReceived()) * 100.0) : -1;
                                             bool[] cancel = new bool[] { false };
                                             this.OnTransfer(0, transfer.GetLocalPath(), transfer.GetFileName(), transfer.GetTransferred(), percent, sentData, cancel);
                                             if (cancel[0]) {
-                                                transfer.pendingQueue.SetState(6);
+                                                transfer.pendingQueue.SetMode(6);
                                             }
                                             if (this.realTimeUpload) {
                                                 transfer.SetProgress(new ZonedDateTime().AddSeconds(this.realTimeUploadAgeLimit));
                                             }
-                                        } else if (transfer.pendingQueue.GetState() == 7) {
+                                        } else if (transfer.pendingQueue.GetMode() == 7) {
                                             ByteReader closeResponse = this.ReceivePacket(103, 1, lowestId, "Close file handle");
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            if ((SshTransportBase.GetMessageType(closeResponse) == 101) && transfer.pendingQueue.GetOutstandingCount() == 0) {
-                                                if (this.preserveFileTime && !this.interrupted) transfer.pendingQueue.SetState(8); else transfer.pendingQueue.SetState(10);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            if ((SshTransportBase.GetMessageType(closeResponse) == 101) && transfer.pendingQueue.GetCount() == 0) {
+                                                if (this.preserveFileTime && !this.interrupted) transfer.pendingQueue.SetMode(8); else transfer.pendingQueue.SetMode(10);
                                             }
-                                        } else if (transfer.pendingQueue.GetState() == 9) {
+                                        } else if (transfer.pendingQueue.GetMode() == 9) {
                                             ByteReader setTimesResponse = this.ReceivePacket(101, 0, lowestId, "Set file properties");
-                                            transfer.pendingQueue.RemoveRequest(lowestId);
-                                            if ((SshTransportBase.GetMessageType(setTimesResponse) == 101) && transfer.pendingQueue.GetOutstandingCount() == 0) {
-                                                transfer.pendingQueue.SetState(10);
+                                            transfer.pendingQueue.RemoveHead(lowestId);
+                                            if ((SshTransportBase.GetMessageType(setTimesResponse) == 101) && transfer.pendingQueue.GetCount() == 0) {
+                                                transfer.pendingQueue.SetMode(10);
                                             }
                                         }
                                     }
@@ -2507,7 +2507,7 @@ namespace SftpClient {
                                     error = ex;
                                 }
                                 finished = false;
-                                if ((transfer.pendingQueue.GetState() == 10) || (error != null)) {
+                                if ((transfer.pendingQueue.GetMode() == 10) || (error != null)) {
                                     transfer.CloseStreams();
                                     finished = true;
                                 }
@@ -2526,7 +2526,7 @@ namespace SftpClient {
                         int removeIndex = 0;
                         while (removeIndex < transfers.Count) {
                             TransferState transfer = (TransferState)transfers[removeIndex];
-                            if (transfer.IsClosed() || (transfer.pendingQueue.GetState() == 10) || (transfer.pendingQueue.GetState() == 1)) {
+                            if (transfer.IsClosed() || (transfer.pendingQueue.GetMode() == 10) || (transfer.pendingQueue.GetMode() == 1)) {
                                 transfers.RemoveAt(removeIndex);
                             } else {
                                 removeIndex++;

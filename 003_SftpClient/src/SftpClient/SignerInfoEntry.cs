@@ -41,11 +41,11 @@ internal sealed class SignerInfoEntry : Asn1Object
 	{
 		Asn1Codec encoder = new Asn1Codec();
 		this.Version.WriteTo(encoder);
-		if (this.Version.a == 1)
+		if (this.Version.value == 1)
 		{
 			this.Sid.WriteTo(encoder);
 		}
-		else if (this.Version.a == 3)
+		else if (this.Version.value == 3)
 		{
 			this.IssuerAndSerial.tag = 128;
 			this.IssuerAndSerial.WriteTo(encoder);
@@ -97,7 +97,7 @@ internal sealed class SignerInfoEntry : Asn1Object
 
 		// Only versions 1 and 3 are accepted. Any other version fails with error 446 before the
 		// digest algorithm is read.
-		if (this.Version.a == 1)
+		if (this.Version.value == 1)
 		{
 			if (!this.Sid.isComplete)
 			{
@@ -110,7 +110,7 @@ internal sealed class SignerInfoEntry : Asn1Object
 			}
 
 		}
-		else if (this.Version.a == 3)
+		else if (this.Version.value == 3)
 		{
 			if (!this.IssuerAndSerial.isComplete)
 			{
@@ -335,7 +335,7 @@ internal sealed class SignedDataStructure : Asn1Object
 	{
 		Asn1Codec encoder = new Asn1Codec();
 		// The version is forced to 1 on every write, whatever was decoded.
-		this.Version.a = 1;
+		this.Version.value = 1;
 		this.Version.WriteTo(encoder);
 		this.DigestAlgorithms.WriteTo(encoder);
 		this.ContentInfo.WriteTo(encoder);
@@ -1670,7 +1670,7 @@ internal sealed class EcSubjectKey : Asn1Object
 			byte[] publicKey = this.Parameters.dB(false);
 			Asn1Codec publicKeyEncoder = new Asn1Codec();
 			publicKeyEncoder.WriteIndefiniteStart(161);
-			publicKeyEncoder.a(publicKey, 3);
+			publicKeyEncoder.WriteBitString(publicKey, 3);
 			publicKeyEncoder.EndDefiniteLength();
 			privateKey.AppendStream(publicKeyEncoder);
 		}
@@ -2033,7 +2033,7 @@ internal sealed class CacheEntry
 
 	public static string ComputeKeyId(byte[] key)
 	{
-		return StringHelper.AI(ByteWriter.o(key, true));
+		return StringHelper.AI(StringHelper.h(key, true));
 	}
 
 	/// <summary>

@@ -518,17 +518,17 @@ _sshEvents = null;
     }
     else if ( request.a( "SSHFingerPrintMD5" ) && request.U() ) {
         if ( _currentServerKey != null ) {
-          return _currentServerKey.V( "MD5" );
+          return _currentServerKey.GetFingerprint( "MD5" );
         }
       }
       else if ( request.a( "SSHFingerPrintSHA1" ) && request.U() ) {
         if ( _currentServerKey != null ) {
-          return _currentServerKey.V( "SHA1" );
+          return _currentServerKey.GetFingerprint( "SHA1" );
         }
       }
       else if ( request.a( "SSHFingerPrintSHA256" ) && request.U() ) {
         if ( _currentServerKey != null ) {
-          return _currentServerKey.V( "SHA256" );
+          return _currentServerKey.GetFingerprint( "SHA256" );
         }
       }
       else if ( request.a( "SendExtInfoC" ) ) {
@@ -763,7 +763,7 @@ public override void SendVersionString( string value ) {
       }
 
       InitGssKeyExchange();
-      packet = SshTransportBase.yb( 30 );
+      packet = SshTransportBase.CreateMessage( 30 );
       packet.VQ( _gssToken );
       packet.VQ( publicKey );
       J( packet, true );
@@ -772,7 +772,7 @@ public override void SendVersionString( string value ) {
       GenerateDhKeyPair();
       LogInfo( "Sending Diffie-Hellman key exchange initialization request." );
 
-      packet = SshTransportBase.yb( 30 );
+      packet = SshTransportBase.CreateMessage( 30 );
       packet.VQ( Aj().W() );
       J( packet, true );
     }
@@ -784,7 +784,7 @@ public override void SendVersionString( string value ) {
       throw new EngineException( 1034, "The DH key size should less than or equal to 4096 bits." );
     }
 
-    ByteReader packet = SshTransportBase.yb( 34 );
+    ByteReader packet = SshTransportBase.CreateMessage( 34 );
     packet.Vp( 1024 );
     packet.Vp( base._dhMinSize );
     packet.Vp( base._dhMaxSize );
@@ -795,7 +795,7 @@ public override void SendVersionString( string value ) {
   protected internal void SendEcdhInit() {
     LogInfo( "Sending ECDH key exchange initialization request." );
     try {
-      ByteReader packet = SshTransportBase.yb( 30 );
+      ByteReader packet = SshTransportBase.CreateMessage( 30 );
       if ( base.KexAlgorithm.Equals( "ecdh-sha2-nistp256" ) || base.KexAlgorithm.Equals( SshAlgorithms.GssNistp256Sha256 ) ) {
         kef = CryptoDispatcher.GenerateEdDsaKeyParameters( 0 );
         _exchangeHashDigest.BeginHash( "SHA256" );
@@ -847,7 +847,7 @@ public override void SendVersionString( string value ) {
     }
 
     LogInfo( "Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits.ToString() + " bits." );
-    packet = SshTransportBase.yb( 32 );
+    packet = SshTransportBase.CreateMessage( 32 );
     packet.VQ( _dhClientPublic.W() );
     J( packet, true );
   }
@@ -871,8 +871,8 @@ public override void SendVersionString( string value ) {
       certValid = StringHelper.hF( "true", (string)( ThreadHelper.f( certInfo, "Result" ) ) );
     } else if ( SshTransportBase.IsCertificateAlgorithm( base.ServerHostKeyAlgorithm ) ) {
       hostKey = new NativeCertificate( hostKeyBlob );
-      subject = hostKey.GS();
-      issuer = hostKey.GO();
+      subject = hostKey.GetSubject();
+      issuer = hostKey.GetIssuer();
     } else {
       hostKey = new NativeCertificate( 10, hostKeyBlob, "", "" );
     }
@@ -888,7 +888,7 @@ public override void SendVersionString( string value ) {
         }
       }
 
-      string fingerprint = _serverHostKey.V( GetFingerprintHashAlgorithm() );
+      string fingerprint = _serverHostKey.GetFingerprint( GetFingerprintHashAlgorithm() );
       if ( ( _acceptedFingerprints != null ) && ( _acceptedFingerprints.Length > 0 ) ) {
         string[] fingerprints = StringHelper.f( _acceptedFingerprints, ",", true, false );
         if ( ( fingerprints != null ) && ( fingerprints.Length != 0 ) ) {
@@ -902,7 +902,7 @@ public override void SendVersionString( string value ) {
               if ( StringHelper.hF( hashAlgorithms[algIndex], GetFingerprintHashAlgorithm() ) )
                 continue;
 
-              string otherFingerprint = _serverHostKey.V( hashAlgorithms[algIndex] );
+              string otherFingerprint = _serverHostKey.GetFingerprint( hashAlgorithms[algIndex] );
               for ( int fpIndex = 0; !accept[0] && ( fpIndex < fingerprints.Length ); fpIndex++ ) {
                 accept[0] |= StringHelper.hF( otherFingerprint, fingerprints[fpIndex] );
               }
@@ -983,7 +983,7 @@ public override void SendVersionString( string value ) {
 
   protected internal override void OnKeysEstablished() {
     LogInfo( "Sending new key packet to server. Setting client keys." );
-    J( SshTransportBase.yb( 21 ), true );
+    J( SshTransportBase.CreateMessage( 21 ), true );
 
     a( ClientEncryptionAlgorithm, _encryptionKeyClient, _ivClient, ClientMacAlgorithm, _macKeyClient, ClientCompressionAlgorithm );
   }
@@ -1082,7 +1082,7 @@ public override void SendVersionString( string value ) {
     RequestService( "ssh-userauth" );
     LogInfo( "Authenticating user for service \"" + service + "\"." );
 
-    ByteReader request = SshTransportBase.yb( 50 );
+    ByteReader request = SshTransportBase.CreateMessage( 50 );
     request.Q( this._user, "UTF-8" );
     request.Q( service, "US-ASCII" );
     if ( _useNone ) {
@@ -1109,7 +1109,7 @@ public override void SendVersionString( string value ) {
       string[] methods = StringHelper.hh( availableMethods, "," );
 
       string methodName = "Anonymous";
-      request = SshTransportBase.yb( 50 );
+      request = SshTransportBase.CreateMessage( 50 );
       request.Q( this._user, "UTF-8" );
       request.Q( service, "US-ASCII" );
 
@@ -1218,7 +1218,7 @@ public override void SendVersionString( string value ) {
           request.VQ( publicKeyBlob );
           response = hU( request, new byte[] { 60, 51, 52 } );
           if ( SshTransportBase.GetMessageType( response ) == 60 ) {
-            request = SshTransportBase.yb( 50 );
+            request = SshTransportBase.CreateMessage( 50 );
             request.Q( this._user, "UTF-8" );
             request.Q( service, "US-ASCII" );
             request.Q( "publickey", "US-ASCII" );
@@ -1267,7 +1267,7 @@ public override void SendVersionString( string value ) {
 
             response = hU( request, new byte[] { 52, 51 } );
             if ( ( SshTransportBase.GetMessageType( response ) == 51 ) && ( _allowRejectedSignature ) && ( response.V( response.W() -1 ) == 0 ) ) {
-              response = SshTransportBase.yb( 52 );
+              response = SshTransportBase.CreateMessage( 52 );
             }
           }
         }
@@ -1361,7 +1361,7 @@ public override void SendVersionString( string value ) {
 
               continueAuth = kerberos.Authenticate( principal, _kerberosDelegation, false, serverToken, out clientToken );
               if ( continueAuth ) {
-                request = SshTransportBase.yb( 61 );
+                request = SshTransportBase.CreateMessage( 61 );
                 request.VQ( clientToken );
                 response = hU( request, new byte[] { 61, 51 } );
                 if ( !( SshTransportBase.GetMessageType( response ) == 61 ) ) {
@@ -1374,7 +1374,7 @@ public override void SendVersionString( string value ) {
             }
 
             if ( ( clientToken != null ) && ( clientToken.Length != 0 )) {
-              request = SshTransportBase.yb( 61 );
+              request = SshTransportBase.CreateMessage( 61 );
               request.VQ( clientToken );
               SendPacket( request );
             }
@@ -1384,7 +1384,7 @@ public override void SendVersionString( string value ) {
 
             byte[] mic = kerberos.Sign( micData.I() );
 
-            request = SshTransportBase.yb( 66 );
+            request = SshTransportBase.CreateMessage( 66 );
             request.VQ( mic );
             response = hU( request, new byte[] { 52, 51, 64 } );
           } 
@@ -1423,7 +1423,7 @@ public override void SendVersionString( string value ) {
 
           LogInfo( "Requesting new user password." );
 
-          request = SshTransportBase.yb( 50 );
+          request = SshTransportBase.CreateMessage( 50 );
           request.Q( this._user, "UTF-8" );
           request.Q( service, "US-ASCII" );
           request.Q( "password", "US-ASCII" );
@@ -1457,7 +1457,7 @@ public override void SendVersionString( string value ) {
 
           string[] answer = new string[] { "" };
 
-          request = SshTransportBase.yb( 61 );
+          request = SshTransportBase.CreateMessage( 61 );
           request.Vp( promptCount );
 
           if ( promptCount == 0 ) {
@@ -1555,7 +1555,7 @@ public override void SendVersionString( string value ) {
     int channelId = channel.GetLocalWindowSize();
 
     LogInfo( "Attempting to open " + terminalType + " terminal for channel [" + channelId + "]." );
-    ByteReader request = SshTransportBase.yb( 98 );
+    ByteReader request = SshTransportBase.CreateMessage( 98 );
     request.Vp( channel.GetRecipientChannel() );
     request.Vc( "pty-req" );
     request.X( true );
@@ -1579,7 +1579,7 @@ public override void SendVersionString( string value ) {
     int channelId = channel.GetLocalWindowSize();
 
     LogInfo( "Attempting to update terminal size for channel [" + channelId + "]." );
-    ByteReader request = SshTransportBase.yb( 98 );
+    ByteReader request = SshTransportBase.CreateMessage( 98 );
     request.Vp( channel.GetRecipientChannel() );
     request.Vc( "window-change" );
     request.X( false );
@@ -1604,7 +1604,7 @@ public override void SendVersionString( string value ) {
     int channelId = channel.GetLocalWindowSize();
 
     LogInfo( "Attempting to start service \"" + description + "\" on channel [" + channelId + "]." );
-    ByteReader request = SshTransportBase.yb( 98 );
+    ByteReader request = SshTransportBase.CreateMessage( 98 );
     request.Vp( channel.GetRecipientChannel() );
     request.Vc( service );
     request.X( true );
@@ -1830,7 +1830,7 @@ public override void SendVersionString( string value ) {
         NativeCertificate key = new NativeCertificate( 10, keyBlob, "", "" );
         publicKeyBlob = EncodeHostKeyBlob( key );
 
-        keyRequest = SshTransportBase.yb( 50 );
+        keyRequest = SshTransportBase.CreateMessage( 50 );
         keyRequest.Q( this._user, "UTF-8" );
         keyRequest.Q( service, "US-ASCII" );
         keyRequest.Q( "publickey", "US-ASCII" );
@@ -1854,7 +1854,7 @@ public override void SendVersionString( string value ) {
     }
 
     if ( ( response != null ) && SshTransportBase.GetMessageType( response ) == 60 ) {
-      ByteReader request = SshTransportBase.yb( 50 );
+      ByteReader request = SshTransportBase.CreateMessage( 50 );
       request.Q( this._user, "UTF-8" );
       request.Q( service, "US-ASCII" );
       request.Q( "publickey", "US-ASCII" );
@@ -2070,7 +2070,7 @@ public override void SendVersionString( string value ) {
         case 31: {
           _serverGssToken = packet.AA();
           InitGssKeyExchange();
-          packet = SshTransportBase.yb( 31 );
+          packet = SshTransportBase.CreateMessage( 31 );
           packet.VQ( _gssToken );
           J( packet, true );
           break;

@@ -1455,7 +1455,7 @@ namespace SftpClient
             {
                 hashName = "SHA512";
             }
-            if (key.GetKeyType() == 3)
+            if (key.GetKeyAlgorithmId() == 3)
             {
                 CipherKey ecKey = (CipherKey)CertEncoder.ToEcKey(key);
                 ByteReader signatureReader = new ByteReader(signature);
@@ -1481,7 +1481,7 @@ namespace SftpClient
         }
         public static object GetKeyParameters(NativeCertificate certificate, bool publicOnly)
         {
-            if (certificate.GetKeyType() == 1)
+            if (certificate.GetKeyAlgorithmId() == 1)
             {
                 IKeyProvider2 privateKey = null;
                 IFieldSource publicKey;
@@ -1527,7 +1527,7 @@ namespace SftpClient
                 }
                 return result;
             }
-            if (certificate.GetKeyType() == 3)
+            if (certificate.GetKeyAlgorithmId() == 3)
             {
                 IStorageReader ecPrivate = null;
                 IBlockSetSource ecPublic;
@@ -1552,7 +1552,7 @@ namespace SftpClient
                 }
                 return CertEncoder.CreateEcKey(ecPrivate, ecPublic);
             }
-            if (certificate.GetKeyType() == 4)
+            if (certificate.GetKeyAlgorithmId() == 4)
             {
                 EdDsaPrivateKey edPrivate = null;
                 EdDsaPublicKey edPublic;
@@ -1644,7 +1644,7 @@ namespace SftpClient
                 }
                 signature = SignatureHelper.Sign(this._hostKey, data, hashName);
                 string name = "";
-                if (this._hostKey.GetKeyType() == 1)
+                if (this._hostKey.GetKeyAlgorithmId() == 1)
                 {
                     if (!StringHelper.IsEmpty(algorithm))
                     {
@@ -1655,10 +1655,10 @@ namespace SftpClient
                         name = "ssh-rsa";
                     }
                 }
-                else if (this._hostKey.GetKeyType() == 3 || this._hostKey.GetKeyType() == 4)
+                else if (this._hostKey.GetKeyAlgorithmId() == 3 || this._hostKey.GetKeyAlgorithmId() == 4)
                 {
                     CipherKey key;
-                    if (this._hostKey.GetKeyType() == 3)
+                    if (this._hostKey.GetKeyAlgorithmId() == 3)
                     {
                         key = (CipherKey)CertEncoder.ToEcKey(this._hostKey);
                     }
@@ -2894,7 +2894,7 @@ namespace SftpClient
         {
             if (this._hostKey != null && this._hostKey.HasPrivateKey())
             {
-                return this._hostKey.GetKeyType();
+                return this._hostKey.GetKeyAlgorithmId();
             }
             return 0;
         }
@@ -2950,21 +2950,21 @@ namespace SftpClient
             while (index < this._extraHostKeys.Count + 1)
             {
                 candidate = ((index == 0) ? this._hostKey : ((NativeCertificate)this._extraHostKeys[index - 1]));
-                if (candidate.GetKeyType() == 1)
+                if (candidate.GetKeyAlgorithmId() == 1)
                 {
                     if (algorithm.Equals("ssh-rsa") || algorithm.Equals("rsa-sha2-256") || algorithm.Equals("rsa-sha2-512") || (!candidate.IsNativeKey() && algorithm.Equals("x509v3-sign-rsa")))
                     {
                         break;
                     }
                 }
-                else if (candidate.GetKeyType() == 3)
+                else if (candidate.GetKeyAlgorithmId() == 3)
                 {
                     if (algorithm.Equals("ecdsa-sha2-nistp256") || algorithm.Equals("ecdsa-sha2-nistp384") || algorithm.Equals("ecdsa-sha2-nistp521"))
                     {
                         break;
                     }
                 }
-                else if (candidate.GetKeyType() == 4)
+                else if (candidate.GetKeyAlgorithmId() == 4)
                 {
                     if (algorithm.Equals("ssh-ed25519") || algorithm.Equals("ssh-ed448"))
                     {

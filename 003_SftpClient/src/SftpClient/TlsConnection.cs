@@ -347,7 +347,7 @@ namespace SftpClient {
                 if (status != CertPolicyResult.F) {
                     description = "[" + StringHelper.AC((int)status) + "] " + description;
                 }
-                receiver.TH(encoded, certificate.GS(), certificate.GO(), description, accept);
+                receiver.TH(encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
                 return accept[0];
             } else return true;
         }
@@ -372,7 +372,7 @@ namespace SftpClient {
                 if (status != CertPolicyResult.F) {
                     description = "[" + StringHelper.AC((int)status) + "] " + description;
                 }
-                attributeEvents.v("", encoded, certificate.GS(), certificate.GO(), description, accept);
+                attributeEvents.v("", encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
                 return accept[0];
             } else return true;
         }
@@ -1454,12 +1454,12 @@ namespace SftpClient {
                 }
             }
             string keyText = StringHelper.AV(localCertificate.dN());
-            int[] storeTypes = new int[]{localCertificate.dX()};
+            int[] storeTypes = new int[]{localCertificate.GetStoreType()};
             string[] stores = new string[]{keyText};
-            string[] passwords = new string[]{localCertificate.dQ()};
-            string[] subjects = new string[]{localCertificate.GS()};
+            string[] passwords = new string[]{localCertificate.GetStorePassword()};
+            string[] subjects = new string[]{localCertificate.GetSubject()};
             RaiseConnectionRequest(cipherNames, signatureNames, storeTypes, stores, passwords, subjects);
-            if (stores[0] != null && passwords[0] != null && subjects[0] != null && (!(storeTypes[0] == localCertificate.dX() && stores[0].Equals(keyText) && passwords[0].Equals(localCertificate.dQ())) || !subjects[0].Equals(localCertificate.GS()))) {
+            if (stores[0] != null && passwords[0] != null && subjects[0] != null && (!(storeTypes[0] == localCertificate.GetStoreType() && stores[0].Equals(keyText) && passwords[0].Equals(localCertificate.GetStorePassword())) || !subjects[0].Equals(localCertificate.GetSubject()))) {
                 localCertificate = new NativeCertificate(storeTypes[0], stores[0], passwords[0], subjects[0]);
                 pendingState.jtq = localCertificate;
                 Log("The certificate is changed in the event SSLConnectionRequest.");
@@ -2888,7 +2888,7 @@ namespace SftpClient {
             message.VB(0);
             int authoritiesLength = 0;
             for (int index = 0; index < authorities.Count; index++) {
-                byte[] name = DistinguishedName2.EncodeText(authorities[index].GS());
+                byte[] name = DistinguishedName2.EncodeText(authorities[index].GetSubject());
                 if (message.L() + name.Length + 2 > 16384) {
                     Log("CA certificates list exceeds 16K. The list will be truncated.");
                     break;
@@ -3015,7 +3015,7 @@ namespace SftpClient {
                     if (index == chain.Length - 1 && index > 0) {
                         break;
                     }
-                    byte[] encoded = chain[index].Gj();
+                    byte[] encoded = chain[index].GetEncoded();
                     if (encoded != null && encoded.Length != 0) {
                         certificates.Vs(encoded.Length);
                         certificates.e(encoded);

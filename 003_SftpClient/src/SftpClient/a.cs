@@ -1,3 +1,5 @@
+// The platform (CNG) DSA provider is Windows-only; the managed ManagedDsa2 below serves its callers.
+global using PlatformDsaProvider = SftpClient.ManagedDsa2;
 using System;
 
 namespace SftpClient {
@@ -29,8 +31,8 @@ namespace SftpClient {
 			return (ICipherOps)engine;
 		}
 
-		private UmacAuthenticator UmacEngine() {
-			return (UmacAuthenticator)engine;
+		private UmacAlgorithm UmacEngine() {
+			return (UmacAlgorithm)engine;
 		}
 
 		private System.Security.Cryptography.RandomNumberGenerator RandomEngine() {
@@ -66,15 +68,15 @@ namespace SftpClient {
 		public void FinalizeQuietly() {
 			try {
 				if (this.algorithmId == 17) {
-					RsaEngine().qu();
+					RsaEngine().Reset();
 				} else if (this.algorithmId == 18) {
 					this.DsaEngine().ResetEngine();
 				} else if (this.algorithmId == 22) {
-					EdDsaEngine().qG();
+					EdDsaEngine().Reset();
 				} else if (this.algorithmId >= 23 && this.algorithmId <= 45) {
-					this.HashEngine().qv();
+					this.HashEngine().Reset();
 				} else if (this.algorithmId >= 46 && this.algorithmId <= 52) {
-					HmacEngine().BH();
+					HmacEngine().Reset();
 				}
 			} catch (System.Security.Cryptography.CryptographicException) {
 			}
@@ -109,7 +111,7 @@ namespace SftpClient {
 		}
 
 		public byte[] GetHashValue() {
-			return this.HashEngine().qm();
+			return this.HashEngine().GetHash();
 		}
 
 		public void BeginHash(string algorithm) {
@@ -140,7 +142,7 @@ namespace SftpClient {
 					engine = new ManagedHashProvider();
 				}
 			}
-			this.HashEngine().BG(name);
+			this.HashEngine().Initialize(name);
 		}
 
 		public byte[] ComputeHashBytes(byte[] data) {
@@ -156,7 +158,7 @@ namespace SftpClient {
 		}
 
 		public void AppendHashRange(byte[] data, int offset, int count, bool final) {
-			this.HashEngine().Ol(data, offset, count, final);
+			this.HashEngine().Update(data, offset, count, final);
 		}
 
 		private void ValidateHashAlgorithm(string name) {
@@ -242,7 +244,7 @@ namespace SftpClient {
 		}
 
 		public byte[] GetHmacValue() {
-			return HmacEngine().Bi();
+			return HmacEngine().GetHash();
 		}
 
 		public void CreateHmacProvider(string algorithm, byte[] key) {
@@ -269,7 +271,7 @@ namespace SftpClient {
 					engine = new ManagedHmacProvider();
 				}
 			}
-			HmacEngine().TH(algorithm, key);
+			HmacEngine().Initialize(algorithm, key);
 		}
 
 		public void AppendHmacData(byte[] data, bool final) {
@@ -277,7 +279,7 @@ namespace SftpClient {
 		}
 
 		public void AppendHmacRange(byte[] data, int offset, int count, bool final) {
-			HmacEngine().Oj(data, offset, count, final);
+			HmacEngine().Update(data, offset, count, final);
 		}
 
 		public int GetHmacOutputSize() {
@@ -342,7 +344,7 @@ namespace SftpClient {
 			} else {
 				engine = new ManagedRsaProvider();
 			}
-			RsaEngine().Bl(parameters);
+			RsaEngine().ImportParameters(parameters);
 		}
 
 		public byte[] SignRsaHash(byte[] hash, string hashAlgorithm, bool usePss, string mgfHash, int saltLength) {
@@ -360,7 +362,7 @@ namespace SftpClient {
 					}
 				}
 			}
-			return RsaEngine().Oj(hash, hashAlgorithm, usePss, mgfHash, saltLength);
+			return RsaEngine().SignHash(hash, hashAlgorithm, usePss, mgfHash, saltLength);
 		}
 
 		public bool VerifyRsaHash(byte[] hash, byte[] signature, string hashAlgorithm) {
@@ -378,7 +380,7 @@ namespace SftpClient {
 					}
 				}
 			}
-			return RsaEngine().l(hash, signature, hashAlgorithm, usePss, mgfHash, saltLength, strict);
+			return RsaEngine().VerifyHash(hash, signature, hashAlgorithm, usePss, mgfHash, saltLength, strict);
 		}
 
 		public static int GetRsaKeyBitLength(System.Security.Cryptography.RSAParameters parameters) {
@@ -401,7 +403,7 @@ namespace SftpClient {
 		}
 
 		public int GetRsaKeySize() {
-			return GetRsaKeyBitLength(RsaEngine().qs());
+			return GetRsaKeyBitLength(RsaEngine().ExportParameters());
 		}
 
 		/// <summary>
@@ -414,7 +416,7 @@ namespace SftpClient {
 			else if (ICharsetProvider.W()) {
 				PlatformRsaProvider provider;
 				provider = new PlatformRsaProvider();
-				provider.Bl(RsaEngine().qs());
+				provider.ImportParameters(RsaEngine().ExportParameters());
 				engine = provider;
 				return true;
 			} else return false;
@@ -424,11 +426,11 @@ namespace SftpClient {
 			if (IsFipsEnforced() || IsPlatformMode()) {
 				FipsRsaProvider fipsProvider;
 				fipsProvider = new FipsRsaProvider();
-				return fipsProvider.Bv(keySize);
+				return fipsProvider.GenerateKeyParameters(keySize);
 			} else {
 				ManagedRsaProvider managedProvider;
 				managedProvider = new ManagedRsaProvider();
-				return managedProvider.Bv(keySize);
+				return managedProvider.GenerateKeyParameters(keySize);
 			}
 		}
 
@@ -502,7 +504,7 @@ namespace SftpClient {
 			} else {
 				engine = new ManagedEdDsaProvider();
 			}
-			EdDsaEngine().Bn(key);
+			EdDsaEngine().ImportKey(key);
 		}
 
 		public byte[] SignEdDsaData(byte[] data) {
@@ -510,12 +512,12 @@ namespace SftpClient {
 		}
 
 		public byte[] SignEdDsaWithContext(byte[] data, int mode) {
-			EdDsaEngine().BR(mode);
-			return EdDsaEngine().BA(data);
+			EdDsaEngine().SetKeySize(mode);
+			return EdDsaEngine().Sign(data);
 		}
 
 		public bool VerifyEdDsaSignature(byte[] data, byte[] signature) {
-			return EdDsaEngine().TB(data, signature);
+			return EdDsaEngine().Verify(data, signature);
 		}
 
 		public byte[] SignEdDsaMessage(byte[] data) {
@@ -523,7 +525,7 @@ namespace SftpClient {
 		}
 
 		public byte[] SignEdDsaWithOptions(byte[] data, bool prehash, byte[] context) {
-			return EdDsaEngine().Tc(data, prehash, context);
+			return EdDsaEngine().SignWithContext(data, prehash, context);
 		}
 
 		public bool VerifyEdDsaMessage(byte[] data, byte[] signature) {
@@ -531,7 +533,7 @@ namespace SftpClient {
 		}
 
 		public bool VerifyEdDsaWithOptions(byte[] data, byte[] signature, bool prehash, byte[] context) {
-			return EdDsaEngine().OG(data, signature, prehash, context);
+			return EdDsaEngine().VerifyWithContext(data, signature, prehash, context);
 		}
 
 		/// <summary>
@@ -550,7 +552,7 @@ namespace SftpClient {
 		}
 
 		public byte[] DeriveKeyAgreement(CipherKey publicKey, int mode, byte[] salt, byte[] info, byte[] extra) {
-			return EdDsaEngine().Ou(publicKey, mode, salt, info, extra);
+			return EdDsaEngine().Agree(publicKey, mode, salt, info, extra);
 		}
 
 		public static CipherKey GenerateEdDsaKeyParameters(int curve) {
@@ -559,11 +561,11 @@ namespace SftpClient {
 				if (IsFipsEnforced() && (curve == 3 || curve == 4)) throw new System.Security.Cryptography.CryptographicException("EdDSA is unsupported in FIPS mode.");
 				PlatformEdDsaProvider platformProvider;
 				platformProvider = new PlatformEdDsaProvider();
-				return platformProvider.BY(curve);
+				return platformProvider.GenerateKey(curve);
 			} else {
 				ManagedEdDsaProvider managedProvider;
 				managedProvider = new ManagedEdDsaProvider();
-				return managedProvider.BY(curve);
+				return managedProvider.GenerateKey(curve);
 			}
 		}
 
@@ -608,15 +610,15 @@ namespace SftpClient {
 					engine = new ManagedSymmetricProvider();
 				}
 			}
-			CipherEngine().v(name, key, iv, encrypt, mode, padding, options);
+			CipherEngine().Initialize(name, key, iv, encrypt, mode, padding, options);
 		}
 
 		public byte[] EncryptBlocks(byte[] data, int offset, int count, bool flag) {
-			return CipherEngine().OK(data, offset, count, flag);
+			return CipherEngine().EncryptBlock(data, offset, count, flag);
 		}
 
 		public byte[] DecryptBlocks(byte[] data, int offset, int count, bool flag) {
-			return CipherEngine().Os(data, offset, count, flag);
+			return CipherEngine().DecryptBlock(data, offset, count, flag);
 		}
 
 		public void SetInitializationVector(byte[] iv, int offset, byte[] extra) {
@@ -629,15 +631,15 @@ namespace SftpClient {
 			if (CipherEngine() is CngSymmetricProvider && this.algorithmId == 15 && iv.Length != 12) {
 				throw new System.Security.Cryptography.CryptographicException("Invalid IV size: Windows CNG requires that the IV size for AES-GCM must be 96 bits.");
 			}
-			CipherEngine().Ou(iv, offset, extra, flag);
+			CipherEngine().ProcessInPlace(iv, offset, extra, flag);
 		}
 
 		public byte[] EncryptFinalBlock(byte[] data, int offset, int count, bool flag) {
-			return CipherEngine().Ox(data, offset, count, flag);
+			return CipherEngine().EncryptFinal(data, offset, count, flag);
 		}
 
 		public byte[] DecryptFinalBlock(byte[] data, int offset, int count, bool flag) {
-			return CipherEngine().Ow(data, offset, count, flag);
+			return CipherEngine().DecryptFinal(data, offset, count, flag);
 		}
 
 		private void ValidateSymmetricAlgorithm(string name, int keyLength, int ivLength, System.Security.Cryptography.CipherMode mode, System.Security.Cryptography.PaddingMode padding, string options) {
@@ -864,7 +866,7 @@ namespace SftpClient {
 			// Reuses the existing authenticator when this dispatcher already holds UMAC state.
 			// Otherwise it creates a new one before initialising it with the key and tag length.
 			if (this.algorithmId != 53) {
-				engine = new UmacAuthenticator();
+				engine = new UmacAlgorithm();
 			}
 			this.algorithmId = 53;
 			this.UmacEngine().Initialize(key, tagLength);

@@ -316,10 +316,10 @@ namespace SftpClient {
 
       // Version decides which single field follows it: the 0x80 value for version 0, the implicit
       // [0] value for version 2, neither for others.
-      if (Version.a == 0) {
+      if (Version.value == 0) {
         ValueField.WriteTo(g);
       }
-      else if (Version.a == 2) {
+      else if (Version.value == 2) {
         ImplicitValue.WriteTo(g);
       }
       this.AlgorithmId.WriteTo(g);
@@ -338,13 +338,13 @@ namespace SftpClient {
       }      
       
       // Decoding mirrors WriteTo: the optional field is chosen by the version just read.
-      if (Version.a == 0) {
+      if (Version.value == 0) {
         g = ValueField.DecodeFrom(c, g);      
         if (!ValueField.isComplete)  {
           return g;
         }
       }      
-      else if (Version.a == 2) {
+      else if (Version.value == 2) {
         g = ImplicitValue.DecodeFrom(c, g);      
         if (!ImplicitValue.isComplete)  {
           return g;
@@ -816,7 +816,7 @@ namespace SftpClient {
           // here and resumes from the same segment later.
           if ((rawTag > 0) && (n + length) < c.Length) {          
             if (Sink != null) {
-              Sink.w(c, n, length);
+              Sink.Write(c, n, length);
             }        
             else {
               // Without a sink, segments are appended: for example 10 bytes already held plus a
@@ -865,7 +865,7 @@ namespace SftpClient {
           
               if ((rawTag > 0) && ((br + length) <= c.Length)) {          
                 if (Sink != null) {
-                  Sink.w(c, br, length);
+                  Sink.Write(c, br, length);
                 }        
                 else {
                   byte[] ce = StringHelper.o(content);
@@ -887,7 +887,7 @@ namespace SftpClient {
           
           // Primitive encoding.
           if (Sink != null) {
-            Sink.w(c, g, length);            
+            Sink.Write(c, g, length);            
           }
           else {
             content = StringHelper.TR(c, g, length);
@@ -898,7 +898,7 @@ namespace SftpClient {
         else if ((headerParsed) && (Sink != null)) {
           // Partial reads are allowed when piping to a sink.
           int cj = System.Math.Min(length - BytesCopied, c.Length - g);
-          Sink.w(c, g, cj);
+          Sink.Write(c, g, cj);
           g += cj;
           BytesCopied += cj;
           // Stops before MarkEnd until the full declared length has reached the sink.
@@ -973,7 +973,7 @@ namespace SftpClient {
             byte[] br = q.dz();
             TotalLength += br.Length;
             // Sink must be set on this path; the parameterless constructor leaves it null.
-            Sink.w(br, 0, br.Length);
+            Sink.Write(br, 0, br.Length);
           }
           catch (System.Exception) {
             return g;
@@ -993,7 +993,7 @@ namespace SftpClient {
           // once the encoded total is reached.
           bytesRead += (q.dj() - g);
           TotalLength += bg.Length;
-          Sink.w(bg, 0, bg.Length);
+          Sink.Write(bg, 0, bg.Length);
         }
         catch (System.Exception) {
           return g;
@@ -1213,7 +1213,7 @@ namespace SftpClient {
       m.WriteEncoded(g.EncodeBlock());
       // The public point is written with codec tag 3 into the outer sequence after the algorithm
       // identifier.
-      m.a(PublicPoint, 3);
+      m.WriteBitString(PublicPoint, 3);
       c.WriteEncoded(m.EncodeBlock());  
     } // Encode.
     
@@ -1248,7 +1248,7 @@ namespace SftpClient {
       g.EndSequence();
       
       // The key bits follow the inner algorithm sequence, both inside one outer sequence.
-      g.a(KeyBits, 3);
+      g.WriteBitString(KeyBits, 3);
       g.EndSequence();
       c.WriteEncoded(g.EncodeBlock());
     } // Encode.
@@ -1735,8 +1735,8 @@ namespace SftpClient {
       // through the same encode path.
       this.HashAlgorithm.Algorithm.oid = "1.3.14.3.2.26";
       this.HashAlgorithm.Parameters.SetTopLevel(false);
-      SaltLength.a = 20;
-      TrailerField.a = 0x01;
+      SaltLength.value = 20;
+      TrailerField.value = 0x01;
       tag = ((0 << 6) | (((((int) 1) << 5) | ((int) 16))));
     }
     

@@ -224,7 +224,7 @@ namespace nsoftware.RaldaRix {
           // raised through OnError, and passed to the engine.
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the CertChain event handler: " + ex.Message);
           this.ReportEventError(pe);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -253,7 +253,7 @@ namespace nsoftware.RaldaRix {
         catch (Exception ex) {
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the CertList event handler: " + ex.Message);
           this.ReportEventError(pe);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -280,7 +280,7 @@ namespace nsoftware.RaldaRix {
           // Only the engine is told here. Routing this through ReportEventError would raise
           // OnError again from a failing OnError handler.
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -308,7 +308,7 @@ namespace nsoftware.RaldaRix {
         catch (Exception ex) {
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the KeyList event handler: " + ex.Message);
           this.ReportEventError(pe);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -335,7 +335,7 @@ namespace nsoftware.RaldaRix {
         catch (Exception ex) {
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
           this.ReportEventError(pe);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -360,7 +360,7 @@ namespace nsoftware.RaldaRix {
         catch (Exception ex) {
           EngineException pe = new EngineException(ex, -1, "An unhandled error occurred in the StoreList event handler: " + ex.Message);
           this.ReportEventError(pe);
-          obj.ReportException(pe);
+          obj.SetError(pe);
         }
       }
     }
@@ -716,7 +716,7 @@ namespace nsoftware.RaldaRix {
         LicenseHelper.CheckFipsLicense(rtk);
       this.RTKCheck();
       try {
-        return this.obj.GetOrSetSetting(configurationString);
+        return this.obj.GetOrSetConfig(configurationString);
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "CertMgr");

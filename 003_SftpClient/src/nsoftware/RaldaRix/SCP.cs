@@ -214,7 +214,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -237,7 +237,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -283,7 +283,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -309,7 +309,7 @@ namespace nsoftware.RaldaRix
 					// Does not call ReportEventError here, because that would raise OnError again
 					// from inside a failing OnError handler.
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -332,7 +332,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -355,7 +355,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 				// Writes the handler's packet back into slot 0 of the caller's array. This
 				// out-parameter pattern is how the client receives the reply; it runs even if the
@@ -384,7 +384,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 				// Returns the handler's response through slot 0 of the caller's array, the channel
 				// the client reads the keyboard-interactive answer from. The array must hold at
@@ -417,7 +417,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 				// Copies the handler's accept decision back into slot 0 of the caller's array.
 				// Without a handler attached, this whole block is skipped and slot 0 keeps
@@ -442,7 +442,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the SSHStatus event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}
@@ -469,7 +469,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 				// Lets a handler change the permissions for this transfer by writing them back
 				// into slot 0 of the caller's array.
@@ -499,7 +499,7 @@ namespace nsoftware.RaldaRix
 				} catch (Exception ex) {
 					EngineException error = new EngineException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 					ReportEventError(error);
-					obj.ReportError(error);
+					obj.SetError(error);
 				}
 			}
 		}

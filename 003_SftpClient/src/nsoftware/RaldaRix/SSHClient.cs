@@ -285,7 +285,7 @@ namespace nsoftware.RaldaRix {
 				// into the engine. It never escapes to the engine's caller as a raw exception.
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -341,7 +341,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -396,7 +396,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -450,7 +450,7 @@ namespace nsoftware.RaldaRix {
 				}
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -506,7 +506,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -560,7 +560,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelClosed event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -616,7 +616,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelData event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -670,7 +670,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelEOF event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -724,7 +724,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelOpened event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -783,7 +783,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelOpenRequest event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 
 			// This copy runs even if the handler threw, so Accept keeps whatever value was last
@@ -841,7 +841,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelReadyToSend event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -900,7 +900,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelRequest event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 
 			success[0] = e._Success;
@@ -958,7 +958,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelRequested event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 
@@ -1014,7 +1014,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 
 			packet[0] = e._Packet;
@@ -1076,7 +1076,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 
 			response[0] = e._Response;
@@ -1140,7 +1140,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 
 			// This is written back even after a handler exception, so a handler that set Accept
@@ -1198,7 +1198,7 @@ namespace nsoftware.RaldaRix {
 			} catch (System.Exception ex) {
 				EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHStatus event handler: " + ex.Message);
 				this.ReportEventError(ce);
-				obj.RaiseError(ce);
+				obj.SetError(ce);
 			}
 		}
 

@@ -217,7 +217,7 @@ if (value == "-") rtk = null; }
           } else
             OnAppendComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the AppendComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the AppendComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -236,7 +236,7 @@ if (value == "-") rtk = null; }
           } else
             OnConnected(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -255,7 +255,7 @@ if (value == "-") rtk = null; }
           } else
             OnConnectionStatus(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -274,7 +274,7 @@ if (value == "-") rtk = null; }
           } else
             OnCreateFileComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the CreateFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the CreateFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -293,7 +293,7 @@ if (value == "-") rtk = null; }
           } else
             OnDeleteFileComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DeleteFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DeleteFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -312,7 +312,7 @@ if (value == "-") rtk = null; }
           } else
             OnDirList(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DirList event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DirList event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -331,7 +331,7 @@ if (value == "-") rtk = null; }
           } else
             OnDisconnected(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -350,7 +350,7 @@ if (value == "-") rtk = null; }
           } else
             OnDownloadComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DownloadComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the DownloadComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -369,7 +369,7 @@ if (value == "-") rtk = null; }
           } else
             OnEndTransfer(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -388,7 +388,7 @@ if (value == "-") rtk = null; }
           } else
             OnError(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);obj.SetError(ce);}
       }
     }
 
@@ -407,7 +407,7 @@ if (value == "-") rtk = null; }
           } else
             OnExecuteComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ExecuteComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ExecuteComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -426,7 +426,7 @@ if (value == "-") rtk = null; }
           } else
             OnListDirectoryComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ListDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the ListDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -445,7 +445,7 @@ if (value == "-") rtk = null; }
           } else
             OnLog(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -464,7 +464,7 @@ if (value == "-") rtk = null; }
           } else
             OnMakeDirectoryComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the MakeDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the MakeDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -483,7 +483,7 @@ if (value == "-") rtk = null; }
           } else
             OnRemoveDirectoryComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the RemoveDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the RemoveDirectoryComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -502,7 +502,7 @@ if (value == "-") rtk = null; }
           } else
             OnRenameFileComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the RenameFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the RenameFileComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -524,7 +524,7 @@ if (value == "-") rtk = null; }
           } else
             OnSSHCustomAuth(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
         // This runs after the catch, so the value is written back even when the handler threw.
         // Whatever it held at that point goes back to the engine.
         packet[0] = e._Packet;
@@ -546,7 +546,7 @@ if (value == "-") rtk = null; }
           } else
             OnSSHKeyboardInteractive(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
         // The response is returned to the engine through the array slot, even after a handler
         // exception.
         response[0] = e._Response;
@@ -568,7 +568,7 @@ if (value == "-") rtk = null; }
           } else
             OnSSHServerAuthentication(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
         // The accept decision travels back in accept[0]. If the handler leaves e._Accept
         // unchanged, the value the engine passed in stands.
         accept[0] = e._Accept;
@@ -590,7 +590,7 @@ if (value == "-") rtk = null; }
           } else
             OnSSHStatus(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHStatus event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the SSHStatus event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -609,7 +609,7 @@ if (value == "-") rtk = null; }
           } else
             OnStartTransfer(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
         // Permissions changed by the handler are handed back before the transfer goes on.
         filePermissions[0] = e._FilePermissions;
       }
@@ -630,7 +630,7 @@ if (value == "-") rtk = null; }
           } else
             OnStderr(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Stderr event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Stderr event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -649,7 +649,7 @@ if (value == "-") rtk = null; }
           } else
             OnStdout(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Stdout event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Stdout event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -668,7 +668,7 @@ if (value == "-") rtk = null; }
           } else
             OnTransfer(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
         // Returns the cancel request to the engine. It is read back even when the handler threw.
         cancel[0] = e._Cancel;
       }
@@ -689,7 +689,7 @@ if (value == "-") rtk = null; }
           } else
             OnUpdateFileAttributesComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the UpdateFileAttributesComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the UpdateFileAttributesComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
@@ -708,7 +708,7 @@ if (value == "-") rtk = null; }
           } else
             OnUploadComplete(this, e);
 
-        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the UploadComplete event handler: " + ex.Message);ReportEventError(ce);obj.HandleEventError(ce);}
+        }catch(Exception ex){SftpClient.EngineException ce = new SftpClient.EngineException(ex, -1, "An unhandled error occurred in the UploadComplete event handler: " + ex.Message);ReportEventError(ce);obj.SetError(ce);}
       }
     }
 
