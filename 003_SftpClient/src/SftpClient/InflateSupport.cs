@@ -42,8 +42,8 @@ namespace SftpClient {
     /// <summary>Skips to the next byte boundary.</summary>
     public void AlignToByte() { Drop(bitCount & 7); }
 
-    /// <summary>Whole bytes not yet used, the buffered ones included.</summary>
-    public int AvailableBytes() { return end - position + bitCount / 8; }
+    /// <summary>Input bytes not yet loaded into the bit buffer.</summary>
+    public int AvailableBytes() { return end - position; }
 
     public bool NeedsInput() { return position == end && bitCount < 8; }
 

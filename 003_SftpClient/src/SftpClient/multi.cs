@@ -120,7 +120,7 @@ namespace SftpClient
         }
 
         public byte MaxBits = 15;
-        private BitWriter writer = null;
+        private BitBuffer writer = null;
 
         public HuffmanEncoder(int size, int bitSize)
         {
@@ -159,14 +159,14 @@ namespace SftpClient
             }
         }
 
-        public void SetBitWriter(BitWriter writer)
+        public void SetBitWriter(BitBuffer writer)
         {
             this.writer = writer;
         }
 
         public void WriteSymbol(int code_c)
         {
-            writer.P(Codes[code_c], Lengths[code_c]);
+            writer.WriteBits(Codes[code_c], Lengths[code_c]);
         }
 
         public int CountUsedLengths()
@@ -444,7 +444,7 @@ namespace SftpClient
             }
         }
 
-        public void WriteTo(BitWriter _writer, HuffmanEncoder _tree)
+        public void WriteTo(BitBuffer _writer, HuffmanEncoder _tree)
         {
             _tree.SetBitWriter(_writer);
 
@@ -452,7 +452,7 @@ namespace SftpClient
             {
                 _tree.WriteSymbol(Symbols[c1]);
                 if (Symbols[c1] > 15)
-                    _writer.P(ExtraValues[c1], this.ExtraBits[c1]);
+                    _writer.WriteBits(ExtraValues[c1], this.ExtraBits[c1]);
             }
         }
 
@@ -588,7 +588,7 @@ namespace SftpClient
             return (BufferCount == 16384);
         }
 
-        public void FlushBlock(BitWriter a, bool c)
+        public void FlushBlock(BitBuffer a, bool c)
         {
             // The end-of-block symbol 256 is always written, so it must be given a code.
             this.LiteralTree.Frequencies[256]++;
@@ -607,15 +607,15 @@ namespace SftpClient
                 if (CodeLengthTree.Lengths[(int)CodeLengthOrder[i]] != 0)
                     d = i + 1;
             // The first bit marks the final block, and type 2 means dynamic Huffman codes.
-            a.P(c ? 1 : 0, 1);
-            a.P(2, 2);
+            a.WriteBits(c ? 1 : 0, 1);
+            a.WriteBits(2, 2);
             // The header stores the literal count minus 257, the distance count minus 1 and the
             // code-length count minus 4.
-            a.P(this.LiteralTree.CountUsedLengths() - 257, 5);
-            a.P(DistanceTree.CountUsedLengths() - 1, 5);
-            a.P(d - 4, 4);
+            a.WriteBits(this.LiteralTree.CountUsedLengths() - 257, 5);
+            a.WriteBits(DistanceTree.CountUsedLengths() - 1, 5);
+            a.WriteBits(d - 4, 4);
             for (int i = 0; i < d; i++)
-                a.P(CodeLengthTree.Lengths[(int)CodeLengthOrder[i]], 3);
+                a.WriteBits(CodeLengthTree.Lengths[(int)CodeLengthOrder[i]], 3);
             this.LiteralTree.WriteTo(a, CodeLengthTree);
             DistanceTree.WriteTo(a, CodeLengthTree);
 
@@ -637,7 +637,7 @@ namespace SftpClient
                         // Length codes 261 to 284 carry (nr-261)/4 extra bits. For example, 266
                         // carries 1 bit.
                         int b = (nr - 261) / 4;
-                        a.P(num & ((1 << b) - 1), b);
+                        a.WriteBits(num & ((1 << b) - 1), b);
                     }
                     DistanceTree.WriteSymbol(dr);
                     if (dr >= 4)
@@ -645,7 +645,7 @@ namespace SftpClient
                         // Distance codes 4 and up carry (dr-2)/2 extra bits. For example, code 4
                         // carries 1 bit holding the offset within its range.
                         int b = (dr - 2) / 2;
-                        a.P((dist - 1) & ((1 << b) - 1), b);
+                        a.WriteBits((dist - 1) & ((1 << b) - 1), b);
                     }
                 }
             }
