@@ -20,7 +20,7 @@ namespace SftpClient
 		{
 			if (storeHandler != null)
 			{
-				storeHandler.Hv();
+				storeHandler.Dispose();
 				storeHandler.Dispose();
 				storeHandler = null;
 			}
@@ -193,11 +193,11 @@ namespace SftpClient
 			// if a thumbprint is set, get the cert with the thumbprint.
 			if ((object)this.thumbprint != null && this.thumbprint.Length > 0)
 			{
-				certHandle = storeHandler.HA(this.thumbprint);
+				certHandle = storeHandler.SelectByThumbprint(this.thumbprint);
 			}
 			else // if certificate is not thumbprinted, get it with subject
 			{
-				certHandle	= storeHandler.Tv (subjectName, encodedData);
+				certHandle	= storeHandler.SelectCertificate (subjectName, encodedData);
 			}
 
 			// Cert not found error
@@ -257,7 +257,7 @@ namespace SftpClient
 				throw new EngineException(271, "Store type not supported.");
 			}
 
-			storeHandler.Tj(storeType, this.store, this.storePassword);
+			storeHandler.Load(storeType, this.store, this.storePassword);
 		}
 
 		public FileHandle2 GetCertHandle()
@@ -269,7 +269,7 @@ namespace SftpClient
 		{
 			if (certHandle != null)
 			{
-				storeHandler.HR(certHandle.r());
+				storeHandler.Remove(certHandle.r());
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace SftpClient
 
 		public Hashtable GetStoreProperties()
 		{
-			return storeHandler == null ? new Hashtable() : storeHandler.Hm();
+			return storeHandler == null ? new Hashtable() : storeHandler.GetProperties();
 		}
 
 		public bool IsEditable()
@@ -357,7 +357,7 @@ namespace SftpClient
 			{
 				CreateStore();
 			}
-			certHandle = storeHandler.Tv(subjectName, encoded);
+			certHandle = storeHandler.SelectCertificate(subjectName, encoded);
 			if (initMyCertStore && storeType != 0 && storeType != 1)
 			{
 				exportStore = new CertStore();
@@ -379,7 +379,7 @@ namespace SftpClient
 				throw new EngineException(271, "This field cannot be set if a certificate is not loaded yet.");
 			}
 			encoded = StringHelper.o(encodedData);
-			certHandle = storeHandler.Tv(subject, encodedData);
+			certHandle = storeHandler.SelectCertificate(subject, encodedData);
 			isLoaded = true;
 		}
 
@@ -390,7 +390,7 @@ namespace SftpClient
 				throw new EngineException(290, "This field cannot be set if a certificate is already loaded.");
 			}
 			encoded = StringHelper.TR(encodedData, offset, length);
-			certHandle = storeHandler.Tv(subject, encoded);
+			certHandle = storeHandler.SelectCertificate(subject, encoded);
 			isLoaded = true;
 		}
 		
@@ -483,7 +483,7 @@ namespace SftpClient
 		
 			try
 			{
-				return storeHandler.HK(certHandle.r());
+				return storeHandler.GetCertificateChain(certHandle.r());
 			}
 			catch (Exception e)
 			{
@@ -530,7 +530,7 @@ namespace SftpClient
 				Pkcs7CertStore.Tm(tempMemoryStore, certBytes);
 			}
 
-			return tempMemoryStore.J();
+			return tempMemoryStore.GetEncoded();
 		}
 		
 		public byte[] GetXml()
@@ -875,13 +875,13 @@ namespace SftpClient
 		{
 			if (!ICharsetProvider.W() || storeHandler == null)
 				return "";
-			return storeHandler.Hm(certHandle.r());
+			return storeHandler.GetKeyPassword(certHandle.r());
 		}
 		
 		public bool HasPrivateKey ()
 		{
 			if (storeHandler == null) return false;
-			return storeHandler.Hv(certHandle.r()); // returns true if cert has a private key
+			return storeHandler.HasPrivateKey(certHandle.r()); // returns true if cert has a private key
 		}
 		
 		public string GetPrivateKey()
@@ -897,13 +897,13 @@ namespace SftpClient
         public string GetPrivateKeyData ()
 		{
 			if (storeHandler == null) return "";
-			return storeHandler.Hl (certHandle.r());
+			return storeHandler.ExportPrivateKeyPem (certHandle.r());
 		}
 
 		public string GetPublicKeyData ()
 		{
 			if (storeHandler == null) return "";
-			return storeHandler.TK(subject, encoded);
+			return storeHandler.GetPublicKeyPem(subject, encoded);
 		}
 		
 		public string GetXmlWithPrivateKey ()
@@ -927,7 +927,7 @@ namespace SftpClient
 			if (keyAlgorithm == -1)
 			{
 				// ask store for algo info type
-				keyAlgorithm = storeHandler.HK();
+				keyAlgorithm = storeHandler.GetKeyType();
 
                 if (keyAlgorithm == -1)
                 {
@@ -1070,19 +1070,19 @@ namespace SftpClient
 		public IValueReaderBase GetPrivateKeyObject ()
 		{
 			if (storeHandler == null) return null;
-			return storeHandler.HG(certHandle.r());
+			return storeHandler.GetPrivateKey(certHandle.r());
 		}
 		
 		public IValueWriterBase GetPublicKeyObject ()
 		{
 			if (storeHandler == null) return null;
-			return storeHandler.Tm(subject, encoded);
+			return storeHandler.GetPublicKey(subject, encoded);
 		}
 
 		public IntPtr GetContextHandle()
 		{
 			if (storeHandler == null) return IntPtr.Zero;
-			return storeHandler.Hs();
+			return storeHandler.GetHandle();
 		}
 		
 		// This method returns the MD5 digest of the public key of the certificate as a string
@@ -1126,8 +1126,8 @@ namespace SftpClient
 						if (rsapKeyInfo != null)
 						{
 							encoder.Vc("ssh-rsa");
-							encoder.VQ(rsapKeyInfo.Bm().W()); // exponent
-							encoder.VQ(rsapKeyInfo.Bv().W()); // modulus
+							encoder.VQ(rsapKeyInfo.GetPublicExponent().W()); // exponent
+							encoder.VQ(rsapKeyInfo.GetModulus().W()); // modulus
 						}
 					}
 					else if (GetKeyAlgorithmId() == 2)
@@ -1137,9 +1137,9 @@ namespace SftpClient
 						if (dsapKeyInfo != null)
 						{
 							encoder.Vc("");
-							encoder.VQ(dsapKeyInfo.GetParameters().dF().W ()); // p
-							encoder.VQ(dsapKeyInfo.GetParameters().dO().W ()); // q
-							encoder.VQ(dsapKeyInfo.GetParameters().dT().W ()); // g
+							encoder.VQ(dsapKeyInfo.GetParameters().GetPrime().W ()); // p
+							encoder.VQ(dsapKeyInfo.GetParameters().GetSubprime().W ()); // q
+							encoder.VQ(dsapKeyInfo.GetParameters().GetGenerator().W ()); // g
 							encoder.VQ(dsapKeyInfo.GetPublicValue().W ()); // public key value, y
 						}
 					}
@@ -1151,8 +1151,8 @@ namespace SftpClient
 						{
 							CipherKey keyParams = new CipherKey ();
 							keyParams.iva = EcKeyObject.GetCurveIdOf(ecdsapKeyInfo.GetCurve ());
-							keyParams.iux = CipherKey.S (EcKeyObject.ToBytesOrNull (ecdsapKeyInfo.GetPublicPoint().W ()), keyParams.z());
-							keyParams.iuy = CipherKey.S(EcKeyObject.ToBytesOrNull(ecdsapKeyInfo.GetPublicPoint().L()), keyParams.z());
+							keyParams.iux = CipherKey.S (EcKeyObject.ToBytesOrNull (ecdsapKeyInfo.GetPublicPoint().GetX ()), keyParams.z());
+							keyParams.iuy = CipherKey.S(EcKeyObject.ToBytesOrNull(ecdsapKeyInfo.GetPublicPoint().GetY()), keyParams.z());
 							string temp = EcKeyObject.GetCurveName(keyParams.iva);
 							encoder.Vc("ecdsa-sha2-" + temp);
 							encoder.Vc(temp);
@@ -1396,17 +1396,17 @@ namespace SftpClient
 			listener.ForwardEvent(ConnectionId, text);
 		}
 
-		public void OnDataEvent(string id, byte[] data, string first, string second, string third, bool[] flags)
+		public void SendFileRecord(string id, byte[] data, string first, string second, string third, bool[] flags)
 		{
 			listener.ForwardDataEvent(ConnectionId, data, first, second, third, flags);
 		}
 
-		public void OnEvent(string id, string text)
+		public void SendText(string id, string text)
 		{
 			listener.ForwardEvent(ConnectionId, text);
 		}
 
-		public void OnRequestEvent(string id, string first, string second, int[] numbers, string[] names, string[] values, string[] extras)
+		public void SendExtendedCommand(string id, string first, string second, int[] numbers, string[] names, string[] values, string[] extras)
 		{
 			listener.ForwardRequestEvent(ConnectionId, first, second, numbers, names, values, extras);
 		}

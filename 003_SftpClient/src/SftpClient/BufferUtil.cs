@@ -1,5 +1,6 @@
-// Some pieces name it ByteBuffer2.
+// Some pieces name it ByteBuffer2 or ByteBuffer.
 global using ByteBuffer2 = SftpClient.BufferUtil;
+global using ByteBuffer = SftpClient.BufferUtil;
 using System;
 using System.Collections.Generic;
 
@@ -69,6 +70,9 @@ namespace SftpClient {
 
     // --- removing ---
     public void Clear() { data.Clear(); }
+    /// <summary>Replaces the contents with bytes.</summary>
+    public void Assign(byte[] bytes) { data.Clear(); data.AddRange(bytes); }
+    public string ToHexString() { return StringHelper.ToHex(data.ToArray()); }
     public void Q() { data.Clear(); }
     public void Remove(int from, int to) { data.RemoveRange(from, to - from); }
     public BufferUtil y(int from, int to) { Remove(from, to); return this; }

@@ -929,7 +929,7 @@ namespace SftpClient
 		{
 			if (fetchHandler != null)
 			{
-				fetchHandler.w(cert, issr, t, url, hdrs, out_buf, ret);
+				fetchHandler.Write(cert, issr, t, url, hdrs, out_buf, ret);
 			}
 		}
 	}

@@ -1289,7 +1289,7 @@ namespace SftpClient {
   
   IFileSession certStore = certificate.S();
   try {
-   signature = certStore.TE(data, dataType, this.validityOffset, this.validityTime, this.signatureAlgorithm);
+   signature = certStore.Transform(data, dataType, this.validityOffset, this.validityTime, this.signatureAlgorithm);
    if (!StringHelper.AN(signature)) return signature;
   }
   catch (Exception e) {
@@ -1324,10 +1324,10 @@ namespace SftpClient {
   }
   try {
    LogInfo("Importing signed CSR into current certificate store.");
-   store.TO(data, password, this.csp, this.keyType);
+   store.Import(data, password, this.csp, this.keyType);
   }
   finally {
-   store.Hv();
+   store.Dispose();
   }
   LogInfo("Successfully imported signed CSR into current certificate store.");
  }
@@ -1503,10 +1503,10 @@ else {
   }
   store = OpenStore();
   try {
-   store.Hs(this);
+   store.WriteCertificates(this);
   }
   finally {
-   store.Hv();
+   store.Dispose();
   }
   return output.ToString();
  }
@@ -1532,7 +1532,7 @@ else {
   }
   else throw new EngineException(271, "Store type not supported.");
   
-  store.Tj(certStoreType, storeContent, storePassword);
+  store.Load(certStoreType, storeContent, storePassword);
   LogInfo("Successfully opened certificate store.");
   return store;
  }
@@ -1589,8 +1589,8 @@ else {
  /// </summary>
  private byte[] ExportToPfx(String password) {
   IFileSession certSession = certificate.S();
-  if (certSession is WindowsCertStore) return certSession.Hu(password);
-  else if (certSession is SystemCertStore) return certSession.Hu(password);
+  if (certSession is WindowsCertStore) return certSession.ExportRaw(password);
+  else if (certSession is SystemCertStore) return certSession.ExportRaw(password);
   else if (certSession is FileCertStore) return CertEncoder.h(certificate.de(), exportFormat, exportPrivateKey, password, new Hashtable(), this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
   else throw new EngineException(288, "Cannot export certificate to PFX.");
  }

@@ -722,7 +722,7 @@ if (hList[j].ToString().Equals(a))
 
 	protected internal virtual void OnConnecting(String clientID, int clientPort, bool[] accept) {
 		if (events != null) {
-			this.events.FireConnecting(clientID, clientPort, accept);
+			this.events.OnConnectionRequest(clientID, clientPort, accept);
 		}
 	}
 
@@ -747,7 +747,7 @@ if (hList[j].ToString().Equals(a))
 
 	protected internal virtual void NotifyDisconnected(String connectionID, int status, String statusCode) {
 		if (events != null) {
-			this.events.FireDisconnected(connectionID, status, statusCode);
+			this.events.OnConnected(connectionID, status, statusCode);
 		}
 	}
 
@@ -758,7 +758,7 @@ if (hList[j].ToString().Equals(a))
 
 	protected internal virtual void OnDataSent(String connectionID, byte[] data, bool EOF) {
 		if (events != null) {
-			this.events.FireDataSent(connectionID, data, EOF);
+			this.events.OnDataIn(connectionID, data, EOF);
 		}
 	}
     /// <summary>
@@ -779,7 +779,7 @@ if (hList[j].ToString().Equals(a))
 
 	protected internal virtual void OnClosed(String connectionID, int status, String statusCode) {
 		if (events != null) {
-			this.events.FireClosed(connectionID, status, statusCode);
+			this.events.OnDisconnected(connectionID, status, statusCode);
 		}
 	}
 
@@ -789,7 +789,7 @@ if (hList[j].ToString().Equals(a))
 
 	public virtual void OnError(String connectionID) {
 		if (events != null) {
-			this.events.FireError(connectionID);
+			this.events.OnReadyToSend(connectionID);
 		}
 	}
 
@@ -801,7 +801,7 @@ if (hList[j].ToString().Equals(a))
 		if (events != null) {
 			// The connection id is put in front of the description. Server-level messages use the
 			// id "0".
-			this.events.FireMessage(connectionID, errCode, connectionID + ": " + description);
+			this.events.OnError(connectionID, errCode, connectionID + ": " + description);
 		}
 	}
 
@@ -813,20 +813,20 @@ if (hList[j].ToString().Equals(a))
     public virtual void ForwardEvent(object id, string username) {
 
             if (eventHandler != null) {
-                this.eventHandler.FireUserEvent((string)id, username);
+                this.eventHandler.SendText((string)id, username);
             }
     }
 
     public virtual void ForwardDataEvent(object id, byte[] pubKeyBlob, string algorithm, string challenge, string response, bool[] accept) {
     if (eventHandler != null) {
-        this.eventHandler.FireDataEvent((string)id, pubKeyBlob, algorithm, challenge, response, accept);
+        this.eventHandler.SendFileRecord((string)id, pubKeyBlob, algorithm, challenge, response, accept);
     }
     }
 
     public virtual void ForwardRequestEvent(object id, string username, string oldPassword, int[] userAuthResult, 
                                 string[] message, string[] msgLanguage, string[] newPassword) {
     if (eventHandler != null) {
-        this.eventHandler.FireRequestEvent((string)id, username, oldPassword, userAuthResult,
+        this.eventHandler.SendExtendedCommand((string)id, username, oldPassword, userAuthResult,
                         message, msgLanguage, newPassword);
         }
     }

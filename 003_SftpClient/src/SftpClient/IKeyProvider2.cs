@@ -1,8 +1,8 @@
 namespace SftpClient {
   internal interface IKeyProvider2 : IValueReaderBase, IBytesProvider, IValueAccessor {
     /// <summary>
-    /// Returns the public exponent.
+    /// Returns the private exponent.
     /// </summary>
-    ValueItem GetPublicExponent();
+    ValueItem GetPrivateExponent();
   }
 }

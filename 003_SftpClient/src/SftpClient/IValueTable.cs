@@ -1,9 +1,10 @@
 namespace SftpClient {
   internal interface IValueTable : IKeyProvider2, IValueReaderBase, IBytesProvider, IValueAccessor {
     /// <summary>
-    /// Private key parts: the exponent, both primes, their exponents and the coefficient.
+    /// The CRT form of the private key: the public exponent, both primes, their exponents and the
+    /// coefficient (the private exponent comes from IKeyProvider2).
     /// </summary>
-    ValueItem GetPrivateExponent();
+    ValueItem GetPublicExponent();
     ValueItem GetPrimeP();
     ValueItem GetPrimeQ();
     ValueItem GetExponentP();

@@ -1,3 +1,5 @@
+// Some pieces name it ObjectList2.
+global using ObjectList2 = SftpClient.ItemList;
 using System.Collections;
 
 namespace SftpClient {
@@ -8,5 +10,8 @@ namespace SftpClient {
 
     /// <summary>Inserts item at index (0 puts it first).</summary>
     public void a(object item, int index) { Insert(index, item); }
+
+    /// <summary>Removes item (the first occurrence).</summary>
+    public void I(object item) { Remove(item); }
   }
 }

@@ -1055,7 +1055,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.w(slot, description, manufacturer, removable, label, model, serialNumber);
+                writer.WriteEntry(slot, description, manufacturer, removable, label, model, serialNumber);
             }
         }
 
@@ -1063,7 +1063,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.A(slot, status);
+                writer.WriteRange(slot, status);
             }
             // The field is copied to a local first, so a concurrent removal cannot null it between
             // the check and the call.
@@ -1081,7 +1081,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.W(code, message);
+                writer.WriteError(code, message);
             }
         }
 
@@ -1089,7 +1089,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.w(id, label, value, objectType, keyType, index);
+                writer.WriteCertificate(id, label, value, objectType, keyType, index);
             }
         }
 

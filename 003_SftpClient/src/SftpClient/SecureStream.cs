@@ -202,7 +202,7 @@ namespace SftpClient{
 						credential = CertLib.AcquireCredentials(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr, null);
 						credentials = new CredentialsHandle2(credential);
 						credentials.G(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr);
-						receiver.dw(DescribeProtocols(protocolFlags));
+						receiver.ReceiveMessage(DescribeProtocols(protocolFlags));
 					}
 					catch (NSSystemException ex4)
 					{
@@ -211,12 +211,12 @@ namespace SftpClient{
 				}
 				else
 				{
-					receiver.dw("Resuming previous SSL session.");
+					receiver.ReceiveMessage("Resuming previous SSL session.");
 				}
 				bool flag2 = isClient;
 				if (flag2)
 				{
-					receiver.dw("Starting secure channel handshake.");
+					receiver.ReceiveMessage("Starting secure channel handshake.");
 					StartHandshake();
 				}
 				// Any bytes already held before the handshake count as unprocessed input for the
@@ -304,7 +304,7 @@ namespace SftpClient{
 				if (flag)
 				{
 					string text = "Remote end disconnected during SSL handshake.";
-					receiver.dw(text);
+					receiver.ReceiveMessage(text);
 					handshaking = false;
 				}
 			}
@@ -314,7 +314,7 @@ namespace SftpClient{
 				bool flag2 = handshaking;
 				if (flag2)
 				{
-					receiver.dw("Receiving " + count.ToString() + " bytes of handshake data.");
+					receiver.ReceiveMessage("Receiving " + count.ToString() + " bytes of handshake data.");
 				}
 				// Each pass handles one record. ContinueHandshake and DecryptReceived return true
 				// only while a whole further record may already be buffered.
@@ -465,7 +465,7 @@ namespace SftpClient{
 					bool flag3 = receiver != null;
 					if (flag3)
 					{
-						receiver.dw("WARNING: The ALPN extension is not supported on this system. The ALPN extension is only supported on Windows 8.1/Windows Server 2012 or later.");
+						receiver.ReceiveMessage("WARNING: The ALPN extension is not supported on this system. The ALPN extension is only supported on Windows 8.1/Windows Server 2012 or later.");
 					}
 				}
 			}
@@ -487,8 +487,8 @@ namespace SftpClient{
 					bool flag5 = receiver != null;
 					if (flag5)
 					{
-						receiver.dw(DescribeCipherSuites(SSLSockFilter.GetBuffer(secBuffer)));
-						receiver.dw("Sending " + secBuffer.cbBuffer.ToString() + " bytes of handshake data.");
+						receiver.ReceiveMessage(DescribeCipherSuites(SSLSockFilter.GetBuffer(secBuffer)));
+						receiver.ReceiveMessage("Sending " + secBuffer.cbBuffer.ToString() + " bytes of handshake data.");
 					}
 					SendToken(secBuffer);
 					handshaking = true;
@@ -560,10 +560,10 @@ namespace SftpClient{
 						bool flag8 = flag7;
 						if (flag8)
 						{
-							receiver.dw(DescribeCipherSuites(receiveBuffer));
+							receiver.ReceiveMessage(DescribeCipherSuites(receiveBuffer));
 							ServerHello hello = ParseServerHello(SSLSockFilter.GetBuffer(secBuffer));
-							receiver.dw("Selected TLS Version: " + hello.GetVersionName());
-							receiver.dw("Selected Cipher Suite: " + hello.GetCipherName());
+							receiver.ReceiveMessage("Selected TLS Version: " + hello.GetVersionName());
+							receiver.ReceiveMessage("Selected Cipher Suite: " + hello.GetCipherName());
 							try
 							{
 								// The cipher name is cut at the space before "(". If there is no
@@ -587,8 +587,8 @@ namespace SftpClient{
 						bool flag10 = hello != null;
 						if (flag10)
 						{
-							receiver.dw("Selected TLS Version: " + hello.GetVersionName());
-							receiver.dw("Selected Cipher Suite: " + hello.GetCipherName());
+							receiver.ReceiveMessage("Selected TLS Version: " + hello.GetVersionName());
+							receiver.ReceiveMessage("Selected Cipher Suite: " + hello.GetCipherName());
 							try
 							{
 								negotiatedAlpn = hello.GetAlpnProtocol();
@@ -615,7 +615,7 @@ namespace SftpClient{
 				{
 					try
 					{
-						receiver.dw("Sending " + secBuffer.cbBuffer.ToString() + " bytes of handshake data.");
+						receiver.ReceiveMessage("Sending " + secBuffer.cbBuffer.ToString() + " bytes of handshake data.");
 						SendToken(secBuffer);
 					}
 					finally
@@ -667,7 +667,7 @@ namespace SftpClient{
 							if (flag18)
 							{
 								string text8 = "Can't find " + text + " certificate. Error " + num4.ToString("X8");
-								receiver.dw(text8);
+								receiver.ReceiveMessage(text8);
 								ReportError(new EngineException(280, text8));
 							}
 							else
@@ -730,7 +730,7 @@ namespace SftpClient{
 									bool flag24 = num5 == 0;
 									if (flag24)
 									{
-										receiver.dw("OCSP/CRL check OK.");
+										receiver.ReceiveMessage("OCSP/CRL check OK.");
 										num4 = 0;
 										text3 = "OK";
 									}
@@ -738,7 +738,7 @@ namespace SftpClient{
 									{
 										num4 = 1359;
 										text3 = array3[0];
-										receiver.dw(text3);
+										receiver.ReceiveMessage(text3);
 										ReportError(new EngineException(280, "OCSP/CRL check failed"));
 									}
 								}
@@ -773,20 +773,20 @@ namespace SftpClient{
 									bool flag27 = num6 == 0;
 									if (flag27)
 									{
-										receiver.dw("Verified certificate chain with trusted CA certificates successfully");
+										receiver.ReceiveMessage("Verified certificate chain with trusted CA certificates successfully");
 										num4 = 0;
 										text3 = "OK";
 									}
 									else
 									{
-										receiver.dw("Verification of certificate chain with trusted CA certificates failed");
+										receiver.ReceiveMessage("Verification of certificate chain with trusted CA certificates failed");
 									}
 								}
 								bool flag28 = num4 != 0;
 								if (flag28)
 								{
 									string text10 = "Error verifying " + text + " certificate: " + num4.ToString("X8");
-									receiver.dw(text10);
+									receiver.ReceiveMessage(text10);
 									ReportError(new EngineException(280, text10));
 								}
 							}
@@ -796,11 +796,11 @@ namespace SftpClient{
 							// decides whether the handshake goes on.
 							array6[0] = num4 == 0;
 							bool[] array7 = array6;
-							receiver.TH(StringHelper.Ay(text6), text4, text5, text3, array7);
+							receiver.ProcessHandshake(StringHelper.Ay(text6), text4, text5, text3, array7);
 							bool flag29 = !array7[0];
 							if (flag29)
 							{
-								receiver.dw(text + " certificate verification failed. Aborting connection...");
+								receiver.ReceiveMessage(text + " certificate verification failed. Aborting connection...");
 								Exception ex4 = new SystemException(text + " certificate verification failed. Connection aborted.");
 								FinishHandshake(ex4);
 								result = false;
@@ -823,7 +823,7 @@ namespace SftpClient{
 					// sends check sessionOpen and reads check isEncrypted.
 					handshaking = false;
 					isEncrypted = sessionOpen = true;
-					receiver.dw(DescribeConnection());
+					receiver.ReceiveMessage(DescribeConnection());
 					InitStreamSizes();
 					bool requireResumption = options.Strict;
 					if (requireResumption)
@@ -832,7 +832,7 @@ namespace SftpClient{
 						bool flag33 = SSLSockFilter.QueryContextAttributes(context, ref secPkgContext_SessionInfo) != 0;
 						if (flag33)
 						{
-							receiver.dw("Failed to query session infomartion");
+							receiver.ReceiveMessage("Failed to query session infomartion");
 						}
 						// In strict mode the handshake fails unless the provider reports the
 						// session as resumed (dwFlags == 1). If the query itself fails, dwFlags
@@ -853,11 +853,11 @@ namespace SftpClient{
 				bool flag35 = num4 == 590624;
 				if (flag35)
 				{
-					receiver.dw("Client certificate requested from server.");
+					receiver.ReceiveMessage("Client certificate requested from server.");
 					bool flag36 = isClient && localCertificate == null;
 					if (flag36)
 					{
-						receiver.dw("Client certificate is not specified.");
+						receiver.ReceiveMessage("Client certificate is not specified.");
 					}
 					flag17 = true;
 				}
@@ -935,7 +935,7 @@ namespace SftpClient{
 				{
 					remoteClosed = true;
 					isEncrypted = false;
-					receiver.dw("Remote end signaled end of session.");
+					receiver.ReceiveMessage("Remote end signaled end of session.");
 					bool flag9 = sessionOpen;
 					if (flag9)
 					{
@@ -964,11 +964,11 @@ namespace SftpClient{
 						if (flag12)
 						{
 							renegotiateRequested = true;
-							receiver.dw("Renegotiate.");
+							receiver.ReceiveMessage("Renegotiate.");
 						}
 						else
 						{
-							receiver.dw("Renegotiate is disabled. Send NO_RENEGOTIATION alert message.");
+							receiver.ReceiveMessage("Renegotiate is disabled. Send NO_RENEGOTIATION alert message.");
 							SendAlert(false, 100);
 						}
 					}
@@ -1545,7 +1545,7 @@ namespace SftpClient{
 					bool flag2 = iGet >= 16384;
 					if (flag2)
 					{
-						receiver.dw("Error in response record: The server returned a record larger than the maximum supported size (16K).");
+						receiver.ReceiveMessage("Error in response record: The server returned a record larger than the maximum supported size (16K).");
 					}
 					reader.t();
 					// Reads the handshake type and then the 3-byte handshake body length, which
@@ -1590,7 +1590,7 @@ namespace SftpClient{
 					bool flag2 = length >= 16384;
 					if (flag2)
 					{
-						receiver.dw("Error in response record: The client returned a record larger than the maximum supported size (16K).");
+						receiver.ReceiveMessage("Error in response record: The client returned a record larger than the maximum supported size (16K).");
 					}
 					reader.t();
 					length = reader.h();

@@ -476,7 +476,7 @@ namespace SftpClient {
             EcPublicKeyInfo2 info = new EcPublicKeyInfo2();
             info.CurveOid = curveName;
             info.PublicPoint = encodedPoint;
-            byte[] result = info.J();
+            byte[] result = info.GetEncoded();
             return (result);
         }
 
@@ -529,7 +529,7 @@ namespace SftpClient {
             subjectKey.Parameters.x = CipherKey.S(this.PrivateScalar.W(), subjectKey.Parameters.z());
             subjectKey.Parameters.iux = CipherKey.S(PublicX.W(), subjectKey.Parameters.z());
             subjectKey.Parameters.iuy = CipherKey.S(this.PublicY.W(), subjectKey.Parameters.z());
-            byte[] result = subjectKey.J();
+            byte[] result = subjectKey.GetEncoded();
             return (result);
         }
 
@@ -554,7 +554,7 @@ namespace SftpClient {
             AlgorithmOidAndBits info = new AlgorithmOidAndBits();
             info.AlgorithmOid = EdDsaKeyObject.GetOid(this.algorithm.GetAlgorithm());
             info.KeyBits = keyData;
-            return (info.J());
+            return (info.GetEncoded());
         }
 
         public EdCurveId GetAlgorithm() {
@@ -602,7 +602,7 @@ namespace SftpClient {
             details.Oid = EdDsaKeyObject.GetOid(algorithm.GetAlgorithm());
             details.KeyBytes = this.keyData;
             details.Parameters = publicKeyData;
-            return (details.J());
+            return (details.GetEncoded());
         }
 
         public byte[] GetKeyData() {

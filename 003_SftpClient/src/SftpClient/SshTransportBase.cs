@@ -1508,7 +1508,7 @@ namespace SftpClient
                 if (publicKey != null)
                 {
                     result.Modulus = ToUnsignedBytes(publicKey.GetModulus());
-                    result.Exponent = ToUnsignedBytes(publicKey.GetExponent());
+                    result.Exponent = ToUnsignedBytes(publicKey.GetPublicExponent());
                 }
                 if (privateKey != null)
                 {
@@ -1518,11 +1518,11 @@ namespace SftpClient
                     {
                         IValueTable crtKey = (IValueTable)privateKey;
                         result.Exponent = ToUnsignedBytes(crtKey.GetPublicExponent());
-                        result.P = ToUnsignedBytes(crtKey.GetP());
-                        result.Q = ToUnsignedBytes(crtKey.GetQ());
-                        result.DP = ToUnsignedBytes(crtKey.GetDP());
-                        result.DQ = ToUnsignedBytes(crtKey.GetDQ());
-                        result.InverseQ = ToUnsignedBytes(crtKey.GetInverseQ());
+                        result.P = ToUnsignedBytes(crtKey.GetPrimeP());
+                        result.Q = ToUnsignedBytes(crtKey.GetPrimeQ());
+                        result.DP = ToUnsignedBytes(crtKey.GetExponentP());
+                        result.DQ = ToUnsignedBytes(crtKey.GetExponentQ());
+                        result.InverseQ = ToUnsignedBytes(crtKey.GetCoefficient());
                     }
                 }
                 return result;

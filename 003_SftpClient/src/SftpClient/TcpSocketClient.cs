@@ -700,7 +700,7 @@ namespace SftpClient
 				{
 					if (Sink.HasPendingData())
 					{
-						int read = Sink.Read(buffer, offset, count);
+						int read = Sink.ReadPendingData(buffer, offset, count);
 						Owner.RecordScriptCommand(1, buffer, offset, read);
 						// The write index wraps within the ring buffer after advancing by the
 						// count actually read.

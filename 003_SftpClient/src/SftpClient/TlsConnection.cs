@@ -336,7 +336,7 @@ namespace SftpClient {
         }
         private void Log(string message) {
             if (receiver != null) {
-                receiver.dw(message);
+                receiver.ReceiveMessage(message);
             }
         }
         private bool RaiseServerCertificate(byte[] encoded, NativeCertificate certificate, uint status, string description) {
@@ -347,7 +347,7 @@ namespace SftpClient {
                 if (status != CertPolicyResult.F) {
                     description = "[" + StringHelper.AC((int)status) + "] " + description;
                 }
-                receiver.TH(encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
+                receiver.ProcessHandshake(encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
                 return accept[0];
             } else return true;
         }
@@ -364,7 +364,7 @@ namespace SftpClient {
             }
         }
         private void RaiseConnectionRequest(string cipherSuites, string signatureAlgorithms, int[] storeTypes, string[] stores, string[] passwords, string[] subjects) {
-            if (attributeEvents != null) attributeEvents.m("", cipherSuites, signatureAlgorithms, storeTypes, stores, passwords, subjects);
+            if (attributeEvents != null) attributeEvents.SendExtendedCommand("", cipherSuites, signatureAlgorithms, storeTypes, stores, passwords, subjects);
         }
         private bool RaiseClientCertificate(byte[] encoded, NativeCertificate certificate, uint status, string description) {
             if (attributeEvents != null) {
@@ -372,7 +372,7 @@ namespace SftpClient {
                 if (status != CertPolicyResult.F) {
                     description = "[" + StringHelper.AC((int)status) + "] " + description;
                 }
-                attributeEvents.v("", encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
+                attributeEvents.SendFileRecord("", encoded, certificate.GetSubject(), certificate.GetIssuer(), description, accept);
                 return accept[0];
             } else return true;
         }

@@ -1,3 +1,5 @@
+// Some pieces name it DataStream.
+global using DataStream = SftpClient.TransferStream;
 using System;
 using System.IO;
 using System.Text;
