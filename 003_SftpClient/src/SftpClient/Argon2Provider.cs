@@ -172,7 +172,7 @@ namespace SftpClient {
     }
 
     /// <summary>BLAKE2b without a key (RFC 7693).</summary>
-    private sealed class Blake2b {
+    internal sealed class Blake2b {
       private static readonly ulong[] IV = {
         0x6a09e667f3bcc908UL, 0xbb67ae8584caa73bUL, 0x3c6ef372fe94f82bUL, 0xa54ff53a5f1d36f1UL,
         0x510e527fade682d1UL, 0x9b05688c2b3e6c1fUL, 0x1f83d9abfb41bd6bUL, 0x5be0cd19137e2179UL };

@@ -1,6 +1,7 @@
 // The hash engine behind CryptoDispatcher's hash calls. The dispatcher picks a FIPS, a native or
 // a managed provider; on this framework all three run the same code: .NET's MD5 and RIPEMD-160,
-// and the project's own SHA-1, SHA-2, SHA-3, Keccak and SHAKE classes.
+// the project's own SHA-1, SHA-2, SHA-3, Keccak and SHAKE classes, and BLAKE2b from Argon2Provider.
+// MD2 and MD4 are not available here.
 global using FipsHashProvider = SftpClient.HashProvider;
 global using NativeHashProvider = SftpClient.HashProvider;
 global using ManagedHashProvider = SftpClient.HashProvider;
@@ -49,12 +50,26 @@ namespace SftpClient {
         case "shake128": return new Shake128Hash();
         case "shake256": return new Shake256Hash();
         case "ripemd160": case "md160": return new RIPEMD160Managed();
+        case "blake2b": return new Blake2bHash();
         default: throw new CryptographicException("Could not create hash algorithm: \"" + algorithm + "\" is not supported by this implementation.");
       }
       // Keccak is SHA-3 with the original 0x01 padding byte.
       keccak.SetSha3Padding(true);
       keccak.Initialize();
       return keccak;
+    }
+
+    /// <summary>BLAKE2b-512 (the one Argon2 uses) as a HashAlgorithm.</summary>
+    private sealed class Blake2bHash : HashAlgorithm {
+      private Argon2Provider.Blake2b state = new Argon2Provider.Blake2b(64);
+      public Blake2bHash() { HashSizeValue = 512; }
+      public override void Initialize() { state = new Argon2Provider.Blake2b(64); }
+      protected override void HashCore(byte[] array, int ibStart, int cbSize) {
+        byte[] part = new byte[cbSize];
+        Array.Copy(array, ibStart, part, 0, cbSize);
+        state.Update(part);
+      }
+      protected override byte[] HashFinal() { return state.Final(); }
     }
 
     public void Initialize(string algorithm) {
