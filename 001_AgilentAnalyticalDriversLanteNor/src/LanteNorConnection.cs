@@ -2020,9 +2020,8 @@ namespace Agilent.Analytical.Drivers.LanteNor
                     if (!string.IsNullOrEmpty(fe.Message) && fe.Message.Length >= 2 && fe.Message.Substring(0, 2) == "15") // invalid license
                     {
                         m_connection.Reconnect();
-                        // The retry sends the same License string that the caller passed in. It
-                        // does not reread LicenseKey after Reconnect.
-                        return m_wsdlMethod(License, reqArgs);
+                        // The retry sends the key that Reconnect obtained.
+                        return m_wsdlMethod(m_connection.LicenseKey, reqArgs);
                     }
                     else
                         throw;

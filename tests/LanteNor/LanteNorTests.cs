@@ -275,7 +275,7 @@ namespace Tests.LanteNor
         }
 
         [Fact]
-        public void ExpiredKeyReconnectsOnceAndTheRetriedCallFaults()
+        public void ExpiredKeyReconnectsOnceAndTheRetriedCallSucceeds()
         {
             using (LanteNorConnection gc = Open(seconds: 1))
             {
@@ -284,15 +284,12 @@ namespace Tests.LanteNor
                 gc.Connected += (s, e) => connects++;
                 gc.Disconnected += (s, e) => disconnects++;
                 Thread.Sleep(1100);
-                // The retry after the reconnect sends the key the call was made with.
-                Exception fault = Record.Exception(() => gc.SerialNumber);
-                Assert.StartsWith("FaultException", fault.GetType().Name);
-                Assert.StartsWith("15", fault.Message);
+                // The retry after the reconnect sends the new key.
+                Assert.Equal("SN-STANDIN", gc.SerialNumber);
                 Assert.Equal(1, disconnects);
                 Assert.Equal(1, connects);
                 Assert.NotEqual(expired, gc.LicenseKey);
                 Assert.True(m_standIn.Service.IsLicenseValid(gc.LicenseKey));
-                Assert.Equal("SN-STANDIN", gc.SerialNumber);
             }
         }
 
