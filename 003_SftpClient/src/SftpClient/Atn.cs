@@ -403,7 +403,7 @@ internal sealed class CommandChannel : ExecChannel {
 	  lock (izr) {
 	    // Records whether the call must connect itself, so the finally block disconnects only a
 	    // connection it opened.
-	    bool wasDisconnected = HE() == false && TimeoutUnits > 0;
+	    bool wasDisconnected = IsConnected() == false && TimeoutUnits > 0;
 
 	    if (command != null && command.Length > 0) {
 		  try {
@@ -417,12 +417,12 @@ internal sealed class CommandChannel : ExecChannel {
 
 		    pendingCommandText = command;
 
-		    if (HE() == false) {
+		    if (IsConnected() == false) {
 		      SetConnected(true);
 		    }
 
 		    // Blocks until the connection is up before a session channel is opened.
-		    while (HE() == false) {
+		    while (IsConnected() == false) {
 		      ((RecordingSession) this).WaitUntilDeadline();
 		    }
 
@@ -487,7 +487,7 @@ internal sealed class CommandChannel : ExecChannel {
 		    break;
 		  }
 
-		  if (HE() == false) {
+		  if (IsConnected() == false) {
 		    stdChannel = null;
 		    string message = "Command execution failed: server disconnected before the process exited.";
 

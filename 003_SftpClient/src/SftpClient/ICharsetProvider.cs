@@ -48,6 +48,9 @@ namespace SftpClient {
 
     // The lock object, the pending error and the disposed flag under their sync names.
     protected internal object izr { get { return syncObject; } }
+    protected internal object SyncRoot { get { return syncObject; } }
+    protected internal object _syncRoot { get { return syncObject; } }
+    protected internal object syncRoot { get { return syncObject; } }
     protected internal SshException izo { get { return pendingError; } set { pendingError = value; } }
     protected internal bool izq { get { return isDisposed; } }
 

@@ -277,9 +277,9 @@ internal sealed class ScpClient : SshClient {
       }
       if (state != 0) throw new EngineException(143, "Busy performing current action.");
       if (action != 1 && action != 2) {
-        // Uploads and downloads connect first when HE() is false, while state is still 0, so that
+        // Uploads and downloads connect first when IsConnected() is false, while state is still 0, so that
         // call is not refused as busy.
-        if (!HE()) RequestAction(1);
+        if (!IsConnected()) RequestAction(1);
       }
       previousState = state;
       state = action;
@@ -450,7 +450,7 @@ internal sealed class ScpClient : SshClient {
       // Stops after length bytes even if the source holds more, since the C header already
       // announced that size to the server.
       while (sent < length) {
-        if (!HE()) {
+        if (!IsConnected()) {
           string message = "Encountered error while waiting for packet: server disconnected.";
           throw new EngineException(1001, message);
         }
@@ -609,7 +609,7 @@ internal sealed class ScpClient : SshClient {
       try {
         CertificateList directories = new CertificateList();
 
-        while (HE() && receiving) {
+        while (IsConnected() && receiving) {
           //initialize fields.
           currentLocalFile = "";
           currentFileName = "";
@@ -776,7 +776,7 @@ internal sealed class ScpClient : SshClient {
               while (expectingData && izo == null) {
                 ((RecordingSession)this).WaitUntilDeadline();
 
-                if (!HE()) {
+                if (!IsConnected()) {
                   string message = "Encountered error while waiting for packet: server disconnected.";
                   throw new EngineException(1001, message);
                 }
@@ -912,7 +912,7 @@ internal sealed class ScpClient : SshClient {
       // returned when the connection has just dropped.
       if (once) return response;
 
-      if (!HE()) {
+      if (!IsConnected()) {
         string message = "Encountered error while waiting for packet: server disconnected.";
         throw new EngineException(1001, message);
       }

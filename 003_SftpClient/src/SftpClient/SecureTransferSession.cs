@@ -1162,7 +1162,7 @@ namespace SftpClient {
         private ChannelCore CreateChannel(int channelType) {
             int channelId = base._nextChannelId;
             while (ThreadHelper.Get(base._channels, channelId.ToString() ?? "") != null) {
-                channelId = (channelId + 1) % GetMaxChannels();
+                channelId = (channelId + 1) % GetMaxChannelCount();
                 if (channelId == base._nextChannelId) {
                     throw new EngineException(1020, "No channels available.");
                 }
@@ -1186,7 +1186,7 @@ namespace SftpClient {
             }
             // An unknown type leaves channel null, and this line would then throw. Callers only
             // pass 0 to 3.
-            channel.SetWindow(channelId, GetInitialWindowSize(), GetMaxPacketSize());
+            channel.SetWindow(channelId, GetMaxWindowSize(), GetMaxPacketSize());
             ThreadHelper.Put(base._channels, channelId.ToString() ?? "", channel);
             return channel;
         }

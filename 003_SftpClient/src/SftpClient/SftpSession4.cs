@@ -2,7 +2,7 @@ using System;
 
 namespace SftpClient
 {
-    internal sealed class SftpSession4 : ChannelBase
+    internal sealed class SftpSession4 : ChannelCore
     {
         private int _serverSideVersion = 0;
         private bool _isClient = true;
@@ -692,7 +692,7 @@ namespace SftpClient
                     for (int index = this.GetRequestCount() - 1; index >= 0; index--)
                     {
                         SessionContext request = this.GetRequest(index);
-                        if (this.G != null) request.LastError = this.G;
+                        if (this.LastError != null) request.LastError = this.LastError;
                         switch (request.MaxPacketSize)
                         {
                             case 18:
@@ -756,7 +756,7 @@ namespace SftpClient
                         }
                     }
 
-                    this.G = null;
+                    this.LastError = null;
                     this.CloseExpiredHandles();
                 }
             }
@@ -788,7 +788,7 @@ namespace SftpClient
                 while (!(request.ReadTimeout == 99))
                 {
                     if (IsEofSent()) throw new SftpException("Channel is closed.");
-                    if (!GetOwner().HE())
+                    if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();
                 }
@@ -823,7 +823,7 @@ namespace SftpClient
                 while (!(request.ReadTimeout == 99))
                 {
                     if (IsEofSent()) throw new SftpException("Channel is closed.");
-                    if (!GetOwner().HE())
+                    if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();
                 }
@@ -863,7 +863,7 @@ namespace SftpClient
                 path = FileHelpers.CombinePath(_windowsPaths, _currentDirectory, path);
             }
 
-            if (GetOwner() != null && GetOwner().HE() && _autoResolvePath)
+            if (GetOwner() != null && GetOwner().IsConnected() && _autoResolvePath)
             {
                 path = ResolvePath(EnsureTrailingSlash(path));
             }
@@ -1313,7 +1313,7 @@ namespace SftpClient
                         {
                             string fullPath = FileHelpers.CombinePath(_windowsPaths, _currentDirectory, _remotePath);
                             setStatPacket = FileHelpers.CreateHeader(9);
-                            setStatPacket.Q(fullPath, ((CloneableBase)(this)).e());
+                            setStatPacket.Q(fullPath, ((SessionBase)GetOwner()).GetCharset());
                         }
 
                         request.Attributes.WriteTo(setStatPacket, _sftpVersion);
@@ -1775,7 +1775,7 @@ namespace SftpClient
                         }
 
                         SftpPacket readLinkPacket = FileHelpers.CreateHeader(19);
-                        readLinkPacket.Q(request.HomeDirectory, ((CloneableBase)(this)).e());
+                        readLinkPacket.Q(request.HomeDirectory, ((SessionBase)GetOwner()).GetCharset());
                         int readLinkId = SendPacket(readLinkPacket);
                         request.AddRequestId(readLinkId);
                         request.ReadTimeout = 2;
@@ -1797,7 +1797,7 @@ namespace SftpClient
                         }
 
                         response.N();
-                        request.MacAlgorithms = response.Vf(((CloneableBase)(this)).e());
+                        request.MacAlgorithms = response.Vf(((SessionBase)GetOwner()).GetCharset());
                         request.RemoveRequestId();
                         request.DequeuePacket();
                         request.ReadTimeout = 11;
@@ -1837,7 +1837,7 @@ namespace SftpClient
                 {
                     case 0:
                         SftpPacket openDirPacket = FileHelpers.CreateHeader(11);
-                        openDirPacket.Q(request.HomeDirectory, ((CloneableBase)(this)).e());
+                        openDirPacket.Q(request.HomeDirectory, ((SessionBase)GetOwner()).GetCharset());
                         int openDirId = SendPacket(openDirPacket);
                         request.AddRequestId(openDirId);
                         request.ReadTimeout = 2;
@@ -2014,7 +2014,7 @@ namespace SftpClient
                     case 0:
                         SftpPacket statvfsPacket = FileHelpers.CreateHeader(200);
                         statvfsPacket.Vc("statvfs@openssh.com");
-                        statvfsPacket.Q(request.HomeDirectory, ((CloneableBase)(this)).e());
+                        statvfsPacket.Q(request.HomeDirectory, ((SessionBase)GetOwner()).GetCharset());
                         int statvfsId = SendPacket(statvfsPacket);
                         request.AddRequestId(statvfsId);
                         request.ReadTimeout = 2;
@@ -2073,7 +2073,7 @@ namespace SftpClient
                     case 3:
                         SftpPacket spacePacket = FileHelpers.CreateHeader(200);
                         spacePacket.Vc("space-available");
-                        spacePacket.Q(request.HomeDirectory, ((CloneableBase)(this)).e());
+                        spacePacket.Q(request.HomeDirectory, ((SessionBase)GetOwner()).GetCharset());
                         int spaceId = SendPacket(spacePacket);
                         request.AddRequestId(spaceId);
                         request.ReadTimeout = 4;
@@ -3499,7 +3499,7 @@ namespace SftpClient
             base.OnChannelOpened(session);
             _callbacks = session;
             _syncRoot = session.izr;
-            session.g("UTF-8");
+            session.SetCharset("UTF-8");
             _requests.Clear();
             _packets.Clear();
             _handleCache.Clear();
@@ -3536,7 +3536,7 @@ namespace SftpClient
                 while (!(request.ReadTimeout == 99))
                 {
                     if (IsEofSent()) throw new SftpException("Channel is closed.");
-                    if (!GetOwner().HE())
+                    if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();
                 }
@@ -3624,7 +3624,7 @@ namespace SftpClient
             }
 
             client.LogInfo("Negotiated SFTP protocol draft version: " + _sftpVersion.ToString());
-            base.d = true;
+            base.ChannelOpen = true;
         }
     }
 }

@@ -202,7 +202,7 @@ _sshEvents = null;
 
   public void SetServerCaKey( string value ) {
     _serverCaKey = value;
-    string[] algorithms = this.AA();
+    string[] algorithms = this.GetPublicKeyAlgorithmList();
     CertificateList list = new CertificateList();
     if (!StringHelper.AN(value)) list.Add("ssh-rsa-cert-v01@openssh.com");
     for (int index = 0; index < algorithms.Length; index++) {
@@ -212,7 +212,7 @@ _sshEvents = null;
 
     algorithms = new string[list.Count];
     for (int index = 0; index < list.Count; index++) algorithms[index] = (string)list[index];
-    pC(algorithms);
+    SetPublicKeyAlgorithmList(algorithms);
   }
 
   public void SetFingerprintHashAlgorithm( string value ) {
@@ -235,7 +235,7 @@ _sshEvents = null;
   }
 
   protected internal virtual void TryConnect() {
-    if (HE()) return;
+    if (IsConnected()) return;
     bool[] cancel = new bool[1];
     int remaining = this.GetMaxRetryCount() <= 0 ? -1 : this.GetMaxRetryCount() - _retryCount - 1;
     CheckReconnect(base.IsAuthenticated(), base.GetAcceptAnyServerCert(), _retryCount + 1, remaining, this.GetMaxRetryCount(), GetRetryInterval(), 0, 0, cancel);
@@ -245,12 +245,12 @@ _sshEvents = null;
       lock (izr) {
         try {
           SetConnected(true);
-          if (HE()) {
+          if (IsConnected()) {
             _retryCount = 0;
             OnKeysReady();
           }
         } catch (Exception ex) {
-          if (!HE()) {
+          if (!IsConnected()) {
             OnError(EngineException.k(ex), EngineException.e(ex));
             OnReconnectError(EngineException.k(ex), EngineException.e(ex), _retryCount + 1, remaining);
           }
@@ -279,7 +279,7 @@ _sshEvents = null;
         } finally {
           if (_reconnectEnabled && (this.GetMaxRetryCount() > 0) && !(_retryCount < this.GetMaxRetryCount())) {
             _reconnectEnabled = false;
-            if (!HE()) {
+            if (!IsConnected()) {
               OnError(1037, "Reconnection attempts stopped. MaxRetryCount reached.");
             }
           }
@@ -352,7 +352,7 @@ _sshEvents = null;
     }
     else if ( request.a( "ClientSSHVersion" ) || request.a( "ClientSSHVersionString" ) ) {
       if ( request.U() ) {
-          return this.Au();
+          return this.GetLocalVersion();
       } else {
           this.RenameRemoteFileResult( request.P() );
       }
@@ -441,7 +441,7 @@ _sshEvents = null;
       if ( request.U() ) {
           return base.GetHostKey();
       } else {
-          this.pb( request.P() );
+          this.SetSignatureAlgorithms( request.P() );
       }
     }
     else if ( request.a( "PasswordPrompt" ) ) {
@@ -563,7 +563,7 @@ _sshEvents = null;
   public override void SetConnected( bool connect ) {
     lock ( izr ) {
       if ( connect ) {
-        if ( HE() ) {
+        if ( IsConnected() ) {
           string message = "Already connected. If you want to reconnect, close the current connection first.";
           throw new EngineException( 104, message );
         }
@@ -587,13 +587,13 @@ _sshEvents = null;
           }
         }
       } else {
-        if ( HE() ) {
+        if ( IsConnected() ) {
           OnBeforeDisconnect();
           _reconnectEnabled = false;
           disconnecting = true;
 
           try {
-            Hashtable channels = Ao();
+            Hashtable channels = GetChannels();
 
             IEnumerator keys = ThreadHelper.P( channels );
             while ( keys.MoveNext() ) {
@@ -604,22 +604,22 @@ _sshEvents = null;
               }
             }
 
-            Q( 11, "logoff" );
+            SendDisconnect( 11, "logoff" );
 
             bool waitForClose = ( SynchronizeEvents && ( _waitForChannelClose || _waitForServerDisconnect ) );
             try {
               if ( waitForClose )
-                base.U();
+                base.AttachCurrentThread();
 
               if ( _waitForChannelClose ) {
-                while ( HE() && ThreadHelper.S( (IDictionary)channels ) > 0 )
+                while ( IsConnected() && ThreadHelper.S( (IDictionary)channels ) > 0 )
                   ( (RecordingSession)this ).WaitUntilDeadline();
               }
             } finally {
               channels.Clear();
 
               if ( _waitForServerDisconnect ) {
-                while ( HE() )
+                while ( IsConnected() )
                   ( (RecordingSession)this ).WaitUntilDeadline();
               } else {
                 base.SetConnected( false );
@@ -644,9 +644,9 @@ _sshEvents = null;
     ReleaseResources();
     this._serverHostKey = null;
 
-    this.kh( ICharsetProvider.B );
-    cs( true );
-    base.t( true, true );
+    this.SetEol( ICharsetProvider.B );
+    SetSingleLineMode( true );
+    base.CloseConnection( true, true );
     base.StartSession();
     AuthenticateUser( "ssh-connection" );
     PopThread();
@@ -665,12 +665,12 @@ _sshEvents = null;
   }
 
   public string OpenChannelAndGetId( string channelType ) {
-    SshChannel3 channel = this.hl( channelType, null );
+    SshChannel3 channel = this.OpenChannelWithParams( channelType, null );
     return channel.GetLocalWindowSize().ToString() ?? "";
   }
 
   public string OpenChannelWithArgs( string host, int port, string originHost, int originPort ) {
-    SshChannel3 channel = V( host, port, originHost, originPort );
+    SshChannel3 channel = OpenDirectTcpIp( host, port, originHost, originPort );
     return channel.GetLocalWindowSize().ToString() ?? "";
   }
 
@@ -683,7 +683,7 @@ _sshEvents = null;
   }
 
   protected internal override void ApplyDefaultPort() {
-    ky( 22 );
+    SetRemotePort( 22 );
   }
 
   protected internal override string NegotiateAlgorithm( string[] clientAlgorithms, string[] serverAlgorithms ) {
@@ -710,7 +710,7 @@ _sshEvents = null;
     if ( ( SshAlgorithms.IsEcdhAlgorithm( base.KexAlgorithm ) || SshAlgorithms.IsGssEcdhAlgorithm( base.KexAlgorithm ) ) ) {
       byte[] secret = null;
       try {
-        secret = CryptoDispatcher.DeriveAgreementSecret( kef, new CipherKey( kef.iva, _gssEcdhPublic ) );
+        secret = CryptoDispatcher.DeriveAgreementSecret( _ecdhKey, new CipherKey( _ecdhKey.iva, _gssEcdhPublic ) );
       } catch ( Exception ex ) {
         OnError(1038, EngineException.e( ex ));
       }
@@ -759,22 +759,22 @@ public override void SendVersionString( string value ) {
         publicKey = _gssEcdhPrivate;
       } else {
         GenerateDhKeyPair();
-        publicKey = Aj().W();
+        publicKey = GetDhClientPublic().W();
       }
 
       InitGssKeyExchange();
       packet = SshTransportBase.CreateMessage( 30 );
       packet.VQ( _gssToken );
       packet.VQ( publicKey );
-      J( packet, true );
+      SendPacket( packet, true );
 
     } else {
       GenerateDhKeyPair();
       LogInfo( "Sending Diffie-Hellman key exchange initialization request." );
 
       packet = SshTransportBase.CreateMessage( 30 );
-      packet.VQ( Aj().W() );
-      J( packet, true );
+      packet.VQ( GetDhClientPublic().W() );
+      SendPacket( packet, true );
     }
   }
 
@@ -789,7 +789,7 @@ public override void SendVersionString( string value ) {
     packet.Vp( base._dhMinSize );
     packet.Vp( base._dhMaxSize );
 
-    J( packet, true );
+    SendPacket( packet, true );
   }
 
   protected internal void SendEcdhInit() {
@@ -797,30 +797,30 @@ public override void SendVersionString( string value ) {
     try {
       ByteReader packet = SshTransportBase.CreateMessage( 30 );
       if ( base.KexAlgorithm.Equals( "ecdh-sha2-nistp256" ) || base.KexAlgorithm.Equals( SshAlgorithms.GssNistp256Sha256 ) ) {
-        kef = CryptoDispatcher.GenerateEdDsaKeyParameters( 0 );
+        _ecdhKey = CryptoDispatcher.GenerateEdDsaKeyParameters( 0 );
         _exchangeHashDigest.BeginHash( "SHA256" );
       } else if ( base.KexAlgorithm.Equals( "ecdh-sha2-nistp384" ) ) {
-        kef = CryptoDispatcher.GenerateEdDsaKeyParameters( 1 );
+        _ecdhKey = CryptoDispatcher.GenerateEdDsaKeyParameters( 1 );
         _exchangeHashDigest.BeginHash( "SHA384" );
       } else if ( base.KexAlgorithm.Equals( "ecdh-sha2-nistp521" ) ) {
-        kef = CryptoDispatcher.GenerateEdDsaKeyParameters( 2 );
+        _ecdhKey = CryptoDispatcher.GenerateEdDsaKeyParameters( 2 );
         _exchangeHashDigest.BeginHash( "SHA512" );
       } else if ( base.KexAlgorithm.Equals( "curve25519-sha256" ) || base.KexAlgorithm.Equals( "curve25519-sha256@libssh.org" ) || base.KexAlgorithm.Equals( SshAlgorithms.GssCurve25519Sha256 ) ) {
-        kef = CryptoDispatcher.GenerateEdDsaKeyParameters( 5 );
+        _ecdhKey = CryptoDispatcher.GenerateEdDsaKeyParameters( 5 );
         _exchangeHashDigest.BeginHash( "SHA256" );
       }
 
       byte[] publicKey = ICharsetProvider.izg;
       if ( base.KexAlgorithm.Equals( "curve25519-sha256" ) || base.KexAlgorithm.Equals( "curve25519-sha256@libssh.org" ) || base.KexAlgorithm.Equals( SshAlgorithms.GssCurve25519Sha256 ) ) {
-        publicKey = kef.G;
+        publicKey = _ecdhKey.G;
       } else {
-        publicKey = kef.dB( false );
+        publicKey = _ecdhKey.dB( false );
       }
 
       SetEcdhPublicKey( publicKey );
       if ( !SshAlgorithms.IsGssAlgorithm( base.KexAlgorithm ) ) {
         packet.VQ( publicKey );
-        J( packet, true );
+        SendPacket( packet, true );
       }
     } catch ( System.Security.Cryptography.CryptographicException ex ) {
       throw new EngineException( 1038, EngineException.e( ex ) );
@@ -849,14 +849,14 @@ public override void SendVersionString( string value ) {
     LogInfo( "Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + bits.ToString() + " bits." );
     packet = SshTransportBase.CreateMessage( 32 );
     packet.VQ( _dhClientPublic.W() );
-    J( packet, true );
+    SendPacket( packet, true );
   }
 
   protected internal void VerifyDhReply( ByteReader packet ) {
     LogInfo( "Verifying server's Diffie-Hellman key exchange response." );
     byte[] hostKeyBlob = packet.AA();
 
-    yj( hostKeyBlob );
+    SetHostKeyBlobCache( hostKeyBlob );
 
     byte[] caKey = ICharsetProvider.izg;
     bool certValid = false;
@@ -971,7 +971,7 @@ public override void SendVersionString( string value ) {
     byte[] signature = packet.AA();
     ComputeExchangeHash();
     string signatureAlgorithm = base.ServerHostKeyAlgorithm.Equals( "ssh-rsa-cert-v01@openssh.com" ) ? "ssh-rsa" : base.ServerHostKeyAlgorithm;
-    if (!h(this._serverHostKey, signatureAlgorithm, signature, this.GetSessionIdOrExchangeHash())) {
+    if (!VerifySignature(this._serverHostKey, signatureAlgorithm, signature, this.GetSessionIdOrExchangeHash())) {
       throw new EngineException( 1031, "Cannot verify server host key." );
     }
     LogInfo( "Diffie-Hellman key exchange complete. Calculating key sets." );
@@ -983,14 +983,14 @@ public override void SendVersionString( string value ) {
 
   protected internal override void OnKeysEstablished() {
     LogInfo( "Sending new key packet to server. Setting client keys." );
-    J( SshTransportBase.CreateMessage( 21 ), true );
+    SendPacket( SshTransportBase.CreateMessage( 21 ), true );
 
-    a( ClientEncryptionAlgorithm, _encryptionKeyClient, _ivClient, ClientMacAlgorithm, _macKeyClient, ClientCompressionAlgorithm );
+    SetOutgoingKeys( ClientEncryptionAlgorithm, _encryptionKeyClient, _ivClient, ClientMacAlgorithm, _macKeyClient, ClientCompressionAlgorithm );
   }
 
   protected internal override void OnNewKeys() {
     LogInfo( "Received new key packet from server. Setting server keys." );
-    V( ServerEncryptionAlgorithm, _encryptionKeyServer, _ivServer, ServerMacAlgorithm, _macKeyServer, ServerCompressionAlgorithm );
+    SetIncomingKeys( ServerEncryptionAlgorithm, _encryptionKeyServer, _ivServer, ServerMacAlgorithm, _macKeyServer, ServerCompressionAlgorithm );
   }
 
   private string SelectSignatureAlgorithm() {
@@ -1006,7 +1006,7 @@ public override void SendVersionString( string value ) {
     for ( int index = 0; index < clientAlgorithms.Length; index++ ) {
       string algorithm = clientAlgorithms[index].Trim();
 
-      if ( RV() == 1 ) {
+      if ( GetHostKeyType() == 1 ) {
         if ( serverAlgorithms != null ) {
           if ( StringHelper.hx( clientAlgorithms, "rsa-sha2-256" ) && StringHelper.hx( serverAlgorithms, "rsa-sha2-256" ) ) {
             return "rsa-sha2-256";
@@ -1038,33 +1038,33 @@ public override void SendVersionString( string value ) {
         }
       }
 
-      if ( ( RV() == 2 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-dss" ) ) ) {
+      if ( ( GetHostKeyType() == 2 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-dss" ) ) ) {
         return "ssh-dss";
       }
 
       if (
-        ( RV() == 3 ) &&
+        ( GetHostKeyType() == 3 ) &&
         ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp256" ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp384" ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp521" ) )
       ) {
-        byte[] keyBlob = EncodeHostKeyBlob( AL() );
+        byte[] keyBlob = EncodeHostKeyBlob( GetHostKeyCertificate() );
         ByteReader keyReader = new ByteReader( keyBlob );
 
         return keyReader.AW();
       }
 
-      if ( ( RV() == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed448" ) ) ) {
+      if ( ( GetHostKeyType() == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed448" ) ) ) {
         return "ssh-ed448";
       }
 
-      if ( ( RV() == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed25519" ) ) ) {
+      if ( ( GetHostKeyType() == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed25519" ) ) ) {
         return "ssh-ed25519";
       }
 
-      if ( ( RV() == 1 ) && ( ! AL().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
+      if ( ( GetHostKeyType() == 1 ) && ( ! GetHostKeyCertificate().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
         return "x509v3-sign-rsa";
       }
 
-      if ( ( RV() == 2 ) && ( ! AL().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
+      if ( ( GetHostKeyType() == 2 ) && ( ! GetHostKeyCertificate().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
         return "x509v3-sign-dss";
       }
     }
@@ -1093,7 +1093,7 @@ public override void SendVersionString( string value ) {
     }
 
     LogInfo( "Requesting user's authentication mechanism list from SSH host." );
-    ByteReader response = hU( request, new byte[] { 52, 51 } );
+    ByteReader response = SendAndWait( request, new byte[] { 52, 51 } );
 
     string availableMethods = "";
     if ( ! ( SshTransportBase.GetMessageType(response) == 52 ) ) {
@@ -1116,7 +1116,7 @@ public override void SendVersionString( string value ) {
       if ( GetUserAuthMode() == 99 ) {
         LogInfo( "Attempting custom authentication." );
         while ( true ) {
-          string[] authPacket = new string[] { yy( response.I() ) };
+          string[] authPacket = new string[] { DecodeRequestString( response.I() ) };
           OnSshCustomAuth( authPacket );
 
           request = new ByteReader();
@@ -1124,16 +1124,16 @@ public override void SendVersionString( string value ) {
           request.Va(0);
           request.e( ExecuteCommandOutput(authPacket[ 0 ]) );
 
-          response = hU( request, ICharsetProvider.izg );
+          response = SendAndWait( request, ICharsetProvider.izg );
           if ( SshTransportBase.GetMessageType( response ) == 52 || SshTransportBase.GetMessageType( response ) == 51 ) {
             break;
           }
         }
-      } else if ( StringHelper.hx( methods, "publickey" ) && ( ( RV() != 0 ) || ( _pageantAuthMode == 2 ) || ( pageantWindow != System.IntPtr.Zero ) ) && !tried[ 3 ] ) {
+      } else if ( StringHelper.hx( methods, "publickey" ) && ( ( GetHostKeyType() != 0 ) || ( _pageantAuthMode == 2 ) || ( pageantWindow != System.IntPtr.Zero ) ) && !tried[ 3 ] ) {
         methodName = "Public key";
         LogInfo( "Attempting public key authentication." );
 
-        if ( ( _pageantAuthMode == 2 ) || ((RV() == 0) && ( pageantWindow != System.IntPtr.Zero ) ) ) {
+        if ( ( _pageantAuthMode == 2 ) || ((GetHostKeyType() == 0) && ( pageantWindow != System.IntPtr.Zero ) ) ) {
           LogInfo( "PageantAuth is enabled, attempting Pageant authentication." );
           try {
             response = AuthenticateWithPageant( service, response );
@@ -1157,17 +1157,17 @@ public override void SendVersionString( string value ) {
           string hashAlgorithm = "";
           Pkcs11Token token = null;
 
-          if ( ( AL() != null ) && AL().cR() ) {
+          if ( ( GetHostKeyCertificate() != null ) && GetHostKeyCertificate().cR() ) {
             try {
               token = new Pkcs11Token( null, izr );
-              token.LoadCertificate( AL() );
-              keyType = AL().Gz();
+              token.LoadCertificate( GetHostKeyCertificate() );
+              keyType = GetHostKeyCertificate().Gz();
               if ( keyType == 1 ) {
                 signatureAlgorithm = "ssh-rsa";
               } else if ( keyType == 2 ) {
                 signatureAlgorithm = "ssh-dss";
               } else if ( keyType == 3 ) {
-                int curve = ( (CipherKey)( CertEncoder.r( AL() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.r( GetHostKeyCertificate() ) ) ).iva;
                 if ( curve == 0 ) {
                   hashAlgorithm = "SHA256";
                   signatureAlgorithm = "ecdsa-sha2-nistp256";
@@ -1179,7 +1179,7 @@ public override void SendVersionString( string value ) {
                   signatureAlgorithm = "ecdsa-sha2-nistp521";
                 }
               } else if ( keyType == 4 ) {
-                int curve = ( (CipherKey)( CertEncoder.U( AL() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.U( GetHostKeyCertificate() ) ) ).iva;
                 if ( curve == 3 ) {
                   signatureAlgorithm = "ssh-ed25519";
                 } else if ( curve == 4 ) {
@@ -1187,7 +1187,7 @@ public override void SendVersionString( string value ) {
                 }
               }
 
-              publicKeyBlob = EncodeHostKeyBlob( AL() );
+              publicKeyBlob = EncodeHostKeyBlob( GetHostKeyCertificate() );
             } catch ( Exception ) {
               if ( token.GetUseCustomEventQueue() )
                 token.GetRecordToFile();
@@ -1216,7 +1216,7 @@ public override void SendVersionString( string value ) {
           request.X( false );
           request.Vc( signatureAlgorithm );
           request.VQ( publicKeyBlob );
-          response = hU( request, new byte[] { 60, 51, 52 } );
+          response = SendAndWait( request, new byte[] { 60, 51, 52 } );
           if ( SshTransportBase.GetMessageType( response ) == 60 ) {
             request = SshTransportBase.CreateMessage( 50 );
             request.Q( this._user, "UTF-8" );
@@ -1262,10 +1262,10 @@ public override void SendVersionString( string value ) {
                 token = null;
               }
             } else {
-              y( request, signedData.I(), signatureAlgorithm );
+              WriteSignature( request, signedData.I(), signatureAlgorithm );
             }
 
-            response = hU( request, new byte[] { 52, 51 } );
+            response = SendAndWait( request, new byte[] { 52, 51 } );
             if ( ( SshTransportBase.GetMessageType( response ) == 51 ) && ( _allowRejectedSignature ) && ( response.V( response.W() -1 ) == 0 ) ) {
               response = SshTransportBase.CreateMessage( 52 );
             }
@@ -1290,7 +1290,7 @@ public override void SendVersionString( string value ) {
 
         byte[] mic = SignGssKeyExchange( micData.I() );
         request.VQ( mic );
-        response = hU( request, new byte[] { 52, 51, 64 } );
+        response = SendAndWait( request, new byte[] { 52, 51, 64 } );
         
         if ( _doNotRepeatAuthMethods ) {
           tried[ 6 ] = true;
@@ -1312,7 +1312,7 @@ public override void SendVersionString( string value ) {
             request.VQ( oid.EncodeToBytes() );
           }
 
-          response = hU( request, new byte[] { 60, 51 } );
+          response = SendAndWait( request, new byte[] { 60, 51 } );
           if ( SshTransportBase.GetMessageType( response ) == 60 ) {
             bool isKerberos = true;
             string realm = _kerberosRealm;
@@ -1322,7 +1322,7 @@ public override void SendVersionString( string value ) {
             isKerberos = kerberos.IsKerberos();
 
             bool hasPassword = ( ( GetPassword() != null ) && ( GetPassword().Length > 0 ) );
-            if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( HB() == null ) || ( HB().Length == 0 ) || hasPassword ) ) {
+            if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( GetKerberosSpn() == null ) || ( GetKerberosSpn().Length == 0 ) || hasPassword ) ) {
               LogInfo( "Looking up default Kerberos Realm." );
               realm = kerberos.GetDefaultRealm( null );
             }
@@ -1335,7 +1335,7 @@ public override void SendVersionString( string value ) {
               kerberos.SetCredentials( GetUser() + ( isKerberos ? "@" + realm : "" ), null, GetPassword() );
             }
 
-            string principal = HB();
+            string principal = GetKerberosSpn();
             if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
               principal = "host/" + base.IsAuthenticated() + "@" + realm;
             }
@@ -1363,7 +1363,7 @@ public override void SendVersionString( string value ) {
               if ( continueAuth ) {
                 request = SshTransportBase.CreateMessage( 61 );
                 request.VQ( clientToken );
-                response = hU( request, new byte[] { 61, 51 } );
+                response = SendAndWait( request, new byte[] { 61, 51 } );
                 if ( !( SshTransportBase.GetMessageType( response ) == 61 ) ) {
                   LogInfo( "GSSAPI-WITH-MIC authentication failed - invalid server response" );
                   break;
@@ -1386,7 +1386,7 @@ public override void SendVersionString( string value ) {
 
             request = SshTransportBase.CreateMessage( 66 );
             request.VQ( mic );
-            response = hU( request, new byte[] { 52, 51, 64 } );
+            response = SendAndWait( request, new byte[] { 52, 51, 64 } );
           } 
           
         } finally {
@@ -1410,7 +1410,7 @@ public override void SendVersionString( string value ) {
         request.X( false );
         request.Q( _password, "UTF-8" );
 
-        response = hU( request, new byte[] { 52, 51, 60 } );
+        response = SendAndWait( request, new byte[] { 52, 51, 60 } );
         if ( SshTransportBase.GetMessageType( response ) == 60 ) {
           LogInfo( "SSHHost has requested that the user change their password." );
 
@@ -1431,7 +1431,7 @@ public override void SendVersionString( string value ) {
           request.Q( _password, "UTF-8" );
           request.Q( newPassword[ 0 ], "UTF-8" );
 
-          response = hU( request, new byte[] { 52, 51 } );
+          response = SendAndWait( request, new byte[] { 52, 51 } );
 
           if ( ! ( SshTransportBase.GetMessageType( response ) == 51 ) ) {
             _password = newPassword[ 0 ];
@@ -1448,7 +1448,7 @@ public override void SendVersionString( string value ) {
         request.Vc( "" );
         request.Vc( "" );
 
-        response = hU( request, new byte[] { 52, 60, 51 } );
+        response = SendAndWait( request, new byte[] { 52, 60, 51 } );
         while ( SshTransportBase.GetMessageType( response ) == 60 ) {
           string name = response.AW();
           string instruction = response.AW();
@@ -1482,7 +1482,7 @@ public override void SendVersionString( string value ) {
             }
           }
 
-          response = hU( request, new byte[] { 52, 60, 51 } );
+          response = SendAndWait( request, new byte[] { 52, 60, 51 } );
         }
 
         if ( _doNotRepeatAuthMethods ) {
@@ -1514,7 +1514,7 @@ public override void SendVersionString( string value ) {
             continue;
           }
 
-          if ( _tryAllAuthMethods && ( !( ( !StringHelper.hx( methods, "password" ) || tried[ 2 ] || _password == null || _password.Length <= 0 ) && ( !StringHelper.hx( methods, "publickey" ) || tried[ 3 ] || ( ( RV() == 0 ) && ( _pageantAuthMode != 2 ) && ! ( pageantWindow != System.IntPtr.Zero ) ) ) && ( !StringHelper.hx( methods, "gssapi-with-mic" ) || tried[ 5 ] || !ICharsetProvider.K || ( GetUserAuthMode() != 5 ) ) ) || ( StringHelper.hx( methods, "keyboard-interactive" ) && !tried[ 4 ] ) ) ) {
+          if ( _tryAllAuthMethods && ( !( ( !StringHelper.hx( methods, "password" ) || tried[ 2 ] || _password == null || _password.Length <= 0 ) && ( !StringHelper.hx( methods, "publickey" ) || tried[ 3 ] || ( ( GetHostKeyType() == 0 ) && ( _pageantAuthMode != 2 ) && ! ( pageantWindow != System.IntPtr.Zero ) ) ) && ( !StringHelper.hx( methods, "gssapi-with-mic" ) || tried[ 5 ] || !ICharsetProvider.K || ( GetUserAuthMode() != 5 ) ) ) || ( StringHelper.hx( methods, "keyboard-interactive" ) && !tried[ 4 ] ) ) ) {
             LogInfo( methodName + " authentication failed." );
             continue;
           }
@@ -1566,7 +1566,7 @@ public override void SendVersionString( string value ) {
     request.Vp( usePixels ? height : 0 );
     request.VQ( StringHelper.Ay( modes ) );
 
-    ByteReader response = hU( request, new byte[] { 99, 100 } );
+    ByteReader response = SendAndWait( request, new byte[] { 99, 100 } );
     if ( SshTransportBase.GetMessageType( response ) == 100 ) {
       string message = "Could not open " + terminalType + " terminal for channel [" + channelId + "].";
       throw new EngineException( 1033, message );
@@ -1612,7 +1612,7 @@ public override void SendVersionString( string value ) {
       request.Q( parameter, ((ICharsetProvider)this).D() );
     }
 
-    ByteReader response = hU( request, new byte[] { 99, 100 } );
+    ByteReader response = SendAndWait( request, new byte[] { 99, 100 } );
     if ( SshTransportBase.GetMessageType( response ) == 100 ) {
       string message = "Channel request failed: could not start \"" + description + "\".";
       throw new EngineException( 1033, message );
@@ -1670,7 +1670,7 @@ public override void SendVersionString( string value ) {
     _kerberos.SetProtocol( "Kerberos" );
     isKerberos = _kerberos.IsKerberos();
     bool hasPassword = ( GetPassword() != null && GetPassword().Length > 0 );
-    if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( HB() == null ) || ( HB().Length == 0 ) || hasPassword ) ) {
+    if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( GetKerberosSpn() == null ) || ( GetKerberosSpn().Length == 0 ) || hasPassword ) ) {
       LogInfo( "Looking up default Kerberos Realm." );
       realm = _kerberos.GetDefaultRealm( null );
     }
@@ -1683,7 +1683,7 @@ public override void SendVersionString( string value ) {
       _kerberos.SetCredentials( GetUser() + ( isKerberos ? "@" + realm : "" ), null, GetPassword() );
     }
 
-    string principal = HB();
+    string principal = GetKerberosSpn();
     if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
       principal = "host/" + base.IsAuthenticated() + "@" + realm;
     }
@@ -1707,7 +1707,7 @@ public override void SendVersionString( string value ) {
     string realm = _kerberosRealm;
     isKerberos = _kerberos.IsKerberos();
     bool hasPassword = ( GetPassword() != null && GetPassword().Length > 0 );
-    if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( HB() == null ) || ( HB().Length == 0 ) || hasPassword ) ) {
+    if ( ( isKerberos && ( ( realm == null ) || ( realm.Length == 0 ) ) ) && ( ( GetKerberosSpn() == null ) || ( GetKerberosSpn().Length == 0 ) || hasPassword ) ) {
       LogInfo( "Looking up default Kerberos Realm." );
       realm = _kerberos.GetDefaultRealm( null );
     }
@@ -1720,7 +1720,7 @@ public override void SendVersionString( string value ) {
       _kerberos.SetCredentials( GetUser() + ( isKerberos ? "@" + realm : "" ), null, GetPassword() );
     }
 
-    string principal = HB();
+    string principal = GetKerberosSpn();
     if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
       principal = "host/" + base.IsAuthenticated() + "@" + realm;
     }
@@ -1837,7 +1837,7 @@ public override void SendVersionString( string value ) {
         keyRequest.X( false );
         keyRequest.Vc( algorithm );
         keyRequest.VQ( publicKeyBlob );
-        response = hU( keyRequest, new byte[] { 60, 51, 52 } );
+        response = SendAndWait( keyRequest, new byte[] { 60, 51, 52 } );
 
         if ( SshTransportBase.GetMessageType( response ) == 60 )
           break;
@@ -1937,7 +1937,7 @@ public override void SendVersionString( string value ) {
           }
 
           request.VQ( signature );
-          response = hU( request, new byte[] { 52, 51 } );
+          response = SendAndWait( request, new byte[] { 52, 51 } );
           if ( SshTransportBase.GetMessageType( response ) == 52 )
             return response;
 
@@ -2072,7 +2072,7 @@ public override void SendVersionString( string value ) {
           InitGssKeyExchange();
           packet = SshTransportBase.CreateMessage( 31 );
           packet.VQ( _gssToken );
-          J( packet, true );
+          SendPacket( packet, true );
           break;
         }
         case 33: {
@@ -2154,7 +2154,7 @@ public override void SendVersionString( string value ) {
 
     _delayedCompression = false;
 
-    Hashtable channels = Ao();
+    Hashtable channels = GetChannels();
     IEnumerator keys = ThreadHelper.P( channels );
 
     while ( keys.MoveNext() ) {

@@ -560,11 +560,11 @@ namespace SftpClient
 
         public void SetPendingArgument(string value)
         {
-            SetLocalHostName(value);
+            SetLocalHost(value);
         }
         public void SetNextChannelId(int value)
         {
-            this.SetLocalPortNumber(value);
+            this.SetLocalPort(value);
         }
         public override void SetLogLevel(int level)
         {
