@@ -15,7 +15,7 @@ namespace SftpClient
         protected internal int jin = 0;
         protected internal EngineException LastError = null;
         protected internal bool RetainReceiveBuffer = false;
-        protected internal bool FirewallEnabled = false;
+        private FirewallSettings2 firewall = new FirewallSettings2();
         protected internal bool MaskSensitiveData = true;
         protected internal object EventTarget = null;
         protected internal bool closeStreamsAfterUse = true;
@@ -24,6 +24,7 @@ namespace SftpClient
         private bool connected = false;
         private bool acceptData = true;
         private bool noDelay = false;
+        private bool readyToSend = false;
         private string remoteHost = "";
         private int remotePort = 0;
         private System.Collections.Queue lines = new System.Collections.Queue();
@@ -45,7 +46,10 @@ namespace SftpClient
         public virtual void ClearEventTarget() { EventTarget = null; }
 
         internal bool IsClient() { return isClient; }
-        internal bool UsesFirewall() { return FirewallEnabled; }
+        // The Firewall settings; the socket layer reads them (the proxy handshake itself is not written yet).
+        public FirewallSettings2 GetFirewall() { return firewall; }
+        public void SetFirewall(FirewallSettings2 value) { firewall = value ?? new FirewallSettings2(); }
+        internal bool UsesFirewall() { return firewall.GetProxyType() != 0 && firewall.GetHost().Length > 0; }
         internal bool IsPasswordMaskingEnabled() { return MaskSensitiveData; }
 
         // Connection state.
@@ -162,9 +166,22 @@ namespace SftpClient
             Transport.SetProcessing(value);
         }
 
-        public void SetSingleLineMode(bool value) { Transport.SetSuppressed(value); }
+        public void SetSingleLineMode(bool value)
+        {
+            Transport.SetSuppressed(value);
+            if (!value && acceptData) Transport.SetProcessing(true);
+        }
         public bool IsSingleLineMode() { return ((BufferedSocketConnection)Transport).IsLineMode(); }
         public void SetEol(byte[] value) { Transport.SetTerminator(value); }
+        public void SetEol(byte[] value, int offset, int length) { SetEol(StringHelper.CopyRange(value, offset, length)); }
+        public byte[] GetEol() { return ((BufferedSocketConnection)Transport).GetTerminator(); }
+        public bool GetAcceptData() { return acceptData; }
+        // MaxLineLength: how much is gathered while no line end is found.
+        public int GetMaxLineLength() { return ((BufferedSocketConnection)Transport).GetBufferSize(); }
+        public void SetMaxLineLength(int value) { ((BufferedSocketConnection)Transport).SetBufferSize(value); }
+        // RecordLength: the size of the blocks handed to ProcessInput (0: whatever has arrived).
+        public int GetRecordLength() { return ((BufferedSocketConnection)Transport).GetReadLimit(); }
+        public bool GetReadyToSend() { return readyToSend; }
 
         // Sending.
         public virtual void WriteBytes(byte[] data) { Transport.Send(data); }
@@ -180,20 +197,17 @@ namespace SftpClient
             Transport.SendChunk(data, 0, data.Length, 1);
         }
 
-        // Reads one line (without its line end), switching to single-line mode while waiting.
+        // Reads one line (without its line end) in single-line mode. Processing is let through for
+        // one line at a time (qD pauses it again), so what follows the line stays buffered until
+        // the caller leaves single-line mode or accepts data.
         protected internal string ReadLine(int maxLength)
         {
             lock (izr) {
-                bool accepting = acceptData;
                 SetSingleLineMode(true);
-                if (!accepting) Transport.SetProcessing(true);
-                try {
-                    while (lines.Count == 0) {
-                        if (!IsConnected()) throw new EngineException(1001, "Connection closed while waiting for a line.");
-                        WaitUntilDeadline();
-                    }
-                } finally {
-                    if (!accepting) Transport.SetProcessing(false);
+                while (lines.Count == 0) {
+                    if (!IsConnected()) throw new EngineException(1001, "Connection closed while waiting for a line.");
+                    Transport.SetProcessing(true);
+                    if (lines.Count == 0) WaitUntilDeadline();
                 }
                 byte[] line = (byte[])lines.Dequeue();
                 string text = StringHelper.AI(line, GetCharset());
@@ -246,6 +260,7 @@ namespace SftpClient
         {
             lock (izr) {
                 connected = false;
+                readyToSend = false;
                 ThreadHelper.PulseAll(izr);
             }
             if (error == null) OnDisconnected(0, "OK");
@@ -257,6 +272,7 @@ namespace SftpClient
             if (IsSingleLineMode()) {
                 lock (izr) {
                     lines.Enqueue(data);
+                    Transport.SetProcessing(false);
                     ThreadHelper.PulseAll(izr);
                 }
             }
@@ -264,9 +280,9 @@ namespace SftpClient
         }
 
         internal void Br(EngineException error) { FireError(error.GetCode(), error.Message); }
-        internal void sL() { OnReadyToSend(); }
+        internal void sL() { readyToSend = true; OnReadyToSend(); }
         // A send that would block: the writer learns it from error 135 and waits for sL.
-        internal void sd() {}
+        internal void sd() { readyToSend = false; }
         // Data written to the socket; RecordScriptCommand has already logged it.
         internal void qF(int count, byte[] data) {}
     }

@@ -10,6 +10,10 @@ namespace SftpClient {
       private readonly string name;
       public Provider(string name) { this.name = name; }
       public string GetName() { return name; }
+      // The signature families the crypto layer (CryptoDispatcher) implements.
+      public bool SupportsAlgorithm(string family) {
+        return family == "RSA" || family == "DSA" || family == "ECDSA" || family == "EdDSA";
+      }
     }
 
     private static readonly Provider dotNet = new Provider("Default");

@@ -281,7 +281,7 @@ namespace SftpClient
 
     public String GetDescription ()
     {
-      return GetRemoteHost();
+      return GetRemoteHostName();
     }
 
     public int GetNextChannelId ()
@@ -347,14 +347,14 @@ namespace SftpClient
     /// <summary>
     /// Negative timeouts are rejected with 202, and zero is passed through to the base.
     /// </summary>
-    public override void SetTimeout (int timeout)
+    public override void SetTimeoutUnits (int timeout)
     {
       if(timeout < 0)
       {
         throw new SftpClient.EngineException(202,
           "Timeout must be a positive value.");
       }
-      base.SetTimeout(timeout);
+      base.SetTimeoutUnits(timeout);
     }
 
     /// <summary>
@@ -367,7 +367,7 @@ namespace SftpClient
       {
         SetHandshaking(true);
         base.StartSession();
-        lock (_sendLock)
+        lock (_syncRoot)
         {
           AuthenticateClient();
         }
@@ -379,7 +379,7 @@ namespace SftpClient
         LogInfo(message);
         try
         {
-          this.Close(false, false);
+          this.CloseConnection(false, false);
         }
         catch (EngineException) {}
       }
@@ -424,7 +424,7 @@ namespace SftpClient
         }
         catch (Exception ex)
         {
-          RaiseError (1038, EngineException.GetMessage (ex));
+          FireError (1038, EngineException.GetMessage (ex));
         }
         // The secret is wrapped as a positive value (sign 1) so that it is encoded as an unsigned
         // integer.
@@ -438,7 +438,7 @@ namespace SftpClient
         }
         catch (Exception ex)
         {
-          RaiseError (1034, EngineException.GetMessage (ex));
+          FireError (1034, EngineException.GetMessage (ex));
         }
       }
     }
@@ -673,9 +673,9 @@ namespace SftpClient
       // An old-style request carries only the minimum size. Preferred size 1024 and maximum 8192
       // are then assumed, and the packet is read for one field instead of three.
       _useFixedDhSizes = oldRequest;
-      _dhLocalSize = (oldRequest ? 1024 : packet.ReadUInt32 ());
-      _dhMinSize = packet.ReadUInt32 ();
-      _dhMaxSize = (oldRequest ? 8192 : packet.ReadUInt32 ());
+      _dhLocalSize = (oldRequest ? 1024 : packet.ReadInt ());
+      _dhMinSize = packet.ReadInt ();
+      _dhMaxSize = (oldRequest ? 8192 : packet.ReadInt ());
       int index = -1;
       LogInfo ("Received Diffie-Hellman group exchange request ("
         + _dhLocalSize + "<" + _dhMinSize + "<" + _dhMaxSize + ").");
@@ -712,7 +712,7 @@ namespace SftpClient
       SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage (31);
       reply.WriteBlob (_dhPrime.ToByteArray ());
       reply.WriteBlob (_dhGenerator.ToByteArray ());
-      WritePacket (reply, true);
+      SendPacket (reply, true);
     }
 
     /// <summary>
@@ -746,7 +746,7 @@ namespace SftpClient
     {
       byte[] hostKey = ChooseHostKey (ServerHostKeyAlgorithm);
       byte messageType = 31;
-      SetHostKeyBlob (hostKey);
+      SetHostKeyBlobCache (hostKey);
       if (SshAlgorithms.IsEcdhAlgorithm (KexAlgorithm))
       {
         SetExchangeHash (packet.ReadBlob ());
@@ -771,11 +771,11 @@ namespace SftpClient
         }
         else
         {
-          reply.WriteBlob (GetServerPublicValue ().ToByteArray ());
+          reply.WriteBlob (GetDhServerPublic ().ToByteArray ());
         }
-        WriteHostKeySignature (reply, GetSessionIdOrExchangeHash (), ServerHostKeyAlgorithm);
+        WriteSignature (reply, GetSessionIdOrExchangeHash (), ServerHostKeyAlgorithm);
         LogInfo ("Sending Diffie-Hellman key exchange reply.");
-        WritePacket (reply, true);
+        SendPacket (reply, true);
         LogInfo ("Diffie-Hellman key exchange complete.");
         // Keys are derived only after the reply is written. The new-keys packet is sent here
         // unless the transport is set to send it after the client's own new-keys packet.
@@ -804,7 +804,7 @@ namespace SftpClient
     protected internal override void OnKeysEstablished ()
     {
       LogInfo ("Sending new key packet to client. Setting server keys.");
-      WritePacket (SftpClient.SshTransportBase.CreateMessage (21), true);
+      SendPacket (SftpClient.SshTransportBase.CreateMessage (21), true);
       SetOutgoingKeys (ServerEncryptionAlgorithm, _encryptionKeyServer, _ivServer, ServerMacAlgorithm, _macKeyServer, ServerCompressionAlgorithm);
       
       if (_extInfoSupported && _useWindowAdjust) // supports ext-info in kex
@@ -817,7 +817,7 @@ namespace SftpClient
         sig_pkt.WriteUInt32(1);
         sig_pkt.WriteString("server-sig-algs");
         sig_pkt.WriteString(base.GetHostKey());
-        WritePacket(sig_pkt, true);
+        SendPacket (sig_pkt, true);
       }
     }
 
@@ -833,7 +833,7 @@ namespace SftpClient
         SftpClient.ThreadHelper.GetValue (_channels, (channelId.ToString () ?? ""))
           != null)
       {
-        channelId = (++channelId)%GetMaxChannels();
+        channelId = (++channelId)%GetMaxChannelCount();
         if (channelId == _nextChannelId)
         {
           throw new SftpClient.EngineException (1020,
@@ -845,7 +845,7 @@ namespace SftpClient
       String name = (connectionName + "." + key);
       LogInfo ("Attempting to open \"" + s + "\" channel [" + name + "].");
       SftpClient.SshChannel3 channel = CreateChannelObject (this, s, name);
-      channel.SetWindow (_nextChannelId, GetInitialWindowSize (), GetMaxPacketSize ());
+      channel.SetWindow (_nextChannelId, GetMaxWindowSize (), GetMaxPacketSize ());
       channel.SetIncomingBlocking (GetFingerprintHashAlgorithm ());
       SftpClient.ThreadHelper.SetValue (_channels, key, channel);
       return channel;
@@ -862,7 +862,7 @@ namespace SftpClient
       // get channel id not in use
       while (SftpClient.ThreadHelper.GetValue (_channels, (channelId.ToString () ?? "")) != null)
       {
-        channelId = (++channelId)%GetMaxChannels();
+        channelId = (++channelId)%GetMaxChannelCount();
         if (channelId == _nextChannelId)
         {
           noChannels = true;
@@ -873,9 +873,9 @@ namespace SftpClient
       String key = (((SshTransportBase)this)._nextChannelId.ToString () ?? "");
       String name = (connectionName + "." + key);
       String channelType = packet.ReadString ();
-      int senderChannel = packet.ReadUInt32 ();
+      int senderChannel = packet.ReadInt ();
       long windowSize = packet.ReadUInt32 ();
-      int maxPacket = packet.ReadUInt32 ();
+      int maxPacket = packet.ReadInt ();
       byte[] extra = packet.GetBytes (packet.GetPosition (),
         packet.GetLength () - packet.GetPosition ());
       // A single-element array acts as an out flag. The owner sets accept[0], and it stays false
@@ -906,7 +906,7 @@ namespace SftpClient
       else
       {
         SftpClient.SshChannel3 channel = CreateChannelObject (this, channelType, name);
-        channel.SetWindow (_nextChannelId, GetInitialWindowSize (), GetMaxPacketSize ());
+        channel.SetWindow (_nextChannelId, GetMaxWindowSize (), GetMaxPacketSize ());
         channel.SetRemoteWindow (senderChannel, windowSize, maxPacket);
         channel.SetIncomingBlocking (GetFingerprintHashAlgorithm ());
         SftpClient.ThreadHelper.SetValue (_channels, key, channel);
@@ -946,7 +946,7 @@ namespace SftpClient
       int attempts = 0;
       while (true)
       {
-        SftpClient.ByteReader packet = ReceivePacket (50);
+        SftpClient.ByteReader packet = WaitForMessage (50);
         String user = null;
         if (_server.UsesUtf8())
         {
@@ -974,7 +974,7 @@ namespace SftpClient
           if (!success[0])
           {
             SendAuthFailure (methods, false);
-            packet = ReceivePacket (50);
+            packet = WaitForMessage (50);
             if (_server.UsesUtf8())
             {
               //UTF-8 username
@@ -1020,7 +1020,7 @@ namespace SftpClient
             String algorithm = packet.ReadString ();
             // An empty enabled list means no restriction. Otherwise, a key with an algorithm that
             // is not enabled is never offered to CheckAuth, so success stays false.
-            String[] sig_algs = GetEnabledSignatureAlgorithms ();
+            String[] sig_algs = GetSignatureAlgorithmList ();
             if(sig_algs.Length > 0)
             {
               if (!SftpClient.StringHelper.Contains(sig_algs, algorithm)) {
@@ -1052,7 +1052,7 @@ namespace SftpClient
                 SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage(60);
                 reply.WriteString (algorithm);
                 reply.WriteBlob (keyBlob);
-                packet = SendAndReceive (reply, 50);
+                packet = SendAndWait (reply, 50);
                 if (_server.UsesUtf8())
                 {
                   //UTF-8 username
@@ -1084,9 +1084,9 @@ namespace SftpClient
                 byte[] buffer = signedData.ToArray();
                 byte[] signature = packet.ReadBlob();
                 if(success[0])
-                  success[0] = VerifyClientSignature(certificate, algorithm, signature, buffer);
+                  success[0] = VerifySignature(certificate, algorithm, signature, buffer);
                 else if(partialSuccess[0])
-                  partialSuccess[0] = VerifyClientSignature(certificate, algorithm, signature, buffer);
+                  partialSuccess[0] = VerifySignature(certificate, algorithm, signature, buffer);
               } else {
                 // Without a signature the attempt cannot succeed, even when CheckAuth approved the
                 // key.
@@ -1125,8 +1125,8 @@ namespace SftpClient
                 request.WriteString (prompt.GetPrompt(), "UTF-8");
                 request.WriteBoolean (prompt.GetEcho());
               }
-              packet = SendAndReceive (request, 61);
-              int count = packet.ReadUInt32 ();
+              packet = SendAndWait (request, 61);
+              int count = packet.ReadInt ();
               // Each answer is checked as "keyboard-interactive-N". The first answer that is
               // refused ends the round.
               for (int n = 0; n < count; n++, responseIndex++)
@@ -1221,7 +1221,7 @@ namespace SftpClient
       // own only when no further client token is expected.
       while (continueNeeded)
       {
-        packet = SendAndReceive (token, 61);
+        packet = SendAndWait (token, 61);
         byte[] inToken = packet.ReadBlob ();
         byte[] outToken = null;
         LogInfo ("Calling AcceptSecurityContext. Client token has " + inToken.Length + " bytes.");
@@ -1234,7 +1234,7 @@ namespace SftpClient
             SendPacket (token);
         }
       }
-      packet = ReceivePacket (66);
+      packet = WaitForMessage (66);
       // The MIC covers the session id, message type 50, user, service and method name. The user is
       // then replaced by the name the security context reports.
       SftpClient.ByteReader micData = new SftpClient.ByteReader();
@@ -1418,7 +1418,7 @@ namespace SftpClient
       if (requestName.Equals ("tcpip-forward"))
       {
         String address = packet.ReadString ();
-        int[] ports = new int[] {packet.ReadUInt32 ()};
+        int[] ports = new int[] {packet.ReadInt ()};
         bool[] accepted = new bool[1];
         RequestTcpForward (address, 1, ports, accepted);
         if (accepted[0])
@@ -1436,7 +1436,7 @@ namespace SftpClient
       {
         // Cancelling always reports success when a reply is wanted. The owner cannot refuse it.
         String address = packet.ReadString ();
-        int port = packet.ReadUInt32 ();
+        int port = packet.ReadInt ();
         CancelTcpForward (address, port);
         if (wantReply)
         {
@@ -1471,10 +1471,10 @@ namespace SftpClient
           }
           return;
         }
-        lock (_sendLock)
+        lock (_syncRoot)
         {
           chunk = channel.ComputeWindowSize (length-written, GetMaxPacketSize());
-          SendChannelData (channel, data, offset+written, chunk);
+          SendChannelDataPacket (channel, data, offset+written, chunk);
           written += chunk;
         }
       }

@@ -1,6 +1,5 @@
 namespace SftpClient {
 using System;
-using nsoftware.RaldaRix.System;
 /// <summary>
 /// Base for running a remote command: terminal settings, stdin sending, and routing stdout and
 /// stderr both to optional streams and to abstract handlers.
@@ -364,8 +363,8 @@ internal abstract class ExecChannel : SshClient {
         packet.y();
         exitSignal = packet.Vf("UTF-8");
         packet.AW();
-      } else if (AI() && requestType.Equals("keepalive@openssh.com")) {
-        // When AI() is set, the keepalive request on this channel is not passed on.
+      } else if (IsOpenSshCompatible() && requestType.Equals("keepalive@openssh.com")) {
+        // When OpenSSHCompatible is set, the keepalive request on this channel is not passed on.
         passOn[0] = false;
         return;
       }

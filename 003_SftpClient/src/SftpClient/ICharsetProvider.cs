@@ -51,6 +51,7 @@ namespace SftpClient {
     protected internal object SyncRoot { get { return syncObject; } }
     protected internal object _syncRoot { get { return syncObject; } }
     protected internal object syncRoot { get { return syncObject; } }
+    protected internal object protocolLock { get { return syncObject; } }
     protected internal SshException izo { get { return pendingError; } set { pendingError = value; } }
     protected internal bool izq { get { return isDisposed; } }
 

@@ -2,7 +2,7 @@ using System;
 
 namespace SftpClient {
   /// <summary>The running system's name and version, and the line-feed constants.</summary>
-  internal static class OsVersionInfo {
+  internal class OsVersionInfo {
     public static readonly byte[] x = new byte[0];
     public static readonly string LineFeed = "\n";
     public static readonly byte[] LineFeedByte = { 10 };

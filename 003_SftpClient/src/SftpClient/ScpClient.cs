@@ -1,6 +1,5 @@
 namespace SftpClient {
 using System;
-using nsoftware.RaldaRix.System;
 /// <summary>
 /// Runs one upload or download at a time over an exec channel that starts a remote scp; state 0 is
 /// idle, 1 connect, 3 download, 4 upload.
@@ -107,7 +106,7 @@ internal sealed class ScpClient : SshClient {
 
     ((RecordingSession)this).SetSynchronizeEvents(true);
     SetUseMasterThread(true);
-    g("UTF-8");
+    SetCharset("UTF-8");
   }
 
   public /* The derived class overrides the default event sink. */
@@ -367,11 +366,11 @@ internal sealed class ScpClient : SshClient {
             string[] permissions = {directoryPermissions};
             NotifyStartTransfer(0, localPath, "", targetPath, permissions);
             string header = "D" + permissions[0] + " 0 " + QuotePath(name) + "\n";
-            z(channel, StringHelper.Ay(header));
+            WriteChannelDataBlocking(channel, StringHelper.Ay(header));
             UploadDirectory(pattern, localPath, targetPath);
             //send E(ndDirectory).
             header = "E\n";
-            z(channel, StringHelper.Ay(header));
+            WriteChannelDataBlocking(channel, StringHelper.Ay(header));
             NotifyTransferEnd(0, localPath, "", targetPath);
           }
         } else if(WildcardMatcher.MatchIgnoreCase(name, pattern, '/' != separatorChar)){
@@ -427,7 +426,7 @@ internal sealed class ScpClient : SshClient {
       // Sends the T line before the C header; the server must answer it with an empty line,
       // otherwise the text it sent is reported as a protocol error.
       string times = "T" + lastModifiedTime + " 0 " + lastAccessedTime + " 0\n";
-      z(channel, StringHelper.Ay(times));
+      WriteChannelDataBlocking(channel, StringHelper.Ay(times));
       string timesResponse = ReadResponse();
       if (!IsEmpty(timesResponse)) {
         throw new EngineException(1103, "SCP protocol error. " + timesResponse + ".");
@@ -436,7 +435,7 @@ internal sealed class ScpClient : SshClient {
 
     //send the header: "C|permission|size|path"
     string header = "C" + permissions[0] + " " + length + " " + QuotePath(fileName) + "\n";
-    z(channel, StringHelper.Ay(header));
+    WriteChannelDataBlocking(channel, StringHelper.Ay(header));
 
     string headerResponse = ReadResponse();
     if (!IsEmpty(headerResponse)) {
@@ -482,7 +481,7 @@ internal sealed class ScpClient : SshClient {
 
       //send end of file.
       NotifyTransferEnd(0, localPath, fileName, remoteDir);
-      z(channel, zeroByte);
+      WriteChannelDataBlocking(channel, zeroByte);
       string finalResponse = ReadResponse();
     }
     catch (System.IO.IOException ex) {
@@ -535,7 +534,7 @@ internal sealed class ScpClient : SshClient {
             UploadStream(uploadStream, "", GetFileName(target), GetDirectoryName(target), length);
           }
           finally {
-            if (jgr) {
+            if (closeStreamsAfterUse) {
               try {
                 uploadStream.Hn();
               }
@@ -604,7 +603,7 @@ internal sealed class ScpClient : SshClient {
       // send 0-byte to remote server.
       HandleException(izo, "", "", "", false);
       // The sink side must send a 0 byte before the remote scp starts sending.
-      z(channel, zeroByte);
+      WriteChannelDataBlocking(channel, zeroByte);
 
       try {
         CertificateList directories = new CertificateList();
@@ -662,7 +661,7 @@ internal sealed class ScpClient : SshClient {
               } catch (System.Exception) {  }
             }
 
-            z(channel, zeroByte);
+            WriteChannelDataBlocking(channel, zeroByte);
           } else if (line.StartsWith("E", System.StringComparison.Ordinal)) {
             //the remote finished to process the directory.
             currentRemotePath = BuildPath(GetDirectoryName(source), directories, '/');
@@ -674,7 +673,7 @@ internal sealed class ScpClient : SshClient {
             // parent folder.
             directories.RemoveAt(directories.Count - 1);
 
-            z(channel, zeroByte);
+            WriteChannelDataBlocking(channel, zeroByte);
           } else {
             //parse initiation string ("C|D".... or "C|D|P|T".....)(C|success, D|directory, P|permission, T|transfer mode)
             string rest = line.Trim();
@@ -703,7 +702,7 @@ internal sealed class ScpClient : SshClient {
               directory.qz();
 
               //send a reply to the remote.
-              z(channel, zeroByte);
+              WriteChannelDataBlocking(channel, zeroByte);
             } else if (line.StartsWith("C", System.StringComparison.Ordinal)) {
               //the remote process a file.
               currentRemotePath = BuildPath(GetDirectoryName(source), directories, '/');
@@ -771,7 +770,7 @@ internal sealed class ScpClient : SshClient {
             }
             try {
               expectingData = true;
-              z(channel, zeroByte);
+              WriteChannelDataBlocking(channel, zeroByte);
 
               while (expectingData && izo == null) {
                 ((RecordingSession)this).WaitUntilDeadline();
@@ -790,7 +789,7 @@ internal sealed class ScpClient : SshClient {
 
               // This 0 byte confirms receipt and also takes the place of the reply the server
               // expects after its data.
-              z(channel, zeroByte);
+              WriteChannelDataBlocking(channel, zeroByte);
               NotifyTransferEnd(1, currentLocalFile, currentFileName, currentRemotePath);
             }
             catch (EngineException ex) {
@@ -828,7 +827,7 @@ internal sealed class ScpClient : SshClient {
           }
         }
 
-        if (downloadStream != null && jgr) {
+        if (downloadStream != null && closeStreamsAfterUse) {
           try {
             downloadStream.Hn();
           } catch (System.IO.IOException) { }
@@ -858,7 +857,7 @@ internal sealed class ScpClient : SshClient {
     buffer.V((byte)1); //Sender sends E(rror) with error message.
     buffer.t(message);
     buffer.Q(ICharsetProvider.k);
-    z(channel, buffer.f());
+    WriteChannelDataBlocking(channel, buffer.f());
   }
 
   private string ReadResponse() /* throws EngineException */ {

@@ -399,7 +399,7 @@ namespace SftpClient {
     /// </summary>
     public void Deliver(byte[] data, int offset, int count) {
       if (owner != null) {
-        if (((RecordingSession)owner).GetTimeoutUnits() > 0) owner.WriteChannelData(this, data, offset, count); else owner.N(this, data, offset, count);
+        if (((RecordingSession)owner).GetTimeoutUnits() > 0) owner.WriteChannelData(this, data, offset, count); else owner.WriteChannelDataNonBlocking(this, data, offset, count);
       }
     }
 
@@ -448,7 +448,7 @@ namespace SftpClient {
         packet.Vp(recipientChannel);
         // The packet is built regardless, but it is written only when the transport reports it can
         // send.
-        if (transport.HE()) {
+        if (transport.IsConnected()) {
           transport.SendPacket(packet);
         }
       }
@@ -470,7 +470,7 @@ namespace SftpClient {
       if (!closeSent && owner != null) {
         ByteReader packet = ChannelRequestCodec.CreateRequestPacket(96);
         packet.Vp(recipientChannel);
-        if (owner.HE()) {
+        if (owner.IsConnected()) {
           owner.SendPacket(packet);
         }
       }
@@ -483,7 +483,7 @@ namespace SftpClient {
     }
 
     public void SendMessage(ByteReader packet, bool firstOption, bool secondOption) {
-      owner.V(packet, firstOption, secondOption);
+      owner.SendPacketCore(packet, firstOption, secondOption);
     }
 
     /// <summary>
@@ -827,27 +827,27 @@ namespace SftpClient {
     /// lacks drops all its signature names. Ed448 is never included here.
     /// </summary>
     public static string[] GetSignatureAlgorithms() {
-      puh provider = puh.L();
+      CryptoProviderRegistry.Provider provider = CryptoProviderRegistry.GetCurrent();
       CertificateList list = new CertificateList();
-      if (provider.W("RSA")) {
+      if (provider.SupportsAlgorithm("RSA")) {
         list.Add((object)"ssh-rsa");
         list.Add((object)"rsa-sha2-256");
         list.Add((object)"rsa-sha2-512");
         list.Add((object)"x509v3-sign-rsa");
       }
 
-      if (provider.W("DSA")) {
+      if (provider.SupportsAlgorithm("DSA")) {
         list.Add((object)"ssh-dss");
         list.Add((object)"x509v3-sign-dss");
       }
 
-      if (provider.W("ECDSA")) {
+      if (provider.SupportsAlgorithm("ECDSA")) {
         list.Add((object)"ecdsa-sha2-nistp256");
         list.Add((object)"ecdsa-sha2-nistp384");
         list.Add((object)"ecdsa-sha2-nistp521");
       }
 
-      if (provider.W("EdDSA")) {
+      if (provider.SupportsAlgorithm("EdDSA")) {
         list.Add((object)"ssh-ed25519");
       }
 

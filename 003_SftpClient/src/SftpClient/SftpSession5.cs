@@ -926,7 +926,7 @@ namespace SftpClient {
                     if (this.sftpChannel != null) return;
                     int channelId = base._nextChannelId;
                     while (ThreadHelper.Lookup(base._channels, channelId.ToString() ?? "") != null) {
-                        channelId = (channelId + 1) % this.GetMaxChannels();
+                        channelId = (channelId + 1) % this.GetMaxChannelCount();
                         if (channelId == base._nextChannelId) {
                             throw new EngineException(1020, "No channels available.");
                         }
@@ -934,7 +934,7 @@ namespace SftpClient {
                     base._nextChannelId = channelId;
                     this.LogInfo("Attempting to open \"session\" channel [" + channelId.ToString() + "].");
                     this.sftpChannel = new SftpSession4(this, "session", channelId.ToString() ?? "");
-                    this.sftpChannel.SetWindow(channelId, this.GetWindowSize(), this.GetMaxPacketSize());
+                    this.sftpChannel.SetWindow(channelId, this.GetMaxWindowSize(), this.GetMaxPacketSize());
                     ThreadHelper.Store(base._channels, channelId.ToString() ?? "", this.sftpChannel);
                     this.sftpChannel.SetOverwriteTargets(this.overwrite);
                     this.sftpChannel.SetPermissionMask(this.transferMode);
@@ -1207,7 +1207,7 @@ namespace SftpClient {
                     }
                     this.currentAction = previousAction;
                     if (this.lastError != null && !this.suppressErrors) throw this.lastError;
-                    this.ProcessEvents();
+                    this.ThrowPendingErrors();
                 }
                 if (this.sftpChannel != null) this.sftpChannel.DispatchPending();
             }
@@ -1422,7 +1422,7 @@ namespace SftpClient {
             packet.WriteInt32(0);
             packet.WriteBytes(data);
             ByteReader response = this.SendAndReceive(packet, (byte)0, -1, "");
-            return this.FormatHex(response.GetBytes());
+            return this.DecodeRequestString(response.GetBytes());
         }
 
         protected internal override bool IsKeyExchangeComplete() {
@@ -2077,7 +2077,7 @@ namespace SftpClient {
                             }
 
                             this.CheckInterrupted();
-                            this.ProcessEvents();
+                            this.ThrowPendingErrors();
 
                             transfer = (TransferState)transfers[i];
 
@@ -2631,7 +2631,7 @@ namespace SftpClient {
                             }
 
                             this.CheckInterrupted();
-                            this.ProcessEvents();
+                            this.ThrowPendingErrors();
 
                             transfer = (TransferState)transfers[i];
 

@@ -560,11 +560,11 @@ namespace SftpClient
 
         public void SetPendingArgument(string value)
         {
-            SetLocalHost(value);
+            SetRemoteHost(value);
         }
         public void SetNextChannelId(int value)
         {
-            this.SetLocalPort(value);
+            this.SetRemotePort(value);
         }
         public override void SetLogLevel(int level)
         {

@@ -34,7 +34,7 @@ namespace nsoftware.RaldaRix {
 		public Boolean Connected {
 			get {
 				try {
-					return obj.GetConnected();
+					return obj.IsConnected();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -127,7 +127,7 @@ namespace nsoftware.RaldaRix {
 		public String LocalAddress {
 			get {
 				try {
-					return obj.GetLocalAddress();
+					return obj.GetLocalHost();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -174,7 +174,7 @@ namespace nsoftware.RaldaRix {
 		public String RemoteHost {
 			get {
 				try {
-					return obj.GetRemoteHost();
+					return obj.GetRemoteHostName();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -184,7 +184,7 @@ namespace nsoftware.RaldaRix {
 		public Int32 RemotePort {
 			get {
 				try {
-					return obj.GetRemotePort();
+					return obj.GetRemotePortNumber();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -194,7 +194,7 @@ namespace nsoftware.RaldaRix {
 		public Boolean SingleLineMode {
 			get {
 				try {
-					return obj.GetSingleLineMode();
+					return obj.IsSingleLineMode();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}

@@ -840,7 +840,7 @@ namespace nsoftware.RaldaRix
 		public Certificate SSHCert {
 			get {
 				try {
-					NativeCertificate cert = obj.GetClientCert();
+					NativeCertificate cert = obj.GetHostKeyCertificate();
 					return cert != null ? new Certificate(cert) : null;
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
@@ -848,7 +848,7 @@ namespace nsoftware.RaldaRix
 			}
 			set {
 				try {
-					obj.SetClientCert(value != null ? value.Unwrap() : null);
+					obj.SetHostKey(value != null ? value.Unwrap() : null);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -1078,7 +1078,7 @@ namespace nsoftware.RaldaRix
 		public string EncodePacket(byte[] packet) {
 			RTKCheck();
 			try {
-				return obj.EncodePacket(packet);
+				return obj.DecodeRequestString(packet);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1087,7 +1087,7 @@ namespace nsoftware.RaldaRix
 		public string GetSSHParam(byte[] payload, string @field) {
 			RTKCheck();
 			try {
-				return obj.GetSshParam(payload, @field);
+				return obj.ReadRequestFieldText(payload, @field);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1096,7 +1096,7 @@ namespace nsoftware.RaldaRix
 		public byte[] GetSSHParamBytes(byte[] payload, string @field) {
 			RTKCheck();
 			try {
-				return obj.GetSshParamBytes(payload, @field);
+				return obj.ReadRequestField(payload, @field);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1134,7 +1134,7 @@ namespace nsoftware.RaldaRix
 		public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) {
 			RTKCheck();
 			try {
-				return obj.SetSshParam(payload, fieldType, fieldValue);
+				return obj.WriteRequestField(payload, fieldType, fieldValue);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1167,7 +1167,7 @@ namespace nsoftware.RaldaRix
 		public void SSHLogon(string SSHHost, int SSHPort) {
 			RTKCheck();
 			try {
-				obj.Logon(SSHHost, SSHPort);
+				obj.Connect(SSHHost, SSHPort);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}

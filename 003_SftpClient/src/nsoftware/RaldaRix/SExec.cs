@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using nsoftware;
 using nsoftware.RaldaRix;
-using nsoftware.RaldaRix.System;
 
 
 namespace nsoftware.RaldaRix {
@@ -98,7 +97,7 @@ namespace nsoftware.RaldaRix {
 				obj = new SftpClient.CommandChannel(this, syncObj);
 				obj.D("RaldaRix");
 				obj.o("9045");
-				obj.Hi(0);
+				obj.SetLocalPort(0);
 				obj.SetUserAuthMode(2);
 				((SftpClient.SshTransportBase)obj).SetPassword("none,zlib");
 				((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
@@ -725,7 +724,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.HE();
+				return obj.IsConnected();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -788,7 +787,7 @@ namespace nsoftware.RaldaRix {
 				{
 					// Each read wraps the engine's settings in a new Firewall object. Change the
 					// settings and assign them back to apply them.
-					SftpClient.FirewallSettings2 val = obj.Hd();
+					SftpClient.FirewallSettings2 val = obj.GetFirewall();
 					return val == null ? null : new Firewall(val);
 				}
 				catch(SftpClient.EngineException e)
@@ -798,7 +797,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.Hd(value==null?(SftpClient.FirewallSettings2)null:value.Unwrap());
+				obj.SetFirewall(value==null?(SftpClient.FirewallSettings2)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -826,7 +825,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.HH();
+				return obj.GetLocalHost();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -835,7 +834,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.HH(value);
+				obj.SetLocalHost(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -855,7 +854,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.Hi();
+				return obj.GetLocalPort();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -864,7 +863,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.Hi(value);
+				obj.SetLocalPort(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -949,7 +948,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-					SftpClient.NativeCertificate val = obj.AL();
+					SftpClient.NativeCertificate val = obj.GetHostKeyCertificate();
 					return val == null ? null : new Certificate(val);
 				}
 				catch(SftpClient.EngineException e)
@@ -959,7 +958,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.pN(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
+				obj.SetHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1236,7 +1235,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.yy(packet);
+				return obj.DecodeRequestString(packet);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}
@@ -1265,7 +1264,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.P(payload, field);
+				return obj.ReadRequestFieldText(payload, field);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}
@@ -1278,7 +1277,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.C(payload, field);
+				return obj.ReadRequestField(payload, field);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}
@@ -1361,7 +1360,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.e(payload, fieldType, fieldValue);
+				return obj.WriteRequestField(payload, fieldType, fieldValue);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}
@@ -1389,7 +1388,7 @@ namespace nsoftware.RaldaRix {
 			{
 				// The host and port given here are passed straight to the engine. The SSHHost and
 				// SSHPort properties are not read here.
-				obj.L(SSHHost, SSHPort);
+				obj.Connect(SSHHost, SSHPort);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}

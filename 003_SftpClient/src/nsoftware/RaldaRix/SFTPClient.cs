@@ -60,7 +60,7 @@ namespace nsoftware.RaldaRix {
         
         obj.SetLocalFile("");
         
-        obj.Hi(0);
+        obj.SetLocalPort(0);
         
         obj.SetResumeEnabled(false);
         
@@ -644,7 +644,7 @@ namespace nsoftware.RaldaRix {
     public bool Connected {
       get {
         try {
-          return obj.HE();
+          return obj.IsConnected();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -711,7 +711,7 @@ namespace nsoftware.RaldaRix {
     public Firewall Firewall {
       get {
         try {
-          FirewallSettings2 sdkobj = obj.Hd();
+          FirewallSettings2 sdkobj = obj.GetFirewall();
           return (sdkobj != null) ? new Firewall(sdkobj) : null;
         }
         catch(EngineException ex) {
@@ -720,7 +720,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.Hd((value != null) ? value.Unwrap() : null);
+          obj.SetFirewall((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -786,7 +786,7 @@ namespace nsoftware.RaldaRix {
     public string LocalHost {
       get {
         try {
-          return obj.HH();
+          return obj.GetLocalHost();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -794,7 +794,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.HH(value);
+          obj.SetLocalHost(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -811,7 +811,7 @@ namespace nsoftware.RaldaRix {
     public int LocalPort {
       get {
         try {
-          return obj.Hi();
+          return obj.GetLocalPort();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -819,7 +819,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.Hi(value);
+          obj.SetLocalPort(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -960,7 +960,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHCert {
       get {
         try {
-          NativeCertificate sdkobj = obj.AL();
+          NativeCertificate sdkobj = obj.GetHostKeyCertificate();
           return (sdkobj != null) ? new Certificate(sdkobj) : null;
         }
         catch(EngineException ex) {
@@ -969,7 +969,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.pN((value != null) ? value.Unwrap() : null);
+          obj.SetHostKey((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1246,7 +1246,7 @@ namespace nsoftware.RaldaRix {
     public void Connect() {
       RTKCheck();
       try {
-        obj.Bf();
+        obj.SetConnected(true);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1294,7 +1294,7 @@ namespace nsoftware.RaldaRix {
     public void Disconnect() {
       RTKCheck();
       try {
-        obj.BL();
+        obj.Disconnect();
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1347,7 +1347,7 @@ namespace nsoftware.RaldaRix {
     public string EncodePacket(byte[] packet) {
       RTKCheck();
       try {
-        return obj.yy(packet);
+        return obj.DecodeRequestString(packet);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1361,7 +1361,7 @@ namespace nsoftware.RaldaRix {
     public string GetSSHParam(byte[] payload, string field) {
       RTKCheck();
       try {
-        return obj.P(payload, field);
+        return obj.ReadRequestFieldText(payload, field);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1375,7 +1375,7 @@ namespace nsoftware.RaldaRix {
     public byte[] GetSSHParamBytes(byte[] payload, string field) {
       RTKCheck();
       try {
-        return obj.C(payload, field);
+        return obj.ReadRequestField(payload, field);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1508,7 +1508,7 @@ namespace nsoftware.RaldaRix {
     public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) {
       RTKCheck();
       try {
-        return obj.e(payload, fieldType, fieldValue);
+        return obj.WriteRequestField(payload, fieldType, fieldValue);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1546,7 +1546,7 @@ namespace nsoftware.RaldaRix {
     public void SSHLogon(string SSHHost, int SSHPort) {
       RTKCheck();
       try {
-        obj.L(SSHHost, SSHPort);
+        obj.Connect(SSHHost, SSHPort);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");

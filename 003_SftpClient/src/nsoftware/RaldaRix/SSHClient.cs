@@ -1320,7 +1320,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return obj.GetConnected();
+					return obj.IsConnected();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1500,7 +1500,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					NativeCertificate ret = obj.GetSshCert();
+					NativeCertificate ret = obj.GetHostKeyCertificate();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(SftpClient.EngineException e) {
@@ -1509,7 +1509,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.SetSshCert(value == null ? null : value.Unwrap());
+					obj.SetHostKey(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1812,7 +1812,7 @@ namespace nsoftware.RaldaRix {
 		public void ChangeRecordLength(string channelId, int recordLength){
 			RTKCheck();
 			try {
-				obj.ChangeRecordLength(channelId, recordLength);
+				obj.SetChannelReadThreshold(channelId, recordLength);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1822,7 +1822,7 @@ namespace nsoftware.RaldaRix {
 		public void CloseChannel(string channelId){
 			RTKCheck();
 			try {
-				obj.CloseChannel(channelId);
+				obj.CloseChannelById(channelId);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1865,7 +1865,7 @@ namespace nsoftware.RaldaRix {
 		public void Connect(){
 			RTKCheck();
 			try {
-				obj.Connect();
+				obj.SetConnected(true);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1892,7 +1892,7 @@ namespace nsoftware.RaldaRix {
 		public void Disconnect(){
 			RTKCheck();
 			try {
-				obj.CloseConnection();
+				obj.Disconnect();
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1921,7 +1921,7 @@ namespace nsoftware.RaldaRix {
 		public string EncodePacket(byte[] packet){
 			RTKCheck();
 			try {
-				return obj.EncodePacket(packet);
+				return obj.DecodeRequestString(packet);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1949,7 +1949,7 @@ namespace nsoftware.RaldaRix {
 		public string GetSSHParam(byte[] payload, string field){
 			RTKCheck();
 			try {
-				return obj.GetSshParam(payload, field);
+				return obj.ReadRequestFieldText(payload, field);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1964,7 +1964,7 @@ namespace nsoftware.RaldaRix {
 		public byte[] GetSSHParamBytes(byte[] payload, string field){
 			RTKCheck();
 			try {
-				return obj.GetSshParamBytes(payload, field);
+				return obj.ReadRequestField(payload, field);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2055,7 +2055,7 @@ namespace nsoftware.RaldaRix {
 		public void SendBytes(string channelId, byte[] data){
 			RTKCheck();
 			try {
-				obj.SendBytes(channelId, data);
+				obj.SendChannelBytes(channelId, data);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2071,7 +2071,7 @@ namespace nsoftware.RaldaRix {
 			try {
 				// Only the requested slice is copied out before sending. For example, offset 4 and
 				// lenData 10 on a 20-byte array sends bytes 4 through 13.
-				obj.SendBytes(channelId, SftpClient.StringHelper.CopyRange(data, offset, lenData));
+				obj.SendChannelBytes(channelId, SftpClient.StringHelper.CopyRange(data, offset, lenData));
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2086,7 +2086,7 @@ namespace nsoftware.RaldaRix {
 		public void SendChannelData(string channelId, byte[] data){
 			RTKCheck();
 			try {
-				obj.SendChannelData(channelId, data);
+				obj.QueueChannelData(channelId, data);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2102,7 +2102,7 @@ namespace nsoftware.RaldaRix {
 		public void SendSSHPacket(string channelId, int packetType, byte[] payload){
 			RTKCheck();
 			try {
-				obj.SendPacket(channelId, packetType, payload);
+				obj.SendRawMessage(channelId, packetType, payload);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2114,7 +2114,7 @@ namespace nsoftware.RaldaRix {
 		public void SendText(string channelId, string text){
 			RTKCheck();
 			try {
-				obj.SendText(channelId, text);
+				obj.QueueChannelText(channelId, text);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2132,7 +2132,7 @@ namespace nsoftware.RaldaRix {
 			try {
 				// A new payload is returned rather than the input being changed in place, so
 				// callers must keep the returned array.
-				return obj.SetSshParam(payload, fieldType, fieldValue);
+				return obj.WriteRequestField(payload, fieldType, fieldValue);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2160,7 +2160,7 @@ namespace nsoftware.RaldaRix {
 		public void SSHLogon(string SSHHost, int SSHPort){
 			RTKCheck();
 			try {
-				obj.Logon(SSHHost, SSHPort);
+				obj.Connect(SSHHost, SSHPort);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");

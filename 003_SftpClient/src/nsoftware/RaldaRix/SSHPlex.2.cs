@@ -1079,7 +1079,7 @@ if (value == "-") rtk = null; }
     public Certificate SSHCert {
       get {
         try {
-          SftpClient.NativeCertificate ret__val = obj.GetSshCert();
+          SftpClient.NativeCertificate ret__val = obj.GetHostKeyCertificate();
           return ret__val != null ? new Certificate(ret__val) : null;
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
@@ -1088,7 +1088,7 @@ if (value == "-") rtk = null; }
       set  {
         try {
           // Assigning null clears the certificate in the session.
-          obj.SetSshCert( value != null ? value.Unwrap() : null );
+          obj.SetHostKey( value != null ? value.Unwrap() : null );
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1336,7 +1336,7 @@ if (value == "-") rtk = null; }
     public void Connect() {
     RTKCheck();
       try {
-        obj.OpenConnection();
+        obj.SetConnected(true);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1366,7 +1366,7 @@ if (value == "-") rtk = null; }
     public void Disconnect() {
     RTKCheck();
       try {
-        obj.CloseConnection();
+        obj.Disconnect();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1541,7 +1541,7 @@ if (value == "-") rtk = null; }
       try {
         // Host and port are taken from the arguments here, not from the SSHHost and SSHPort
         // properties.
-        obj.Logon(SSHHost, SSHPort);
+        obj.Connect(SSHHost, SSHPort);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
