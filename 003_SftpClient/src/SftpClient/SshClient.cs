@@ -881,8 +881,8 @@ public override void SendVersionString( string value ) {
       _serverHostKey = hostKey;
       bool[] accept = new bool[] { _acceptAnyServerCert };
       if ( _hostKey != null ) {
-        IValueWriterBase trustedKey = _hostKey.ce();
-        IValueWriterBase serverKey = _serverHostKey.ce();
+        IValueWriterBase trustedKey = _hostKey.GetPublicKeyObject();
+        IValueWriterBase serverKey = _serverHostKey.GetPublicKeyObject();
         if ( ( trustedKey != null ) && ( serverKey != null ) ) {
           accept[0] = trustedKey.Equals( serverKey );
         }
@@ -949,8 +949,8 @@ public override void SendVersionString( string value ) {
       }
     } else {
       LogInfo( "Verifying that server's host key matches original." );
-      IValueWriterBase newKey = hostKey.ce();
-      IValueWriterBase originalKey = _serverHostKey.ce();
+      IValueWriterBase newKey = hostKey.GetPublicKeyObject();
+      IValueWriterBase originalKey = _serverHostKey.GetPublicKeyObject();
       bool matches = false;
       if ( ( newKey != null ) && ( originalKey != null ) ) {
         matches = ( newKey.Equals( originalKey ) );
@@ -1060,11 +1060,11 @@ public override void SendVersionString( string value ) {
         return "ssh-ed25519";
       }
 
-      if ( ( GetHostKeyType() == 1 ) && ( ! GetHostKeyCertificate().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
+      if ( ( GetHostKeyType() == 1 ) && ( ! GetHostKeyCertificate().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
         return "x509v3-sign-rsa";
       }
 
-      if ( ( GetHostKeyType() == 2 ) && ( ! GetHostKeyCertificate().cO() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
+      if ( ( GetHostKeyType() == 2 ) && ( ! GetHostKeyCertificate().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
         return "x509v3-sign-dss";
       }
     }
@@ -1161,13 +1161,13 @@ public override void SendVersionString( string value ) {
             try {
               token = new Pkcs11Token( null, izr );
               token.LoadCertificate( GetHostKeyCertificate() );
-              keyType = GetHostKeyCertificate().Gz();
+              keyType = GetHostKeyCertificate().GetKeyAlgorithmId();
               if ( keyType == 1 ) {
                 signatureAlgorithm = "ssh-rsa";
               } else if ( keyType == 2 ) {
                 signatureAlgorithm = "ssh-dss";
               } else if ( keyType == 3 ) {
-                int curve = ( (CipherKey)( CertEncoder.r( GetHostKeyCertificate() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.ToEcKey( GetHostKeyCertificate() ) ) ).iva;
                 if ( curve == 0 ) {
                   hashAlgorithm = "SHA256";
                   signatureAlgorithm = "ecdsa-sha2-nistp256";
@@ -1179,7 +1179,7 @@ public override void SendVersionString( string value ) {
                   signatureAlgorithm = "ecdsa-sha2-nistp521";
                 }
               } else if ( keyType == 4 ) {
-                int curve = ( (CipherKey)( CertEncoder.U( GetHostKeyCertificate() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.ToEdKey( GetHostKeyCertificate() ) ) ).iva;
                 if ( curve == 3 ) {
                   signatureAlgorithm = "ssh-ed25519";
                 } else if ( curve == 4 ) {
