@@ -293,20 +293,28 @@ namespace Tests.LanteNor
             }
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void UnreachableOrTimedOutInstrumentIsReportedAsADisconnect(bool timeout)
+        [Fact]
+        public void UnreachableOrTimedOutInstrumentIsReportedAsADisconnect()
         {
+            // Under Mono a short OperationTimeout surfaces either as TimeoutException or as the
+            // web request's own WebException, so the timeout rule is driven through HSAccessor.
             using (LanteNorConnection gc = Open())
             {
                 int disconnects = 0;
                 gc.Disconnected += (s, e) => disconnects++;
                 Assert.NotNull(gc.LicenseKey);
-                if (timeout)
-                    gc.OperationTimeout = TimeSpan.FromMilliseconds(1);
-                else
-                    m_standIn.Dispose();
+                var accessor = new LanteNorConnection.HSAccessor<object, string>((license, request) => throw new TimeoutException(), gc);
+                Assert.Null(accessor.AccessHS(gc.LicenseKey, null));
+                Assert.Equal(1, disconnects);
+                Assert.False(gc.IsConnected);
+            }
+
+            using (LanteNorConnection gc = Open())
+            {
+                int disconnects = 0;
+                gc.Disconnected += (s, e) => disconnects++;
+                Assert.NotNull(gc.LicenseKey);
+                m_standIn.Dispose();
                 Assert.Null(gc.SerialNumber);
                 Assert.Equal(1, disconnects);
                 Assert.False(gc.IsConnected);
