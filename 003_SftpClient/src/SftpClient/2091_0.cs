@@ -4,7 +4,7 @@ namespace SftpClient
 	using System.IO;
 	using System.Collections;
 	using System.Collections.Generic;
-	internal sealed class NativeCertificate : CloneableBase, IPropertyInfoProvider, IDisposable
+	internal sealed partial class NativeCertificate : CloneableBase, IPropertyInfoProvider, IDisposable
 	{
 		string[] IPropertyInfoProvider.GetDescriptiveProps()
 		{
@@ -77,7 +77,7 @@ namespace SftpClient
 					pkcs12.g(storeData, true, password);
 					type = pkcs12.X();
 
-					if (pkcs12.y() && (pkcs12.Ab().P() || pkcs12.Ab().k()))
+					if (pkcs12.y() && (pkcs12.Ab().IsEcdsa() || pkcs12.Ab().IsEdDsa()))
 					{
 						useInternalSecurityApi = true;
 					}
@@ -455,7 +455,7 @@ namespace SftpClient
 				// load all certs in the pfx into memory certs
 				CertificateList pfxCerts = exportStore.At();
 				for (int i = 0; i < pfxCerts.Count; i ++)
-				    certs.Add(new NativeCertificate(((CertificateHolder)pfxCerts[i]).Q()));
+				    certs.Add(new NativeCertificate(new FileHandle2(((CertificateHolder)pfxCerts[i]).Q())));
 				
 				// add any certs in the extraChain list to the memory certs list
 				if (extraChain != null && extraChain.Count > 0)
@@ -1166,7 +1166,7 @@ namespace SftpClient
 						{
 							CipherKey edParams = new CipherKey();
 
-							edParams.iva = keyEdInfo.GetAlgorithm().W();
+							edParams.iva = keyEdInfo.GetAlgorithm().GetAlgorithm();
 							edParams.G = keyEdInfo.GetKeyData();
 
 							if (edParams.iva == 3)
@@ -1230,7 +1230,7 @@ namespace SftpClient
 		{
 			CertStore temp = GetExportStore();
 			if (temp.h() != null)
-				return temp.h().F.k.Y.q.F.w.F;
+				return temp.h().KeyContainerName;
 
 			return "";
 		}
@@ -1239,7 +1239,7 @@ namespace SftpClient
 		{
 			CertStore temp = GetExportStore();
 			if (temp.h() != null)
-				return temp.h().F.k.Y.e.w.F;
+				return temp.h().ProviderName;
 
 			return "";
 		}
@@ -1281,142 +1281,6 @@ namespace SftpClient
 		protected internal static string[] KeyUsageNames=new string[] {"Digital Signature","Non-Repudiation","Key Encipherment","Data Encipherment","Key Agreement","Certificate Signing","CRL Signing","Encipher Only","Decipher Only"};
 	}
 
-	internal sealed class INativeConnection : ClientConnection2, System.ICloneable, IAttributeEvents
-	{
-		private ConnectionListener	listener = null;
-		private int	skipState = 0;
-		protected internal bool accepting = false;
-		
-		protected internal string ConnectionId = null;
-		private byte[] userData = ICharsetProvider.izg;
-
-		internal INativeConnection(ConnectionListener owner, System.Net.Sockets.Socket socket, object state, string id) : base(null, socket, state)
-		{
-			listener = owner;
-			ConnectionId = id;
-		}
-
-		public void SetCipherSpec(string spec)
-		{
-			if (base.m.hV() != null) base.m.hV().SetCipherSpec(spec);
-		}
-
-		public string GetCipherSpec()
-		{
-			if (base.m.hV() != null)
-				return ((TlsConnection)base.m.hV()).GetCipherSpec();
-			return "*";
-		}
-
-		public override void dx(bool value)
-		{
-			accepting = value;
-		}
-
-		public override bool ds()
-		{
-			return accepting;
-		}
-		
-		public void SendStream(TransferStream stream)
-		{
-			km(stream);
-		}
-	
-		public string GetConnectionId()
-		{
-			return ConnectionId;
-		}
-
-		public byte[] GetUserData()
-		{
-			return userData;
-		}
-
-		public void SetUserData(byte[] data)
-		{
-			userData = data;
-		}
-
-		public void SetUserData(byte[] data, int offset, int length)
-		{
-			SetUserData(StringHelper.TR(data, offset, length));
-		}
-
-		public string GetReceivedText()
-		{
-			return HH();
-		}
-
-		public override void du()
-		{
-			this.skipState = VR() ? 16 : 0;
-		}
-
-		public override void TY(int code, string description)
-		{
-			listener.HandleDisconnect(ConnectionId, code, description);
-		}
-
-		public override void dx()
-		{
-			listener.NotifyError(ConnectionId);
-		}
-
-		public override void TA(byte[] data, bool isEnd)
-		{
-			if (this.skipState > 0 && data[0] == 0x14 && data[1] == 0x00 && data[2] == 0x00 && data[3] == 0x0c)
-			{
-				this.skipState = 0;
-			}
-			else
-			{
-				this.skipState = 0;
-				listener.SendBinary(ConnectionId, data, isEnd);
-			}
-		}
-		
-		public override void TR(int code, string description)
-		{
-			listener.HandleClosed(ConnectionId, code, description);
-		}
-
-		public override void TE(int code, string description)
-		{
-			listener.HandleMessage(ConnectionId, code, description);
-		}
-
-		public override void TH(byte[] data, string first, string second, string third, bool[] flags)
-		{
-			listener.ForwardDataEvent(ConnectionId, data, first, second, third, flags);
-		}
-		
-		public override void dw(string text)
-		{
-			listener.ForwardEvent(ConnectionId, text);
-		}
-
-		public void SendFileRecord(string id, byte[] data, string first, string second, string third, bool[] flags)
-		{
-			listener.ForwardDataEvent(ConnectionId, data, first, second, third, flags);
-		}
-
-		public void SendText(string id, string text)
-		{
-			listener.ForwardEvent(ConnectionId, text);
-		}
-
-		public void SendExtendedCommand(string id, string first, string second, int[] numbers, string[] names, string[] values, string[] extras)
-		{
-			listener.ForwardRequestEvent(ConnectionId, first, second, numbers, names, values, extras);
-		}
-		
-		public object Clone()
-		{
-			throw new EngineException(702, "Clone is not supported by Connection.");
-		}
-	}
-	
 	internal sealed class CertificateCacheEntry
 	{
 		public System.Collections.Generic.List<NativeCertificate> Certificates = null;

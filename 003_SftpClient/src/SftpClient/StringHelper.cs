@@ -234,6 +234,10 @@ namespace SftpClient {
     public static byte[] Encode(int format, byte[] data) {
       if (format == HexFormat) return Au(data);
       if (format == Base64Format) return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
+      // The digest formats: 6 MD5, 7 SHA-1, 15 SHA-256 (fingerprints, HTTP digest authentication).
+      if (format == 6) return CryptoDispatcher.ComputeHash("MD5", data);
+      if (format == 7) return CryptoDispatcher.ComputeHash("SHA1", data);
+      if (format == 15) return CryptoDispatcher.ComputeHash("SHA256", data);
       throw new EngineException(1500, "Unsupported encoding format " + format + ".");
     }
     /// <summary>Decodes text written by Encode.</summary>
