@@ -84,6 +84,352 @@ namespace SftpClient
     }
 
     // keyUsage bits as NativeCertificate.KeyUsageNames, comma-separated, and back.
+    public static int oD(byte[] extension) {
+      if (extension == null || extension.Length == 0) return 0;
+      Asn1BitString bits = new Asn1BitString();
+      bits.Decode(extension);
+      return StringHelper.Tm(bits.content, 0, bits.content.Length) & 0xFF;
+    }
+
+    // The name of a store type (CertStoreTypes without its prefix).
+    private static readonly string[] StoreTypeNames = { "User", "Machine", "PFXFile", "PFXBlob", "JKSFile", "JKSBlob",
+      "PEMKeyFile", "PEMKeyBlob", "PublicKeyFile", "PublicKeyBlob", "SSHPublicKeyBlob", "P7BFile", "P7BBlob",
+      "SSHPublicKeyFile", "PPKFile", "PPKBlob", "XMLFile", "XMLBlob", "JWKFile", "JWKBlob", "SecurityKey",
+      "BCFKSFile", "BCFKSBlob", "PKCS11" };
+    public static string Dx(int storeType) {
+      if (storeType == 99) return "Auto";
+      return storeType >= 0 && storeType < StoreTypeNames.Length ? StoreTypeNames[storeType] : storeType.ToString();
+    }
+
+    // A key as unencrypted PKCS#8 PEM ("PRIVATE KEY"), its public part as SubjectPublicKeyInfo PEM
+    // ("PUBLIC KEY"); RSA and DSA keys.
+    public static string Wp(KeyParameterStore key, string password) {
+      byte[] algorithm, privateKey;
+      if (key.IsRsa()) {
+        RSAParameters p = key.ExportRsaPrivateParameters();
+        algorithm = Der(0x30, Der(0x06, RsaOidBytes), new byte[] { 5, 0 });
+        privateKey = Integers(new byte[] { 0 }, p.Modulus, p.Exponent, p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ);
+      } else if (key.IsDsa()) {
+        DSAParameters p = key.ExportDsaPrivateParameters();
+        algorithm = Der(0x30, Der(0x06, DsaOidBytes), Integers(p.P, p.Q, p.G));
+        privateKey = FileCertStore.DerInteger(p.X);
+      } else throw new EngineException(288, "Unsupported key type.");
+      byte[] info = Der(0x30, FileCertStore.DerInteger(new byte[] { 0 }), algorithm, Der(0x04, privateKey));
+      return StringHelper.AI(StringHelper.D(info, "PRIVATE KEY"));
+    }
+
+    public static string ov(KeyParameterStore key) {
+      return StringHelper.AI(StringHelper.D(Spki(key), "PUBLIC KEY"));
+    }
+
+    private static byte[] Spki(KeyParameterStore key) {
+      byte[] algorithm, publicKey;
+      if (key.IsRsa()) {
+        RSAParameters p = key.ExportRsaPublicParameters();
+        algorithm = Der(0x30, Der(0x06, RsaOidBytes), new byte[] { 5, 0 });
+        publicKey = Integers(p.Modulus, p.Exponent);
+      } else if (key.IsDsa()) {
+        DSAParameters p = key.ExportDsaPublicParameters();
+        algorithm = Der(0x30, Der(0x06, DsaOidBytes), Integers(p.P, p.Q, p.G));
+        publicKey = FileCertStore.DerInteger(p.Y);
+      } else throw new EngineException(288, "Unsupported key type.");
+      return Der(0x30, algorithm, Der(0x03, StringHelper.hl(new byte[] { 0 }, publicKey)));
+    }
+
+    private static readonly byte[] RsaOidBytes = { 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01 };
+    private static readonly byte[] DsaOidBytes = { 0x2A, 0x86, 0x48, 0xCE, 0x38, 0x04, 0x01 };
+
+    private static byte[] Der(int tag, params byte[][] parts) {
+      System.IO.MemoryStream body = new System.IO.MemoryStream();
+      foreach (byte[] part in parts) body.Write(part, 0, part.Length);
+      return FileCertStore.DerTag(tag, body.ToArray());
+    }
+
+    private static byte[] Integers(params byte[][] values) {
+      byte[][] items = new byte[values.Length][];
+      for (int i = 0; i < values.Length; i++) items[i] = FileCertStore.DerInteger(values[i]);
+      return Der(0x30, items);
+    }
+
+    // A new RSA or DSA key of the given size.
+    public static KeyParameterStore LG(string algorithm, int keyLength) {
+      KeyParameterStore key = new KeyParameterStore();
+      if (StringHelper.hF("DSA", algorithm)) {
+        using (DSACryptoServiceProvider dsa = new DSACryptoServiceProvider(keyLength)) { key.KeyType = 2; key.DsaParameters = dsa.ExportParameters(true); }
+      } else if (StringHelper.hF("RSA", algorithm) || algorithm == "1.2.840.113549.1.1.1") {
+        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keyLength)) { rsa.PersistKeyInCsp = false; key.KeyType = 1; key.RsaParameters = rsa.ExportParameters(true); }
+      } else throw new EngineException(288, "Unsupported key algorithm: " + algorithm);
+      return key;
+    }
+
+    // The NCrypt blob type of a key type, and the key in that blob (BCRYPT_RSAPRIVATE_BLOB for RSA).
+    public static string on(int keyType) {
+      switch (keyType) {
+        case 1: return "RSAPRIVATEBLOB";
+        case 2: return "CAPIDSAPRIVATEBLOB";
+        default: return "ECCPRIVATEBLOB";
+      }
+    }
+
+    public static byte[] ot(KeyParameterStore key) {
+      if (!key.IsRsa()) throw new EngineException(288, "Unsupported key type.");
+      RSAParameters p = key.ExportRsaPrivateParameters();
+      System.IO.MemoryStream blob = new System.IO.MemoryStream();
+      int[] header = { 0x32415352, p.Modulus.Length * 8, p.Exponent.Length, p.Modulus.Length, p.P.Length, p.Q.Length };
+      foreach (int value in header) blob.Write(BitConverter.GetBytes(value), 0, 4);
+      foreach (byte[] part in new byte[][] { p.Exponent, p.Modulus, p.P, p.Q }) blob.Write(part, 0, part.Length);
+      return blob.ToArray();
+    }
+
+    // A PKCS#10 request for subject, signed with the key (RSA or DSA; signatureAlgorithm names the
+    // hash, e.g. "SHA256"), carrying the CsrRequest attributes in extensions.
+    public static PublicKeyInfo h(KeyParameterStore key, string subject, string signatureAlgorithm, CertificateList extensions) {
+      byte[] spki = Spki(key);
+      System.IO.MemoryStream attributes = new System.IO.MemoryStream();
+      for (int i = 0; i < extensions.W(); i++) {
+        CsrRequest attribute = (CsrRequest)extensions[i];
+        System.IO.MemoryStream values = new System.IO.MemoryStream();
+        foreach (Asn1Object value in attribute.a) { byte[] encoded = value.GetEncoded(); values.Write(encoded, 0, encoded.Length); }
+        byte[] item = Der(0x30, Der(0x06, OidContent(attribute.w.F)), FileCertStore.DerTag(0x31, values.ToArray()));
+        attributes.Write(item, 0, item.Length);
+      }
+      byte[] info = Der(0x30, FileCertStore.DerInteger(new byte[] { 0 }), new X500DistinguishedName(subject).RawData, spki,
+        FileCertStore.DerTag(0xA0, attributes.ToArray()));
+      byte[] algorithm;
+      byte[] signature = Sign(key, signatureAlgorithm, info, out algorithm);
+      PublicKeyInfo request = new PublicKeyInfo();
+      request.Decode(Der(0x30, info, algorithm, Der(0x03, StringHelper.hl(new byte[] { 0 }, signature))));
+      return request;
+    }
+
+    // Signs data with an RSA or DSA key; algorithm gets the signature's AlgorithmIdentifier.
+    private static byte[] Sign(KeyParameterStore key, string signatureAlgorithm, byte[] info, out byte[] algorithm) {
+      byte[] signature;
+      string hash = StringHelper.AN(signatureAlgorithm) ? "SHA256" : signatureAlgorithm.ToUpperInvariant().Replace("-", "");
+      algorithm = AlgorithmOf(key, hash);
+      if (key.IsRsa()) {
+        using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider()) {
+          rsa.PersistKeyInCsp = false;
+          rsa.ImportParameters(key.ExportRsaPrivateParameters());
+          signature = rsa.SignData(info, hash);
+        }
+      } else if (key.IsDsa()) {
+        using (DSACryptoServiceProvider dsa = new DSACryptoServiceProvider()) {
+          dsa.PersistKeyInCsp = false;
+          dsa.ImportParameters(key.ExportDsaPrivateParameters());
+          byte[] rs = dsa.SignData(info);
+          int half = rs.Length / 2;
+          byte[] r = new byte[half], sv = new byte[half];
+          Array.Copy(rs, 0, r, 0, half); Array.Copy(rs, half, sv, 0, half);
+          signature = Integers(r, sv);
+        }
+      } else throw new EngineException(288, "Unsupported key type.");
+      return signature;
+    }
+
+    private static byte[] AlgorithmOf(KeyParameterStore key, string hash) {
+      if (key.IsDsa()) return Der(0x30, Der(0x06, OidContent("1.2.840.10040.4.3")));
+      string oid = hash == "SHA1" ? "1.2.840.113549.1.1.5" : hash == "SHA384" ? "1.2.840.113549.1.1.12" : hash == "SHA512" ? "1.2.840.113549.1.1.13" : "1.2.840.113549.1.1.11";
+      return Der(0x30, Der(0x06, OidContent(oid)), new byte[] { 5, 0 });
+    }
+
+    // A certificate (PFX protected by password) for subject, valid from validityOffset days on for
+    // validityTime days: signed by issuer with key, or self-signed (with key when given, else a new
+    // keyLength-bit key of publicKeyAlgorithm). Issued certificates get a new key.
+    public static byte[] q(string subject, int serialNumber, string password, int validityOffset, int validityTime, NativeCertificate issuer,
+        KeyParameterStore key, CertificateList extensions, int keyLength, string signatureAlgorithm, string publicKeyAlgorithm, string keyPbes, string certPbes) {
+      KeyParameterStore subjectKey = (issuer == null && key != null && key.KeyType != 0) ? key
+        : LG(StringHelper.AN(publicKeyAlgorithm) ? "RSA" : publicKeyAlgorithm, keyLength);
+      KeyParameterStore signer = issuer == null ? subjectKey : key;
+      byte[] der = Certificate(new X500DistinguishedName(subject).RawData, Spki(subjectKey), serialNumber, validityOffset, validityTime, issuer, signer, extensions, signatureAlgorithm);
+      CertStore store = new CertStore();
+      store.g(der, false, "");
+      store.D(subjectKey);
+      return h(store, "PFX", true, password, null, keyPbes, certPbes);
+    }
+
+    // A DER X.509 v3 certificate of subjectName and spki, signed by signer for issuer (null: self).
+    private static byte[] Certificate(byte[] subjectName, byte[] spki, int serialNumber, int validityOffset, int validityTime, NativeCertificate issuer,
+        KeyParameterStore signer, CertificateList extensions, string signatureAlgorithm) {
+      byte[] issuerName = issuer == null ? subjectName : new X509Certificate2(issuer.GetRawData()).SubjectName.RawData;
+      DateTime from = DateTime.UtcNow.Date.AddDays(validityOffset);
+      System.IO.MemoryStream items = new System.IO.MemoryStream();
+      for (int i = 0; extensions != null && i < extensions.W(); i++) {
+        NamedBlob extension = (NamedBlob)extensions[i];
+        byte[] item = Der(0x30, Der(0x06, OidContent(extension.GetName())), Der(0x04, extension.GetData()));
+        items.Write(item, 0, item.Length);
+      }
+      string hash = StringHelper.AN(signatureAlgorithm) ? "SHA256" : signatureAlgorithm.ToUpperInvariant().Replace("-", "");
+      byte[] tbs = Der(0x30, Der(0xA0, FileCertStore.DerInteger(new byte[] { 2 })), FileCertStore.DerInteger(BigEndian(serialNumber)),
+        AlgorithmOf(signer, hash), issuerName, Der(0x30, Time(from), Time(from.AddDays(validityTime))), subjectName, spki,
+        items.Length > 0 ? Der(0xA3, Der(0x30, items.ToArray())) : new byte[0]);
+      byte[] algorithm;
+      byte[] signature = Sign(signer, signatureAlgorithm, tbs, out algorithm);
+      return Der(0x30, tbs, algorithm, Der(0x03, StringHelper.hl(new byte[] { 0 }, signature)));
+    }
+
+    // Signs a PKCS#10 request (PEM or DER) with the issuer's key: the issued certificate as PEM.
+    public static string K(byte[] request, int serialNumber, int validityOffset, int validityTime, NativeCertificate issuer, string signatureAlgorithm) {
+      string text = StringHelper.AI(request);
+      byte[] der = text.IndexOf("-----BEGIN", StringComparison.Ordinal) >= 0
+        ? Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text, "-----[^-]+-----|\\s", "")) : request;
+      Asn1Reader reader = new Asn1Reader(der);
+      reader.BeginSequence();
+      reader.BeginSequence();
+      reader.ReadElement();
+      byte[] subjectName = reader.ReadElement();
+      byte[] spki = reader.ReadElement();
+      byte[] certificate = Certificate(subjectName, spki, serialNumber, validityOffset, validityTime, issuer, issuer.e(), null, signatureAlgorithm);
+      return StringHelper.AI(StringHelper.D(certificate, "CERTIFICATE"));
+    }
+
+    private static byte[] Time(DateTime time) {
+      return time.Year < 2050 ? FileCertStore.DerTag(0x17, Encoding.ASCII.GetBytes(time.ToString("yyMMddHHmmss") + "Z"))
+        : FileCertStore.DerTag(0x18, Encoding.ASCII.GetBytes(time.ToString("yyyyMMddHHmmss") + "Z"));
+    }
+
+    // A non-negative number as the minimal big-endian bytes of a DER INTEGER.
+    private static byte[] BigEndian(int value) {
+      byte[] bytes = new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
+      int start = 0;
+      while (start < 3 && bytes[start] == 0) start++;
+      byte[] result = new byte[4 - start];
+      Array.Copy(bytes, start, result, 0, result.Length);
+      return result;
+    }
+
+    // The content octets of an OID (CryptoConfig.EncodeOID gives them with tag and length).
+    private static byte[] OidContent(string oid) {
+      byte[] encodedOid = CryptoConfig.EncodeOID(oid);
+      byte[] content = new byte[encodedOid.Length - 2];
+      Array.Copy(encodedOid, 2, content, 0, content.Length);
+      return content;
+    }
+
+    // Exports the store's certificate and key: X509 (PEM certificate, with the key when asked),
+    // PKCS1 / PKCS8 (PEM key), PFX / PKCS12 (password-protected); other formats are error 292.
+    public static byte[] h(CertStore store, string format, bool includeKey, string password, System.Collections.Hashtable parameters, string keyPbes, string certPbes) {
+      KeyParameterStore key = store.Ab();
+      if (StringHelper.hF("PKCS8", format)) return StringHelper.Ay(Wp(key, password));
+      if (StringHelper.hF("PKCS1", format)) {
+        if (key.IsRsa()) {
+          RSAParameters p = key.ExportRsaPrivateParameters();
+          return StringHelper.D(Integers(new byte[] { 0 }, p.Modulus, p.Exponent, p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ), "RSA PRIVATE KEY");
+        }
+        if (key.IsDsa()) {
+          DSAParameters p = key.ExportDsaPrivateParameters();
+          return StringHelper.D(Integers(new byte[] { 0 }, p.P, p.Q, p.G, p.Y, p.X), "DSA PRIVATE KEY");
+        }
+        throw new EngineException(292, "Unsupported key type for PKCS1.");
+      }
+      if (StringHelper.hF("X509", format) || StringHelper.hF("PEM", format)) {
+        string text = StringHelper.AI(StringHelper.D(store.t(), "CERTIFICATE"));
+        if (includeKey && key.KeyType != 0) text += Wp(key, password);
+        return StringHelper.Ay(text);
+      }
+      if (StringHelper.hF("PFX", format) || StringHelper.hF("PKCS12", format)) {
+        X509Certificate2 cert = new X509Certificate2(store.t());
+        if (includeKey && key.IsRsa()) {
+          RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+          rsa.PersistKeyInCsp = false;
+          rsa.ImportParameters(key.ExportRsaPrivateParameters());
+          cert.PrivateKey = rsa;
+        }
+        return cert.Export(X509ContentType.Pkcs12, password);
+      }
+      throw new EngineException(292, "Unsupported export format: " + format);
+    }
+
+    // Reads an unencrypted PKCS#8 RSA private key (the NCrypt PKCS8_PRIVATEKEY blob) into key.
+    public static void M(KeyParameterStore key, byte[] blob, bool isFile, bool publicOnly, string password) {
+      RSAParameters p;
+      if (!PfxCertStore.ReadPemKey(StringHelper.AI(StringHelper.D(blob, "PRIVATE KEY")), out p))
+        throw new EngineException(202, "Invalid key.");
+      key.KeyType = 1;
+      key.RsaParameters = p;
+    }
+
+    // Reads a PKCS#10 request (a file, or PEM / DER data): subject[0] gets its subject, and the
+    // result holds its RSA public key as an SSH public key blob (store type 10).
+    public static NativeCertificate WE(string path, string[] subject) {
+      byte[] request = System.IO.File.Exists(path) ? System.IO.File.ReadAllBytes(path) : StringHelper.Ay(path);
+      string text = StringHelper.AI(request);
+      byte[] der = text.IndexOf("-----BEGIN", StringComparison.Ordinal) >= 0
+        ? Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text, "-----[^-]+-----|\\s", "")) : request;
+      Asn1Reader reader = new Asn1Reader(der);
+      reader.BeginSequence();
+      reader.BeginSequence();
+      reader.ReadElement();
+      subject[0] = new X500DistinguishedName(reader.ReadElement()).Name;
+      KeyParameterStore key = new KeyParameterStore();
+      ReadSubjectPublicKeyInfo(key, reader.ReadElement());
+      if (!key.IsRsa()) throw new EngineException(202, "Unsupported public key in the request.");
+      RSAParameters p = key.ExportRsaPublicParameters();
+      ByteReader blob = new ByteReader();
+      blob.Vc("ssh-rsa");
+      blob.VQ((p.Exponent[0] & 0x80) != 0 ? StringHelper.hl(new byte[] { 0 }, p.Exponent) : p.Exponent);
+      blob.VQ((p.Modulus[0] & 0x80) != 0 ? StringHelper.hl(new byte[] { 0 }, p.Modulus) : p.Modulus);
+      return new NativeCertificate(10, blob.I(), "", "*");
+    }
+
+    // PEM SubjectPublicKeyInfo of an RSA public key (xt) and of an EC public point (WA).
+    public static string xt(RSAParameters parameters) {
+      KeyParameterStore key = new KeyParameterStore();
+      key.KeyType = 1;
+      key.RsaParameters = parameters;
+      return ov(key);
+    }
+
+    public static string WA(CipherKey key, bool publicOnly) {
+      string curve = key.CurveId == 0 ? "1.2.840.10045.3.1.7" : key.CurveId == 1 ? "1.3.132.0.34" : "1.3.132.0.35";
+      byte[] algorithm = Der(0x30, Der(0x06, OidContent("1.2.840.10045.2.1")), Der(0x06, OidContent(curve)));
+      byte[] info = Der(0x30, algorithm, Der(0x03, StringHelper.hl(new byte[] { 0 }, key.dB(false))));
+      return StringHelper.AI(StringHelper.D(info, "PUBLIC KEY"));
+    }
+
+    // Explicit prime-field EC parameters (RFC 3279 SpecifiedECDomain), given as the SEQUENCE or
+    // its content.
+    public static EcDomainParameters oU(byte[] parameters) {
+      if (parameters.Length == 0 || parameters[0] != 0x30) parameters = FileCertStore.DerTag(0x30, parameters);
+      Asn1Reader reader = new Asn1Reader(parameters);
+      reader.BeginSequence();
+      reader.ReadIntegerBytes();
+      reader.BeginSequence();
+      reader.ReadOid();
+      byte[] prime = reader.ReadIntegerBytes();
+      reader.EndSequence();
+      reader.BeginSequence();
+      byte[] a = reader.ReadOctetString();
+      byte[] b = reader.ReadOctetString();
+      reader.EndSequence();
+      byte[] point = reader.ReadOctetString();
+      byte[] order = reader.ReadIntegerBytes();
+      int cofactor = reader.HasMore() ? reader.ReadInteger() : 1;
+      int size = (point.Length - 1) / 2;
+      byte[] x = new byte[size], y = new byte[size];
+      Array.Copy(point, 1, x, 0, size);
+      Array.Copy(point, 1 + size, y, 0, size);
+      EllipticCurve curve = new EllipticCurve(new PrimeField(new ValueItem(1, prime)), new ValueItem(1, a), new ValueItem(1, b), null);
+      return new EcDomainParameters(curve, new AffinePoint(new ValueItem(1, x), new ValueItem(1, y)), new ValueItem(1, order), cofactor);
+    }
+
+    public static byte[] oF(string path) { return System.IO.File.ReadAllBytes(path); }
+
+    // Builds the chain of chain[0] over the other members and the CA files (';'-separated) and
+    // adds its CryptoAPI trust error bits (X509ChainStatusFlags) to status[0]; errorInfo[0] is 0.
+    public static void j(NativeCertificate[] chain, bool useNativeApi, bool searchMachineStore, string caFiles, int[] status, int[] errorInfo) {
+      X509Chain builder = new X509Chain();
+      builder.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+      for (int i = 1; i < chain.Length; i++) builder.ChainPolicy.ExtraStore.Add(new X509Certificate2(chain[i].GetRawData()));
+      foreach (string file in (caFiles ?? "").Split(';')) {
+        if (file.Length == 0 || !System.IO.File.Exists(file)) continue;
+        try { builder.ChainPolicy.ExtraStore.Import(file); } catch (CryptographicException) { }
+      }
+      builder.Build(new X509Certificate2(chain[0].GetRawData()));
+      foreach (X509ChainStatus item in builder.ChainStatus) status[0] |= (int)item.Status;
+      errorInfo[0] = 0;
+    }
+
     public static string oP(int usage) {
       List<string> names = new List<string>();
       for (int i = 0; i < NativeCertificate.KeyUsageMasks.Length; i++)
@@ -166,9 +512,12 @@ namespace SftpClient
     private X509Certificate2 selected = null;
     private KeyParameterStore key = new KeyParameterStore();
     private int type = 99;
+    private byte[] content = OsVersionInfo.x;
+    private List<KeyParameterStore> keys = new List<KeyParameterStore>();
 
     public void g(byte[] data, bool isFile, string password) {
       byte[] content = isFile ? System.IO.File.ReadAllBytes(StringHelper.AI(data)) : data;
+      this.content = content;
       certs = new X509Certificate2Collection();
       string text = StringHelper.AI(content);
       RSAParameters pemKey;
@@ -209,7 +558,8 @@ namespace SftpClient
         if (!any && cert.Subject.IndexOf(subject, StringComparison.OrdinalIgnoreCase) < 0) continue;
         if (selected == null || (!selected.HasPrivateKey && cert.HasPrivateKey)) selected = cert;
       }
-      key = new KeyParameterStore();
+      // A PEM key (types 6 and 7) stays whatever certificate is selected.
+      if (type != 6 && type != 7) key = new KeyParameterStore();
       if (selected != null && selected.HasPrivateKey) ReadKey(selected);
     }
 
@@ -229,6 +579,36 @@ namespace SftpClient
       foreach (X509Certificate2 cert in certs) list.Add(new CertificateHolder(cert.RawData));
       return list;
     }
+
+    // L(): a certificate is selected; D(): a key stands alone, with no certificate.
+    public bool L() { return selected != null; }
+    public bool D() { return selected == null && key.KeyType != 0; }
+
+    // b and I: the data as read (PFX or certificate), which the system stores parse with the
+    // password; t: the selected certificate (DER), or the PKCS#8 key when there is none.
+    public byte[] b() { return content; }
+    public byte[] I() { return content; }
+    public byte[] t() {
+      if (selected != null) return selected.RawData;
+      if (key.KeyType == 0) throw new EngineException(271, "The store holds no certificate or key.");
+      return CertEncoder.LA(CertEncoder.Wp(key, ""), "PRIVATE KEY");
+    }
+
+    public string AI() {
+      return "Store Type: " + CertEncoder.Dx(type) + ", Certificates: " + certs.Count +
+        ", Selected: " + (selected == null ? "(none)" : selected.Subject) + ", Private Key: " + (key.KeyType != 0);
+    }
+
+    // The keys kept by name (CertificateManager's key store): V finds, Q removes, D adds (and makes
+    // current, as Ab gives it), P tells whether any is kept, AG clears them.
+    public KeyParameterStore V(string name) {
+      foreach (KeyParameterStore item in keys) if (item.GetKeyName() == name) return item;
+      return null;
+    }
+    public void Q(string name) { keys.RemoveAll(item => item.GetKeyName() == name); }
+    public void D(KeyParameterStore item) { keys.Add(item); key = item; }
+    public bool P() { return keys.Count > 0; }
+    public void AG() { keys.Clear(); key = new KeyParameterStore(); }
 
     public CspKeyContainerInfo h() {
       if (selected == null || !selected.HasPrivateKey) return null;

@@ -117,13 +117,13 @@ namespace SftpClient
             return StringHelper.AI(StringHelper.D(DerTag(0x30, body.ToArray()), "RSA PRIVATE KEY"));
         }
 
-        private static byte[] DerInteger(byte[] value)
+        internal static byte[] DerInteger(byte[] value)
         {
             if ((value[0] & 0x80) != 0) value = StringHelper.hl(new byte[] { 0 }, value);
             return DerTag(0x02, value);
         }
 
-        private static byte[] DerTag(int tag, byte[] content)
+        internal static byte[] DerTag(int tag, byte[] content)
         {
             MemoryStream output = new MemoryStream();
             output.WriteByte((byte)tag);
@@ -354,6 +354,13 @@ namespace SftpClient
             certs.Import(ReadData(storeType, data));
         }
 
+        // The certificate that the PKCS#7 data carries.
+        public byte[] b()
+        {
+            if (certs.Count == 0) throw new EngineException(271, "No certificate in the PKCS#7 data.");
+            return certs[0].RawData;
+        }
+
         // An empty signed-data ContentInfo (no content, no signers).
         public static ContentInfo4 y()
         {
@@ -408,6 +415,10 @@ namespace SftpClient
             try { store.AddRange(added); } finally { store.Close(); }
             certs.AddRange(added);
         }
+
+        // N imports a PFX or certificate under the subject; Hv closes the store.
+        public void N(byte[] data, string password, string subject) { Import(data, subject, password, 3); }
+        public void Hv() { Dispose(); }
     }
 
     /// <summary>The system store as the Windows path opens it; U sets whether imported PFX keys persist.</summary>
@@ -415,5 +426,32 @@ namespace SftpClient
     {
         private bool persistKey = true;
         public void U(bool value) { persistKey = value; }
+
+        // a: a PFX with its key, X: a certificate, Tx: a certificate as DER; the import action is
+        // the store's own (an existing certificate is replaced).
+        public void a(byte[] pfx, string subject, string password, int action) { Import(pfx, subject, password, 3); }
+        public void X(byte[] data, string subject, int action) { Import(data, subject, "", 3); }
+        public void Tx(byte[] data, int action) { Import(data, "", "", 3); }
+
+        // TPM keys (Microsoft Platform Crypto Provider): h imports a key under the container name,
+        // W reads the key named keyName back through its migration password, with the store's
+        // certificate that has a key.
+        public void h(KeyParameterStore key, string container, int action, string migrationPassword)
+        {
+            NativeMethods.k(container, CertEncoder.ot(key), 0u, 0, "Microsoft Platform Crypto Provider", CertEncoder.on(key.KeyType), migrationPassword);
+        }
+
+        public CertStore W(string keyName, string password, string blobType, string migrationPassword, string keyPbes, string certPbes)
+        {
+            KeyParameterStore key = new KeyParameterStore();
+            CertEncoder.M(key, NativeMethods.y(keyName, "Microsoft Platform Crypto Provider", migrationPassword), false, false, "");
+            X509Certificate2 cert = null;
+            foreach (X509Certificate2 item in certs) if (cert == null || item.HasPrivateKey) cert = item;
+            if (cert == null) throw new EngineException(288, "Cannot export certificate.");
+            CertStore store = new CertStore();
+            store.g(cert.RawData, false, "");
+            store.D(key);
+            return store;
+        }
     }
 }

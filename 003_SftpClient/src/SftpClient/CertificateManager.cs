@@ -98,7 +98,7 @@ namespace SftpClient {
  internal void SetCertificate(NativeCertificate cert) {
   certificate = cert;
   if (cert != null) {
-   certExtensions = cert.Gc();
+   certExtensions = cert.GetExtensions();
   }
  }
 
@@ -361,7 +361,7 @@ namespace SftpClient {
     bool was_answered = certificate.IsEditable();
     try {
      certificate.SetEditable(true);
-     certificate.J ( request.V());
+     certificate.SetKeyUsage ( request.V());
     }
     finally {
      certificate.SetEditable(was_answered);
@@ -387,7 +387,7 @@ namespace SftpClient {
     bool was_answered = certificate.IsEditable();
     try {
      certificate.SetEditable(true);
-     certificate.r (request.P());
+     certificate.SetKeyUsageText (request.P());
     }
     finally {
      certificate.SetEditable(was_answered);
@@ -414,7 +414,7 @@ namespace SftpClient {
     bool was_answered = certificate.IsEditable();
     try {
      certificate.SetEditable(true);
-     certificate.f (request.P());
+     certificate.SetSubjectAltNames (request.P());
     }
     finally {
      certificate.SetEditable(was_answered);
@@ -435,7 +435,7 @@ namespace SftpClient {
      bool was_answered = certificate.IsEditable();
      try {
       certificate.SetEditable(true);
-      certificate.y ( request.P());
+      certificate.SetExtendedKeyUsage ( request.P());
      }
      finally {
       certificate.SetEditable(was_answered);
@@ -454,7 +454,7 @@ namespace SftpClient {
     bool was_answered = certificate.IsEditable();
     try {
      certificate.SetEditable(true);
-     certificate.J ( "2.5.29.19", StringHelper.Ao (request.I() ) );
+     certificate.SetExtension ( "2.5.29.19", StringHelper.Ao (request.I() ) );
     }
     finally {
      certificate.SetEditable(was_answered);
@@ -466,7 +466,7 @@ namespace SftpClient {
    }
   }
   else if (request.a("CertIsGenerated") && request.U()) {
-    return ((certificate != null) && certificate.cO()).ToString();
+    return ((certificate != null) && certificate.IsNativeKey()).ToString();
   }
   else if (request.a("ExportedCert")) {
    return StringHelper.AI((StringHelper.z(exportedCert) ? StringHelper.k(8,exportedCert) : exportedCert));
@@ -508,7 +508,7 @@ namespace SftpClient {
   else if (request.a("CSRKey")) {
    if (request.U()) {
     KeyParameterStore csrKey = keyStore.V("CSRKey");
-    return (csrKey == null) ? "" : CertEncoder.oH(csrKey);
+    return (csrKey == null) ? "" : CertEncoder.Wp(csrKey, "");
    }
    KeyParameterStore key = new KeyParameterStore();
    try {
@@ -576,10 +576,10 @@ namespace SftpClient {
    ext.SetData(StringHelper.Ao(request.I()));
   }
   else if (request.a("X509Algorithm") && request.U()) {
-   if (certificate != null) return certificate.cT();
+   if (certificate != null) return certificate.GetPublicKeyAlgorithm();
   }
   else if (request.a("X509SignatureAlgorithm") && request.U()) {
-   if (certificate != null) return certificate.cB();
+   if (certificate != null) return certificate.GetSignatureAlgorithm();
   }
   else if (request.a("SearchMachineStore")) {
    if (request.U()) return String.Concat(this.searchMachineStore);
@@ -690,10 +690,10 @@ namespace SftpClient {
   
   try {
    if (StringHelper.hF("P7B", exportFormat)) {
-    exportedCert = certificate.dw(); //No encoding in PKCS#7
+    exportedCert = certificate.GetPkcs7Chain(); //No encoding in PKCS#7
    }
    else {
-	exportedCert = CertEncoder.h(certificate.de(), exportFormat, false, "", parameters, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(pfxCertEncryptionAlgorithm));
+	exportedCert = CertEncoder.h(certificate.GetExportStore(), exportFormat, false, "", parameters, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(pfxCertEncryptionAlgorithm));
    }
   }
   catch(EngineException e) {
@@ -782,7 +782,7 @@ namespace SftpClient {
     // Types 6 and 7: the PFX is reparsed and written out as certificate text followed by key text;
     // RSA and DSA keys use PKCS1, other key kinds PKCS8.
     NativeCertificate cert = new NativeCertificate (3, certBuffer, "", "*");
-    CertStore handle = cert.de();
+    CertStore handle = cert.GetExportStore();
     byte[] byteCert = CertEncoder.h(handle, "X509", false, "", new Hashtable(), this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
     byte[] byteKey = CertEncoder.h(handle, (handle.Ab().IsRsa() || handle.Ab().IsDsa()) ? "PKCS1" : "PKCS8", true, "", new Hashtable(), this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
     String concatStr = StringHelper.AI(byteCert) + StringHelper.AI(byteKey);
@@ -853,7 +853,7 @@ namespace SftpClient {
    string message = "A certificate must be specified prior to this operation.";
    throw new EngineException(272, message);
   }
-  certificate.k();
+  certificate.Dispose();
   SetCertificate(null);
  }
 
@@ -973,7 +973,7 @@ namespace SftpClient {
    windowsStore.Tj(certStoreType, storeContent, storePassword);
    try {
     if (provider.Equals("Microsoft Platform Crypto Provider")) {
-		windowsStore.h(cert.Ab(), cert.h().Q(), importCertAction, migrationPassword);
+		windowsStore.h(cert.Ab(), cert.h().KeyContainerName, importCertAction, migrationPassword);
     } else if (cert.y()) {
 		windowsStore.a(cert.b(), subject, password, importCertAction);
     } else if (cert.L()) {
@@ -1015,7 +1015,7 @@ namespace SftpClient {
   }
   string exportFormat = this.exportFormat;
   bool pk = exportPrivateKey;
-  CertStore certHandle = certificate.de();
+  CertStore certHandle = certificate.GetExportStore();
   LogInfo("Exporting certificate: " +
    "\n\tExport Format: " + exportFormat +
    "\n\tExport Private Key: " + pk +
@@ -1028,10 +1028,10 @@ namespace SftpClient {
   // PFX export below.
   if ((ICharsetProvider.W() && certHandle.h() != null && (certificate.GetStoreType() == 0 || certificate.GetStoreType() == 1)) & pk && !certHandle.P() && this.tpmMigrationPassword.Length > 0)
   {
-    IFileSession store = certificate.S();
+    IFileSession store = certificate.GetStoreHandler();
     if(store is WindowsCertStore)
     {
-     certHandle = ((WindowsCertStore)store).W(certHandle.h().F.k, password, CertEncoder.on(certificate.Gz()), this.tpmMigrationPassword, GetPbesOid(this.pfxKeyEncryptionAlgorithm), GetPbesOid(this.pfxCertEncryptionAlgorithm));
+     certHandle = ((WindowsCertStore)store).W(certHandle.h().KeyContainerName, password, CertEncoder.on(certificate.GetKeyAlgorithmId()), this.tpmMigrationPassword, GetPbesOid(this.pfxKeyEncryptionAlgorithm), GetPbesOid(this.pfxCertEncryptionAlgorithm));
     }
     isExported = true;
   }
@@ -1045,7 +1045,7 @@ namespace SftpClient {
    Hashtable hosting_params = new Hashtable();
    if (StringHelper.hF("JWK", exportFormat)) {
     if(this.jwkExportX5c) {
-     NativeCertificate[] chain = certificate.dk();
+     NativeCertificate[] chain = certificate.GetStoreChain();
      if(chain != null && chain.Length > 0) {
       string x5cAttr = "[";
       for(int i = 0; i < chain.Length; i++) {
@@ -1287,7 +1287,7 @@ namespace SftpClient {
  internal string SignCsr(byte[] data, int dataType) {
   String signature = "";
   
-  IFileSession certStore = certificate.S();
+  IFileSession certStore = certificate.GetStoreHandler();
   try {
    signature = certStore.Transform(data, dataType, this.validityOffset, this.validityTime, this.signatureAlgorithm);
    if (!StringHelper.AN(signature)) return signature;
@@ -1487,11 +1487,11 @@ else {
 			CertificateList certs = pk11obj.WaitUntilDeadline();
 			for(int i = 0; i < certs.W(); i ++) {
 			   NativeCertificate item = (NativeCertificate)certs.P(i);
-			   this.FireCertList(item.dN(), 
+			   this.FireCertList(item.GetEncoded(), 
 					item.GetSubject(), 
 					item.GetIssuer(),
 					item.GetSerialNumber(),
-					item.GB());
+					item.HasPrivateKey());
 			}
 		} finally {
 			pk11obj.ResetState();
@@ -1545,7 +1545,7 @@ else {
   output = new System.IO.StringWriter();
   int[] status = new int[1];
   int[] errorInfo = new int[1];
-  NativeCertificate[] certChain = certificate.dk();
+  NativeCertificate[] certChain = certificate.GetStoreChain();
   if (certChain == null || certChain.Length == 0) {
    string message = "A certificate must be specified prior to this operation.";
    throw new EngineException(272, message);
@@ -1554,14 +1554,14 @@ else {
   // validateTimePoint, and any failure sets bit 1 of the status.
   if (ICharsetProvider.W() && !this.CanUseInternalApi()) {
    for(int i = 0; i < certChain.Length; i++) {
-    if(certChain[i].t(validateTimePoint) != 0) {
+    if(certChain[i].CheckValidity(validateTimePoint) != 0) {
      status[0] |= 1;
     }
    }
   }
   CertEncoder.j(certChain, (ICharsetProvider.K && !useInternalSecurityApi), this.searchMachineStore, this.caCertFilePaths, status, errorInfo);
   foreach (NativeCertificate cert in certChain) {
-   FireCertChain(cert.du(),
+   FireCertChain(cert.GetEncoded(),
     cert.GetSubject(),
     cert.GetIssuer(),
     cert.GetSerialNumber(),
@@ -1588,10 +1588,10 @@ else {
  /// encoder; any other session type fails with 288.
  /// </summary>
  private byte[] ExportToPfx(String password) {
-  IFileSession certSession = certificate.S();
+  IFileSession certSession = certificate.GetStoreHandler();
   if (certSession is WindowsCertStore) return certSession.ExportRaw(password);
   else if (certSession is SystemCertStore) return certSession.ExportRaw(password);
-  else if (certSession is FileCertStore) return CertEncoder.h(certificate.de(), exportFormat, exportPrivateKey, password, new Hashtable(), this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
+  else if (certSession is FileCertStore) return CertEncoder.h(certificate.GetExportStore(), exportFormat, exportPrivateKey, password, new Hashtable(), this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
   else throw new EngineException(288, "Cannot export certificate to PFX.");
  }
 

@@ -38,6 +38,7 @@ namespace SftpClient
         public string PP() { return cert == null ? "" : cert.Thumbprint; }
         public string r() { return PP(); }
         public bool PD() { return hasPrivateKey; }
+        public string Gk() { return cert == null ? "" : cert.FriendlyName; }
         // The public key's algorithm (the names NativeCertificate.GetKeyAlgorithmId reads) and size
         // in bits; the key itself in hex.
         public string e()

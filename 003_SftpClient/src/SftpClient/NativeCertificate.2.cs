@@ -28,5 +28,17 @@ namespace SftpClient
 		{
 			return GetStoreType() == 23;
 		}
+
+		// The certificate's private key (CertEncoder.q signs with it).
+		public KeyParameterStore e()
+		{
+			return GetExportStore().Ab();
+		}
+
+		// The friendly name the certificate has in its store.
+		public string Gk()
+		{
+			return certHandle == null ? "" : certHandle.Gk();
+		}
 	}
 }

@@ -1077,7 +1077,7 @@ namespace SftpClient
             }
         }
 
-        public override void ReportMessage(int code, string message)
+        public void ReportMessage(int code, string message)
         {
             if (writer != null)
             {
