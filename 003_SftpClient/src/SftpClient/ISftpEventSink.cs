@@ -3,7 +3,7 @@ namespace SftpClient {
   /// Event sink for the file-transfer component. It adds connection, output, listing and
   /// per-operation completion events to the shared SSH events.
   /// </summary>
-  internal interface ISftpEventSink : ISshEvents {
+  internal interface ISftpEventSink : ISshEvents2 {
     void FireConnected(int statusCode, string description);
     void FireConnectionStatus(string connectionEvent, int statusCode, string description);
     void FireDisconnected(int statusCode, string description);
