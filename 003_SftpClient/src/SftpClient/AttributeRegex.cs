@@ -15,6 +15,8 @@ namespace SftpClient {
 
     public bool IsMatch(string input) { return regex.IsMatch(input); }
     public bool e(string input) { return IsMatch(input); }
+    /// <summary>The first match in input (MarkupParser reads the XML declaration's attributes with it).</summary>
+    public PatternMatch L(string input) { return new PatternMatch(regex.Match(input)); }
 
     /// <summary>Replaces every match of pattern in input.</summary>
     public static string e(string input, string pattern, string replacement) { return Regex.Replace(input, pattern, replacement); }

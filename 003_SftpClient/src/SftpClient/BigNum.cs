@@ -1,3 +1,5 @@
+// PrimeSieveSearch names it BigNumber2.
+global using BigNumber2 = SftpClient.BigNum;
 using System;
 using System.Globalization;
 using System.Numerics;
@@ -93,6 +95,20 @@ namespace SftpClient {
     public string Q(int radix) { return ToRadix(value, radix); }
     public byte[] D() { return Unsigned(value); }
     public byte[] ToByteArray() { return Signed(value); }
+
+    // The names PrimeSieveSearch calls.
+    public static BigNum Zero { get { return afb; } }
+    public static BigNum One { get { return afc; } }
+    public static BigNum FromInt64(long v) { return e(v); }
+    public BigNum Add(BigNum other) { return k(other); }
+    public BigNum Subtract(BigNum other) { return B(other); }
+    public BigNum Multiply(BigNum other) { return T(other); }
+    public BigNum Divide(BigNum other) { return new BigNum(value / other.value); }
+    public BigNum Mod(BigNum m) { return L(m); }
+    public BigNum ModInverse(BigNum m) { return x(m); }
+    public int CompareTo(BigNum other) { return w(other); }
+    public int ToInt32() { return l(); }
+    public int BitCount() { return r(); }
 
     public override bool Equals(object obj) { return obj is BigNum b && b.value == value; }
     public override int GetHashCode() { return value.GetHashCode(); }

@@ -23,6 +23,7 @@ namespace SftpClient {
     public int h() { return BlockSizeValue; }
 
     public virtual void WriteIV(byte[] iv) { base.IV = iv; }
+    public void SetIV(byte[] iv) { WriteIV(iv); }
     public virtual byte[] ReadIV() { return base.IV; }
   }
 

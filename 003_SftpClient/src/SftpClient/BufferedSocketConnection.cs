@@ -58,6 +58,8 @@ namespace SftpClient{
     protected bool    PassThrough = false;
     protected bool    Redirecting = false;
     protected IChannelOps Sink = null;
+    // The security layer (TLS) the data runs through, or null.
+    public IChannelOps hV() { return Sink; }
     protected byte[]  SinkBuffer = null;
     private System.Collections.Hashtable  savedState = null;
     //

@@ -63,6 +63,16 @@ namespace SftpClient
 
 		private bool disposed;
 
+		// The names the PrimeSieveSearch ciphers use: the block being worked on, the mode, and the
+		// two flags that let a transform be reused and take many blocks per call.
+		protected byte[] BufferAsBytes { get { return workingBlock; } }
+
+		protected CipherMode ActualMode { get { return mode; } }
+
+		protected bool NeedToInvertChange { get { return canReuse; } set { canReuse = value; } }
+
+		protected bool UseCFB8 { get { return canTransformMultiple; } set { canTransformMultiple = value; } }
+
 		protected CipherTransformBase(byte[] ivBytes, int inputSize, int outputSize, CipherMode cipherMode, PaddingMode paddingMode, int feedbackBits)
 		{
 			canReuse = false;

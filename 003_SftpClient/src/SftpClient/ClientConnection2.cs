@@ -9,7 +9,7 @@ namespace SftpClient
     /// to send), sd (send would block), qF (data sent) and jin (length of data in a user buffer).
     /// A connection made from an accepted socket is the server side (IsClient is false).
     /// </summary>
-    internal abstract class ClientConnection2 : RecordingSession
+    internal abstract partial class ClientConnection2 : RecordingSession
     {
         protected internal TcpSocketClient Transport = null;
         protected internal int jin = 0;
@@ -20,7 +20,7 @@ namespace SftpClient
         protected internal object EventTarget = null;
         protected internal bool closeStreamsAfterUse = true;
         private string kerberosSpn = "";
-        private readonly bool isClient = true;
+        private bool isClient = true;
         private bool connected = false;
         private bool acceptData = true;
         private bool noDelay = false;
@@ -37,8 +37,9 @@ namespace SftpClient
             Transport = new TcpSocketClient(this, socket, izr);
             if (socket != null) {
                 isClient = false;
-                remoteHost = Transport.GetConnectedSocket();
-                remotePort = ((System.Net.IPEndPoint)socket.RemoteEndPoint).Port;
+                // The accepted peer is the remote end, so the transport connects through the socket.
+                SetRemoteHost(((System.Net.IPEndPoint)socket.RemoteEndPoint).Address.ToString());
+                SetRemotePort(((System.Net.IPEndPoint)socket.RemoteEndPoint).Port);
             }
         }
 
@@ -95,7 +96,7 @@ namespace SftpClient
         // The components' DoEvents.
         public virtual void DisposeChannels() { HandleDisconnect(0); }
 
-        public override void Dispose(bool disposing) { CloseOperations(disposing); }
+        public override void Dispose(bool disposing) { SetEnabled(disposing); }
 
         // Ends what is running when the object is disposed.
         public virtual void CloseOperations(bool disposing)
@@ -216,11 +217,11 @@ namespace SftpClient
         }
 
         // Events, overridden by the engines.
-        public virtual void OnConnected(int code, string description) {}
-        public virtual void OnDisconnected(int code, string description) {}
-        public virtual void OnReadyToSend() {}
-        public virtual void ProcessInput(byte[] data, bool isFinal) {}
-        public virtual void OnError(int code, string description) {}
+        public virtual void OnConnected(int code, string description) { TY(code, description); }
+        public virtual void OnDisconnected(int code, string description) { TR(code, description); }
+        public virtual void OnReadyToSend() { dx(); }
+        public virtual void ProcessInput(byte[] data, bool isFinal) { TA(data, isFinal); }
+        public virtual void OnError(int code, string description) { TE(code, description); }
         public virtual void OnLog(int level, string message, string logType) {}
         public virtual void OnConnectionStatus(string eventName, int code, string description, string detail) {}
 
@@ -269,6 +270,7 @@ namespace SftpClient
 
         internal void qD(byte[] data, bool isFinal)
         {
+            Touch();
             if (IsSingleLineMode()) {
                 lock (izr) {
                     lines.Enqueue(data);

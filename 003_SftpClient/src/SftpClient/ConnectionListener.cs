@@ -270,8 +270,8 @@ protected internal override System.String ProcessOption(ChannelRequest parms)  /
         // Without one, the server-level setting is used, and the raw value is stored when setting.
         if(!StringHelper.IsNullOrEmpty(parms.GetConnectionId())) {
             INativeConnection connObj = (INativeConnection)this.GetConnection(parms.GetConnectionId());
-            if (parms.IsGet()) return connObj.GetEnabledCipherSuites();
-            connObj.SetEnabledCipherSuites(parms.GetValue());
+            if (parms.IsGet()) return connObj.GetCipherSpec();
+            connObj.SetCipherSpec(parms.GetValue());
         } else {
                         if (parms.IsGet()) return GetSslEnabledCipherSuites();
             SetSslEnabledCipherSuites(parms.GetRawValue());
@@ -396,7 +396,7 @@ public virtual void SetReceiveBufferSize(int value)
 {
         receiveBufferSize = value;
         // A value above 0 starts the base timer, and 0 or less stops it.
-        base.timer.SetActive(value > 0);
+        m.SetKeepAlive(value > 0);
 }
 
 

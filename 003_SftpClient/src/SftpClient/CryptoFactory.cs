@@ -11,7 +11,7 @@ namespace SftpClient {
     private static string Normalize(string name) { return name.Replace("-", "").Replace("_", "").ToUpperInvariant(); }
 
     public static HashAlgorithm CreateHash(string name) {
-      HashAlgorithm h = HashAlgorithm.Create(Normalize(name));
+      HashAlgorithm h = Normalize(name) == "MD5SHA1" ? new Md5Sha1Hash() : HashAlgorithm.Create(Normalize(name));
       if (h == null) throw new EngineException(1000, "Unsupported hash algorithm \"" + name + "\".");
       return h;
     }

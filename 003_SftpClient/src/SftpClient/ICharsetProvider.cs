@@ -74,6 +74,10 @@ namespace SftpClient {
 
     /// <summary>Reports an error to whoever listens; nothing does here.</summary>
     public virtual void TE(int code, string message) {}
+    /// <summary>MarkupParser's report of a parse error it goes on past (SessionBase's OnStatus).</summary>
+    public virtual void ReportError(int code, string message) { OnStatus(code, message); }
+    /// <summary>Sets the charset (SessionBase's SetCharsetOption).</summary>
+    public void g(string charset) { SetCharsetOption(charset); }
 
     public virtual void Reset(bool all) {}
     public virtual void Release(bool all) {}

@@ -17,7 +17,7 @@ namespace SftpClient
 		// Helpers
 		private NativeCertificate selectedCert = null;
 		private CertificateManager certManager = null;
-		private UserSettings userSettings = null;
+		private UserAccountService userSettings = null;
 		private System.Collections.ArrayList certItems = new ArrayList();
 		private System.Collections.ArrayList storeNames = new ArrayList();
 		private bool keyOnly = false;
@@ -32,7 +32,7 @@ namespace SftpClient
 			InitializeComponent();
 
 			certManager = new CertificateManager(this, this);
-			userSettings = new UserSettings();
+			userSettings = new UserAccountService();
 
 			// The key file tab is removed for every instance, so code that selects KeyFileTab
 			// never finds it shown.
@@ -1932,7 +1932,7 @@ namespace SftpClient
 		}
 		private void FillPfxFileForm(NativeCertificate cert)
 		{
-			PfxFilePathTextBox.Text = StringHelper.AV(cert.dN());
+			PfxFilePathTextBox.Text = StringHelper.AV(cert.GetStore());
 			PfxPasswordTextBox.Text = cert.GetStorePassword();
 			// The path and password are read back from the text boxes after being filled; setting
 			// the path raises OnPfxPathChanged, which clears the password, so the password must be
@@ -1948,10 +1948,10 @@ namespace SftpClient
 		{
 			// Setting the path raises OnPemPathChanged, which clears the password, key text and
 			// Tag, so those are filled afterwards.
-			PemFilePathTextBox.Text = StringHelper.AV(cert.dN());
+			PemFilePathTextBox.Text = StringHelper.AV(cert.GetStore());
 			PemPasswordTextBox.Text = cert.GetStorePassword();
-			PemKeyTextBox.Text = cert.Gu();
-			string key = StringHelper.AV(cert.dS());
+			PemKeyTextBox.Text = cert.GetPrivateKey();
+			string key = StringHelper.AV(cert.GetEncoded());
 			if(key.Length > 0)
 				PemKeyTextBox.Text += "\r\n" + key;
 			PemTab.Tag = cert;
@@ -1961,10 +1961,10 @@ namespace SftpClient
 		{
 			// Setting the path raises OnPpkPathChanged, which clears the password, key text and
 			// Tag, so those are filled afterwards.
-			PpkFilePathTextBox.Text = StringHelper.AV(cert.dN());
+			PpkFilePathTextBox.Text = StringHelper.AV(cert.GetStore());
 			PpkPasswordTextBox.Text = cert.GetStorePassword();
-			PpkKeyTextBox.Text = cert.Gu();
-			string key = StringHelper.AV(cert.dS());
+			PpkKeyTextBox.Text = cert.GetPrivateKey();
+			string key = StringHelper.AV(cert.GetEncoded());
 			if(key.Length > 0)
 				PpkKeyTextBox.Text += "\r\n" + key;
 			PpkTab.Tag = cert;
@@ -1998,13 +1998,13 @@ namespace SftpClient
 				// dN value is shown as the data and the path is left blank.
 				if (key.GetStoreType() == 8)
 				{
-					PublicKeyFilePathTextBox.Text = StringHelper.AV(key.dN());
-					PublicKeyDataTextBox.Text = StringHelper.AV(key.dS());
+					PublicKeyFilePathTextBox.Text = StringHelper.AV(key.GetStore());
+					PublicKeyDataTextBox.Text = StringHelper.AV(key.GetEncoded());
 				}
 				else
 				{
 					PublicKeyFilePathTextBox.Text = "";
-					PublicKeyDataTextBox.Text = StringHelper.AV(key.dN());
+					PublicKeyDataTextBox.Text = StringHelper.AV(key.GetStore());
 				}
 			}
 			else
@@ -2040,7 +2040,7 @@ namespace SftpClient
 		{
 			if (key != null)
 			{
-				SshKeyDataTextBox.Text = StringHelper.AV(key.dS());
+				SshKeyDataTextBox.Text = StringHelper.AV(key.GetEncoded());
 			}
 			else
 			{
@@ -2055,16 +2055,16 @@ namespace SftpClient
 			int storeType = key.GetStoreType();
 			// Setting the path raises OnKeyPathChanged, which clears the password, format and data
 			// boxes and the Tag, so those are filled after it.
-			KeyFilePathTextBox.Text = StringHelper.AV(key.dN());
+			KeyFilePathTextBox.Text = StringHelper.AV(key.GetStore());
 			KeyFilePasswordTextBox.Text = key.GetStorePassword();
 			if (storeType == 2)
 			{
-				KeyDataTextBox.Text = string.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", key.GetSubject(), key.GetIssuer(), key.Gm());
+				KeyDataTextBox.Text = string.Format("Certificate Details: \r\n  Subject: {0}\r\n  Issuer: {1}\r\n  Exp Date: {2}\r\n\r\nNote: If your PFX file contains multiple certificates use the PFX tab to select the desired certificate.", key.GetSubject(), key.GetIssuer(), key.GetExpirationDate());
 			}
 			else
 			{
-				KeyDataTextBox.Text = key.Gu();
-				string keyData = StringHelper.AV(key.dS());
+				KeyDataTextBox.Text = key.GetPrivateKey();
+				string keyData = StringHelper.AV(key.GetEncoded());
 				if (keyData.Length > 0)
 					KeyDataTextBox.Text += "\r\n" + keyData;
 			}
@@ -2083,7 +2083,7 @@ namespace SftpClient
 			{
 				bool dropDownLoaded = false, pfxCertLoaded = false;
 
-				byte[] cki_bytes = key.dN();
+				byte[] cki_bytes = key.GetStore();
 				
 				//need to format the bytes as a hex string
 				int index = 0;
@@ -2142,7 +2142,7 @@ namespace SftpClient
 					ListViewItem item = PkcsCertList.Items[i];
 					// Sub-item 3 is the thumbprint column, because list rows are added as
 					// issued-to, issued-by, expiration, thumbprint.
-					if (item.SubItems[3].Text == key.cY())
+					if (item.SubItems[3].Text == key.GetThumbprintText())
 					{
 						PkcsCertList.SelectedIndices.Clear();
 						PkcsCertList.SelectedIndices.Add(i);
@@ -2164,7 +2164,7 @@ namespace SftpClient
 			{
 				if(sender == this.PfxBrowseButton)
 				{
-					PfxPasswordDialog pdlg = new PfxPasswordDialog();
+					PfxSelectionDialog pdlg = new PfxSelectionDialog();
 					// Keep asking for the password until the PFX file opens or the user cancels
 					while (true)
 					{
@@ -2172,8 +2172,8 @@ namespace SftpClient
 						// state; a failed open shows the error and asks again.
 						if (DialogResult.OK == pdlg.ShowDialog(this))
 						{
-							PfxPasswordTextBox.Text = pdlg.W();
-							PfxShowPassword.Checked = pdlg.L();
+							PfxPasswordTextBox.Text = pdlg.GetPassword();
+							PfxShowPassword.Checked = pdlg.IsShowPasswordChecked();
 						}
 						else
 						{
@@ -2258,10 +2258,10 @@ namespace SftpClient
 			try
 			{
 				UserChangeDialog dialog = new UserChangeDialog();
-				dialog.U(GetResources());
+				dialog.LocalizeText(GetResources());
 				if(dialog.ShowDialog(this) == DialogResult.OK)
 				{
-					userSettings.h(dialog.h(), dialog.e());
+					userSettings.ImpersonateUser(dialog.GetUsername(), dialog.GetPassword());
 					FillUserName();
 				}
 			}
@@ -2269,7 +2269,7 @@ namespace SftpClient
 			{
 				// If the user change fails partway, the settings are reset before the error is
 				// shown.
-				userSettings.W();
+				userSettings.RevertImpersonation();
 				MessageBox.Show(this, ex.Message, "Failed User Change", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
@@ -2512,7 +2512,7 @@ namespace SftpClient
 
 		private string CallGeneric(string command)
 		{
-			string result = certManager.GetOrSetSetting(command);
+			string result = certManager.GetOrSetConfig(command);
 			return result;
 		}
 	}

@@ -2530,7 +2530,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.W(text);
+                this.handler.OnStartDocument(text);
             }
         }
 
@@ -2538,7 +2538,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.L(prefix, uri);
+                this.handler.OnIgnorable(prefix, uri);
             }
         }
 
@@ -2546,7 +2546,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.R(prefix);
+                this.handler.OnStartElement(prefix);
             }
         }
 
@@ -2554,7 +2554,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.L(text);
+                this.handler.OnComment(text);
             }
         }
 
@@ -2567,7 +2567,7 @@ namespace SftpClient
             if (this.handler != null)
             {
                 string[] replacement = new string[] { value.U() };
-                this.handler.A(name, replacement);
+                this.handler.OnAttributes(name, replacement);
                 value.e(0);
                 value.ci(replacement[0]);
             }
@@ -2577,7 +2577,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.h(namespaceUri, localName, qualifiedName, selfClosing);
+                this.handler.ParseResponse(namespaceUri, localName, qualifiedName, selfClosing);
             }
         }
 
@@ -2585,7 +2585,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.w(namespaceUri, localName, qualifiedName, selfClosing);
+                this.handler.EndObject(namespaceUri, localName, qualifiedName, selfClosing);
             }
         }
 
@@ -2600,7 +2600,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.o(text);
+                this.handler.OnWhitespace(text);
             }
         }
 
@@ -2608,7 +2608,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.A(text);
+                this.handler.OnEndDocument(text);
             }
         }
 
@@ -2616,7 +2616,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.R(name, content);
+                this.handler.OnText(name, content);
             }
         }
 
@@ -2624,7 +2624,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.u(text);
+                this.handler.OnProcessingInstruction(text);
             }
         }
 
@@ -2632,7 +2632,7 @@ namespace SftpClient
         {
             if (this.handler != null)
             {
-                this.handler.W(code, message);
+                this.handler.OnErrorReceived(code, message);
             }
         }
     }

@@ -1,3 +1,5 @@
+// MarkupParser names it NamespaceBinding.
+global using NamespaceBinding = SftpClient.NamespaceDeclaration;
 using System;
 
 namespace SftpClient {
@@ -19,6 +21,7 @@ internal sealed class NamespaceDeclaration : SftpVersionInfo
   public string GetPrefix() {
     return prefix;
   }
+  public string Q() { return GetUri(); }
 
   public override bool Equals(object obj)
   {

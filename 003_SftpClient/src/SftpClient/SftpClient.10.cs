@@ -381,7 +381,7 @@ internal abstract class TcpServer : ClientConnection2 {
       }
       else {
         K = value;
-        m.Q(StringHelper.W(value));
+        m.SetLocalHost(value);
       }
     }
   }

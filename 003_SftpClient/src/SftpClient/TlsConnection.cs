@@ -1453,7 +1453,7 @@ namespace SftpClient {
                     signatureNames += name;
                 }
             }
-            string keyText = StringHelper.AV(localCertificate.dN());
+            string keyText = StringHelper.AV(localCertificate.GetStore());
             int[] storeTypes = new int[]{localCertificate.GetStoreType()};
             string[] stores = new string[]{keyText};
             string[] passwords = new string[]{localCertificate.GetStorePassword()};
@@ -1570,7 +1570,7 @@ namespace SftpClient {
             } else if (suite.Aq()) {
                 int curve;
                 if (suite.Am()) {
-                    curve = EcdhKeyExchange2.a(((CipherKey)CertEncoder.r(localCertificate)).iva);
+                    curve = EcdhKeyExchange2.a(((CipherKey)SshTransportBase.GetKeyParameters(localCertificate, true)).iva);
                 } else {
                     if (matchedEcGroups.Count == 0) {
                         SendAlert(2, 40);
@@ -1603,7 +1603,7 @@ namespace SftpClient {
             CertificateList result = new CertificateList();
             int keyType = 0;
             if (certificate != null) {
-                keyType = certificate.Gz();
+                keyType = certificate.GetKeyAlgorithmId();
             }
             if (keyType == 1) {
                 for (int index = 0; index < schemes.Length; index++) {
@@ -1613,7 +1613,7 @@ namespace SftpClient {
                     }
                 }
             } else if (keyType == 3) {
-                int curve = ((CipherKey)CertEncoder.r(certificate)).iva;
+                int curve = ((CipherKey)SshTransportBase.GetKeyParameters(certificate, true)).iva;
                 for (int index = 0; index < schemes.Length; index++) {
                     int scheme = schemes[index];
                     if (curve == 0 && scheme == 1027) {
@@ -1625,7 +1625,7 @@ namespace SftpClient {
                     }
                 }
             } else if (keyType == 4) {
-                int curve = ((CipherKey)CertEncoder.U(certificate)).iva;
+                int curve = ((CipherKey)SshTransportBase.GetKeyParameters(certificate, true)).iva;
                 for (int index = 0; index < schemes.Length; index++) {
                     int scheme = schemes[index];
                     if (curve == 3 && scheme == 2055) {
@@ -2078,12 +2078,12 @@ namespace SftpClient {
             if (pendingState.jtu.Cipher.C() == 13 || pendingState.jtu.Cipher.C() == 14) {
                 KeyExchangeState2 keyExchange = KeyExchangeState2.V();
                 EcdhKeyExchange2 ecdh = (EcdhKeyExchange2)keyExchange;
-                CipherKey key = (CipherKey)CertEncoder.r(pendingState.jto);
+                CipherKey key = (CipherKey)SshTransportBase.GetKeyParameters(pendingState.jto, true);
                 ecdh.y(key);
                 pendingState.jtt = keyExchange;
             }
             if (!this.isClient || isTls13) handshakeState = 4;
-            remoteSignatureScheme = pendingState.jto.cc();
+            remoteSignatureScheme = pendingState.jto.GetSignatureAlgorithm();
         }
         private void ProcessCertificateVerify(ByteReader record, int length) {
             Log("CertificateVerify message received");
@@ -2104,7 +2104,7 @@ namespace SftpClient {
             LogHexDump("signature", signature);
             byte[] messages = GetHandshakeMessages();
             LogHexDump("data for h2 : hsMessages", messages);
-            bool isRsa = pendingState.jto.Gz() == 1;
+            bool isRsa = pendingState.jto.GetKeyAlgorithmId() == 1;
             if (hashName.Length == 0) {
                 hashName = isRsa ? "MD5SHA1" : "SHA1";
                 if (isRsa && pendingState.jtp == 1) hashName = "SHA256";
@@ -2449,7 +2449,7 @@ namespace SftpClient {
                 throw new EngineException(278, "Certificates with Fixed Elliptic Curve Diffie-Hellman keys not supported at this time");
             }
             if (pendingState.jtu.Cipher.C() == 14 || pendingState.jtu.Cipher.C() == 13) {
-                CipherKey key = (CipherKey)CertEncoder.r(localCertificate);
+                CipherKey key = (CipherKey)SshTransportBase.GetKeyParameters(localCertificate, false);
                 ((EcdhKeyExchange2)pendingState.jtt).U(key);
             }
             byte[] secret = pendingState.jtt.iT();
@@ -2987,14 +2987,14 @@ namespace SftpClient {
                     CertificateList extraCertificates = new CertificateList();
                     if (!StringHelper.AN(this.clientCertificateFile)) {
                         CertStore store = new CertStore();
-                        store.a(this.clientCertificateFile);
+                        store.g(StringHelper.Ay(this.clientCertificateFile), true, "");
                         CertificateList entries = store.At();
                         for (int index = 0; index < entries.Count; index++) {
                             extraCertificates.Add(new NativeCertificate(((CertificateHolder)entries[index]).Q()));
                         }
                     }
-                    chain = localCertificate.I(extraCertificates);
-                    if (!(chain.Length != 0 && chain[chain.Length - 1].cH())) {
+                    chain = localCertificate.GetChain(extraCertificates);
+                    if (!(chain.Length != 0 && chain[chain.Length - 1].IsSelfSigned())) {
                         System.Collections.Generic.List<NativeCertificate> candidates = new System.Collections.Generic.List<NativeCertificate>();
                         System.Collections.Generic.List<NativeCertificate> systemAuthorities = CertEncoder.LR("/etc/ssl/ca-bundle.pem;/etc/pki/tls/certs/ca-bundle.crt;/etc/ssl/certs/ca-certificates.crt;/etc/pki/tls/cacert.pem", true);
                         for (int index = 0; index < systemAuthorities.Count; index++) candidates.Add(systemAuthorities[index]);
@@ -3003,7 +3003,7 @@ namespace SftpClient {
                         for (int index = 0; index < chain.Length; index++) {
                             chainList.Add(chain[index]);
                         }
-                        if (!CertEncoder.Lj(chainList, candidates)) {
+                        if (!CertEncoder.Lt(chainList, candidates)) {
                             this.ReportError(279, "Could not get certificate chain for our certificate");
                         }
                     }
@@ -3026,7 +3026,7 @@ namespace SftpClient {
                 }
                 message.Vs(certificates.W());
                 message.e(certificates.f(), 0, certificates.W());
-                localSignatureScheme = localCertificate.cc();
+                localSignatureScheme = localCertificate.GetSignatureAlgorithm();
             }
             this.SendHandshake(message);
             if (localCertificate != null) Log("Certificate sent to peer");
@@ -3230,14 +3230,14 @@ namespace SftpClient {
                     if (pendingState.I()) {
                         toSign = pendingState.P(messages, true);
                     } else {
-                        toSign = pendingState.jtq.Gz() == 1 ? pendingState.k(messages) : CryptoFactory.D("SHA1").ComputeHash(messages);
+                        toSign = pendingState.jtq.GetKeyAlgorithmId() == 1 ? pendingState.k(messages) : CryptoFactory.D("SHA1").ComputeHash(messages);
                     }
                 }
                 LogHexDump("Calc certificate verify, toVerify:", toSign);
                 byte[] signature = pendingState.W(toSign);
                 LogHexDump("Calc certificate verify, signature:", signature);
                 if (pendingState.P()) {
-                    bool isRsa = pendingState.jtq.Gz() == 1;
+                    bool isRsa = pendingState.jtq.GetKeyAlgorithmId() == 1;
                     string algorithm = "sha1";
                     if (isRsa && pendingState.jtp == 1) algorithm = "sha256";
                     if (isRsa && pendingState.jtp == 2) algorithm = "sha384";
@@ -3503,7 +3503,7 @@ namespace SftpClient {
             return pendingState.W(signed);
         }
         private string DescribeSignatureScheme(NativeCertificate certificate, string hashName, bool pss) {
-            if (certificate == null) return ""; else return certificate.cj() + "_" + hashName.ToUpper(System.Globalization.CultureInfo.InvariantCulture) + (pss ? "_PSS" : "");
+            if (certificate == null) return ""; else return certificate.GetPublicKeyAlgorithm() + "_" + hashName.ToUpper(System.Globalization.CultureInfo.InvariantCulture) + (pss ? "_PSS" : "");
         }
         private byte[] GenerateSessionId() {
             return CryptoFactory.b(32);

@@ -1,3 +1,5 @@
+// MarkupParser names it AttributeInfo.
+global using AttributeInfo = SftpClient.XmlAttribute;
 using System;
 namespace SftpClient {
   class XmlAttribute : SftpVersionInfo  {
@@ -35,6 +37,8 @@ namespace SftpClient {
     public string GetPrefix() {
       return Prefix;
     }
+    public string e() { return GetPrefix(); }
+    public void W(string namespaceUri) { SetNamespaceUri(namespaceUri); }
 
     public string GetValue() {
       return Value;

@@ -1509,7 +1509,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.SetHostKey(value == null ? null : value.Unwrap());
+					((SftpClient.SshTransportBase)obj).SetHostKey(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");

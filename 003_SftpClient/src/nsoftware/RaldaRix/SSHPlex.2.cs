@@ -1088,7 +1088,7 @@ if (value == "-") rtk = null; }
       set  {
         try {
           // Assigning null clears the certificate in the session.
-          obj.SetHostKey( value != null ? value.Unwrap() : null );
+          ((SftpClient.SshTransportBase)obj).SetHostKey( value != null ? value.Unwrap() : null );
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }

@@ -251,7 +251,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -285,7 +285,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -318,7 +318,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -353,7 +353,7 @@ namespace nsoftware.RaldaRix {
             // handler is not fed back into OnError. This prevents recursion; the exception is only
             // reported to the engine.
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -387,7 +387,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -428,7 +428,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the ReconnectAttempt event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	  // Copies the handler's Cancel choice back into the one-element array. This is how a decision
@@ -465,7 +465,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelClosed event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -499,7 +499,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelData event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -531,7 +531,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelEOF event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -563,7 +563,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelOpened event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -601,7 +601,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelOpenRequest event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	// Writes the handler's Accept decision back through the shared array slot. Without this copy
@@ -637,7 +637,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelReadyToSend event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -672,7 +672,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelRequest event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	// Returns the handler's Success flag to the caller through the array slot. Leaving it out
@@ -710,7 +710,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHChannelRequested event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -742,7 +742,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	// The handler may replace the packet. The new value goes back through element 0 so the engine
@@ -782,7 +782,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	// Hands the handler's Response back to the engine through the one-element array. If no handler
@@ -824,7 +824,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
 
 	// Returns the handler's Accept choice for the host key. The engine passes a one-element array,
@@ -860,7 +860,7 @@ namespace nsoftware.RaldaRix {
           catch (Exception ex) {
             EngineException ce = new EngineException(ex, -1, "An unhandled error occurred in the SSHStatus event handler: " + ex.Message);
             ReportEventError(ce);
-            obj.ReportException(ce);
+            obj.SetError(ce);
           }      
       }
     }
@@ -964,7 +964,7 @@ namespace nsoftware.RaldaRix {
     public Boolean Connected {
       get {
         try {
-          return obj.GetConnected();
+          return obj.IsConnected();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1138,7 +1138,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHCert {
       get {
         try {
-          NativeCertificate aa = obj.GetSshCert();
+          NativeCertificate aa = obj.GetHostKeyCertificate();
           return aa != null ? new Certificate(aa) : null;
         }
         catch(EngineException ex) {
@@ -1147,7 +1147,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetSshCert(value != null ? value.Unwrap() : null);
+          ((SshTransportBase)obj).SetHostKey(value != null ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1366,7 +1366,7 @@ namespace nsoftware.RaldaRix {
     public void CloseChannel(String channelId) {
       RTKCheck();
       try {
-        obj.CloseChannel(channelId);
+        obj.CloseChannelById(channelId);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1397,7 +1397,7 @@ namespace nsoftware.RaldaRix {
 
       RTKCheck();
       try {
-        return obj.ApplyConfig(configurationString);
+        return obj.GetOrSetConfig(configurationString);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1430,7 +1430,7 @@ namespace nsoftware.RaldaRix {
     public string EncodePacket(byte[] packet) {
       RTKCheck();
       try {
-        return obj.EncodePacket(packet);
+        return obj.DecodeRequestString(packet);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1450,7 +1450,7 @@ namespace nsoftware.RaldaRix {
     public string GetSSHParam(byte[] payload, string field) {
       RTKCheck();
       try {
-        return obj.GetSshParam(payload, field);
+        return obj.ReadRequestFieldText(payload, field);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1460,7 +1460,7 @@ namespace nsoftware.RaldaRix {
     public byte[] GetSSHParamBytes(byte[] payload, string field) {
       RTKCheck();
       try {
-        return obj.GetSshParamBytes(payload, field);
+        return obj.ReadRequestField(payload, field);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1494,7 +1494,7 @@ namespace nsoftware.RaldaRix {
     public void SendChannelData(String channelId, byte[] data) {
       RTKCheck();
       try {
-        obj.SendChannelData(channelId, data);
+        obj.QueueChannelData(channelId, data);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1504,7 +1504,7 @@ namespace nsoftware.RaldaRix {
     public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) {
       RTKCheck();
       try {
-        return obj.SetSshParam(payload, fieldType, fieldValue);
+        return obj.WriteRequestField(payload, fieldType, fieldValue);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1528,7 +1528,7 @@ namespace nsoftware.RaldaRix {
     public void SSHLogon(String SSHHost, int SSHPort) {
       RTKCheck();
       try {
-        obj.Logon(SSHHost, SSHPort);
+        obj.Connect(SSHHost, SSHPort);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");

@@ -90,7 +90,7 @@ namespace nsoftware.RaldaRix {
 				obj.D("RaldaRix");
 				obj.o("9045");
 // The engine's local port is seeded with 0, matching LocalPort's DefaultValue of 0.
-obj.Hi(0);
+obj.SetLocalPort(0);
 // The engine's auth mode is seeded with 2, and SSHAuthMode's DefaultValue is amPassword. Keep the
 // two in step.
 obj.SetUserAuthMode(2);
@@ -720,7 +720,7 @@ obj.SetTimeoutUnits(0);
 					// Every property here is a thin pass-through to the engine. An engine failure
 					// surfaces as RaldaRixException tagged "SShell", never as the engine's own
 					// exception type.
-					return (bool) obj.HE();
+					return (bool) obj.IsConnected();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -755,7 +755,7 @@ obj.SetTimeoutUnits(0);
 				// Each get builds a new Firewall wrapper around the engine's settings, and a null
 				// from the engine becomes null. Changes made to a returned wrapper reach the
 				// engine only if they act on the wrapped settings object.
-				SftpClient.FirewallSettings2 pp = obj.Hd();
+				SftpClient.FirewallSettings2 pp = obj.GetFirewall();
 				return pp == null ? null : new RaldaRix.Firewall(pp);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
@@ -765,7 +765,7 @@ obj.SetTimeoutUnits(0);
 				try {
 					// Null clears the engine's firewall settings. Otherwise the wrapped settings
 					// object is unwrapped and handed to the engine.
-					obj.Hd(value == null ? null : value.Unwrap());
+					obj.SetFirewall(value == null ? null : value.Unwrap());
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -790,14 +790,14 @@ obj.SetTimeoutUnits(0);
 		public string LocalHost {
 			get {
 				try {
-					return (string) obj.HH();
+					return (string) obj.GetLocalHost();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					obj.HH((string) value);
+					obj.SetLocalHost((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -813,14 +813,14 @@ obj.SetTimeoutUnits(0);
 		public int LocalPort {
 			get {
 				try {
-					return (int) obj.Hi();
+					return (int) obj.GetLocalPort();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					obj.Hi((int) value);
+					obj.SetLocalPort((int) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -893,7 +893,7 @@ obj.SetTimeoutUnits(0);
 		public Certificate SSHCert {
 			get {
 				try {
-				SftpClient.NativeCertificate pp = obj.AL();
+				SftpClient.NativeCertificate pp = obj.GetHostKeyCertificate();
 				return pp == null ? null : new RaldaRix.Certificate(pp);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
@@ -901,7 +901,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					obj.pN(value == null ? null : value.Unwrap());
+					((SftpClient.SshTransportBase)obj).SetHostKey(value == null ? null : value.Unwrap());
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1101,7 +1101,7 @@ obj.SetTimeoutUnits(0);
 			// engine after the one-time license check.
 			RTKCheck();
 				try {
-					return (string) obj.dR(configurationString);
+					return (string) obj.GetOrSetConfig(configurationString);
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1117,7 +1117,7 @@ obj.SetTimeoutUnits(0);
 			// Every public method runs the one-time license check before touching the engine.
 			RTKCheck();
 			try {
-				obj.Bf();
+				obj.SetConnected(true);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1144,7 +1144,7 @@ obj.SetTimeoutUnits(0);
 		public void Disconnect() {
 			RTKCheck();
 			try {
-				obj.BL();
+				obj.Disconnect();
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1173,7 +1173,7 @@ obj.SetTimeoutUnits(0);
 		public string EncodePacket(byte[] packet) {
 			RTKCheck();
 			try {
-				return (string) obj.yy(packet);
+				return (string) obj.DecodeRequestString(packet);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1190,7 +1190,7 @@ obj.SetTimeoutUnits(0);
 			try {
 				// The command is passed to the engine unchanged, and any engine failure is
 				// rethrown as RaldaRixException.
-				obj.ER(command);
+				obj.WriteText2(command);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1202,7 +1202,7 @@ obj.SetTimeoutUnits(0);
 		public string GetSSHParam(byte[] payload, string field) {
 			RTKCheck();
 			try {
-				return (string) obj.P(payload, field);
+				return (string) obj.ReadRequestFieldText(payload, field);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1214,7 +1214,7 @@ obj.SetTimeoutUnits(0);
 		public byte[] GetSSHParamBytes(byte[] payload, string field) {
 			RTKCheck();
 			try {
-				return (byte[]) obj.C(payload, field);
+				return (byte[]) obj.ReadRequestField(payload, field);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1255,7 +1255,7 @@ obj.SetTimeoutUnits(0);
 		public void Send(byte[] text) {
 			RTKCheck();
 			try {
-				obj.HB(text);
+				obj.WriteBytes(text);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1270,7 +1270,7 @@ obj.SetTimeoutUnits(0);
 		public void SendCommand(string command) {
 			RTKCheck();
 			try {
-				obj.a(command);
+				obj.SendCommandLine(command);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1282,7 +1282,7 @@ obj.SetTimeoutUnits(0);
 		public void SendStdinBytes(byte[] data) {
 			RTKCheck();
 			try {
-				obj.h(data);
+				obj.WriteStdIn(data);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1294,7 +1294,7 @@ obj.SetTimeoutUnits(0);
 		public void SendStdinText(string text) {
 			RTKCheck();
 			try {
-				obj.P(text);
+				obj.WriteStdInText(text);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1309,7 +1309,7 @@ obj.SetTimeoutUnits(0);
 		public byte[] SetSSHParam(byte[] payload, string fieldType, string fieldValue) {
 			RTKCheck();
 			try {
-				return (byte[]) obj.e(payload, fieldType, fieldValue);
+				return (byte[]) obj.WriteRequestField(payload, fieldType, fieldValue);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1338,7 +1338,7 @@ obj.SetTimeoutUnits(0);
 			try {
 				// The method's parameters are passed to the engine directly, not read from the
 				// SSHHost and SSHPort properties.
-				obj.L(SSHHost, SSHPort);
+				obj.Connect(SSHHost, SSHPort);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
