@@ -77,7 +77,6 @@ namespace SftpClient {
     private byte[] key = new byte[0];
     private byte[] fixedIv = new byte[0];
     private CryptoDispatcher cipher;
-    private bool decrypting;
     private byte[] aeadNonce, aeadData, aeadTag;
 
     private CipherSuiteNames(Suite suite, bool encrypt) {
@@ -193,7 +192,6 @@ namespace SftpClient {
       }
       if (cipher == null) {
         cipher = new CryptoDispatcher();
-        decrypting = decrypt;
         CipherMode mode = suite.Cipher == "RC4" ? CipherMode.ECB : CipherMode.CBC;
         cipher.CreateSymmetricProvider(suite.Cipher.ToLowerInvariant(), key, fixedIv ?? new byte[0], decrypt, mode, PaddingMode.None);
       }

@@ -222,7 +222,7 @@ namespace SftpClient
         public virtual void OnReadyToSend() { dx(); }
         public virtual void ProcessInput(byte[] data, bool isFinal) { TA(data, isFinal); }
         public virtual void OnError(int code, string description) { TE(code, description); }
-        public virtual void OnLog(int level, string message, string logType) {}
+        public virtual void OnLog(int level, string message, string logType) { NotifyDebug(level, message, logType); }
         public virtual void OnConnectionStatus(string eventName, int code, string description, string detail) {}
 
         protected internal void FireError(int code, string description) { OnError(code, description); }

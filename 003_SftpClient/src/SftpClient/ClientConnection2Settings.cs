@@ -188,6 +188,15 @@ namespace SftpClient
         }
         internal string HH() { return GetLocalHost(); }
 
+        // Config(name=value) of the connection.
+        public string dR(string setting) { return GetOrSetConfig(setting); }
+        protected internal void SetClientMode(bool value) { SetClientSide(value); }
+        // The name a server connection authenticates under with GSSAPI (Kerberos).
+        public virtual string GetHostBanner() { return ""; }
+        public virtual void SetHostBanner(string value) {}
+        // Log lines (OnLog) of a connection as the server reports them.
+        public virtual void NotifyDebug(int level, string message, string logType) {}
+
         // Listener hooks.
         public virtual void Reset() {}
         public virtual void SetEnabled(bool disposing) { CloseOperations(disposing); }
@@ -227,6 +236,8 @@ namespace SftpClient
                 CloseConnection(false, false);
             }
         }
+        // The native TLS stream (SecureStream) aborted the session: the connection closes.
+        internal void BL() { CloseConnection(false, false); }
     }
 
     // The address a listener binds to when no local host is set and the default one fails.

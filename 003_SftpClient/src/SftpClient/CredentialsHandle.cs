@@ -44,7 +44,7 @@ namespace SftpClient
 			{
 				try
 				{
-					SecurityBase.FreeCredentialsHandle(handle);
+					WinSSL.FreeCredentialsHandle(handle);
 				}
 				catch
 				{

@@ -47,7 +47,10 @@ namespace SftpClient {
       inner.TransformFinalBlock(new byte[0], 0, 0);
       outer.TransformBlock(outerPad, 0, outerPad.Length, null, 0);
       outer.TransformFinalBlock(inner.Hash, 0, inner.Hash.Length);
-      return outer.Hash;
+      byte[] result = outer.Hash;
+      // Ready for the next message, however the hash was finished.
+      Initialize();
+      return result;
     }
   }
 

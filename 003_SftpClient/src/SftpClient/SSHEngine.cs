@@ -14,7 +14,7 @@ internal sealed class SSHEngine : SshClient {
   private IChannelEvents events = null;
   // "address:port" -> Forwarding, for every forwarding the server granted.
   private readonly Hashtable forwardings = new Hashtable();
-  // channel id -> the forwarding an accepted channel open belongs to, until the channel opens.
+  // channel id -> the local connection made for an accepted channel open, until the channel opens.
   private readonly Hashtable pendingOpens = new Hashtable();
   // channel id -> the local connection a forwarded channel is relayed to.
   private readonly Hashtable relays = new Hashtable();
@@ -123,37 +123,42 @@ internal sealed class SSHEngine : SshClient {
     accept[0] = forwarding != null;
     if (events != null) events.FireSSHChannelOpenRequest(channelId, channelType, address, port, origin, originPort, accept);
     if (accept[0] && forwarding != null && forwarding.Host.Length > 0) {
-      lock (pendingOpens.SyncRoot) pendingOpens[channelId] = forwarding;
+      // The local connection is made before the channel is confirmed; if it fails, the server
+      // gets an open failure.
+      try {
+        TcpClient client = new TcpClient(forwarding.Host, forwarding.HostPort);
+        lock (pendingOpens.SyncRoot) pendingOpens[channelId] = client;
+      } catch (SocketException ex) {
+        accept[0] = false;
+        OnError(1033, "Could not connect to " + forwarding.Host + ":" + forwarding.HostPort + ": " + ex.Message);
+      }
     }
   }
 
   protected internal override void OnChannelAccepted(SshChannel3 channel) {
-    Forwarding forwarding;
+    TcpClient client;
     lock (pendingOpens.SyncRoot) {
-      forwarding = (Forwarding)pendingOpens[channel.GetChannelArgs()];
+      client = (TcpClient)pendingOpens[channel.GetChannelArgs()];
       pendingOpens.Remove(channel.GetChannelArgs());
     }
     if (events != null) events.FireSSHChannelOpened(channel.GetChannelArgs());
-    if (forwarding == null) return;
-    try {
-      TcpClient client = new TcpClient(forwarding.Host, forwarding.HostPort);
-      lock (relays.SyncRoot) relays[channel.GetChannelArgs()] = client;
-      Thread reader = new Thread(delegate() { RelayToChannel(channel, client); });
-      reader.IsBackground = true;
-      reader.Start();
-    } catch (SocketException ex) {
-      OnError(1033, "Could not connect to " + forwarding.Host + ":" + forwarding.HostPort + ": " + ex.Message);
-      CloseChannel(channel);
-    }
+    if (client == null) return;
+    lock (relays.SyncRoot) relays[channel.GetChannelArgs()] = client;
+    Thread reader = new Thread(delegate() { RelayToChannel(channel, client); });
+    reader.IsBackground = true;
+    reader.Start();
   }
 
   // Local connection -> channel, until the local side closes.
   private void RelayToChannel(SshChannel3 channel, TcpClient client) {
     byte[] buffer = new byte[16 * 1024];
+    // The dispatch that accepted the channel holds the lock until its confirmation is sent; no
+    // data may go before it.
+    lock (izr) {}
     try {
       NetworkStream stream = client.GetStream();
       int count;
-      while ((count = stream.Read(buffer, 0, buffer.Length)) > 0) channel.Deliver(buffer, 0, count);
+      while ((count = stream.Read(buffer, 0, buffer.Length)) > 0) channel.ForwardData(buffer, 0, count);
     } catch (Exception) {
       // The local connection or the channel went away; both are closed below.
     }

@@ -62,7 +62,7 @@ namespace SftpClient{
         private byte[] sendBuffer = null;
         private object sendLock = new object();
         private object receiveLock = new object();
-        private CredentialsHandle2 credentials = null;
+        private CredentialsHandle credentials = null;
         private SecHandle context = null;
         private NativeCertificate localCertificate = null;
         private IByteStream stream = null;
@@ -110,7 +110,7 @@ namespace SftpClient{
 		}
 		public void SetSession(object session)
 		{
-			credentials = (CredentialsHandle2)session;
+			credentials = (CredentialsHandle)session;
 		}
 		public void SetProtocolFlags(int flags)
 		{
@@ -176,13 +176,13 @@ namespace SftpClient{
 			handshaking = true;
 			try
 			{
-				IntPtr intPtr = ((localCertificate == null) ? IntPtr.Zero : localCertificate.ck());
+				IntPtr intPtr = ((localCertificate == null) ? IntPtr.Zero : localCertificate.GetContextHandle());
 				// A cached credentials handle is reused only when resumption is allowed and the
 				// check against the current settings passes. Otherwise it is disposed and new
 				// credentials are acquired below.
 				if (allowResume && credentials != null)
 				{
-					bool flag = credentials.p(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr);
+					bool flag = credentials.Matches(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr);
 					if (!flag)
 					{
 						credentials.Dispose();
@@ -200,8 +200,8 @@ namespace SftpClient{
 							credentials = null;
 						}
 						credential = CertLib.AcquireCredentials(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr, null);
-						credentials = new CredentialsHandle2(credential);
-						credentials.G(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr);
+						credentials = new CredentialsHandle(credential);
+						credentials.Configure(protocolFlags, isClient, requireClientCert, credentialOption, credentialSetting, cipherSpec, certStoreName, intPtr);
 						receiver.ReceiveMessage(DescribeProtocols(protocolFlags));
 					}
 					catch (NSSystemException ex4)
@@ -471,11 +471,11 @@ namespace SftpClient{
 			}
 			if (array == null)
 			{
-				num4 = SSLSockFilter.InitalizeSecurityContext(credentials.e(), serverName, num, ref num2, ref num3, ref context, null, 0u, ref secBuffer);
+				num4 = SSLSockFilter.InitalizeSecurityContext(credentials.GetHandle(), serverName, num, ref num2, ref num3, ref context, null, 0u, ref secBuffer);
 			}
 			else
 			{
-				num4 = SSLSockFilter.InitalizeSecurityContext(credentials.e(), serverName, num, ref num2, ref num3, ref context, array, 18u, ref secBuffer);
+				num4 = SSLSockFilter.InitalizeSecurityContext(credentials.GetHandle(), serverName, num, ref num2, ref num3, ref context, array, 18u, ref secBuffer);
 			}
 			// Send the first handshake token only on SEC_I_CONTINUE_NEEDED with a non-empty output
 			// buffer. The provider allocated that buffer, so it is freed in finally.
@@ -528,7 +528,7 @@ namespace SftpClient{
 			{
 				num |= 2U;
 			}
-			num4 = SSLSockFilter.GetSecurityContext(receiveBuffer, array, num, credentials.e(), flag, bufferedLength, decryptedLength, ref secBuffer, ref context, ref num2, ref num3);
+			num4 = SSLSockFilter.GetSecurityContext(receiveBuffer, array, num, credentials.GetHandle(), flag, bufferedLength, decryptedLength, ref secBuffer, ref context, ref num2, ref num3);
 			// Continue on success (0), on SEC_I_CONTINUE_NEEDED, or on a failure for which the
 			// provider flagged extended-error output in the returned attributes, because only then
 			// can the output buffer hold a token (such as an alert) that still has to reach the
@@ -761,7 +761,7 @@ namespace SftpClient{
 									// intermediates.
 									for (int i = 1; i < list.Count; i++)
 									{
-										text9 += StringHelper.AI(list[i].du());
+										text9 += StringHelper.AI(list[i].GetEncoded());
 										text9 += "\r\n";
 									}
 									string[] array4 = new string[1];
@@ -1232,7 +1232,7 @@ namespace SftpClient{
 					uint num = 49436u;
 					uint num2 = 0u;
 					ulong num3 = 0UL;
-					int num4 = SSLSockFilter.InitalizeSecurityContext(credentials.e(), serverName, num, ref num2, ref num3, ref context, null, 0u, ref secBuffer);
+					int num4 = SSLSockFilter.InitalizeSecurityContext(credentials.GetHandle(), serverName, num, ref num2, ref num3, ref context, null, 0u, ref secBuffer);
 					bool flag3 = num4 >= 0;
 					if (flag3)
 					{
@@ -1283,7 +1283,7 @@ namespace SftpClient{
 			uint num = 49436u;
 			// The alert is built against the current context. The server or client role comes from
 			// !isClient, and a failure to build it throws instead of sending nothing.
-			int num2 = SSLSockFilter.BuildAlertMessage(ref secBuffer, credentials.e(), context, num, !isClient, fatal, (uint)description);
+			int num2 = SSLSockFilter.BuildAlertMessage(ref secBuffer, credentials.GetHandle(), context, num, !isClient, fatal, (uint)description);
 			bool flag = num2 < 0;
 			if (flag)
 			{
@@ -1487,7 +1487,7 @@ namespace SftpClient{
 			}
 			else
 			{
-				ByteWriter writer = new ByteWriter();
+				ByteReader writer = new ByteReader();
 				string[] array = StringHelper.hh(alpnProtocols, ",");
 				bool flag2 = array.Length == 0;
 				if (flag2)
@@ -1496,7 +1496,7 @@ namespace SftpClient{
 				}
 				else
 				{
-					ByteWriter protocolList = new ByteWriter();
+					ByteReader protocolList = new ByteReader();
 					for (int i = 0; i < array.Length; i++)
 					{
 						// Names longer than 255 bytes are skipped, because each ALPN entry is

@@ -78,6 +78,10 @@ internal sealed class SftpSession3 : SshServerConnection, IFileListOps {
 		statusMessage = message;
 	}
 
+	public void X(string message) {
+		SetStatusMessage(message);
+	}
+
 	public byte[] GetHostKey() {
 		return mBuffer;
 	}

@@ -106,6 +106,58 @@ namespace SftpClient
     {
       return _server.IsConnected();
     }
+
+    // Handshaking on: the accepted socket starts in line mode for the version exchange; off: it is dropped.
+    protected internal void SetHandshaking (bool value)
+    {
+      if (value)
+      {
+        SetEol (ICharsetProvider.B);
+        SetSingleLineMode (true);
+      }
+      SetConnected (value);
+    }
+
+    // The channel window and the largest packet, in units of 32 KiB.
+    protected internal void SetWindowSize (int window, int packet)
+    {
+      dR ("MaxWindowSize=" + (window * 32768));
+      dR ("MaxPacketSize=" + (packet * 32768));
+    }
+
+    // After sign-in the connection's packets are processed as they arrive.
+    protected internal void BeginProcessing ()
+    {
+      SetAcceptData (true);
+    }
+
+    private bool _reportSignatureStatus = false;
+
+    // Whether a public-key signature result goes back to the owner as auth method "sigstatus".
+    protected internal bool IsSignatureStatusReported ()
+    {
+      return _reportSignatureStatus;
+    }
+
+    // The server's settings, copied in when the connection is accepted (SftpServer.CreateConnection).
+    public void pN (NativeCertificate hostKey) { SetHostKey (hostKey); }
+    public void pM (SftpClient.CertificateList hostKeys) { SetExtraHostKeys (hostKeys); }
+    public void pD (String[] algorithms) { SetCompressionAlgorithmList (algorithms); }
+    public void pk (String[] algorithms) { SetEncryptionAlgorithmList (algorithms); }
+    public void pW (String[] algorithms) { SetKexAlgorithmList (algorithms); }
+    public void pQ (String[] algorithms) { SetMacAlgorithmList (algorithms); }
+    public void pC (String[] algorithms) { SetPublicKeyAlgorithmList (algorithms); }
+    public void pb (String algorithms) { SetSignatureAlgorithms (algorithms); }
+    public void pt (bool value) { SetUseWindowAdjust (value); }
+    public void pz (String version) { RenameRemoteFileResult (version); }
+    public void dK (int level) { SetLogLevel (level); }
+    public void L (String methods) { SetClientUser (methods); }
+    public void yk (long threshold) { SetRekeyThreshold (threshold); }
+    public void f (String spn) { SetHostBanner (spn); }
+    public void b (int attempts) { SetMaxAuthAttempts (attempts); }
+    public void D (String banner) { _pendingOutput = banner ?? ""; }
+    public void y (int mechanisms) { SetNextChannelId (mechanisms); }
+    public void C (bool value) { _reportSignatureStatus = value; }
     
     /// <summary>
     /// Negative timeouts are rejected with 202, and zero is passed through to the base.

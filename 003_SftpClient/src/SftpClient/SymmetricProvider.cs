@@ -1,9 +1,9 @@
 // The symmetric engine behind CryptoDispatcher. The dispatcher picks a CNG, a platform, a
 // platform-AES or a managed provider; all four run this code. Block ciphers come from .NET (AES,
-// 3DES, DES, RC2) and the project's own TEA; CipherMode 6 is counter mode. Stream ciphers: RC4
-// and ChaCha20 (WideBlockState). AEAD: AES-GCM (NIST SP 800-38D) and the OpenSSH form of
-// ChaCha20-Poly1305 (PROTOCOL.chacha20poly1305). Blowfish, Twofish, CAST5, IDEA, XTEA, XXTEA and
-// Salsa20 are not available here.
+// 3DES, DES, RC2), the project's own TEA, XTEA and Twofish, and BouncyCastle (Blowfish, CAST5,
+// IDEA); CipherMode 6 is counter mode. Stream ciphers: RC4, ChaCha20 (WideBlockState) and Salsa20
+// (BouncyCastle). AEAD: AES-GCM (NIST SP 800-38D) and the OpenSSH form of ChaCha20-Poly1305
+// (PROTOCOL.chacha20poly1305). XXTEA is not available here.
 global using ManagedSymmetricProvider = SftpClient.SymmetricProvider;
 global using PlatformSymmetricProvider = SftpClient.SymmetricProvider;
 global using PlatformAesProvider = SftpClient.SymmetricProvider;
@@ -12,6 +12,9 @@ using System;
 using System.Globalization;
 using System.Numerics;
 using System.Security.Cryptography;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
 
 namespace SftpClient {
   internal sealed class SymmetricProvider : ICipherOps {
@@ -49,7 +52,11 @@ namespace SftpClient {
         case "3des": case "tripledes": return new TripleDESCryptoServiceProvider();
         case "des": return new DESCryptoServiceProvider();
         case "rc2": return new RC2CryptoServiceProvider();
-        case "tea": return new TeaAlgorithm();
+        // The project's own ciphers. XteaManaged runs the TEA round and TeaAlgorithm the XTEA one
+        // (TEA and XTEA test vectors), so each name goes to the class that computes it.
+        case "tea": return new XteaManaged();
+        case "xtea": case "blocktea": return new TeaAlgorithm();
+        case "twofish": return new TwofishManaged();
       }
       return null;
     }
@@ -88,6 +95,8 @@ namespace SftpClient {
         }
         return;
       }
+      transform = CreateBouncyCastleTransform(name, key, iv, !decrypting, mode, padding, options);
+      if (transform != null) return;
       SymmetricAlgorithm cipher = CreateBlockCipher(name);
       if (cipher == null) throw new CryptographicException("Could not create symmetric algorithm: \"" + algorithm + "\" is not supported by this implementation.");
       if (options != null && options.Contains("FeedbackSize=8")) cipher.FeedbackSize = 8;
@@ -105,6 +114,33 @@ namespace SftpClient {
       cipher.Mode = mode;
       byte[] v = mode == CipherMode.ECB ? null : iv;
       transform = decrypting ? cipher.CreateDecryptor(key, v) : cipher.CreateEncryptor(key, v);
+    }
+
+    /// <summary>Blowfish, CAST5, IDEA (in the mode and padding asked for) and Salsa20 on BouncyCastle; null for other names.</summary>
+    private static ICryptoTransform CreateBouncyCastleTransform(string algorithm, byte[] key, byte[] iv, bool encrypt, CipherMode mode, PaddingMode padding, string options) {
+      string cipher = algorithm == "blowfish" ? "Blowfish" : algorithm == "cast5" || algorithm == "cast128" ? "CAST5" : algorithm == "idea" ? "IDEA" : algorithm == "salsa20" ? "SALSA20" : null;
+      if (cipher == null) return null;
+      if (cipher != "SALSA20") {
+        string feedback = options != null && options.Contains("FeedbackSize=8") && (mode == CipherMode.CFB || mode == CipherMode.OFB) ? "8" : "";
+        cipher += "/" + (mode == CounterMode ? "CTR" : mode + feedback) + "/" + (padding == PaddingMode.None || mode == CounterMode ? "No" : padding == PaddingMode.Zeros ? "ZeroByte" : padding == PaddingMode.ANSIX923 ? "X923" : padding.ToString()) + "Padding";
+      }
+      IBufferedCipher engine = CipherUtilities.GetCipher(cipher);
+      ICipherParameters parameters = new KeyParameter(key);
+      if (mode != CipherMode.ECB || cipher == "SALSA20") parameters = new ParametersWithIV(parameters, iv);
+      engine.Init(encrypt, parameters);
+      return new BouncyCastleTransform(engine);
+    }
+
+    private sealed class BouncyCastleTransform : ICryptoTransform {
+      private readonly IBufferedCipher engine;
+      public BouncyCastleTransform(IBufferedCipher engine) { this.engine = engine; }
+      public int InputBlockSize { get { return Math.Max(1, engine.GetBlockSize()); } }
+      public int OutputBlockSize { get { return InputBlockSize; } }
+      public bool CanTransformMultipleBlocks { get { return true; } }
+      public bool CanReuseTransform { get { return false; } }
+      public int TransformBlock(byte[] input, int offset, int count, byte[] output, int outputOffset) { return engine.ProcessBytes(input, offset, count, output, outputOffset); }
+      public byte[] TransformFinalBlock(byte[] input, int offset, int count) { return engine.DoFinal(input, offset, count); }
+      public void Dispose() {}
     }
 
     private static byte[] Nonce8(byte[] iv) {

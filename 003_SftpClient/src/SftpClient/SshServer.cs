@@ -1,0 +1,276 @@
+// The SSH server engine under SftpServer: listens through ConnectionListener, hands each accepted
+// socket its SSH settings, runs the server handshake on the connection's thread and turns the
+// connections' SSH events into the virtual On* calls SftpServer overrides.
+using System;
+using System.Collections;
+
+namespace SftpClient
+{
+    internal class SshServer : ConnectionListener
+    {
+        private NativeCertificate sshCert = null;
+        private CertificateList extraHostKeys = new CertificateList();
+        private string authMethods = "password,publickey";
+        private string keyboardInteractiveMessage = "";
+        private CertificateList keyboardPrompts = new CertificateList();
+        private string compressionAlgorithms = "none";
+        private string encryptionAlgorithms = "";
+        private string kexAlgorithms = "";
+        private string macAlgorithms = "";
+        private string publicKeyAlgorithms = "";
+        private string signatureAlgorithms = "";
+        private string localVersion = "SSH-2.0-RaldaRix Server 2024";
+        private string userAuthBanner = "";
+        private string statusMessage = "";
+        private bool useUtf8 = true;
+        private bool sendServerSigAlgs = true;
+        private bool reportSignatureStatus = false;
+        private bool logDebug = false;
+        private int sshLogLevel = 1;
+        private int maxAuthAttempts = 6;
+        private int gssMechanisms = 0;
+        private long rekeyThreshold = 1073741824L;
+
+        public SshServer(object owner, object context) : base(owner, context) {}
+
+        public virtual void SetListener(object value) {}
+
+        // Active: listening for connections.
+        public virtual void SetActive(bool active) { SetListening(active); }
+
+        // The server's connections count as connected while it listens or holds a connection.
+        public override bool IsConnected() { return isListening || connections.Count > 0; }
+
+        public override void Reset()
+        {
+            base.Reset();
+            sshCert = null;
+            extraHostKeys = new CertificateList();
+            keyboardPrompts = new CertificateList();
+            keyboardInteractiveMessage = "";
+            kexAlgorithms = macAlgorithms = publicKeyAlgorithms = signatureAlgorithms = userAuthBanner = statusMessage = "";
+            localVersion = "SSH-2.0-RaldaRix Server 2024";
+            sendServerSigAlgs = true;
+            reportSignatureStatus = false;
+            logDebug = false;
+            sshLogLevel = 1;
+            maxAuthAttempts = 6;
+            rekeyThreshold = 1073741824L;
+        }
+
+        // The component's properties.
+        public new Hashtable b() { return connections; }
+        public void b(string value) { authMethods = value ?? ""; }
+        public string xB() { return authMethods; }
+        public void J(string value) { keyboardInteractiveMessage = value ?? ""; }
+        public string xk() { return keyboardInteractiveMessage; }
+        public CertificateList xU() { return keyboardPrompts; }
+        public NativeCertificate Q() { return sshCert; }
+        public void y(NativeCertificate value)
+        {
+            if (value != null && !value.HasPrivateKey()) throw new EngineException(223, "SSHCert must have a private key.");
+            sshCert = value;
+        }
+        public void r(string value) { compressionAlgorithms = value ?? ""; }
+        public string L() { return compressionAlgorithms; }
+        public void o(string value) { encryptionAlgorithms = value ?? ""; }
+        public new string o() { return encryptionAlgorithms; }
+        public void a(bool value) { useUtf8 = value; }
+        public bool UsesUtf8() { return useUtf8; }
+        // Socket receive and send buffer sizes, copied into each accepted connection.
+        public void kG(int value) { SetInBufferSize(value); }
+        public void kD(int value) { SetOutBufferSize(value); }
+
+        // What CreateConnection copies into each connection.
+        protected internal CertificateList h() { return extraHostKeys; }
+        protected internal string[] a() { return List(compressionAlgorithms, SshAlgorithms.CompressionAlgorithms); }
+        protected internal string[] k() { return List(encryptionAlgorithms, SshAlgorithms.CipherAlgorithms); }
+        protected internal string[] U() { return List(kexAlgorithms, SshAlgorithms.AllKeyExchangeAlgorithms); }
+        protected internal string[] W() { return List(macAlgorithms, SshAlgorithms.MacAlgorithms); }
+        protected internal string xx() { return signatureAlgorithms.Length > 0 ? signatureAlgorithms : string.Join(",", SshAlgorithms.SignatureAlgorithms); }
+        protected internal bool xt() { return sendServerSigAlgs; }
+        protected internal string xE() { return localVersion; }
+        protected internal bool xg() { return logDebug; }
+        protected internal int dR() { return sshLogLevel; }
+        protected internal long xs() { return rekeyThreshold; }
+        protected internal string xa() { return GetKerberosSpn(); }
+        protected internal int xy() { return maxAuthAttempts; }
+        protected internal string xQ() { return userAuthBanner; }
+        protected internal int xc() { return gssMechanisms; }
+        protected internal bool xh() { return reportSignatureStatus; }
+        protected internal string xR() { return statusMessage; }
+
+        // The host-key algorithms the host keys can sign with, in the configured order.
+        protected internal string[] N()
+        {
+            CertificateList names = new CertificateList();
+            CertificateList keys = new CertificateList();
+            if (sshCert != null) keys.Add(sshCert);
+            keys.AddRange(extraHostKeys);
+            foreach (NativeCertificate key in keys) {
+                switch (key.GetKeyAlgorithmId()) {
+                    case 1: names.AddRange(new string[] { "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa" }); break;
+                    case 2: names.Add("ssh-dss"); break;
+                    case 3:
+                        int size = key.GetKeySize();
+                        if (size == 0 || size == 256) names.Add("ecdsa-sha2-nistp256");
+                        if (size == 0 || size == 384) names.Add("ecdsa-sha2-nistp384");
+                        if (size == 0 || size == 521) names.Add("ecdsa-sha2-nistp521");
+                        break;
+                    case 4: names.Add("ssh-ed25519"); break;
+                }
+            }
+            CertificateList result = new CertificateList();
+            foreach (string name in List(publicKeyAlgorithms, SshAlgorithms.PublicKeyAlgorithms)) {
+                if (names.Contains(name) && !result.Contains(name)) result.Add(name);
+            }
+            return (string[])result.ToArray(typeof(string));
+        }
+
+        private static string[] List(string value, string[] defaults)
+        {
+            return value.Trim().Length == 0 ? defaults : StringHelper.Split(value, ",", true);
+        }
+
+        protected internal override string ProcessOption(ChannelRequest opt) { return HandleSetting(opt); }
+
+        protected internal virtual string HandleSetting(ChannelRequest request)
+        {
+            if (request.a("SSHKeyExchangeAlgorithms")) {
+                if (request.U()) return kexAlgorithms;
+                kexAlgorithms = request.P();
+            } else if (request.a("SSHMacAlgorithms")) {
+                if (request.U()) return macAlgorithms;
+                macAlgorithms = request.P();
+            } else if (request.a("SSHPublicKeyAlgorithms")) {
+                if (request.U()) return publicKeyAlgorithms;
+                publicKeyAlgorithms = request.P();
+            } else if (request.a("SSHVersionString")) {
+                if (request.U()) return localVersion;
+                localVersion = request.P();
+            } else if (request.a("UserAuthBanner")) {
+                if (request.U()) return userAuthBanner;
+                userAuthBanner = request.P();
+            } else if (request.a("MaxAuthAttempts")) {
+                if (request.U()) return maxAuthAttempts.ToString();
+                maxAuthAttempts = request.V();
+            } else if (request.a("KeyRenegotiationThreshold")) {
+                if (request.U()) return rekeyThreshold.ToString();
+                rekeyThreshold = long.Parse(request.P());
+            } else if (request.a("LogLevel")) {
+                if (request.U()) return sshLogLevel.ToString();
+                sshLogLevel = request.V();
+            } else if (request.a("LogDebug")) {
+                if (request.U()) return logDebug.ToString();
+                logDebug = request.D();
+            } else {
+                return base.ProcessOption(request);
+            }
+            return "";
+        }
+
+        // The connection of an id, or null.
+        protected internal ClientConnection2 M(string connectionId)
+        {
+            lock (syncRoot) { return (ClientConnection2)ThreadHelper.Get(connections, connectionId); }
+        }
+
+        // A channel by its id, "<connection id>.<channel number>".
+        public SshChannel3 FindChannel(string channelId)
+        {
+            int dot = channelId.LastIndexOf('.');
+            if (dot < 0) return null;
+            SshTransportBase connection = M(channelId.Substring(0, dot)) as SshTransportBase;
+            return connection == null ? null : (SshChannel3)ThreadHelper.Get(connection.GetChannels(), channelId.Substring(dot + 1));
+        }
+
+        // DoEvents.
+        public void dK() { ApplyTimeoutToAll(0); }
+
+        // ExchangeKeys: a new key exchange on one connection.
+        public void mJ(string connectionId)
+        {
+            SshTransportBase connection = M(connectionId) as SshTransportBase;
+            if (connection == null) throw new EngineException(126, "Invalid connectionID.");
+            connection.StartKeyExchange();
+        }
+
+        internal void t(bool connect, bool wait) { CloseConnection(connect, wait); }
+
+        internal void mn(string user) { LogServerMessage(0, "User " + user + " authenticated."); }
+
+        // Runs the SSH server side of a new connection on its own thread.
+        protected internal override void ActivateSession(object connection)
+        {
+            SshServerConnection conn = connection as SshServerConnection;
+            if (conn == null) { base.ActivateSession(connection); return; }
+            conn.StartSession();
+        }
+
+        protected internal override void OnConnecting(string address, int port, bool[] accept) { OnConnectionRequest(address, port, accept); }
+
+        // The events SftpServer overrides.
+        protected internal virtual void OnConnectionRequest(string address, int port, bool[] accept) {}
+        protected internal virtual void OnError(string connectionId, int errorCode, string description) {}
+        public virtual void OnConnected(string connectionId, int statusCode, string description, int[] certStoreType, string[] certStore, string[] certPassword, string[] certSubject) {}
+        protected internal virtual void OnDisconnected(string connectionId, int statusCode, string description) {}
+        public virtual void OnAuthRequest(string connectionId, string user, string service, string authMethod, string authParam, bool[] accept, bool[] partialSuccess, string[] availableMethods, string keyAlgorithm) {}
+        public virtual void OnUserAuthenticated(string connectionId, string user) {}
+        public virtual void OnServiceRequest(string connectionId, string service, bool[] accept) {}
+        public virtual void OnOpenChannel(string connectionId, string channelId, string service, byte[] data, bool[] accept) {}
+        public virtual void OnChannelRequest(string connectionId, string channelId, string requestType, byte[] packet, bool[] accept) {}
+        public virtual void OnChannelData(string connectionId, string channelId, string dataType, byte[] data) {}
+        public virtual void OnGlobalRequest(string connectionId, string request, byte[] data) {}
+        public virtual void OnDisconnecting(string connectionId, SshChannel3 channel) {}
+        public virtual void OnStatus(string connectionId, string message) {}
+        public virtual void OnLog(string connectionId, int logLevel, string message, string logType) {}
+
+        // What the connections report.
+        public string GetBanner() { return keyboardInteractiveMessage; }
+        public CertificateList GetKeyboardPrompts() { return keyboardPrompts; }
+
+        public void FireConnected(string connectionId, int code, string description)
+        {
+            HandleDisconnect(connectionId, code, description);
+            OnConnected(connectionId, code, description, new int[] { 0 }, new string[] { "" }, new string[] { "" }, new string[] { "" });
+        }
+
+        public void FireDisconnected(string connectionId, int code, string description)
+        {
+            OnDisconnected(connectionId, code, description);
+            HandleClosed(connectionId, code, description);
+        }
+
+        public void FireUserAuthRequest(string connectionId, string user, string service, string method, string value, bool[] success, bool[] partialSuccess, string[] methods, string algorithm)
+        {
+            OnAuthRequest(connectionId, user, service, method, value, success, partialSuccess, methods, algorithm);
+            if (success[0]) OnUserAuthenticated(connectionId, user);
+        }
+
+        public void FireServiceRequest(string connectionId, string service, bool[] accept) { OnServiceRequest(connectionId, service, accept); }
+        public void FireChannelOpenRequest(string connectionId, string channelId, string channelType, byte[] data, bool[] accept) { OnOpenChannel(connectionId, channelId, channelType, data, accept); }
+        public void FireChannelRequest(string connectionId, string channelId, string requestType, byte[] packet, bool[] accept) { OnChannelRequest(connectionId, channelId, requestType, packet, accept); }
+        public void FireChannelClosed(string connectionId, SshChannel3 channel) { OnDisconnecting(connectionId, channel); }
+        public void FireDebug(string connectionId, string message) { OnStatus(connectionId, message); }
+        public void FireLog(string connectionId, int level, string message, string logType) { OnLog(connectionId, level, message, logType); }
+
+        public void FireChannelAccepted(string connectionId, SshChannel3 channel) { OnLog(connectionId, 2, "Channel " + channel.GetChannelArgs() + " accepted.", "Info"); }
+        public void FireChannelOpened(string connectionId, string channelId, byte[] data) { OnLog(connectionId, 2, "Channel " + channelId + " opened.", "Info"); }
+        public void FireChannelRequested(string connectionId, string channelId, string requestType, byte[] packet) { OnLog(connectionId, 2, "Channel request " + requestType + " on " + channelId + " refused.", "Info"); }
+        public void FireChannelEof(string connectionId, string channelId) { OnLog(connectionId, 2, "EOF on channel " + channelId + ".", "Info"); }
+
+        // Data arrived on a channel that no subsystem reads: handed on and consumed.
+        public void FireDataIn(string connectionId, string channelId)
+        {
+            SshChannel3 channel = FindChannel(channelId);
+            if (channel == null || !channel.HasIncomingData()) return;
+            byte[] data = channel.ReadIncoming();
+            OnChannelData(connectionId, channelId, "", data);
+            channel.ConsumeIncoming(data.Length);
+        }
+
+        // Port forwarding is not served: requests stay refused.
+        public void FireTcpForwardRequest(string connectionId, int port, string host, int[] ports, bool[] accept) { OnGlobalRequest(connectionId, "tcpip-forward", StringHelper.GetBytes(host + ":" + port)); }
+        public void FireCancelTcpForward(string connectionId, string host, int port) { OnGlobalRequest(connectionId, "cancel-tcpip-forward", StringHelper.GetBytes(host + ":" + port)); }
+    }
+}
