@@ -15,14 +15,24 @@ namespace SftpClient {
     /// revocationChecks other than 0 turn on the online revocation check.
     /// </summary>
     public static uint a(NativeCertificate certificate, string pemChain, string trustedPath, string expectedHash, string ocspUrl, int flags, string[] warning, string[] message, int revocationChecks, bool verifyChain, string time) {
-      if (!StringHelper.AN(expectedHash) && string.Equals(certificate.GetSha256Fingerprint().Replace(":", "").Replace(" ", ""), expectedHash.Replace(":", "").Replace(" ", ""), StringComparison.OrdinalIgnoreCase)) return CertPolicyResult.F;
+      if (!StringHelper.AN(expectedHash)) {
+        string hash = BitConverter.ToString(CryptoFactory.CreateHash("SHA256").ComputeHash(certificate.GetRawData())).Replace("-", "");
+        if (string.Equals(hash, expectedHash.Replace(":", "").Replace(" ", ""), StringComparison.OrdinalIgnoreCase)) return CertPolicyResult.F;
+      }
       if (!verifyChain) return CertPolicyResult.F;
       X509Chain chain = new X509Chain();
       chain.ChainPolicy.RevocationMode = revocationChecks != 0 ? X509RevocationMode.Online : X509RevocationMode.NoCheck;
       foreach (NativeCertificate item in PemCertificates(pemChain)) chain.ChainPolicy.ExtraStore.Add(new X509Certificate2(item.GetRawData()));
       System.Collections.Generic.List<NativeCertificate> trusted = StringHelper.AN(trustedPath) ? new System.Collections.Generic.List<NativeCertificate>() : Do(trustedPath);
       foreach (NativeCertificate root in trusted) chain.ChainPolicy.ExtraStore.Add(new X509Certificate2(root.GetRawData()));
-      bool ok = chain.Build(new X509Certificate2(certificate.GetRawData()));
+      bool ok;
+      try {
+        ok = chain.Build(new X509Certificate2(certificate.GetRawData()));
+      } catch (Exception ex) {
+        // As CertificateChainValidator.VerifyCertificate: a chain engine failure is status 275.
+        if (message != null) message[0] = "Error verifying certificate chain: " + EngineException.e(ex);
+        return 275;
+      }
       uint status = CertPolicyResult.F;
       string text = "";
       foreach (X509ChainStatus item in chain.ChainStatus) {

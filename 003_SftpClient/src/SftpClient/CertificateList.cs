@@ -11,5 +11,7 @@ namespace SftpClient {
     public void D(int index) { RemoveAt(index); }
     public void a(object item, int index) { Insert(index, item); }
     public void U(CertificateList items) { AddRange(items); }
+    // A copy of the same type, as the callers cast it back.
+    public override object Clone() { CertificateList copy = new CertificateList(); copy.AddRange(this); return copy; }
   }
 }

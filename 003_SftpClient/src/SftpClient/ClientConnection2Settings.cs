@@ -52,7 +52,6 @@ namespace SftpClient
         public void SetSslAuthMode(int value)
         {
             lock (izr) {
-                if (IsConnected()) throw new EngineException(212, "Action impossible while connected.");
                 if (value != sslStartMode) { sslStartMode = value; du(); }
             }
         }

@@ -340,7 +340,7 @@ packet.Vc(AclData);
 }
 }
 public string ToPermissionString(){
-byte[] chars = (byte[])(StringHelper.Ay(""));
+byte[] chars = (byte[])(StringHelper.Ay("-rwxrwxrwx")); // the ls -l mode template the loop below clears
 if(DirectoryFlag == true || GetVersion() == 2) chars[0] = 100;
 if(SymlinkFlag == true || GetVersion() == 3) chars[0] = 108;
 for(int bit=(int)(256), index=(int)(1); bit > 0; bit/=2, index++){

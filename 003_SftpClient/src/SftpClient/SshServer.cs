@@ -208,6 +208,8 @@ namespace SftpClient
         }
 
         protected internal override void OnConnecting(string address, int port, bool[] accept) { OnConnectionRequest(address, port, accept); }
+        // Listener and connection errors go to the Error event.
+        protected internal override void OnMessage(string connectionId, int code, string description) { OnError(connectionId, code, description); }
 
         // The events SftpServer overrides.
         protected internal virtual void OnConnectionRequest(string address, int port, bool[] accept) {}

@@ -958,7 +958,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.SetHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
+				((SftpClient.SshTransportBase)obj).SetHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}

@@ -969,7 +969,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetHostKey((value != null) ? value.Unwrap() : null);
+          ((SftpClient.SshTransportBase)obj).SetHostKey((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
