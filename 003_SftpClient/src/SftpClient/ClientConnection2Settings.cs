@@ -173,6 +173,23 @@ namespace SftpClient
         }
         internal void Touch() { lastActivity = StreamUtil.CurrentUnixMilliseconds(); }
 
+        // While active, applies the idle timeouts once a second without a DoEvents call.
+        private TimeoutTimer idleTimer = null;
+        protected internal TimeoutTimer timer { get { return idleTimer ?? (idleTimer = new TimeoutTimer(this)); } }
+        protected internal sealed class TimeoutTimer
+        {
+            private readonly ClientConnection2 owner;
+            private System.Threading.Timer ticker = null;
+            internal TimeoutTimer(ClientConnection2 owner) { this.owner = owner; }
+            public void SetActive(bool active)
+            {
+                lock (this) {
+                    if (ticker != null) { ticker.Dispose(); ticker = null; }
+                    if (active) ticker = new System.Threading.Timer(delegate { try { owner.ApplyTimeoutToAll(0); } catch (EngineException) {} }, null, 1000, 1000);
+                }
+            }
+        }
+
         // The listener's commands on one connection.
         public void SendText(string text) { WriteBytes(StringHelper.GetBytes(text, GetCharset())); }
         public void SendBytes(byte[] data) { WriteBytes(data); }
@@ -198,7 +215,11 @@ namespace SftpClient
 
         // Listener hooks.
         public virtual void Reset() {}
-        public virtual void SetEnabled(bool disposing) { CloseOperations(disposing); }
+        public virtual void SetEnabled(bool disposing)
+        {
+            if (disposing && idleTimer != null) idleTimer.SetActive(false);
+            CloseOperations(disposing);
+        }
         public virtual void SetAccepting(bool value) { dx(value); }
         public virtual bool IsAccepting() { return ds(); }
         public virtual void LogServerMessage(int code, string description) {}

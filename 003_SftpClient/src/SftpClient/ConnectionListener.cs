@@ -396,7 +396,7 @@ public virtual void SetReceiveBufferSize(int value)
 {
         receiveBufferSize = value;
         // A value above 0 starts the base timer, and 0 or less stops it.
-        m.SetKeepAlive(value > 0);
+        base.timer.SetActive(value > 0);
 }
 
 

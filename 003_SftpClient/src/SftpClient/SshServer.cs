@@ -27,7 +27,7 @@ namespace SftpClient
         private bool reportSignatureStatus = false;
         private bool logDebug = false;
         private int sshLogLevel = 1;
-        private int maxAuthAttempts = 6;
+        private int maxAuthAttempts = 3;
         private int gssMechanisms = 0;
         private long rekeyThreshold = 1073741824L;
 
@@ -45,16 +45,12 @@ namespace SftpClient
         {
             base.Reset();
             sshCert = null;
-            extraHostKeys = new CertificateList();
-            keyboardPrompts = new CertificateList();
-            keyboardInteractiveMessage = "";
-            kexAlgorithms = macAlgorithms = publicKeyAlgorithms = signatureAlgorithms = userAuthBanner = statusMessage = "";
+            keyboardPrompts.Clear();
+            keyboardInteractiveMessage = kexAlgorithms = macAlgorithms = publicKeyAlgorithms = userAuthBanner = "";
             localVersion = "SSH-2.0-RaldaRix Server 2024";
-            sendServerSigAlgs = true;
-            reportSignatureStatus = false;
             logDebug = false;
             sshLogLevel = 1;
-            maxAuthAttempts = 6;
+            maxAuthAttempts = 3;
             rekeyThreshold = 1073741824L;
         }
 
@@ -103,10 +99,15 @@ namespace SftpClient
         // The host-key algorithms the host keys can sign with, in the configured order.
         protected internal string[] N()
         {
-            CertificateList names = new CertificateList();
             CertificateList keys = new CertificateList();
             if (sshCert != null) keys.Add(sshCert);
             keys.AddRange(extraHostKeys);
+            return HostKeyAlgorithms(keys);
+        }
+
+        private string[] HostKeyAlgorithms(CertificateList keys)
+        {
+            CertificateList names = new CertificateList();
             foreach (NativeCertificate key in keys) {
                 switch (key.GetKeyAlgorithmId()) {
                     case 1: names.AddRange(new string[] { "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa" }); break;
@@ -231,10 +232,25 @@ namespace SftpClient
         public string GetBanner() { return keyboardInteractiveMessage; }
         public CertificateList GetKeyboardPrompts() { return keyboardPrompts; }
 
+        // The Connected event may name this connection's own host key (store type, store, password, subject).
         public void FireConnected(string connectionId, int code, string description)
         {
             HandleDisconnect(connectionId, code, description);
-            OnConnected(connectionId, code, description, new int[] { 0 }, new string[] { "" }, new string[] { "" }, new string[] { "" });
+            int[] certStoreType = { 0 };
+            string[] certStore = { "" }, certPassword = { "" }, certSubject = { "" };
+            OnConnected(connectionId, code, description, certStoreType, certStore, certPassword, certSubject);
+            SshServerConnection connection = M(connectionId) as SshServerConnection;
+            if (code != 0 || connection == null || certSubject[0] == null || certSubject[0].Length == 0) return;
+            try {
+                CertificateList key = new CertificateList();
+                key.Add(new NativeCertificate(certStoreType[0], certStore[0], certPassword[0], certSubject[0]));
+                connection.pN((NativeCertificate)key[0]);
+                connection.pM(new CertificateList());
+                connection.pC(HostKeyAlgorithms(key));
+            } catch (EngineException ex) {
+                OnError(connectionId, ex.GetCode(), ex.Message);
+                connection.CloseConnection(false, false);
+            }
         }
 
         public void FireDisconnected(string connectionId, int code, string description)
@@ -258,8 +274,15 @@ namespace SftpClient
 
         public void FireChannelAccepted(string connectionId, SshChannel3 channel) { OnLog(connectionId, 2, "Channel " + channel.GetChannelArgs() + " accepted.", "Info"); }
         public void FireChannelOpened(string connectionId, string channelId, byte[] data) { OnLog(connectionId, 2, "Channel " + channelId + " opened.", "Info"); }
-        public void FireChannelRequested(string connectionId, string channelId, string requestType, byte[] packet) { OnLog(connectionId, 2, "Channel request " + requestType + " on " + channelId + " refused.", "Info"); }
-        public void FireChannelEof(string connectionId, string channelId) { OnLog(connectionId, 2, "EOF on channel " + channelId + ".", "Info"); }
+        public void FireChannelRequested(string connectionId, string channelId, string requestType, byte[] packet) { OnLog(connectionId, 2, "Channel request " + requestType + " on " + channelId + " granted.", "Info"); }
+        // The client has no more to send on the channel: what it sent is answered, so the channel closes.
+        public void FireChannelEof(string connectionId, string channelId)
+        {
+            OnLog(connectionId, 2, "EOF on channel " + channelId + ".", "Info");
+            SshChannel3 channel = FindChannel(channelId);
+            SshTransportBase connection = M(connectionId) as SshTransportBase;
+            if (channel != null && connection != null) connection.CloseChannel(channel);
+        }
 
         // Data arrived on a channel that no subsystem reads: handed on and consumed.
         public void FireDataIn(string connectionId, string channelId)

@@ -578,11 +578,11 @@ namespace SftpClient {
             while (consumed < total) {
                 switch (intSize) {
                 case 1:
-                    values.Add(reader.t());
+                    values.Add((int)reader.t());
                     consumed += intSize;
                     break;
                 case 2:
-                    values.Add(reader.C());
+                    values.Add(reader.C() & 65535);
                     consumed += intSize;
                     break;
                 case 3:
@@ -3015,7 +3015,7 @@ namespace SftpClient {
                     if (index == chain.Length - 1 && index > 0) {
                         break;
                     }
-                    byte[] encoded = chain[index].GetEncoded();
+                    byte[] encoded = chain[index].GetRawData();
                     if (encoded != null && encoded.Length != 0) {
                         certificates.Vs(encoded.Length);
                         certificates.e(encoded);

@@ -179,7 +179,8 @@ namespace SftpClient {
 
     private static bool IsPss(int scheme) { return (scheme >= 0x804 && scheme <= 0x806) || (scheme >= 0x809 && scheme <= 0x80b); }
 
-    public bool k(byte[] hash, byte[] signature, string hashName) { return e(hash, signature, hashName, IsPss(jua)); }
+    // Below TLS 1.3 the signature schemes picked from the hello extension stay PKCS#1 v1.5.
+    public bool k(byte[] hash, byte[] signature, string hashName) { return e(hash, signature, hashName, I() && IsPss(jua)); }
 
     /// <summary>Checks the peer's signature over a hash (EdDSA: over the content).</summary>
     public bool e(byte[] hash, byte[] signature, string hashName, bool pss) {
@@ -187,7 +188,8 @@ namespace SftpClient {
       if (key is RSAParameters) {
         CryptoDispatcher rsa = new CryptoDispatcher();
         rsa.CreateRsaFromParameters((RSAParameters)key);
-        return rsa.VerifyRsaHashWithPadding(hash, signature, hashName, pss, hashName, -1, true);
+        string digest = hashName == "MD5SHA1" ? "" : hashName;
+        return rsa.VerifyRsaHashWithPadding(hash, signature, digest, pss, digest, -1, true);
       }
       if (key is DSAParameters) {
         using (DSACryptoServiceProvider dsa = new DSACryptoServiceProvider()) {
@@ -211,7 +213,9 @@ namespace SftpClient {
       if (key is RSAParameters) {
         CryptoDispatcher rsa = new CryptoDispatcher();
         rsa.CreateRsaFromParameters(hasRsaParameters && b() ? rsaParameters : (RSAParameters)key);
-        return rsa.SignRsaHash(hash, hashName, IsPss(jub), hashName, -1);
+        // MD5SHA1 (TLS 1.0/1.1) is signed without a DigestInfo.
+        string digest = hashName == "MD5SHA1" ? "" : hashName;
+        return rsa.SignRsaHash(hash, digest, I() && IsPss(jub), digest, -1);
       }
       if (key is DSAParameters) {
         using (DSACryptoServiceProvider dsa = new DSACryptoServiceProvider()) {
