@@ -24,7 +24,7 @@ namespace SftpClient {
       return pair;
     }
 
-    /// <summary>value^exponent mod modulus as unsigned big-endian bytes.</summary>
+    /// <summary>value^exponent mod modulus as big-endian bytes.</summary>
     public static byte[] U(ValueItem value, ValueItem exponent, ValueItem modulus, ValueItem generator) {
       return value.ModPow(exponent, modulus).W();
     }
@@ -34,8 +34,8 @@ namespace SftpClient {
     /// prepend || K || append. K is padded to the prime's length; prepend carries its mpint header.
     /// </summary>
     public static byte[] ComputeDhHash(ValueItem peerPublic, ValueItem ownPublic, ValueItem privateValue, ValueItem prime, ValueItem generator, DhHashMode mode, string hashName, byte[] prepend, byte[] append) {
-      byte[] k = peerPublic.ModPow(privateValue, prime).W();
       int length = (prime.BitLength() + 7) / 8;
+      byte[] k = CipherKey.S(peerPublic.ModPow(privateValue, prime).W(), length);
       byte[] fixedK = new byte[Math.Max(length, k.Length)];
       Array.Copy(k, 0, fixedK, fixedK.Length - k.Length, k.Length);
       HashProvider hash = new HashProvider();

@@ -93,6 +93,9 @@ namespace SftpClient
         public virtual void CloseChannel() { WaitForCompletion(); }
         public virtual void Cancel() { WaitForCompletion(); }
 
+        // Received data waits for the active thread (RunProcessing), so a wait's N() hands it on here.
+        protected internal override void ProcessEvents() { lock (izr) ((BufferedSocketConnection)Transport).ProcessReceive(); }
+
         // The components' DoEvents.
         public virtual void DisposeChannels() { HandleDisconnect(0); }
 

@@ -69,7 +69,9 @@ namespace SftpClient {
     public void o(string number) { SetBuildNumber(number); }
 
     public void I(Exception error) { SetError(error); }
-    public void N() { ThrowPendingErrors(); }
+    public void N() { ThrowPendingErrors(); ProcessEvents(); }
+    /// <summary>Handles input that waits for this thread (a wait's N()); ClientConnection2 hands on its socket's.</summary>
+    protected internal virtual void ProcessEvents() {}
     public int h(string first, string second) { return CompareIgnoreCase(first, second); }
 
     /// <summary>Reports an error to whoever listens; nothing does here.</summary>

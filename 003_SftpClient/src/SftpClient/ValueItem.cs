@@ -29,8 +29,8 @@ namespace SftpClient {
     public int L() { return BitLength(); }
     public string ToRadixString(int radix) { return BigNum.ToRadix(value, radix); }
     public byte[] ToByteArray() { return BigNum.Signed(value); }
-    /// <summary>The magnitude without a sign byte, as key blobs carry it.</summary>
-    public byte[] W() { return BigNum.Unsigned(value); }
+    /// <summary>The signed big-endian bytes, as an SSH mpint and a DER INTEGER carry them.</summary>
+    public byte[] W() { return BigNum.Signed(value); }
 
     public override bool Equals(object obj) { return obj is ValueItem v && v.value == value; }
     public override int GetHashCode() { return value.GetHashCode(); }
