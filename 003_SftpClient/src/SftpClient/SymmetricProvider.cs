@@ -2,7 +2,7 @@
 // platform-AES or a managed provider; all four run this code. Block ciphers come from .NET (AES,
 // 3DES, DES, RC2), the project's own TEA, XTEA and Twofish, and BouncyCastle (Blowfish, CAST5,
 // IDEA); CipherMode 6 is counter mode. Stream ciphers: RC4, ChaCha20 (WideBlockState) and Salsa20
-// (BouncyCastle). AEAD: AES-GCM (NIST SP 800-38D) and the OpenSSH form of ChaCha20-Poly1305
+// (BouncyCastle). AEAD: AES-GCM (NIST SP 800-38D, on AeadState) and the OpenSSH form of ChaCha20-Poly1305
 // (PROTOCOL.chacha20poly1305). XXTEA is not available here.
 global using ManagedSymmetricProvider = SftpClient.SymmetricProvider;
 global using PlatformSymmetricProvider = SftpClient.SymmetricProvider;
@@ -205,8 +205,9 @@ namespace SftpClient {
       byte[] ciphertext;
       byte[] tag;
       if (name == "aes-gcm") {
-        ciphertext = Gctr(Inc32(J0()), data, offset, count);
-        tag = GcmTag(ciphertext, 0, count);
+        AeadState gcm = Gcm(true);
+        ciphertext = gcm.P(data, offset, count);
+        tag = gcm.o();
       } else {
         ciphertext = ChaChaPayload(data, offset, count);
         tag = Poly1305(ChaChaPolyKey(), Concat(aad, ciphertext));
@@ -224,8 +225,9 @@ namespace SftpClient {
       byte[] tag;
       byte[] plain;
       if (name == "aes-gcm") {
-        tag = GcmTag(data, offset, length);
-        plain = Gctr(Inc32(J0()), data, offset, length);
+        AeadState gcm = Gcm(false);
+        plain = gcm.P(data, offset, length);
+        tag = gcm.o();
       } else {
         byte[] ciphertext = new byte[length];
         Array.Copy(data, offset, ciphertext, 0, length);
@@ -247,78 +249,12 @@ namespace SftpClient {
       return r;
     }
 
-    // AES-GCM
-
-    private byte[] J0() {
-      if (nonce.Length == 12) {
-        byte[] j = new byte[16];
-        Array.Copy(nonce, j, 12);
-        j[15] = 1;
-        return j;
-      }
-      return Ghash(new byte[0], nonce);
-    }
-
-    private static byte[] Inc32(byte[] block) {
-      byte[] r = (byte[])block.Clone();
-      for (int i = 15; i >= 12 && ++r[i] == 0; i--) { }
-      return r;
-    }
-
-    private byte[] Gctr(byte[] icb, byte[] data, int offset, int count) {
-      byte[] output = new byte[count];
-      byte[] cb = icb;
-      byte[] ks = new byte[16];
-      for (int i = 0; i < count; i += 16) {
-        transform.TransformBlock(cb, 0, 16, ks, 0);
-        for (int k = 0; k < 16 && i + k < count; k++) output[i + k] = (byte)(data[offset + i + k] ^ ks[k]);
-        cb = Inc32(cb);
-      }
-      return output;
-    }
-
-    private byte[] GcmTag(byte[] ciphertext, int offset, int count) {
-      byte[] c = new byte[count];
-      Array.Copy(ciphertext, offset, c, 0, count);
-      byte[] s = Ghash(aad, c);
-      return Gctr(J0(), s, 0, 16);
-    }
-
-    private byte[] Ghash(byte[] a, byte[] c) {
-      byte[] h = new byte[16];
-      transform.TransformBlock(new byte[16], 0, 16, h, 0);
-      byte[] y = new byte[16];
-      GhashBlocks(y, h, a);
-      GhashBlocks(y, h, c);
-      byte[] lengths = new byte[16];
-      ulong aBits = (ulong)a.Length * 8, cBits = (ulong)c.Length * 8;
-      for (int i = 0; i < 8; i++) {
-        lengths[7 - i] = (byte)(aBits >> (8 * i));
-        lengths[15 - i] = (byte)(cBits >> (8 * i));
-      }
-      GhashBlocks(y, h, lengths);
-      return y;
-    }
-
-    private static void GhashBlocks(byte[] y, byte[] h, byte[] data) {
-      for (int i = 0; i < data.Length; i += 16) {
-        for (int k = 0; k < 16 && i + k < data.Length; k++) y[k] ^= data[i + k];
-        GfMultiply(y, h);
-      }
-    }
-
-    /// <summary>x = x * h in GF(2^128) with the GCM bit order.</summary>
-    private static void GfMultiply(byte[] x, byte[] h) {
-      byte[] z = new byte[16];
-      byte[] v = (byte[])h.Clone();
-      for (int i = 0; i < 128; i++) {
-        if ((x[i / 8] & (0x80 >> (i % 8))) != 0) for (int k = 0; k < 16; k++) z[k] ^= v[k];
-        bool lsb = (v[15] & 1) != 0;
-        for (int k = 15; k > 0; k--) v[k] = (byte)((v[k] >> 1) | (v[k - 1] << 7));
-        v[0] >>= 1;
-        if (lsb) v[0] ^= 0xe1;
-      }
-      Array.Copy(z, x, 16);
+    // AES-GCM runs on AeadState; the tag is checked here, so AeadState leaves it alone.
+    private AeadState Gcm(bool encrypt) {
+      AeadState gcm = new AeadState();
+      gcm.W(key, nonce, aad, null, tagLength, 0, encrypt);
+      gcm.U(true);
+      return gcm;
     }
 
     // ChaCha20-Poly1305 as OpenSSH uses it: the Poly1305 key is the first 32 bytes of the block
