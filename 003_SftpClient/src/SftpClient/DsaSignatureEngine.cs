@@ -31,32 +31,10 @@ namespace SftpClient {
       }
     }
 
-    private static BigInteger ToInteger(byte[] bigEndian, int offset, int count) {
-      byte[] little = new byte[count + 1];
-      for (int i = 0; i < count; i++) little[i] = bigEndian[offset + count - 1 - i];
-      return new BigInteger(little);
-    }
-
-    private static BigInteger ToInteger(byte[] bigEndian) { return ToInteger(bigEndian, 0, bigEndian.Length); }
-
-    private static byte[] ToBytes(BigInteger value, int length) {
-      byte[] little = value.ToByteArray();
-      byte[] result = new byte[length];
-      for (int i = 0; i < little.Length && i < length; i++) result[length - 1 - i] = little[i];
-      return result;
-    }
-
-    private static byte[] Unsigned(BigInteger value) {
-      byte[] little = value.ToByteArray();
-      byte[] result = new byte[little.Length];
-      for (int i = 0; i < little.Length; i++) result[i] = little[little.Length - 1 - i];
-      return result;
-    }
-
     /// <summary>The leftmost bits of the hash, as many as Q has (FIPS 186-4, 4.6).</summary>
     private BigInteger HashValue(byte[] hash, BigInteger q) {
       int qBytes = key.Q.Length;
-      BigInteger z = ToInteger(hash, 0, Math.Min(hash.Length, qBytes));
+      BigInteger z = BigNum.FromMagnitude(1, StringHelper.SubArray(hash, 0, Math.Min(hash.Length, qBytes)));
       int qBits = (int)Math.Ceiling(BigInteger.Log(q, 2) + 1e-9);
       int zBits = 8 * Math.Min(hash.Length, qBytes);
       return zBits > qBits ? z >> (zBits - qBits) : z;
@@ -65,7 +43,7 @@ namespace SftpClient {
     /// <summary>Signs a hash.</summary>
     public byte[] S(byte[] hash, string hashAlgorithm) {
       if (key.X == null) throw new CryptographicException("DSA error: the key has no private part.");
-      BigInteger p = ToInteger(key.P), q = ToInteger(key.Q), g = ToInteger(key.G), x = ToInteger(key.X);
+      BigInteger p = BigNum.FromMagnitude(1, key.P), q = BigNum.FromMagnitude(1, key.Q), g = BigNum.FromMagnitude(1, key.G), x = BigNum.FromMagnitude(1, key.X);
       BigInteger z = HashValue(hash, q);
       byte[] buffer = new byte[key.Q.Length + 8];
       BigInteger r, s;
@@ -73,7 +51,7 @@ namespace SftpClient {
         BigInteger k;
         do {
           lock (Random) Random.GetBytes(buffer);
-          k = ToInteger(buffer) % q;
+          k = BigNum.FromMagnitude(1, buffer) % q;
         } while (k.IsZero);
         r = BigInteger.ModPow(g, k, p) % q;
         s = (BigInteger.ModPow(k, q - 2, q) * (z + x * r)) % q;
@@ -81,32 +59,32 @@ namespace SftpClient {
       int size = key.Q.Length;
       if (format == 0) {
         byte[] result = new byte[2 * size];
-        Array.Copy(ToBytes(r, size), 0, result, 0, size);
-        Array.Copy(ToBytes(s, size), 0, result, size, size);
+        Array.Copy(CipherKey.S(BigNum.Unsigned(r), size), 0, result, 0, size);
+        Array.Copy(CipherKey.S(BigNum.Unsigned(s), size), 0, result, size, size);
         return result;
       }
       AsnBuilder writer = new AsnBuilder();
       writer.BeginSequence();
-      writer.WriteIntegerBytes(Unsigned(r));
-      writer.WriteIntegerBytes(Unsigned(s));
+      writer.WriteIntegerBytes(BigNum.Signed(r));
+      writer.WriteIntegerBytes(BigNum.Signed(s));
       writer.EndSequence();
       return writer.GetBytes();
     }
 
     /// <summary>Verifies a signature (r || s, or a DER SEQUENCE) over a hash.</summary>
     public bool W(byte[] signature, string hashAlgorithm, byte[] hash) {
-      BigInteger p = ToInteger(key.P), q = ToInteger(key.Q), g = ToInteger(key.G), y = ToInteger(key.Y);
+      BigInteger p = BigNum.FromMagnitude(1, key.P), q = BigNum.FromMagnitude(1, key.Q), g = BigNum.FromMagnitude(1, key.G), y = BigNum.FromMagnitude(1, key.Y);
       BigInteger r, s;
       int size = key.Q.Length;
       if (signature.Length == 2 * size) {
-        r = ToInteger(signature, 0, size);
-        s = ToInteger(signature, size, size);
+        r = BigNum.FromMagnitude(1, StringHelper.SubArray(signature, 0, size));
+        s = BigNum.FromMagnitude(1, StringHelper.SubArray(signature, size, size));
       } else {
         try {
           Asn1Reader reader = new Asn1Reader(signature);
           reader.BeginSequence();
-          r = ToInteger(reader.ReadIntegerBytes());
-          s = ToInteger(reader.ReadIntegerBytes());
+          r = BigNum.FromMagnitude(1, reader.ReadIntegerBytes());
+          s = BigNum.FromMagnitude(1, reader.ReadIntegerBytes());
         } catch (Exception) {
           return false;
         }

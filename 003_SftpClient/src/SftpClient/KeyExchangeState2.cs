@@ -139,22 +139,7 @@ namespace SftpClient {
       }
     }
 
-    private static BigInteger ToInteger(byte[] bigEndian) {
-      byte[] little = new byte[bigEndian.Length + 1];
-      for (int index = 0; index < bigEndian.Length; index++) little[index] = bigEndian[bigEndian.Length - 1 - index];
-      return new BigInteger(little);
-    }
-
-    private static byte[] ToBytes(BigInteger value, int length) {
-      byte[] little = value.ToByteArray();
-      int size = little.Length;
-      while (size > 1 && little[size - 1] == 0) size--;
-      byte[] result = new byte[Math.Max(size, length)];
-      for (int index = 0; index < size; index++) result[result.Length - 1 - index] = little[index];
-      return result;
-    }
-
-    private int PrimeLength() { return ToBytes(prime, 0).Length; }
+    private int PrimeLength() { return BigNum.Unsigned(prime).Length; }
 
     /// <summary>Picks the group: a TLS 1.3 ffdhe group id, or (TLS 1.2) the ffdhe group of at least size bits.</summary>
     public override void k(bool export, int sizeOrGroup, bool tls13) {
@@ -172,26 +157,26 @@ namespace SftpClient {
       X();
     }
 
-    public override void J(byte[] value) { prime = ToInteger(value); }
-    public override void S(byte[] value) { generator = ToInteger(value); }
-    public override byte[] M() { return ToBytes(prime, 0); }
-    public override byte[] J() { return ToBytes(generator, 0); }
+    public override void J(byte[] value) { prime = BigNum.FromMagnitude(1, value); }
+    public override void S(byte[] value) { generator = BigNum.FromMagnitude(1, value); }
+    public override byte[] M() { return BigNum.Unsigned(prime); }
+    public override byte[] J() { return BigNum.Unsigned(generator); }
 
     public override void X() {
       byte[] random = CryptoDispatcher.GenerateRandomBytes(64);
-      privateValue = ToInteger(random) % (prime - 2) + 1;
+      privateValue = BigNum.FromMagnitude(1, random) % (prime - 2) + 1;
       publicValue = BigInteger.ModPow(generator, privateValue, prime);
     }
 
     public override void iG(byte[] peerPublic) {
-      peerValue = ToInteger(peerPublic);
+      peerValue = BigNum.FromMagnitude(1, peerPublic);
       if (peerValue <= 1 || peerValue >= prime - 1) throw new EngineException(286, "Invalid Diffie-Hellman public value.");
     }
 
-    public override byte[] iq() { return ToBytes(publicValue, 0); }
-    public override byte[] iB() { return ToBytes(publicValue, PrimeLength()); }
-    public override byte[] iT() { return ToBytes(BigInteger.ModPow(peerValue, privateValue, prime), 0); }
-    public override void id() { sharedSecret = ToBytes(BigInteger.ModPow(peerValue, privateValue, prime), PrimeLength()); }
+    public override byte[] iq() { return BigNum.Unsigned(publicValue); }
+    public override byte[] iB() { return CipherKey.S(BigNum.Unsigned(publicValue), PrimeLength()); }
+    public override byte[] iT() { return BigNum.Unsigned(BigInteger.ModPow(peerValue, privateValue, prime)); }
+    public override void id() { sharedSecret = CipherKey.S(BigNum.Unsigned(BigInteger.ModPow(peerValue, privateValue, prime)), PrimeLength()); }
     public override int Bits() { return PrimeLength() * 8; }
   }
 }

@@ -38,19 +38,6 @@ namespace SftpClient {
       }
     }
 
-    private static BigInteger ToInteger(byte[] bigEndian) {
-      byte[] little = new byte[bigEndian.Length + 1];
-      for (int i = 0; i < bigEndian.Length; i++) little[i] = bigEndian[bigEndian.Length - 1 - i];
-      return new BigInteger(little);
-    }
-
-    private static byte[] ToBytes(BigInteger value, int length) {
-      byte[] little = value.ToByteArray();
-      byte[] result = new byte[length];
-      for (int i = 0; i < little.Length && i < length; i++) result[length - 1 - i] = little[i];
-      return result;
-    }
-
     private int ModulusLength() {
       int start = 0;
       while (start < key.Modulus.Length - 1 && key.Modulus[start] == 0) start++;
@@ -58,33 +45,33 @@ namespace SftpClient {
     }
 
     private int ModulusBits() {
-      return (int)Math.Ceiling(BigInteger.Log(ToInteger(key.Modulus), 2) + 1e-9);
+      return (int)Math.Ceiling(BigInteger.Log(BigNum.FromMagnitude(1, key.Modulus), 2) + 1e-9);
     }
 
     private byte[] PublicOperation(byte[] input) {
-      BigInteger m = ToInteger(input);
-      BigInteger n = ToInteger(key.Modulus);
+      BigInteger m = BigNum.FromMagnitude(1, input);
+      BigInteger n = BigNum.FromMagnitude(1, key.Modulus);
       if (m >= n) throw new CryptographicException("RSA error: input is too large for the key.");
-      return ToBytes(BigInteger.ModPow(m, ToInteger(key.Exponent), n), ModulusLength());
+      return CipherKey.S(BigNum.Unsigned(BigInteger.ModPow(m, BigNum.FromMagnitude(1, key.Exponent), n)), ModulusLength());
     }
 
     private byte[] PrivateOperation(byte[] input) {
       if (key.D == null && key.P == null) throw new CryptographicException("RSA error: the key has no private part.");
-      BigInteger c = ToInteger(input);
-      BigInteger n = ToInteger(key.Modulus);
+      BigInteger c = BigNum.FromMagnitude(1, input);
+      BigInteger n = BigNum.FromMagnitude(1, key.Modulus);
       if (c >= n) throw new CryptographicException("RSA error: input is too large for the key.");
       BigInteger m;
       if (key.P != null && key.Q != null && key.DP != null && key.DQ != null && key.InverseQ != null) {
-        BigInteger p = ToInteger(key.P), q = ToInteger(key.Q);
-        BigInteger m1 = BigInteger.ModPow(c, ToInteger(key.DP), p);
-        BigInteger m2 = BigInteger.ModPow(c, ToInteger(key.DQ), q);
-        BigInteger hq = ((m1 - m2) * ToInteger(key.InverseQ)) % p;
+        BigInteger p = BigNum.FromMagnitude(1, key.P), q = BigNum.FromMagnitude(1, key.Q);
+        BigInteger m1 = BigInteger.ModPow(c, BigNum.FromMagnitude(1, key.DP), p);
+        BigInteger m2 = BigInteger.ModPow(c, BigNum.FromMagnitude(1, key.DQ), q);
+        BigInteger hq = ((m1 - m2) * BigNum.FromMagnitude(1, key.InverseQ)) % p;
         if (hq < 0) hq += p;
         m = m2 + hq * q;
       } else {
-        m = BigInteger.ModPow(c, ToInteger(key.D), n);
+        m = BigInteger.ModPow(c, BigNum.FromMagnitude(1, key.D), n);
       }
-      return ToBytes(m, ModulusLength());
+      return CipherKey.S(BigNum.Unsigned(m), ModulusLength());
     }
 
     private static byte[] Hash(string algorithm, byte[] data) {
