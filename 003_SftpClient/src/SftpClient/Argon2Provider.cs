@@ -39,7 +39,7 @@ namespace SftpClient {
       ulong[][] memory = new ulong[lanes * laneLength][];
       for (int l = 0; l < lanes; l++) {
         for (int j = 0; j < 2; j++) {
-          byte[] block = HashLong(Concat(seed, Concat(Le32(j), Le32(l))), 1024);
+          byte[] block = HashLong(StringHelper.Concat(seed, StringHelper.Concat(Le32(j), Le32(l))), 1024);
           memory[l * laneLength + j] = ToWords(block);
         }
       }
@@ -135,7 +135,7 @@ namespace SftpClient {
 
     /// <summary>H' (RFC 9106, 3.3): BLAKE2b stretched to any length.</summary>
     private static byte[] HashLong(byte[] input, int length) {
-      byte[] prefixed = Concat(Le32(length), input);
+      byte[] prefixed = StringHelper.Concat(Le32(length), input);
       if (length <= 64) return Blake2b.Hash(prefixed, length);
       byte[] output = new byte[length];
       byte[] v = Blake2b.Hash(prefixed, 64);
@@ -151,13 +151,6 @@ namespace SftpClient {
     }
 
     private static byte[] Le32(int v) { return new byte[] { (byte)v, (byte)(v >> 8), (byte)(v >> 16), (byte)(v >> 24) }; }
-
-    private static byte[] Concat(byte[] a, byte[] b) {
-      byte[] r = new byte[a.Length + b.Length];
-      Array.Copy(a, r, a.Length);
-      Array.Copy(b, 0, r, a.Length, b.Length);
-      return r;
-    }
 
     private static ulong[] ToWords(byte[] block) {
       ulong[] w = new ulong[128];

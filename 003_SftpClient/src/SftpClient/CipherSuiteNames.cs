@@ -200,7 +200,7 @@ namespace SftpClient {
 
     /// <summary>Encrypts one record's payload (AEAD: returns ciphertext and tag).</summary>
     public byte[] I(byte[] data) {
-      if (!encrypt) return suite.Aead ? Concat(data, new byte[z()]) : data;
+      if (!encrypt) return suite.Aead ? StringHelper.Concat(data, new byte[z()]) : data;
       if (suite.Aead) return Cipher(false).EncryptFinalBlock(data, 0, data.Length, true);
       return Cipher(false).EncryptBlocks(data, 0, data.Length, false);
     }
@@ -209,17 +209,10 @@ namespace SftpClient {
     public byte[] L(byte[] data) {
       if (!encrypt) return data;
       if (suite.Aead) {
-        byte[] sealedData = Concat(data, aeadTag ?? new byte[0]);
+        byte[] sealedData = StringHelper.Concat(data, aeadTag ?? new byte[0]);
         return Cipher(true).DecryptFinalBlock(sealedData, 0, sealedData.Length, true);
       }
       return Cipher(true).DecryptBlocks(data, 0, data.Length, false);
-    }
-
-    private static byte[] Concat(byte[] first, byte[] second) {
-      byte[] result = new byte[first.Length + second.Length];
-      Array.Copy(first, result, first.Length);
-      Array.Copy(second, 0, result, first.Length, second.Length);
-      return result;
     }
 
     // TLS 1.3 key schedule (RFC 8446 7.1, RFC 5869).
@@ -231,7 +224,7 @@ namespace SftpClient {
 
     /// <summary>HKDF-Expand-Label(secret, label, context, length); prefix replaces "tls13 " when not empty.</summary>
     public static byte[] y(string hash, byte[] secret, byte[] label, byte[] context, int length, byte[] prefix) {
-      byte[] fullLabel = Concat(prefix != null && prefix.Length > 0 ? prefix : StringHelper.Ay("tls13 "), label);
+      byte[] fullLabel = StringHelper.Concat(prefix != null && prefix.Length > 0 ? prefix : StringHelper.Ay("tls13 "), label);
       ByteReader info = new ByteReader();
       info.VB(length);
       info.Va(fullLabel.Length);
@@ -242,7 +235,7 @@ namespace SftpClient {
       byte[] output = new byte[length];
       byte[] block = new byte[0];
       for (int done = 0, counter = 1; done < length; counter++) {
-        byte[] input = Concat(Concat(block, infoBytes), new byte[] { (byte)counter });
+        byte[] input = StringHelper.Concat(StringHelper.Concat(block, infoBytes), new byte[] { (byte)counter });
         block = CryptoDispatcher.ComputeHmac(o(hash), secret, input);
         int count = Math.Min(block.Length, length - done);
         Array.Copy(block, 0, output, done, count);

@@ -25,9 +25,9 @@ namespace SftpClient {
     }
 
     private void Seed(byte[] prefix) {
-      byte[] material = Concat(prefix, Concat(Entropy(32), Entropy(16)));
+      byte[] material = StringHelper.Concat(prefix, StringHelper.Concat(Entropy(32), Entropy(16)));
       v = HashDf(material, SeedLength);
-      c = HashDf(Concat(new byte[] { 0 }, v), SeedLength);
+      c = HashDf(StringHelper.Concat(new byte[] { 0 }, v), SeedLength);
       reseedCounter = 1;
     }
 
@@ -36,19 +36,12 @@ namespace SftpClient {
       int bits = length * 8;
       int done = 0;
       for (byte counter = 1; done < length; counter++) {
-        byte[] block = sha.ComputeHash(Concat(new byte[] { counter, (byte)(bits >> 24), (byte)(bits >> 16), (byte)(bits >> 8), (byte)bits }, input));
+        byte[] block = sha.ComputeHash(StringHelper.Concat(new byte[] { counter, (byte)(bits >> 24), (byte)(bits >> 16), (byte)(bits >> 8), (byte)bits }, input));
         int n = Math.Min(block.Length, length - done);
         Array.Copy(block, 0, result, done, n);
         done += n;
       }
       return result;
-    }
-
-    private static byte[] Concat(byte[] a, byte[] b) {
-      byte[] r = new byte[a.Length + b.Length];
-      Array.Copy(a, r, a.Length);
-      Array.Copy(b, 0, r, a.Length, b.Length);
-      return r;
     }
 
     /// <summary>target = (target + addend) mod 2^(8 * target.Length), big-endian.</summary>
@@ -63,7 +56,7 @@ namespace SftpClient {
 
     public override void GetBytes(byte[] data) {
       lock (this) {
-        if (reseedCounter > ReseedInterval) Seed(Concat(new byte[] { 1 }, v));
+        if (reseedCounter > ReseedInterval) Seed(StringHelper.Concat(new byte[] { 1 }, v));
         byte[] d = (byte[])v.Clone();
         int done = 0;
         while (done < data.Length) {
@@ -73,7 +66,7 @@ namespace SftpClient {
           done += n;
           Add(d, new byte[] { 1 });
         }
-        byte[] h = sha.ComputeHash(Concat(new byte[] { 3 }, v));
+        byte[] h = sha.ComputeHash(StringHelper.Concat(new byte[] { 3 }, v));
         Add(v, h);
         Add(v, c);
         Add(v, new byte[] { (byte)(reseedCounter >> 24), (byte)(reseedCounter >> 16), (byte)(reseedCounter >> 8), (byte)reseedCounter });

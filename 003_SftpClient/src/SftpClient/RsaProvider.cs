@@ -91,13 +91,6 @@ namespace SftpClient {
       throw new CryptographicException("RSA error: unsupported hash algorithm " + hashAlgorithm + ".");
     }
 
-    private static byte[] Concat(byte[] a, byte[] b) {
-      byte[] r = new byte[a.Length + b.Length];
-      Array.Copy(a, r, a.Length);
-      Array.Copy(b, 0, r, a.Length, b.Length);
-      return r;
-    }
-
     /// <summary>EMSA-PKCS1-v1_5: 00 01 FF .. FF 00 DigestInfo.</summary>
     private byte[] Pkcs1Block(byte[] payload) {
       int k = ModulusLength();
@@ -114,7 +107,7 @@ namespace SftpClient {
       int done = 0;
       for (uint counter = 0; done < length; counter++) {
         byte[] c = { (byte)(counter >> 24), (byte)(counter >> 16), (byte)(counter >> 8), (byte)counter };
-        byte[] block = Hash(hashAlgorithm, Concat(seed, c));
+        byte[] block = Hash(hashAlgorithm, StringHelper.Concat(seed, c));
         int n = Math.Min(block.Length, length - done);
         Array.Copy(block, 0, mask, done, n);
         done += n;
@@ -125,21 +118,21 @@ namespace SftpClient {
     private static string OrDefault(string name, string fallback) { return string.IsNullOrEmpty(name) ? fallback : name; }
 
     public byte[] SignHash(byte[] hash, string hashAlgorithm, bool usePss, string mgfHashAlgorithm, int saltLength) {
-      if (!usePss) return PrivateOperation(Pkcs1Block(Concat(DigestInfoPrefix(hashAlgorithm ?? ""), hash)));
+      if (!usePss) return PrivateOperation(Pkcs1Block(StringHelper.Concat(DigestInfoPrefix(hashAlgorithm ?? ""), hash)));
       string mgf = OrDefault(mgfHashAlgorithm, hashAlgorithm);
       int sLen = saltLength < 0 ? hash.Length : saltLength;
       int emBits = ModulusBits() - 1;
       int emLen = (emBits + 7) / 8;
       if (emLen < hash.Length + sLen + 2) throw new CryptographicException("RSA error: the key is too short for this PSS signature.");
       byte[] salt = RandomBytes(sLen);
-      byte[] h = Hash(hashAlgorithm, Concat(Concat(new byte[8], hash), salt));
+      byte[] h = Hash(hashAlgorithm, StringHelper.Concat(StringHelper.Concat(new byte[8], hash), salt));
       byte[] db = new byte[emLen - h.Length - 1];
       db[db.Length - sLen - 1] = 1;
       Array.Copy(salt, 0, db, db.Length - sLen, sLen);
       byte[] mask = Mgf1(mgf, h, db.Length);
       for (int i = 0; i < db.Length; i++) db[i] ^= mask[i];
       db[0] &= (byte)(0xff >> (8 * emLen - emBits));
-      byte[] em = Concat(Concat(db, h), new byte[] { 0xbc });
+      byte[] em = StringHelper.Concat(StringHelper.Concat(db, h), new byte[] { 0xbc });
       return PrivateOperation(Pad(em, ModulusLength()));
     }
 
@@ -155,7 +148,7 @@ namespace SftpClient {
       byte[] em;
       try { em = PublicOperation(signature); } catch (CryptographicException) { return false; }
       if (!usePss) {
-        byte[] expected = Pkcs1Block(Concat(DigestInfoPrefix(hashAlgorithm ?? ""), hash));
+        byte[] expected = Pkcs1Block(StringHelper.Concat(DigestInfoPrefix(hashAlgorithm ?? ""), hash));
         if (Equal(em, expected)) return true;
         if (strict) return false;
         // Some signers leave out the NULL parameters of the digest algorithm.
@@ -167,7 +160,7 @@ namespace SftpClient {
         Array.Copy(prefix, 0, loose, 0, nullAt);
         Array.Copy(prefix, nullAt + 2, loose, nullAt, 2);
         loose[1] -= 2; loose[3] -= 2;
-        return Equal(em, Pkcs1Block(Concat(loose, hash)));
+        return Equal(em, Pkcs1Block(StringHelper.Concat(loose, hash)));
       }
       string mgf = OrDefault(mgfHashAlgorithm, hashAlgorithm);
       int emBits = ModulusBits() - 1;
@@ -195,7 +188,7 @@ namespace SftpClient {
       if (saltLength >= 0 && strict && sLen != saltLength) return false;
       byte[] salt = new byte[sLen];
       Array.Copy(db, one + 1, salt, 0, sLen);
-      return Equal(h, Hash(hashAlgorithm, Concat(Concat(new byte[8], hash), salt)));
+      return Equal(h, Hash(hashAlgorithm, StringHelper.Concat(StringHelper.Concat(new byte[8], hash), salt)));
     }
 
     public byte[] Encrypt(byte[] data, bool useOaep, byte[] label, string hashAlgorithm, string mgfHashAlgorithm) {
@@ -224,7 +217,7 @@ namespace SftpClient {
       for (int i = 0; i < db.Length; i++) db[i] ^= dbMask[i];
       byte[] seedMask = Mgf1(mgf, db, hLen);
       for (int i = 0; i < hLen; i++) seed[i] ^= seedMask[i];
-      return PublicOperation(Concat(Concat(new byte[1], seed), db));
+      return PublicOperation(StringHelper.Concat(StringHelper.Concat(new byte[1], seed), db));
     }
 
     public byte[] Decrypt(byte[] data, bool useOaep, byte[] label, string hashAlgorithm, string mgfHashAlgorithm) {

@@ -163,7 +163,8 @@ namespace SftpClient {
     public static byte[] o(byte[] b) { return CopyOf(b); }
     public static byte[] Ao(byte[] b) { return CopyOf(b); }
     public static byte[] ys(int size) { return new byte[size]; }
-    public static byte[] hl(byte[] a, byte[] b) {
+    public static byte[] hl(byte[] a, byte[] b) { return Concat(a, b); }
+    public static byte[] Concat(byte[] a, byte[] b) {
       byte[] r = new byte[a.Length + b.Length];
       Buffer.BlockCopy(a, 0, r, 0, a.Length);
       Buffer.BlockCopy(b, 0, r, a.Length, b.Length);

@@ -210,7 +210,7 @@ namespace SftpClient {
         tag = gcm.o();
       } else {
         ciphertext = ChaChaPayload(data, offset, count);
-        tag = Poly1305(ChaChaPolyKey(), Concat(aad, ciphertext));
+        tag = Poly1305(ChaChaPolyKey(), StringHelper.Concat(aad, ciphertext));
       }
       byte[] result = new byte[count + tagLength];
       Array.Copy(ciphertext, result, count);
@@ -231,7 +231,7 @@ namespace SftpClient {
       } else {
         byte[] ciphertext = new byte[length];
         Array.Copy(data, offset, ciphertext, 0, length);
-        tag = Poly1305(ChaChaPolyKey(), Concat(aad, ciphertext));
+        tag = Poly1305(ChaChaPolyKey(), StringHelper.Concat(aad, ciphertext));
         plain = ChaChaPayload(data, offset, length);
       }
       if (!skipTagCheck) {
@@ -240,13 +240,6 @@ namespace SftpClient {
         if (diff != 0) throw new CryptographicException("Authentication tag mismatch.");
       }
       return plain;
-    }
-
-    private static byte[] Concat(byte[] a, byte[] b) {
-      byte[] r = new byte[a.Length + b.Length];
-      Array.Copy(a, r, a.Length);
-      Array.Copy(b, 0, r, a.Length, b.Length);
-      return r;
     }
 
     // AES-GCM runs on AeadState; the tag is checked here, so AeadState leaves it alone.
