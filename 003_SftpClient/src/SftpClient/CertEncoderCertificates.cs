@@ -268,8 +268,8 @@ namespace SftpClient
       return Der(0x30, tbs, algorithm, Der(0x03, StringHelper.hl(new byte[] { 0 }, signature)));
     }
 
-    // Signs a PKCS#10 request (PEM or DER) with the issuer's key: the issued certificate as PEM.
-    public static string K(byte[] request, int serialNumber, int validityOffset, int validityTime, NativeCertificate issuer, string signatureAlgorithm) {
+    // A PKCS#10 request (PEM or DER), read up to its subject: the subject and the public key info come next.
+    private static Asn1Reader RequestInfo(byte[] request) {
       string text = StringHelper.AI(request);
       byte[] der = text.IndexOf("-----BEGIN", StringComparison.Ordinal) >= 0
         ? Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text, "-----[^-]+-----|\\s", "")) : request;
@@ -277,6 +277,12 @@ namespace SftpClient
       reader.BeginSequence();
       reader.BeginSequence();
       reader.ReadElement();
+      return reader;
+    }
+
+    // Signs a PKCS#10 request (PEM or DER) with the issuer's key: the issued certificate as PEM.
+    public static string K(byte[] request, int serialNumber, int validityOffset, int validityTime, NativeCertificate issuer, string signatureAlgorithm) {
+      Asn1Reader reader = RequestInfo(request);
       byte[] subjectName = reader.ReadElement();
       byte[] spki = reader.ReadElement();
       byte[] certificate = Certificate(subjectName, spki, serialNumber, validityOffset, validityTime, issuer, issuer.e(), null, signatureAlgorithm);
@@ -353,13 +359,7 @@ namespace SftpClient
     // result holds its RSA public key as an SSH public key blob (store type 10).
     public static NativeCertificate WE(string path, string[] subject) {
       byte[] request = System.IO.File.Exists(path) ? System.IO.File.ReadAllBytes(path) : StringHelper.Ay(path);
-      string text = StringHelper.AI(request);
-      byte[] der = text.IndexOf("-----BEGIN", StringComparison.Ordinal) >= 0
-        ? Convert.FromBase64String(System.Text.RegularExpressions.Regex.Replace(text, "-----[^-]+-----|\\s", "")) : request;
-      Asn1Reader reader = new Asn1Reader(der);
-      reader.BeginSequence();
-      reader.BeginSequence();
-      reader.ReadElement();
+      Asn1Reader reader = RequestInfo(request);
       subject[0] = new X500DistinguishedName(reader.ReadElement()).Name;
       KeyParameterStore key = new KeyParameterStore();
       ReadSubjectPublicKeyInfo(key, reader.ReadElement());
