@@ -1,0 +1,9 @@
+using System;
+
+public static class CertJobs
+{
+    public static int Run(string[] args)
+    {
+        throw new NotImplementedException();
+    }
+}
