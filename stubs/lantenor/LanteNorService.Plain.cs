@@ -1,5 +1,6 @@
-// Stand-in for the gas chromatograph's SOAP service: the operations that no job of the driver
-// reaches. Each checks the license like the others and answers with an empty response.
+// Stand-in for the gas chromatograph's SOAP service: the operations of the contract that no public
+// call of LanteNorConnection reaches (the driver's client can send them, but nothing in the
+// connection does). Each checks the license like the others and answers with an empty response.
 using Agilent.Analytical.Drivers.LanteNor;
 
 namespace LanteNorStandIn
@@ -10,12 +11,6 @@ namespace LanteNorStandIn
         {
             Check();
             return new CalibrateSubsystemResponse();
-        }
-
-        public ConfirmLicenseResponse ConfirmLicense(ConfirmLicenseRequest request)
-        {
-            Check();
-            return new ConfirmLicenseResponse();
         }
 
         public DiagnosticsResponse Diagnostics(DiagnosticsRequest request)
@@ -48,88 +43,10 @@ namespace LanteNorStandIn
             return new GetDisplayLinesResponse();
         }
 
-        public GetEffectiveConfigurationResponse GetEffectiveConfiguration(GetEffectiveConfigurationRequest request)
-        {
-            Check();
-            return new GetEffectiveConfigurationResponse();
-        }
-
         public GetElectromechanicalStateResponse GetElectromechanicalState(GetElectromechanicalStateRequest request)
         {
             Check();
             return new GetElectromechanicalStateResponse();
-        }
-
-        public GetEventLogResponse GetEventLog(GetEventLogRequest request)
-        {
-            Check();
-            return new GetEventLogResponse();
-        }
-
-        public GetFixedConfigurationResponse GetFixedConfiguration(GetFixedConfigurationRequest request)
-        {
-            Check();
-            return new GetFixedConfigurationResponse();
-        }
-
-        public GetGCCommunicationInfoResponse GetGCCommunicationInfo(GetGCCommunicationInfoRequest request)
-        {
-            Check();
-            return new GetGCCommunicationInfoResponse();
-        }
-
-        public GetGCInfoResponse GetGCInfo(GetGCInfoRequest request)
-        {
-            Check();
-            return new GetGCInfoResponse();
-        }
-
-        public GetInterlockResponse GetInterlock(GetInterlockRequest request)
-        {
-            Check();
-            return new GetInterlockResponse();
-        }
-
-        public GetMaintenanceLogResponse GetMaintenanceLog(GetMaintenanceLogRequest request)
-        {
-            Check();
-            return new GetMaintenanceLogResponse();
-        }
-
-        public GetManufacturingDateResponse GetManufacturingDate(GetManufacturingDateRequest request)
-        {
-            Check();
-            return new GetManufacturingDateResponse();
-        }
-
-        public GetMethodPlusResponse GetMethodPlus(GetMethodPlusRequest request)
-        {
-            Check();
-            return new GetMethodPlusResponse();
-        }
-
-        public SetMethodPlusResponse SetMethodPlus(SetMethodPlusRequest request)
-        {
-            Check();
-            return new SetMethodPlusResponse();
-        }
-
-        public GetPowerUpStatusResponse GetPowerUpStatus(GetPowerUpStatusRequest request)
-        {
-            Check();
-            return new GetPowerUpStatusResponse();
-        }
-
-        public GetSampleCatalogResponse GetSampleCatalog(GetSampleCatalogRequest request)
-        {
-            Check();
-            return new GetSampleCatalogResponse();
-        }
-
-        public GetSequenceLogResponse GetSequenceLog(GetSequenceLogRequest request)
-        {
-            Check();
-            return new GetSequenceLogResponse();
         }
 
         public GetSequenceScheduleDurationResponse GetSequenceScheduleDuration(GetSequenceScheduleDurationRequest request)
@@ -156,12 +73,6 @@ namespace LanteNorStandIn
             return new GetTestStatusResponse();
         }
 
-        public GetTransferLineInfoResponse GetTransferLineInfo(GetTransferLineInfoRequest request)
-        {
-            Check();
-            return new GetTransferLineInfoResponse();
-        }
-
         public GetValveOnOffResponse GetValveOnOff(GetValveOnOffRequest request)
         {
             Check();
@@ -172,24 +83,6 @@ namespace LanteNorStandIn
         {
             Check();
             return new GetValveStateResponse();
-        }
-
-        public GetVialIDResponse GetVialID(GetVialIDRequest request)
-        {
-            Check();
-            return new GetVialIDResponse();
-        }
-
-        public GetVialInterlockResponse GetVialInterlock(GetVialInterlockRequest request)
-        {
-            Check();
-            return new GetVialInterlockResponse();
-        }
-
-        public GetVialLeakTestStatusResponse GetVialLeakTestStatus(GetVialLeakTestStatusRequest request)
-        {
-            Check();
-            return new GetVialLeakTestStatusResponse();
         }
 
         public GetZoneTemperatureResponse GetZoneTemperature(GetZoneTemperatureRequest request)
@@ -210,34 +103,10 @@ namespace LanteNorStandIn
             return new LoadSequenceResponse();
         }
 
-        public PlayKeystrokesResponse PlayKeystrokes(PlayKeystrokesRequest request)
-        {
-            Check();
-            return new PlayKeystrokesResponse();
-        }
-
-        public ReadBarcodeResponse ReadBarcode(ReadBarcodeRequest request)
-        {
-            Check();
-            return new ReadBarcodeResponse();
-        }
-
         public ResetPersistentDomainResponse ResetPersistentDomain(ResetPersistentDomainRequest request)
         {
             Check();
             return new ResetPersistentDomainResponse();
-        }
-
-        public ResetSampleCatalogResponse ResetSampleCatalog(ResetSampleCatalogRequest request)
-        {
-            Check();
-            return new ResetSampleCatalogResponse();
-        }
-
-        public ResetUserConfigurationResponse ResetUserConfiguration(ResetUserConfigurationRequest request)
-        {
-            Check();
-            return new ResetUserConfigurationResponse();
         }
 
         public SaveMethodResponse SaveMethod(SaveMethodRequest request)
@@ -252,40 +121,10 @@ namespace LanteNorStandIn
             return new SaveSequenceResponse();
         }
 
-        public SetGCCommunicationInfoResponse SetGCCommunicationInfo(SetGCCommunicationInfoRequest request)
-        {
-            Check();
-            return new SetGCCommunicationInfoResponse();
-        }
-
-        public SetGCInfoResponse SetGCInfo(SetGCInfoRequest request)
-        {
-            Check();
-            return new SetGCInfoResponse();
-        }
-
-        public SetInterlockResponse SetInterlock(SetInterlockRequest request)
-        {
-            Check();
-            return new SetInterlockResponse();
-        }
-
         public SetMainframeOutputValuesResponse SetMainframeOutputValues(SetMainframeOutputValuesRequest request)
         {
             Check();
             return new SetMainframeOutputValuesResponse();
-        }
-
-        public SetManufacturingDateResponse SetManufacturingDate(SetManufacturingDateRequest request)
-        {
-            Check();
-            return new SetManufacturingDateResponse();
-        }
-
-        public SetMoveDataAcquisitionResponse SetMoveDataAcquisition(SetMoveDataAcquisitionRequest request)
-        {
-            Check();
-            return new SetMoveDataAcquisitionResponse();
         }
 
         public SetSequenceSuccessorResponse SetSequenceSuccessor(SetSequenceSuccessorRequest request)
@@ -300,12 +139,6 @@ namespace LanteNorStandIn
             return new SetSequenceVialProcessingOrderPolicyResponse();
         }
 
-        public SetTransferLineInfoResponse SetTransferLineInfo(SetTransferLineInfoRequest request)
-        {
-            Check();
-            return new SetTransferLineInfoResponse();
-        }
-
         public SetValveOnOffResponse SetValveOnOff(SetValveOnOffRequest request)
         {
             Check();
@@ -316,12 +149,6 @@ namespace LanteNorStandIn
         {
             Check();
             return new SetValveStateResponse();
-        }
-
-        public SetVialInterlockResponse SetVialInterlock(SetVialInterlockRequest request)
-        {
-            Check();
-            return new SetVialInterlockResponse();
         }
 
         public SetZoneTemperatureResponse SetZoneTemperature(SetZoneTemperatureRequest request)
@@ -346,30 +173,6 @@ namespace LanteNorStandIn
         {
             Check();
             return new StartPneumaticsTestResponse();
-        }
-
-        public StartVialLeakTestResponse StartVialLeakTest(StartVialLeakTestRequest request)
-        {
-            Check();
-            return new StartVialLeakTestResponse();
-        }
-
-        public StartZoneTestResponse StartZoneTest(StartZoneTestRequest request)
-        {
-            Check();
-            return new StartZoneTestResponse();
-        }
-
-        public TestEventResponse TestEvent(TestEventRequest request)
-        {
-            Check();
-            return new TestEventResponse();
-        }
-
-        public GetSequenceVialStatusResponse GetSequenceVialStatus(GetSequenceVialStatusRequest request)
-        {
-            Check();
-            return new GetSequenceVialStatusResponse();
         }
     }
 }

@@ -1,11 +1,14 @@
 // Stand-in for the gas chromatograph's SOAP service (the LanteNor contract), not the instrument.
 // It keeps the instrument's state in memory: license keys with their expiry and the single
-// OWNER slot, stored methods and sequences with their revisions, the running sequence, samples,
-// counters, keyboard lock, display lines and mode, sleep state, clock and serial number; and it
-// calls the event subscribers back through LanteNorEventClient. A missing, unknown, released or
-// expired key gets the fault "15 ..." that the driver reconnects on. Operations that no job of
-// the driver reaches answer plainly (LanteNorService.Plain.cs). Pass-through commands are
-// answered by a loopback device that returns the command.
+// OWNER slot, stored methods (also those stored under a path) and sequences with their
+// revisions, the running sequence, samples and the vial IDs of home locations, interlocks,
+// counters, keyboard lock, display lines and mode, sleep state, clock, serial number and
+// manufacturing date, the GC, communication and transfer line information, and the event and
+// maintenance logs; and it calls the event subscribers back through LanteNorEventClient. A
+// missing, unknown, released or expired key gets the fault "15 ..." that the driver reconnects
+// on. Operations that no public call of LanteNorConnection reaches answer plainly
+// (LanteNorService.Plain.cs). Pass-through commands are answered by a loopback device that
+// returns the command.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,6 +70,17 @@ namespace LanteNorStandIn
         private SleepWakeState m_sleepState = SleepWakeState.SWS_AWAKE;
         private TimeSpan m_clockOffset = TimeSpan.Zero;
         private string m_serialNumber = "SN-STANDIN";
+        private DateTime? m_manufacturingDate;
+        private OnOffState m_interlock = OnOffState.OFF;
+        private readonly HashSet<Tuple<VialLocationDomainSelector, byte>> m_vialInterlocks = new HashSet<Tuple<VialLocationDomainSelector, byte>>();
+        private readonly Dictionary<Tuple<VialLocationDomainSelector, byte>, byte> m_vialIDs = new Dictionary<Tuple<VialLocationDomainSelector, byte>, byte>();
+        private uint m_sampleCatalogRevision;
+        private readonly Dictionary<string, MethodPlus> m_pathMethods = new Dictionary<string, MethodPlus>();
+        private GCInformation m_gcInfo;
+        private GCCommunicationInformation m_communicationInfo;
+        private TransferLineInfo m_transferLineInfo;
+        private readonly List<EventLogEntry> m_eventLog = new List<EventLogEntry>();
+        private readonly List<MaintenanceLogEntry> m_maintenanceLog = new List<MaintenanceLogEntry>();
 
         /// <summary>Seconds one vial takes in a schedule.</summary>
         public const uint SecondsPerVial = 60;
@@ -180,6 +194,16 @@ namespace LanteNorStandIn
             return new ReleaseLicenseResponse();
         }
 
+        /// <summary>
+        /// The owner of the calling key. Owner holds no fields, so the answer shows only that the
+        /// key is held.
+        /// </summary>
+        public ConfirmLicenseResponse ConfirmLicense(ConfirmLicenseRequest request)
+        {
+            Check();
+            return new ConfirmLicenseResponse(new Owner());
+        }
+
         /// <summary>Whether the given key is held and has not expired.</summary>
         public bool IsLicenseValid(string key)
         {
@@ -259,6 +283,102 @@ namespace LanteNorStandIn
             }
         }
 
+        /// <summary>The user configuration goes back to its defaults, under a new revision.</summary>
+        public ResetUserConfigurationResponse ResetUserConfiguration(ResetUserConfigurationRequest request)
+        {
+            Check();
+            lock (m_lock)
+            {
+                m_userConfiguration = new UserConfiguration();
+                m_userConfigurationRevision++;
+                m_maintenanceLog.Add(new MaintenanceLogEntry());
+            }
+            return new ResetUserConfigurationResponse();
+        }
+
+        /// <summary>
+        /// The user configuration over the fixed one; the fixed configuration (the hardware) is
+        /// never changed here, so its revision stays 0.
+        /// </summary>
+        public GetEffectiveConfigurationResponse GetEffectiveConfiguration(GetEffectiveConfigurationRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetEffectiveConfigurationResponse(new GetEffectiveConfigurationResponseArgs { EffectiveConfiguration = new EffectiveConfiguration(), FixedRevision = 0, UserRevision = m_userConfigurationRevision });
+        }
+
+        public GetFixedConfigurationResponse GetFixedConfiguration(GetFixedConfigurationRequest request)
+        {
+            Check();
+            return new GetFixedConfigurationResponse(new GetFixedConfigurationResponseArgs { FixedConfiguration = new FixedConfiguration(), Revision = 0 });
+        }
+
+        public GetPowerUpStatusResponse GetPowerUpStatus(GetPowerUpStatusRequest request)
+        {
+            Check();
+            return new GetPowerUpStatusResponse(new PowerUpStatus());
+        }
+
+        public GetManufacturingDateResponse GetManufacturingDate(GetManufacturingDateRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetManufacturingDateResponse(new GetManufacturingDateResponseArgs { ManufacturingDate = m_manufacturingDate.GetValueOrDefault(), ManufacturingDateSpecified = m_manufacturingDate.HasValue });
+        }
+
+        public SetManufacturingDateResponse SetManufacturingDate(SetManufacturingDateRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_manufacturingDate = request.SetManufacturingDateRequest1;
+            return new SetManufacturingDateResponse();
+        }
+
+        public GetGCInfoResponse GetGCInfo(GetGCInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetGCInfoResponse(m_gcInfo);
+        }
+
+        public SetGCInfoResponse SetGCInfo(SetGCInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_gcInfo = request.SetGCInfoRequest1;
+            return new SetGCInfoResponse();
+        }
+
+        public GetGCCommunicationInfoResponse GetGCCommunicationInfo(GetGCCommunicationInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetGCCommunicationInfoResponse(m_communicationInfo);
+        }
+
+        public SetGCCommunicationInfoResponse SetGCCommunicationInfo(SetGCCommunicationInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_communicationInfo = request.SetGCCommunicationInfoRequest1;
+            return new SetGCCommunicationInfoResponse();
+        }
+
+        public GetTransferLineInfoResponse GetTransferLineInfo(GetTransferLineInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetTransferLineInfoResponse(m_transferLineInfo);
+        }
+
+        public SetTransferLineInfoResponse SetTransferLineInfo(SetTransferLineInfoRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_transferLineInfo = request.SetTransferLineInfoRequest1;
+            return new SetTransferLineInfoResponse();
+        }
+
         #endregion
 
         #region methods
@@ -329,6 +449,35 @@ namespace LanteNorStandIn
             lock (m_lock)
                 Method(request.SetMethodNameRequest1.Selector).Name = request.SetMethodNameRequest1.Name;
             return new SetMethodNameResponse();
+        }
+
+        /// <summary>A method stored under a path; each store there moves its revision.</summary>
+        public SetMethodPlusResponse SetMethodPlus(SetMethodPlusRequest request)
+        {
+            Check();
+            SetMethodPlusRequestArgs args = request.SetMethodPlusRequest1;
+            if (string.IsNullOrEmpty(args.Path))
+                throw new FaultException("No method path");
+            lock (m_lock)
+            {
+                MethodPlus stored;
+                uint revision = m_pathMethods.TryGetValue(args.Path, out stored) ? stored.Revision + 1 : 1;
+                m_pathMethods[args.Path] = new MethodPlus { Revision = revision, MethodSetpoints = args.MethodPlus.MethodSetpoints, Configuration = args.MethodPlus.Configuration };
+                return new SetMethodPlusResponse(new SetMethodPlusResponseArgs { Revision = revision });
+            }
+        }
+
+        public GetMethodPlusResponse GetMethodPlus(GetMethodPlusRequest request)
+        {
+            Check();
+            string path = request.GetMethodPlusRequest1.Path;
+            lock (m_lock)
+            {
+                MethodPlus stored;
+                if (path == null || !m_pathMethods.TryGetValue(path, out stored))
+                    throw new FaultException("No method at " + path);
+                return new GetMethodPlusResponse(stored);
+            }
         }
 
         #endregion
@@ -543,16 +692,136 @@ namespace LanteNorStandIn
             }
         }
 
+        /// <summary>SequenceVialStatus holds no fields: the answer shows only that the call succeeds.</summary>
+        public GetSequenceVialStatusResponse GetSequenceVialStatus(GetSequenceVialStatusRequest request)
+        {
+            Check();
+            return new GetSequenceVialStatusResponse(new SequenceVialStatus());
+        }
+
+        /// <summary>SequenceLog holds no fields: the answer shows only that the call succeeds.</summary>
+        public GetSequenceLogResponse GetSequenceLog(GetSequenceLogRequest request)
+        {
+            Check();
+            return new GetSequenceLogResponse(new SequenceLog());
+        }
+
         #endregion
 
-        #region samples and counters
+        #region samples, vials and counters
 
         public SetSampleInfoResponse SetSampleInfo(SetSampleInfoRequest request)
         {
             Check();
             lock (m_lock)
+            {
                 m_samples[request.SetSampleInfoRequest1.VialID] = request.SetSampleInfoRequest1.Info;
+                m_sampleCatalogRevision++;
+            }
             return new SetSampleInfoResponse();
+        }
+
+        /// <summary>SampleCatalog holds no fields; its revision moves with each sample stored or reset.</summary>
+        public GetSampleCatalogResponse GetSampleCatalog(GetSampleCatalogRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetSampleCatalogResponse(new GetSampleCatalogResponseArgs { SampleCatalog = new SampleCatalog(), Revision = m_sampleCatalogRevision });
+        }
+
+        public ResetSampleCatalogResponse ResetSampleCatalog(ResetSampleCatalogRequest request)
+        {
+            Check();
+            lock (m_lock)
+            {
+                m_samples.Clear();
+                m_sampleCatalogRevision++;
+                m_maintenanceLog.Add(new MaintenanceLogEntry());
+            }
+            return new ResetSampleCatalogResponse();
+        }
+
+        /// <summary>
+        /// The vial ID of a home location; a location without one gets the lowest free ID when
+        /// asked to allocate, else 0 (no vial).
+        /// </summary>
+        public GetVialIDResponse GetVialID(GetVialIDRequest request)
+        {
+            Check();
+            GetVialIDRequestArgs args = request.GetVialIDRequest1;
+            lock (m_lock)
+            {
+                byte id;
+                if (!m_vialIDs.TryGetValue(Tuple.Create(args.Domain, args.Location), out id) && args.AllocateNewIfNone)
+                {
+                    for (id = 1; m_vialIDs.ContainsValue(id); id++) { }
+                    m_vialIDs[Tuple.Create(args.Domain, args.Location)] = id;
+                }
+                return new GetVialIDResponse(id);
+            }
+        }
+
+        /// <summary>
+        /// Reads the barcode of the vial at a location: the expected barcode of its sample.
+        /// </summary>
+        public ReadBarcodeResponse ReadBarcode(ReadBarcodeRequest request)
+        {
+            Check();
+            ReadBarcodeRequestArgs args = request.ReadBarcodeRequest1;
+            BarcodeReadEventArgs read;
+            lock (m_lock)
+            {
+                byte vial;
+                SampleInfo info;
+                if (!m_vialIDs.TryGetValue(Tuple.Create(args.Domain, args.Location), out vial))
+                    throw new FaultException("No vial at " + args.Domain + " " + args.Location);
+                if (!m_samples.TryGetValue(vial, out info) || info.Barcode == null)
+                    throw new FaultException("No barcode on vial " + vial);
+                read = new BarcodeReadEventArgs { Barcode = info.Barcode.Expected, Symbology = args.Symbology, VialID = vial, When = DateTime.UtcNow, WhenSpecified = true };
+            }
+            Notify(EventSelector2.BarcodeReadEvent.ToString(), client => client.BarcodeReadEvent(read));
+            return new ReadBarcodeResponse(new ReadBarcodeResponseArgs { Barcode = read.Barcode, Symbology = read.Symbology });
+        }
+
+        public SetInterlockResponse SetInterlock(SetInterlockRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_interlock = request.SetInterlockRequest1;
+            return new SetInterlockResponse();
+        }
+
+        public GetInterlockResponse GetInterlock(GetInterlockRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetInterlockResponse(m_interlock);
+        }
+
+        /// <summary>Interlocks or frees the locations Min to Max of a domain.</summary>
+        public SetVialInterlockResponse SetVialInterlock(SetVialInterlockRequest request)
+        {
+            Check();
+            SetVialInterlockRequestArgs args = request.SetVialInterlockRequest1;
+            lock (m_lock)
+            {
+                for (int location = args.Min; location <= args.Max; location++)
+                {
+                    if (args.Interlock)
+                        m_vialInterlocks.Add(Tuple.Create(args.Domain, (byte)location));
+                    else
+                        m_vialInterlocks.Remove(Tuple.Create(args.Domain, (byte)location));
+                }
+            }
+            return new SetVialInterlockResponse();
+        }
+
+        public GetVialInterlockResponse GetVialInterlock(GetVialInterlockRequest request)
+        {
+            Check();
+            VialLocationSelector selector = request.GetVialInterlockRequest1;
+            lock (m_lock)
+                return new GetVialInterlockResponse(m_vialInterlocks.Contains(Tuple.Create(selector.Domain, selector.Location)));
         }
 
         public GetSampleStatusResponse GetSampleStatus(GetSampleStatusRequest request)
@@ -698,6 +967,18 @@ namespace LanteNorStandIn
             return new SetDisplayModeResponse();
         }
 
+        /// <summary>Each key played is pressed on the panel: one KeyPressEvent a key, in order.</summary>
+        public PlayKeystrokesResponse PlayKeystrokes(PlayKeystrokesRequest request)
+        {
+            Check();
+            foreach (KeystrokeSelector key in request.PlayKeystrokesRequest1.Keys ?? new KeystrokeSelector[0])
+            {
+                KeyPressEventArgs pressed = new KeyPressEventArgs { When = DateTime.UtcNow, WhenSpecified = true };
+                Notify("KeyPressEvent", client => client.KeyPressEvent(pressed));
+            }
+            return new PlayKeystrokesResponse();
+        }
+
         #endregion
 
         #region events
@@ -727,14 +1008,18 @@ namespace LanteNorStandIn
         }
 
         /// <summary>
-        /// Sends an event, after the reply to the current request, to every subscriber of it or of
-        /// all events ("*", SubscribeToEvents3). A subscriber that cannot be reached is dropped.
+        /// Enters an event in the event log and sends it, after the reply to the current request, to
+        /// every subscriber of it or of all events ("*", SubscribeToEvents3). A subscriber that
+        /// cannot be reached is dropped.
         /// </summary>
         private void Notify(string eventName, Action<LanteNorEventClient> send)
         {
             List<string> targets;
             lock (m_lock)
+            {
+                m_eventLog.Add(new EventLogEntry());
                 targets = m_subscribers.Where(s => s.Value.Contains(eventName) || s.Value.Contains("*")).Select(s => s.Key).ToList();
+            }
             foreach (string target in targets)
             {
                 ThreadPool.QueueUserWorkItem(_ =>
@@ -809,6 +1094,73 @@ namespace LanteNorStandIn
             Check();
             lock (m_lock)
                 return new GetEventSubscribersResponse(m_subscribers.Keys.Select(k => new EventSubscriberInfo()).ToArray());
+        }
+
+        /// <summary>Raises the Test Event, naming the requestor.</summary>
+        public TestEventResponse TestEvent(TestEventRequest request)
+        {
+            License license = Check();
+            TestEventArgs raised = new TestEventArgs { Message = request.TestEventRequest1 ?? "Test event for " + license.Name, When = DateTime.UtcNow, WhenSpecified = true };
+            Notify(EventSelector2.TestEvent.ToString(), client => client.TestEvent(raised));
+            return new TestEventResponse();
+        }
+
+        /// <summary>One entry a raised event; EventLogEntry holds no fields.</summary>
+        public GetEventLogResponse GetEventLog(GetEventLogRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetEventLogResponse(m_eventLog.ToArray());
+        }
+
+        #endregion
+
+        #region tests, data acquisition and maintenance log
+
+        /// <summary>The leak test is logged and its status change announced.</summary>
+        public StartVialLeakTestResponse StartVialLeakTest(StartVialLeakTestRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_maintenanceLog.Add(new MaintenanceLogEntry());
+            VialLeakTestStatusChangeEventArgs changed = new VialLeakTestStatusChangeEventArgs { When = DateTime.UtcNow, WhenSpecified = true };
+            Notify("VialLeakTestStatusChangeEvent", client => client.VialLeakTestStatusChangeEvent(changed));
+            return new StartVialLeakTestResponse();
+        }
+
+        /// <summary>VialLeakTestStatus holds no fields: the answer shows only that the call succeeds.</summary>
+        public GetVialLeakTestStatusResponse GetVialLeakTestStatus(GetVialLeakTestStatusRequest request)
+        {
+            Check();
+            return new GetVialLeakTestStatusResponse(new VialLeakTestStatus());
+        }
+
+        /// <summary>The zone test is logged and its result announced.</summary>
+        public StartZoneTestResponse StartZoneTest(StartZoneTestRequest request)
+        {
+            Check();
+            lock (m_lock)
+                m_maintenanceLog.Add(new MaintenanceLogEntry());
+            ZoneTestResultEventArgs result = new ZoneTestResultEventArgs { When = DateTime.UtcNow, WhenSpecified = true };
+            Notify(EventSelector2.TestZoneEvent.ToString(), client => client.TestZoneEvent(result));
+            return new StartZoneTestResponse();
+        }
+
+        /// <summary>Move data of the axis is acquired at once: one MoveDataEvent.</summary>
+        public SetMoveDataAcquisitionResponse SetMoveDataAcquisition(SetMoveDataAcquisitionRequest request)
+        {
+            Check();
+            MoveDataEventArgs acquired = new MoveDataEventArgs { When = DateTime.UtcNow, WhenSpecified = true };
+            Notify("MoveDataEvent", client => client.MoveDataEvent(acquired));
+            return new SetMoveDataAcquisitionResponse();
+        }
+
+        /// <summary>One entry a test run or reset; MaintenanceLogEntry holds no fields.</summary>
+        public GetMaintenanceLogResponse GetMaintenanceLog(GetMaintenanceLogRequest request)
+        {
+            Check();
+            lock (m_lock)
+                return new GetMaintenanceLogResponse(m_maintenanceLog.ToArray());
         }
 
         #endregion
