@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Agilent.Analytical.Drivers.LanteNor;
@@ -231,6 +232,103 @@ namespace Tests.LanteNor
                 gc.DisplayMode = DisplayMode.REMOTE;
                 Assert.Equal(DisplayMode.REMOTE, gc.DisplayMode);
                 Assert.Equal(new[] { "Remote", "control" }, gc.LocalDisplayLines.Line);
+            }
+        }
+
+        [Fact]
+        public void ValuesSetOnTheInstrumentAreReadBack()
+        {
+            using (LanteNorConnection gc = Open())
+            {
+                gc.SetInterlock(OnOffState.ON);
+                Assert.Equal(OnOffState.ON, gc.GetInterlock());
+
+                gc.SetVialInterlock(VialLocationDomain.BAR_CODE_READER, 2, 4, true);
+                gc.SetVialInterlock(new VialLocationSelector { Domain = VialLocationDomainSelector.BAR_CODE_READER, Location = 3 }, false);
+                Assert.Equal(new[] { false, true, false, true, false }, new byte[] { 1, 2, 3, 4, 5 }.Select(l =>
+                    gc.GetVialInterlock(new VialLocationSelector { Domain = VialLocationDomainSelector.BAR_CODE_READER, Location = l })));
+
+                DateTime made;
+                Assert.False(gc.GetManufacturingDate(out made));
+                Assert.Throws<InvalidOperationException>(() => gc.ManufacturingDate);
+                gc.ManufacturingDate = new DateTime(2019, 3, 4, 0, 0, 0, DateTimeKind.Utc);
+                Assert.Equal(new DateTime(2019, 3, 4), gc.ManufacturingDate.ToUniversalTime().Date);
+
+                // These data types hold no fields: the round trip shows that the calls succeed.
+                gc.SetGCInformation(new GCInformation());
+                gc.SetGCCommunicationInformation(new GCCommunicationInformation());
+                gc.SetTransferLineInfo(new TransferLineInfo());
+                Assert.NotNull(gc.GetGCInformation());
+                Assert.NotNull(gc.GetGCCommunicationInformation());
+                Assert.NotNull(gc.GetTransferLineInfo());
+
+                Assert.Equal(1u, gc.SetMethodPlus("methods/oven.M", new MethodSetpoints()));
+                Assert.Equal(2u, gc.SetMethodPlus("methods/oven.M", new MethodSetpoints(), new EffectiveConfiguration()));
+                uint revision;
+                Assert.NotNull(gc.GetMethodPlus("methods/oven.M", out revision).MethodSetpoints);
+                Assert.Equal(2u, revision);
+                Assert.StartsWith("No method", Record.Exception(() => gc.GetMethodPlus("methods/other.M", out revision)).Message);
+
+                Assert.Equal(0, gc.GetVialID(VialLocationDomainSelector.BAR_CODE_READER, 7, false));
+                byte vial = gc.GetVialID(VialLocationDomainSelector.BAR_CODE_READER, 7, true);
+                Assert.NotEqual(0, vial);
+                Assert.Equal(vial, gc.GetVialID(VialLocationDomainSelector.BAR_CODE_READER, 7, false));
+                Assert.NotEqual(vial, gc.GetVialID(VialLocationDomainSelector.BAR_CODE_READER, 8, true));
+            }
+        }
+
+        [Fact]
+        public void TestsResetsBarcodeAndLogsShowWhatTheInstrumentDid()
+        {
+            using (LanteNorConnection gc = Open())
+            {
+                // ConfirmLicense opens no connection of its own.
+                Assert.Throws<InvalidOperationException>(() => gc.ConfirmLicense());
+                Assert.NotNull(gc.PowerUpStatus);
+                Assert.Contains("<Owner", gc.ConfirmLicense());
+                uint fixedRevision, userRevision;
+                Assert.NotNull(gc.GetEffectiveConfiguration(out fixedRevision, out userRevision));
+                Assert.NotNull(gc.GetFixedConfiguration(out fixedRevision));
+                gc.SetUserConfiguration(new UserConfiguration());
+                gc.ResetUserConfiguration();
+                gc.GetUserConfiguration(out userRevision);
+                Assert.Equal(2u, userRevision);
+
+                gc.AppendSequenceElements(Sequence0, Vials(1, 2), "Batch");
+                gc.StartSequence(Sequence0);
+                Assert.NotNull(gc.GetSequenceVialStatus());
+                Assert.NotNull(gc.SequenceLog);
+                gc.StopSequence(SequenceStopMode.IMMEDIATE);
+
+                BlockingQueue<string> received = new BlockingQueue<string>();
+                gc.BarcodeReadEvent += (s, e) => received.Add("barcode " + e.Args.Barcode + " vial " + e.Args.VialID);
+                gc.TestEvent += (s, e) => received.Add("test");
+                gc.TestZoneEvent += (s, e) => received.Add("zone test");
+                gc.VialLeakTestStatusChangeEvent += (s, e) => received.Add("leak test");
+                gc.MoveDataEvent += (s, e) => received.Add("move data");
+                gc.KeyPressEvent += (s, e) => received.Add("key");
+                gc.SubscribeToEvents3();
+
+                byte vial = gc.GetVialID(VialLocationDomainSelector.BAR_CODE_READER, 1, true);
+                gc.SetSampleInfo(vial, new SampleInfo { SampleID = "S-1", Barcode = new SampleInfoBarcode { Expected = "0042" }, VialSize = new SampleInfoVialSize { Expected = "20" } });
+                Assert.Equal("0042", gc.ReadVialBarcode());
+                gc.CallTestEvent("test");
+                gc.StartZoneTest(gc.LicenseKey);
+                gc.StartVialLeakTest(0);
+                Assert.NotNull(gc.VialLeakTestStatus);
+                gc.SetMoveDataAcquisitionParams(MoveDataAxis.UNKNOWN, 10, 100);
+                gc.PlayKeystrokes(new List<KeystrokeSelector> { KeystrokeSelector.UNKNOWN, KeystrokeSelector.UNKNOWN });
+                List<string> events = Enumerable.Range(0, 7).Select(i => received.Take(5000)).ToList();
+                Assert.Equal(new[] { "barcode 0042 vial " + vial, "key", "key", "leak test", "move data", "test", "zone test" }, events.OrderBy(e => e, StringComparer.Ordinal));
+                Assert.Equal(7, gc.EventLog.Entries.Length);
+                Assert.Equal(3, gc.MaintenanceLog.Item.Length);
+
+                uint before, after;
+                gc.GetSampleCatalog(out before);
+                gc.ResetSampleCatalog();
+                gc.GetSampleCatalog(out after);
+                Assert.NotEqual(before, after);
+                Assert.StartsWith("No sample", Record.Exception(() => gc.GetSampleStatus(vial)).Message);
             }
         }
 
