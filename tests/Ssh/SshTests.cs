@@ -1,0 +1,368 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using SftpClient;
+using Xunit;
+
+namespace Tests.Ssh
+{
+    /// <summary>
+    /// Debian's OpenSSH sshd on 127.0.0.1:2200 as tests/Ssh/sshd.sh starts it (test.sh starts it; the script is
+    /// idempotent, so the tests call it too): its host, port, user, password and the user's RSA key in PEM form.
+    /// </summary>
+    internal static class Sshd
+    {
+        public static readonly string Host, User, Password, Key;
+        public static readonly int Port;
+
+        static Sshd()
+        {
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../Ssh/sshd.sh");
+            var start = new ProcessStartInfo("bash", script) { UseShellExecute = false, RedirectStandardOutput = true };
+            string[] line;
+            using (var process = Process.Start(start))
+            {
+                line = process.StandardOutput.ReadToEnd().Trim().Split(' ');
+                process.WaitForExit();
+            }
+            Host = line[0]; Port = int.Parse(line[1]); User = line[2]; Password = line[3]; Key = line[4];
+        }
+
+        public static void Logon(SshClient engine, SshOwner owner, bool withKey = true)
+        {
+            SshJobs.Logon(engine, owner, Host, Port, User, withKey ? Key : Password, withKey);
+        }
+    }
+
+    /// <summary>SFTPClient's jobs at its engine, TransferSession2.</summary>
+    public class SftpClientTests
+    {
+        readonly SftpOwner owner = new SftpOwner();
+        readonly TransferSession2 sftp;
+
+        public SftpClientTests()
+        {
+            sftp = Engines.Sftp(owner);
+        }
+
+        // A new folder of its own in the user's home.
+        string InNewFolder()
+        {
+            string dir = "sftp-" + Guid.NewGuid().ToString("N");
+            sftp.CreateRemoteDirectory(dir);
+            sftp.ChangeDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void LogsOnWithTheKeyAndWithThePassword()
+        {
+            Sshd.Logon(sftp, owner, withKey: true);
+            Assert.True(sftp.IsConnected());
+            sftp.Disconnect();
+            Assert.False(sftp.IsConnected());
+            sftp.SetUserAuthMode(2);
+            Sshd.Logon(sftp, owner, withKey: false);
+            Assert.True(sftp.IsConnected());
+            Assert.Equal("/home/" + Sshd.User + "/", sftp.GetRemoteDirectory());
+            sftp.Disconnect();
+        }
+
+        [Fact]
+        public void UploadsDownloadsAppendsAndResumes()
+        {
+            Sshd.Logon(sftp, owner);
+            string dir = InNewFolder();
+            string up = SshJobs.LocalFile("up.bin", 100000), more = SshJobs.LocalFile("more.bin", 3000), down = SshJobs.Fresh("down.bin");
+            sftp.SetLocalFile(up);
+            sftp.SetRemoteFile2("f.bin");
+            sftp.StartUpload();
+            sftp.SetLocalFile(down);
+            sftp.StartDownload();
+            Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
+
+            sftp.SetLocalFile(more);
+            sftp.ResumeUpload();
+            sftp.SetLocalFile(down);
+            sftp.SetStartByte(100000);
+            sftp.StartDownload();
+            Assert.Equal(File.ReadAllBytes(up).Concat(File.ReadAllBytes(more)), File.ReadAllBytes(down));
+            sftp.DeleteRemoteFile("f.bin");
+            sftp.ChangeDirectory("..");
+            sftp.RemoveRemoteDirectory(dir);
+            sftp.Disconnect();
+        }
+
+        [Fact]
+        public void ListsRenamesDeletesAndKeepsAttributes()
+        {
+            Sshd.Logon(sftp, owner);
+            string dir = InNewFolder();
+            sftp.SetLocalFile(SshJobs.LocalFile("small.bin", 1234));
+            sftp.SetRemoteFile2("f.bin");
+            sftp.StartUpload();
+            sftp.CreateRemoteDirectory("sub");
+            sftp.SetRemoteFile2("");                                  // RemoteFile is the listing's file mask
+            sftp.RequestDirectoryListing();
+            Assert.Equal(new[] { ".", "..", "f.bin", "sub" }, owner.Listing.OrderBy(n => n, StringComparer.Ordinal));
+
+            sftp.SetRemoteFile2("f.bin");
+            sftp.LoadFileProperties();
+            SftpAttributes attributes = sftp.GetFileProperties();
+            Assert.Equal(1234, attributes.GetModifiedTime());          // the engine's name for the SFTP size field
+            attributes.SetPermissions(Convert.ToInt32("640", 8));
+            sftp.SetFileProperties(attributes);
+            sftp.ApplyFileProperties();
+            sftp.LoadFileProperties();
+            Assert.Equal("-rw-r-----", sftp.GetFileProperties().ToPermissionString());
+
+            sftp.RenameRemoteFile("renamed.bin");
+            Assert.False(sftp.FileExists("f.bin"));
+            Assert.True(sftp.FileExists("renamed.bin"));
+            sftp.DeleteRemoteFile("renamed.bin");
+            sftp.RemoveRemoteDirectory("sub");
+            owner.Listing.Clear();
+            sftp.SetRemoteFile2("*.bin");
+            sftp.RequestDirectoryListing();
+            Assert.Empty(owner.Listing);
+            sftp.ChangeDirectory("..");
+            sftp.RemoveRemoteDirectory(dir);
+            Assert.False(sftp.FileExists(dir));
+            sftp.Disconnect();
+        }
+    }
+
+    /// <summary>The other clients' jobs, each at the engine its component creates.</summary>
+    public class SshClientJobTests
+    {
+        [Fact]
+        public void ScpUploadsAndDownloads()
+        {
+            var owner = new ScpOwner();
+            var scp = Engines.Scp(owner);
+            Sshd.Logon(scp, owner);
+            string up = SshJobs.LocalFile("scp-up.bin", 70000), down = SshJobs.Fresh("scp-down.bin");
+            scp.SetLocalFile(up);
+            scp.SetRemoteFile("scp-test.bin");
+            scp.TryReconnect();
+            scp.SetLocalFile(down);
+            scp.GetAutoReconnect();
+            Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
+            scp.Disconnect();
+        }
+
+        [Fact]
+        public void ExecReturnsStdoutStderrAndExitStatus()
+        {
+            var owner = new ExecOwner();
+            var exec = Engines.Exec(owner);
+            Sshd.Logon(exec, owner);
+            exec.HandleText("echo out; echo err >&2; exit 3");
+            Assert.Equal("out\n", owner.Stdout);
+            Assert.Equal("err\n", owner.Stderr);
+            Assert.Equal(3, exec.GetAcceptAnyServerCert());
+            exec.Disconnect();
+        }
+
+        [Fact]
+        public void ShellRunsACommand()
+        {
+            var owner = new ExecOwner();
+            var shell = Engines.Shell(owner);
+            Sshd.Logon(shell, owner);
+            shell.WriteText2("echo shell-$((6*7))");
+            Assert.True(SshJobs.Pump(shell.WaitBriefly, () => owner.Stdout.Contains("shell-42")), owner.Stdout);
+            shell.Disconnect();
+        }
+
+        [Fact]
+        public void ChannelCarriesAnExecRequestItsDataAndEof()
+        {
+            var owner = new SshClientOwner();
+            var ssh = Engines.Channels(owner);
+            Sshd.Logon(ssh, owner);
+            string channel = ssh.OpenChannelAndGetId("session");
+            ssh.StartService(channel, "exec", "echo on-channel; exec >&- 2>&-; sleep 10");
+            Assert.True(SshJobs.Pump(ssh.WaitBriefly, () => owner.Eof.Contains(channel)));
+            Assert.Equal("on-channel\n", owner.Stdout);
+            ssh.CloseChannelById(channel);
+            Assert.True(SshJobs.Pump(ssh.WaitBriefly, () => owner.Closed.Contains(channel)));
+            ssh.Disconnect();
+        }
+
+        [Fact]
+        public void PlexRunsSftpAndACommandOverOneConnection()
+        {
+            var owner = new PlexOwner();
+            var plex = Engines.Plex(owner);
+            Sshd.Logon(plex, owner);
+            Func<string, bool> run = id => SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
+            plex.SetMaxFileData(3);
+            plex.SetFingerprintHashAlgorithm(SshJobs.LocalFile("plex.bin", 40000));
+            string remote = "plex-" + Guid.NewGuid().ToString("N");
+            plex.SetServerCaKey(remote);
+            string upload = plex.UploadContent();
+            Assert.True(run(upload));
+            Assert.True(run(plex.ListDirectoryEntries()));
+            Assert.Contains(remote, owner.Listing);
+            plex.SetMaxFileData(1);
+            string execute = plex.ExecuteCommandOutput("wc -c < " + remote + "; rm " + remote);
+            Assert.True(run(execute));
+            Assert.Equal("40000", owner.Stdout.Trim());
+            Assert.Equal("", owner.Completed[upload] + owner.Completed[execute]);
+            plex.Disconnect();
+        }
+    }
+
+    /// <summary>SSHTunnel (SshEngine2) and SSHReverseTunnel (SSHEngine): data both ways between a local service and sshd.</summary>
+    public class TunnelTests
+    {
+        [Fact]
+        public void LocalPortIsForwardedThroughSshd()
+        {
+            var echo = SshJobs.EchoService();
+            var tunnel = Engines.Tunnel(new TunnelOwner());
+            tunnel.SetSshHost(Sshd.Host);
+            tunnel.SetSshPort(Sshd.Port);
+            tunnel.SetSshUser(Sshd.User);
+            tunnel.SetSshPassword(Sshd.Password);
+            tunnel.SetSshForwardHost("127.0.0.1");
+            tunnel.SetSshForwardPort(((IPEndPoint)echo.LocalEndpoint).Port);
+            int local = SshJobs.FreePort();
+            tunnel.SetLocalPort(local);
+            tunnel.Activate();
+            try
+            {
+                Assert.Equal("echo: through", SshJobs.Talk(local, "through", tunnel.DoEvents));
+                Assert.True(tunnel.IsConnected());
+            }
+            finally
+            {
+                tunnel.Shutdown();
+                tunnel.Dispose();
+                echo.Stop();
+            }
+        }
+
+        [Fact]
+        public void RemoteForwardingReachesTheLocalServiceUntilCancelled()
+        {
+            var echo = SshJobs.EchoService();
+            var owner = new ReverseOwner();
+            var reverse = Engines.Reverse(owner);
+            Sshd.Logon(reverse, owner);
+            int remote = SshJobs.FreePort();
+            reverse.RequestRemoteForwarding("127.0.0.1", remote, "127.0.0.1", ((IPEndPoint)echo.LocalEndpoint).Port);
+            Assert.Equal("echo: back", SshJobs.Talk(remote, "back", reverse.WaitBriefly));
+            reverse.CancelRemoteForwarding("127.0.0.1", remote);
+            Assert.StartsWith("refused", SshJobs.Talk(remote, "back", reverse.WaitBriefly));
+            reverse.Disconnect();
+            echo.Stop();
+        }
+    }
+
+    /// <summary>SFTPServer's engine (SftpServer) serves a folder to OpenSSH's sftp client; the owner decides the login.</summary>
+    public class SftpServerTests
+    {
+        static (int Code, string Said) Sftp(int port, string batch)
+        {
+            string file = Path.Combine(SshJobs.Work, "batch");
+            File.WriteAllText(file, batch);
+            var start = new ProcessStartInfo("sftp", "-b " + file + " -i " + Sshd.Key + " -P " + port +
+                " -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " + Sshd.User + "@127.0.0.1")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var sftp = Process.Start(start))
+            {
+                string said = sftp.StandardOutput.ReadToEnd() + sftp.StandardError.ReadToEnd();
+                sftp.WaitForExit();
+                return (sftp.ExitCode, said);
+            }
+        }
+
+        [Fact]
+        public void OpenSshSftpListsPutsAndGets()
+        {
+            string root = Path.Combine(SshJobs.Work, "served");
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "served.txt"), "served\n");
+            string up = SshJobs.LocalFile("server-up.bin", 30000), got = SshJobs.Fresh("server-got.txt");
+            var owner = new ServerOwner { User = Sshd.User, PublicKey = File.ReadAllText(Sshd.Key + ".pub").Split(' ')[1] };
+            var server = Engines.Server(owner);
+            int port = SshJobs.FreePort();
+            server.SetLocalPort(port);
+            server.SetRootDirectory(root);
+            server.y(Engines.Key(Sshd.Key));
+            server.Activate();
+            try
+            {
+                var (code, said) = Sftp(port, "ls -1\nput " + up + " uploaded.bin\nget served.txt " + got + "\n");
+                Assert.True(code == 0, said);
+                Assert.Contains("served.txt", said);
+                Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(Path.Combine(root, "uploaded.bin")));
+                Assert.Equal("served\n", File.ReadAllText(got));
+                Assert.Contains("user " + Sshd.User + " by publickey: accepted", owner.Operations);
+
+                owner.PublicKey = "";                                   // the owner no longer accepts the key
+                Assert.NotEqual(0, Sftp(port, "ls\n").Code);
+                Assert.Contains("user " + Sshd.User + " by publickey: refused", owner.Operations);
+            }
+            finally
+            {
+                ((ConnectionListener)server).Shutdown();
+                server.GetDefaultHost();
+            }
+        }
+    }
+
+    /// <summary>The error paths the SSH client checks: each ends the logon with the engine's error.</summary>
+    public class SshErrorTests
+    {
+        readonly SftpOwner owner = new SftpOwner();
+        readonly TransferSession2 sftp;
+
+        public SshErrorTests()
+        {
+            sftp = Engines.Sftp(owner);
+        }
+
+        [Fact]
+        public void WrongPasswordGivesTheAuthenticationError()
+        {
+            var e = Assert.Throws<EngineException>(() => SshJobs.Logon(sftp, owner, Sshd.Host, Sshd.Port, Sshd.User, "not-" + Sshd.Password, false));
+            Assert.Equal(1032, e.S());
+            Assert.False(sftp.IsConnected());
+        }
+
+        [Fact]
+        public void RefusedPortGivesTheConnectionError()
+        {
+            var e = Assert.Throws<EngineException>(() => SshJobs.Logon(sftp, owner, Sshd.Host, SshJobs.FreePort(), Sshd.User, Sshd.Password, false));
+            Assert.Equal(700, e.S());
+        }
+
+        [Fact]
+        public void HostKeyTheOwnerRefusesEndsTheConnection()
+        {
+            owner.AcceptHostKey = false;
+            Assert.Throws<EngineException>(() => Sshd.Logon(sftp, owner));
+            Assert.Contains(owner.Errors, error => error.StartsWith("1030 "));
+            Assert.NotEqual("", owner.HostKeyFingerprint);
+            Assert.False(sftp.IsConnected());
+        }
+    }
+
+    /// <summary>The licence check stays in force: no key and a made-up key are both refused, before any connection.</summary>
+    public class LicenceTests
+    {
+        [Fact]
+        public void ComponentsRefuseNoKeyAndAMadeUpKey()
+        {
+            var component = new nsoftware.RaldaRix.SFTPClient();
+            Assert.Throws<System.ComponentModel.LicenseException>(() => component.SSHLogon(Sshd.Host, Sshd.Port));
+            Assert.Throws<System.ComponentModel.LicenseException>(() => new nsoftware.RaldaRix.SExec("MADE-UP-RUNTIME-KEY"));
+        }
+    }
+}
