@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using SftpClient;
 
@@ -222,6 +221,7 @@ internal static class SshJobs
         Logon(plex, owner, host, port, user, key, true);
         Func<string, bool> run = id => Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
         plex.SetMaxFileData(3);                                                  // ChannelType = cstSftp
+        plex.SetBoolOption(true);                                                // Overwrite
         string up = LocalFile("plex-up.bin", 40000);
         plex.SetFingerprintHashAlgorithm(up);                                    // LocalFile
         plex.SetServerCaKey("plex-job.bin");                                     // RemoteFile
