@@ -334,14 +334,14 @@ namespace SftpClient
         return StringHelper.Ay(text);
       }
       if (StringHelper.hF("PFX", format) || StringHelper.hF("PKCS12", format)) {
-        X509Certificate2 cert = new X509Certificate2(store.t());
-        if (includeKey && key.IsRsa()) {
-          RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-          rsa.PersistKeyInCsp = false;
-          rsa.ImportParameters(key.ExportRsaPrivateParameters());
-          cert.PrivateKey = rsa;
-        }
-        return cert.Export(X509ContentType.Pkcs12, password);
+        // Written by BouncyCastle: Mono's X509Certificate2.Export refuses PKCS#12 with a private key.
+        Org.BouncyCastle.Pkcs.Pkcs12Store pfx = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+        Org.BouncyCastle.Pkcs.X509CertificateEntry[] chain = { new Org.BouncyCastle.Pkcs.X509CertificateEntry(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(store.t())) };
+        if (includeKey && key.IsRsa()) pfx.SetKeyEntry("key", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(key.ExportRsaPrivateParameters()).Private), chain);
+        else pfx.SetCertificateEntry("cert", chain[0]);
+        System.IO.MemoryStream output = new System.IO.MemoryStream();
+        pfx.Save(output, (password ?? "").ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+        return output.ToArray();
       }
       throw new EngineException(292, "Unsupported export format: " + format);
     }
