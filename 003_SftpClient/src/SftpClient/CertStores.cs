@@ -190,7 +190,14 @@ namespace SftpClient
         {
             throw new EngineException(271, "This store cannot sign certificates.");
         }
-        public void WriteCertificates(CertificateManager manager) {}
+        // Each certificate of the store to the manager's CertList, with whether its private key is here.
+        public void WriteCertificates(CertificateManager manager)
+        {
+            foreach (X509Certificate2 cert in certs) {
+                NativeCertificate item = new NativeCertificate(Handle(cert));
+                manager.FireCertList(item.GetEncoded(), item.GetSubject(), item.GetIssuer(), item.GetSerialNumber(), HasPrivateKey(cert.Thumbprint));
+            }
+        }
         public IntPtr GetHandle() { return handle; }
         public void SetHandle(IntPtr value) { handle = value; }
         // 1 RSA, 2 DSA of the first certificate with a key; -1: certificates but no key (the caller
