@@ -853,7 +853,7 @@ namespace SftpClient {
    string message = "A certificate must be specified prior to this operation.";
    throw new EngineException(272, message);
   }
-  certificate.Dispose();
+  certificate.UpdateStoreEntry();
   SetCertificate(null);
  }
 
