@@ -390,8 +390,8 @@ namespace SftpClient
 				throw new EngineException(280, "Failed to find the issuer of the certificate: " + cert.GetSubject());
 			}
 			var ocreq = new OcspMessage();
-			ocreq.y(issr.GetEncoded());
-			ocreq.e(cert.GetEncoded());
+			ocreq.y(issr.GetRawData());
+			ocreq.e(cert.GetRawData());
 			if (!StringHelper.AN(this.ocspOption)) ocreq.M(this.ocspOption);
 			var req = ocreq.Q();
 			var hdr = new List<String>();
