@@ -120,7 +120,7 @@ namespace SftpClient {
     public static byte[] AP(string s) { return GetBytes(s); }
     public static byte[] Ay(string s) { return GetBytes(s); }
     public static byte[] At(string s) { return GetBytes(s); }
-    public static byte[] Ao(string s) { return GetBytes(s); }
+    public static byte[] Ao(string s) { return FromHex(s); }
     public static byte[] yp(string s) { return GetBytes(s); }
     public static byte[] yG(string s) { return GetBytes(s); }
     public static byte[] yy(string s) { return GetBytes(s); }
@@ -140,7 +140,7 @@ namespace SftpClient {
     public static string pC(byte[] b) { return GetString(b); }
     public static string pz(byte[] b) { return GetString(b); }
     /// <summary>Like GetString, but null stays null.</summary>
-    public static string AL(byte[] b) { return b == null ? null : GetString(b); }
+    public static string AL(byte[] b) { return b == null ? null : ToHex(b); }
     public static string pF(byte[] b, int offset, int count) { return GetString(b, offset, count); }
     public static string z(byte[] b, int offset, int count) { return GetString(b, offset, count); }
     public static string RF(byte[] b, int offset, int count) { return GetString(b, offset, count); }
