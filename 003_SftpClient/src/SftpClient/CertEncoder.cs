@@ -3,8 +3,8 @@ using System;
 namespace SftpClient {
   /// <summary>
   /// Certificate and key encoding helpers. This part holds the PEM and SubjectPublicKeyInfo
-  /// readers that the key stores use: LA takes the body out of PEM armour, LL reads a public key
-  /// (PEM "PUBLIC KEY", RFC 5280 SubjectPublicKeyInfo) into a KeyParameterStore.
+  /// readers that the key stores use: LA takes the body out of PEM armour, LL reads a PEM key (an RSA
+  /// private key, or a "PUBLIC KEY", RFC 5280 SubjectPublicKeyInfo) into a KeyParameterStore.
   /// </summary>
   internal static partial class CertEncoder {
     private const string RsaOid = "1.2.840.113549.1.1.1";
@@ -17,8 +17,10 @@ namespace SftpClient {
       return Convert.FromBase64String(text.Replace("\r", "").Replace("\n", "").Replace(" ", "").Replace("\t", ""));
     }
 
-    /// <summary>Reads a PEM public key into store.</summary>
+    /// <summary>Reads a PEM key into store: its RSA private key when the text holds one (CSRKey), else its public key.</summary>
     public static void LL(KeyParameterStore store, string pem) {
+      System.Security.Cryptography.RSAParameters p;
+      if (PfxCertStore.ReadPemKey(pem, out p)) { store.KeyType = 1; store.RsaParameters = p; return; }
       ReadSubjectPublicKeyInfo(store, LA(pem, "PUBLIC KEY"));
     }
 
