@@ -358,7 +358,11 @@ namespace SftpClient
         public override void Load(int storeType, byte[] data, string password)
         {
             certs = new X509Certificate2Collection();
-            certs.Import(ReadData(storeType, data));
+            byte[] content = ReadData(storeType, data);
+            if (StringHelper.AI(content).IndexOf("-----BEGIN PKCS7-----", StringComparison.Ordinal) >= 0) content = CertEncoder.LA(StringHelper.AI(content), "PKCS7");
+            // Read by BouncyCastle: Mono's X509Certificate2Collection.Import takes no PKCS#7.
+            foreach (Org.BouncyCastle.X509.X509Certificate cert in new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificates(content))
+                certs.Add(new X509Certificate2(cert.GetEncoded()));
         }
 
         // The certificate that the PKCS#7 data carries.
