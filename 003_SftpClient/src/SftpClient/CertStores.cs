@@ -190,7 +190,14 @@ namespace SftpClient
         {
             throw new EngineException(271, "This store cannot sign certificates.");
         }
-        public void WriteCertificates(CertificateManager manager) {}
+        // Each certificate of the store to the manager's CertList, with whether its private key is here.
+        public void WriteCertificates(CertificateManager manager)
+        {
+            foreach (X509Certificate2 cert in certs) {
+                NativeCertificate item = new NativeCertificate(Handle(cert));
+                manager.FireCertList(item.GetEncoded(), item.GetSubject(), item.GetIssuer(), item.GetSerialNumber(), HasPrivateKey(cert.Thumbprint));
+            }
+        }
         public IntPtr GetHandle() { return handle; }
         public void SetHandle(IntPtr value) { handle = value; }
         // 1 RSA, 2 DSA of the first certificate with a key; -1: certificates but no key (the caller
@@ -351,7 +358,11 @@ namespace SftpClient
         public override void Load(int storeType, byte[] data, string password)
         {
             certs = new X509Certificate2Collection();
-            certs.Import(ReadData(storeType, data));
+            byte[] content = ReadData(storeType, data);
+            if (StringHelper.AI(content).IndexOf("-----BEGIN PKCS7-----", StringComparison.Ordinal) >= 0) content = CertEncoder.LA(StringHelper.AI(content), "PKCS7");
+            // Read by BouncyCastle: Mono's X509Certificate2Collection.Import takes no PKCS#7.
+            foreach (Org.BouncyCastle.X509.X509Certificate cert in new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificates(content))
+                certs.Add(new X509Certificate2(cert.GetEncoded()));
         }
 
         // The certificate that the PKCS#7 data carries.
