@@ -139,7 +139,7 @@ namespace SftpClient {
     public static string pN(byte[] b) { return GetString(b); }
     public static string pC(byte[] b) { return GetString(b); }
     public static string pz(byte[] b) { return GetString(b); }
-    /// <summary>Like GetString, but null stays null.</summary>
+    /// <summary>Like ToHex, but null stays null.</summary>
     public static string AL(byte[] b) { return b == null ? null : ToHex(b); }
     public static string pF(byte[] b, int offset, int count) { return GetString(b, offset, count); }
     public static string z(byte[] b, int offset, int count) { return GetString(b, offset, count); }
