@@ -45,7 +45,7 @@ public static class CertJobs
     }
 
     // As CertMgr's constructor creates and sets up its engine.
-    static CertificateManager Engine(ICertEvents owner)
+    internal static CertificateManager Engine(ICertEvents owner)
     {
         CertificateManager obj = new CertificateManager(owner, new object());
         ((ICharsetProvider)obj).SetProductName("RaldaRix");

@@ -33,18 +33,8 @@ namespace Tests.CertMgr
         public void FireStoreList(string certStore) { }
         public void FireLog(int logLevel, string message, string logType) { }
 
-        private CertificateManager Engine()
-        {
-            CertificateManager obj = new CertificateManager(this, new object());
-            ((ICharsetProvider)obj).SetProductName("RaldaRix");
-            ((ICharsetProvider)obj).SetBuildNumber("9045");
-            obj.SetStoreContent(StringHelper.ToBytes("MY"));
-            obj.SetStorePassword("");
-            obj.SetValidityOffset(0);
-            obj.SetExportFormat("PFX");
-            obj.SetExportPrivateKey(true);
-            return obj;
-        }
+        // The engine as CertMgr's constructor creates and sets it up (the example's), with the test as its owner.
+        private CertificateManager Engine() { return CertJobs.Engine(this); }
 
         // CertMgr's CertStoreType (its setter calls SetValidityOffset), CertStore and CertStorePassword.
         private static void Store(CertificateManager obj, int type, string store, string password)
