@@ -15,7 +15,9 @@ mkdir -p "$dir" /run/sshd
 [ -f "$home/host_ed25519" ] || ssh-keygen -q -t ed25519 -N '' -f "$home/host_ed25519"
 cp "$home/id_rsa.pub" "$home/authorized_keys"
 
-if [ ! -d "$root" ]; then
+# a state left by another checkout links to its tools: make it afresh
+if [ "$(readlink "$root/sbin/reboot2golden" 2>/dev/null)" != "$stub/tools/reboot2golden" ]; then
+  rm -rf "$root"
   mkdir -p "$root"/{mnt/store/log,var/run,root,sbin,usr/bin,usr/local/bin,home/agilent/webupdate,redis}
   ln -s "$stub/tools/reboot2golden" "$root/sbin/reboot2golden"
   ln -s "$stub/tools/redis-cli" "$root/usr/local/bin/redis-cli"
