@@ -273,13 +273,14 @@ internal static class SshJobs
         {
             try
             {
-                using (var client = new TcpClient("127.0.0.1", port))
+                using (var client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 10000 })
                 {
                     new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine(line);
                     answer = new StreamReader(client.GetStream()).ReadLine();
                 }
             }
             catch (SocketException e) { answer = "refused (" + e.SocketErrorCode + ")"; }
+            catch (IOException e) { answer = "no answer (" + e.Message + ")"; }
         });
         talk.Start();
         Pump(doEvents, () => !talk.IsAlive);

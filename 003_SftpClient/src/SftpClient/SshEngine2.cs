@@ -1,6 +1,7 @@
 namespace SftpClient {
 using System;
 using System.Collections;
+using System.Threading.Tasks;
 
 /// <summary>
 /// SSHTunnel's engine: a local listener (ConnectionListener) whose every accepted connection is
@@ -15,6 +16,9 @@ internal sealed class SshEngine2 : ConnectionListener {
   // connection id -> its channel, and channel id -> its connection id.
   private readonly Hashtable channelOf = new Hashtable();
   private readonly Hashtable connectionOf = new Hashtable();
+  // What the SSH session's input hands to a local connection, in order: the session's receive thread holds
+  // the session's lock and a local connection's receive thread its own, so neither waits for the other's.
+  private Task toLocal = Task.FromResult(0);
 
   public SshEngine2(object owner, object context) : base(owner, context) {
     if (owner is ISshEvents22) events = (ISshEvents22)owner;
@@ -166,11 +170,13 @@ internal sealed class SshEngine2 : ConnectionListener {
   private void OnChannelData(SshChannel3 channel, byte[] data) {
     string connectionId = ConnectionOf(channel);
     if (connectionId == null) return;
-    try {
-      SendBytes(connectionId, data);
-    } catch (EngineException ex) {
-      OnMessage(connectionId, ex.S(), ex.J());
-    }
+    ToLocal(() => {
+      try {
+        SendBytes(connectionId, data);
+      } catch (EngineException ex) {
+        OnMessage(connectionId, ex.S(), ex.J());
+      }
+    });
   }
 
   // The server closed a channel: its local connection closes.
@@ -178,10 +184,12 @@ internal sealed class SshEngine2 : ConnectionListener {
     string connectionId = ConnectionOf(channel);
     if (connectionId == null) return;
     Forget(connectionId, channel);
-    try {
-      CloseConnection(connectionId);
-    } catch (EngineException) {
-    }
+    ToLocal(() => {
+      try {
+        CloseConnection(connectionId);
+      } catch (EngineException) {
+      }
+    });
   }
 
   // The session ended: no channel is left for the local connections.
@@ -192,12 +200,18 @@ internal sealed class SshEngine2 : ConnectionListener {
       channelOf.Clear();
     }
     lock (connectionOf.SyncRoot) connectionOf.Clear();
-    foreach (string connectionId in open) {
-      try {
-        CloseConnection(connectionId);
-      } catch (EngineException) {
+    ToLocal(() => {
+      foreach (string connectionId in open) {
+        try {
+          CloseConnection(connectionId);
+        } catch (EngineException) {
+        }
       }
-    }
+    });
+  }
+
+  private void ToLocal(Action action) {
+    lock (channelOf.SyncRoot) toLocal = toLocal.ContinueWith(done => action());
   }
 
   /// <summary>The tunnel's SSH session; its events reach the owner through the engine.</summary>
