@@ -132,10 +132,7 @@ internal sealed class SshEngine2 : ConnectionListener {
       } catch (Exception ex) {
         OnMessage(connectionId, EngineException.k(ex), "Could not open the SSH channel to " + forwardHost + ":" + forwardPort + ": " + EngineException.e(ex));
         if (events != null) events.FireConnected(connectionId, EngineException.k(ex), EngineException.e(ex));
-        try {
-          CloseConnection(connectionId);
-        } catch (EngineException) {
-        }
+        CloseQuietly(connectionId);
         return;
       }
     }
@@ -184,12 +181,7 @@ internal sealed class SshEngine2 : ConnectionListener {
     string connectionId = ConnectionOf(channel);
     if (connectionId == null) return;
     Forget(connectionId, channel);
-    ToLocal(() => {
-      try {
-        CloseConnection(connectionId);
-      } catch (EngineException) {
-      }
-    });
+    ToLocal(() => CloseQuietly(connectionId));
   }
 
   // The session ended: no channel is left for the local connections.
@@ -201,13 +193,15 @@ internal sealed class SshEngine2 : ConnectionListener {
     }
     lock (connectionOf.SyncRoot) connectionOf.Clear();
     ToLocal(() => {
-      foreach (string connectionId in open) {
-        try {
-          CloseConnection(connectionId);
-        } catch (EngineException) {
-        }
-      }
+      foreach (string connectionId in open) CloseQuietly(connectionId);
     });
+  }
+
+  private void CloseQuietly(string connectionId) {
+    try {
+      CloseConnection(connectionId);
+    } catch (EngineException) {
+    }
   }
 
   private void ToLocal(Action action) {
