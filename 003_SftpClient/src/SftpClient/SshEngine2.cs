@@ -125,9 +125,11 @@ internal sealed class SshEngine2 : ConnectionListener {
         lock (ssh.SyncObject) {
           if (!ssh.IsConnected()) Connect();
           ClientConnection2 connection = GetConnection(connectionId);
-          SshChannel3 channel = ssh.OpenDirectTcpIp(forwardHost, forwardPort, connection.GetRemoteHostName(), connection.GetRemotePortNumber());
-          lock (channelOf.SyncRoot) channelOf[connectionId] = channel;
+          // The channel maps to its connection before the open is sent: the service's first data may come with the confirmation.
+          SshChannel3 channel = ssh.OpenDirectTcpIpChannel();
           lock (connectionOf.SyncRoot) connectionOf[channel.GetChannelArgs()] = connectionId;
+          ssh.SendDirectTcpIpOpen(channel, forwardHost, forwardPort, connection.GetRemoteHostName(), connection.GetRemotePortNumber());
+          lock (channelOf.SyncRoot) channelOf[connectionId] = channel;
         }
       } catch (Exception ex) {
         OnMessage(connectionId, EngineException.k(ex), "Could not open the SSH channel to " + forwardHost + ":" + forwardPort + ": " + EngineException.e(ex));
