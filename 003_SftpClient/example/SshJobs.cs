@@ -236,8 +236,8 @@ internal static class SshJobs
         plex.Disconnect();
     }
 
-    /// <summary>A TCP service on this machine: answers each line with "echo: " and the line.</summary>
-    internal static TcpListener EchoService()
+    /// <summary>A TCP service on this machine: says the greeting first, if any, then answers each line with "echo: " and the line.</summary>
+    internal static TcpListener EchoService(string greeting = null)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -254,6 +254,7 @@ internal static class SshJobs
                         {
                             var reader = new StreamReader(client.GetStream());
                             var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                            if (greeting != null) writer.WriteLine(greeting);
                             string line;
                             while ((line = reader.ReadLine()) != null) writer.WriteLine("echo: " + line);
                         }
@@ -265,8 +266,8 @@ internal static class SshJobs
         return listener;
     }
 
-    /// <summary>Sends one line to 127.0.0.1:port and reads the answer, while the engine's DoEvents runs on this thread.</summary>
-    internal static string Talk(int port, string line, Action doEvents)
+    /// <summary>Sends one line to 127.0.0.1:port and reads the answer (after the greeting, if the service greets), while the engine's DoEvents runs on this thread.</summary>
+    internal static string Talk(int port, string line, Action doEvents, bool greeted = false)
     {
         string answer = null;
         var talk = new Thread(() =>
@@ -275,8 +276,10 @@ internal static class SshJobs
             {
                 using (var client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 10000 })
                 {
+                    var reader = new StreamReader(client.GetStream());
+                    string greeting = greeted ? reader.ReadLine() + " / " : "";
                     new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine(line);
-                    answer = new StreamReader(client.GetStream()).ReadLine();
+                    answer = greeting + reader.ReadLine();
                 }
             }
             catch (SocketException e) { answer = "refused (" + e.SocketErrorCode + ")"; }
@@ -299,7 +302,7 @@ internal static class SshJobs
 
     static void Tunnel()
     {
-        var echo = EchoService();
+        var echo = EchoService("hello from the echo service");
         var owner = new TunnelOwner { Print = Print };
         var tunnel = Engines.Tunnel(owner);
         tunnel.SetSshHost(host);                                                 // SSHHost
@@ -313,7 +316,7 @@ internal static class SshJobs
         tunnel.SetLocalPort(local);                                              // LocalPort
         tunnel.Activate();                                                       // StartListening
         Print("listening on " + local + ", forwarded to the echo service on port " + tunnel.GetSshForwardPort());
-        Print("sent \"ping\" through the tunnel, got \"" + Talk(local, "ping", tunnel.DoEvents) + "\"");
+        Print("sent \"ping\" through the tunnel, got \"" + Talk(local, "ping", tunnel.DoEvents, true) + "\"");
         tunnel.Shutdown();                                                       // Shutdown
         tunnel.Dispose();                                                        // Dispose ends the SSH session
         echo.Stop();

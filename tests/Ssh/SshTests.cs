@@ -222,7 +222,7 @@ namespace Tests.Ssh
         [Fact]
         public void LocalPortIsForwardedThroughSshd()
         {
-            var echo = SshJobs.EchoService();
+            var echo = SshJobs.EchoService("hello");
             var tunnel = Engines.Tunnel(new TunnelOwner());
             tunnel.SetSshHost(Sshd.Host);
             tunnel.SetSshPort(Sshd.Port);
@@ -235,7 +235,7 @@ namespace Tests.Ssh
             tunnel.Activate();
             try
             {
-                Assert.Equal("echo: through", SshJobs.Talk(local, "through", tunnel.DoEvents));
+                Assert.Equal("hello / echo: through", SshJobs.Talk(local, "through", tunnel.DoEvents, true));
                 Assert.True(tunnel.IsConnected());
             }
             finally
