@@ -47,7 +47,8 @@ namespace SftpClient
         public virtual void ClearEventTarget() { EventTarget = null; }
 
         internal bool IsClient() { return isClient; }
-        // The Firewall settings; the socket layer reads them (the proxy handshake itself is not written yet).
+        // The Firewall settings: with a proxy type and host, a client connects to the proxy (CloseConnection) and
+        // runs its handshake there (ConnectThroughFirewall, from BL) before the SSH layer sees the connection.
         public FirewallSettings2 GetFirewall() { return firewall; }
         public void SetFirewall(FirewallSettings2 value) { firewall = value ?? new FirewallSettings2(); }
         internal bool UsesFirewall() { return firewall.GetProxyType() != 0 && firewall.GetHost().Length > 0; }
@@ -67,9 +68,14 @@ namespace SftpClient
             CloseConnection(connect, true);
         }
 
-        // Connects (waiting for the connection when wait is set) or drops the connection.
+        // Connects (waiting for the connection when wait is set) or drops the connection. A client connects to
+        // FirewallHost:FirewallPort when a proxy is set, to RemoteHost:RemotePort otherwise.
         protected internal void CloseConnection(bool connect, bool wait)
         {
+            if (connect && isClient) {
+                Transport.SetRemoteHost(UsesFirewall() ? firewall.GetHost() : remoteHost);
+                Transport.SetRemotePort(UsesFirewall() ? firewall.GetPort() : remotePort);
+            }
             Transport.ChangeConnection(connect, wait);
         }
 
@@ -246,9 +252,156 @@ namespace SftpClient
             CloseConnection(false, false);
         }
 
+        /// <summary>
+        /// Indexed by the SOCKS5 reply code. Entry 0 stays blank because that code means success, and 1
+        /// to 8 follow the standard failure codes in order.
+        /// </summary>
+        internal static string[] socksErrorMessages = new string[] { "", "General SOCKS server failure.", "Connection not allowed by ruleset.", "Network unreachable.", "Host unreachable.", "Connection refused.", "TTL expired.", "Command not supported.", "Address type not supported." };
+        /// <summary>
+        /// Entry 0 is blank. The other entries follow the SOCKS4 rejection replies in their standard
+        /// order.
+        /// </summary>
+        internal static string[] authErrorMessages = new string[] { "", "Request rejected or failed.", "Request rejected because SOCKS server cannot connect to identd on the client.", "Request rejected because the client program and identd report different user-ids." };
+        // The SOCKS address of a host: type 1 and its four bytes for an IPv4 address, else type 3, a length byte and
+        // the name. The two tables above and this method are the async twin's (ConnectionSettings), shared.
+        internal static byte[] EncodeSocksAddress(string host)
+        {
+            StringTokenizer parts = new StringTokenizer(host, ".");
+
+            byte[] address = new byte[5];
+            address[0] = (byte)0x01;
+            int index = 1;
+
+            while (parts.HasMoreTokens()) {
+                try {
+                    // A fifth numeric part means the host is not an IPv4 literal. Index 6 marks that case,
+                    // and the name form is used instead.
+                    if (index > 4) {
+                        index = 6;
+                        break;
+                    }
+
+                    address[index++] = (byte)int.Parse(parts.NextToken().Trim());
+                }
+                catch (FormatException) {
+                    // Any non-numeric part also marks the host for the name form. The loop keeps running,
+                    // but index stays past 4.
+                    index = 6;
+                }
+            }
+
+            // Name form: type 0x03, one length byte, then the host bytes. "host.example" (12 chars)
+            // becomes 03 0C followed by 12 bytes, 14 bytes in all.
+            if (index == 1 || index == 6) {
+                byte length = (byte)host.Length;
+                address = new byte[length + 2];
+                address[0] = 0x03;
+                address[1] = length;
+                Array.Copy(StringHelper.GetAsciiBytes(host), 0, address, 2, length);
+            }
+
+            return address;
+        }
+
+        // The proxy's handshake on the socket just connected to it, the steps of the async twin ConnectionSettings:
+        // the SOCKS4 (2) or SOCKS4A (10) request; the SOCKS5 (3) greeting, username/password authentication when the
+        // proxy picks it, and connect; or HTTP CONNECT with the Basic Proxy-Authorization header (fwTunnel 1, and any
+        // other type). Each reply is read off the socket before the SSH layer sees any data; a refusal is error 118.
+        private void ConnectThroughFirewall()
+        {
+            Socket socket = (Socket)((BufferedSocketConnection)Transport).GetConnectedSocket();
+            socket.ReceiveTimeout = TimeoutUnits * MillisPerUnit;
+            byte[] user = StringHelper.GetBytes(firewall.GetUser()), password = StringHelper.GetBytes(firewall.GetPassword());
+            byte[] port = { (byte)(remotePort >> 8), (byte)remotePort }, reply;
+            switch (firewall.GetProxyType()) {
+            case 2:
+            case 10:
+                // SOCKS4 takes only an IPv4 address (a name is resolved here); SOCKS4A sends 0.0.0.1 and the name.
+                byte[] address = firewall.GetProxyType() == 10 ? new byte[] { 1, 0, 0, 0, 1 } : EncodeSocksAddress(remoteHost);
+                if (address[0] != 1) {
+                    try {
+                        address = EncodeSocksAddress(Utilities.ResolveAddressString(remoteHost, false));
+                    } catch (Exception) {
+                        throw new EngineException(118, "Firewall error. Only resolved ip addresses are accepted.");
+                    }
+                }
+                Send(socket, new byte[] { 4, 1 }, port, StringHelper.CopyRange(address, 1, 4), user, new byte[1],
+                    firewall.GetProxyType() == 10 ? StringHelper.GetBytes(remoteHost + "\0") : new byte[0]);
+                reply = Receive(socket, 8);
+                if (reply[1] != 90) throw FirewallError(reply[1], authErrorMessages, reply[1] - 90);
+                break;
+            case 3:
+                Send(socket, new byte[] { 5, 2, 0, 2 });
+                if (Receive(socket, 2)[1] == 2) {
+                    Send(socket, new byte[] { 1, (byte)user.Length }, user, new byte[] { (byte)password.Length }, password);
+                    if (Receive(socket, 2)[1] != 0) throw new EngineException(118, "Firewall error. Authentication failed.");
+                }
+                Send(socket, new byte[] { 5, 1, 0 }, EncodeSocksAddress(remoteHost), port);
+                reply = Receive(socket, 5);
+                if (reply[1] != 0) throw FirewallError(reply[1], socksErrorMessages, reply[1]);
+                // The rest of the address the proxy bound (the first byte came with the reply), and its port.
+                Receive(socket, reply[3] == 1 ? 5 : reply[3] == 3 ? reply[4] + 2 : 17);
+                break;
+            default:
+                string authorization = firewall.GetAuthorization();
+                Send(socket, StringHelper.GetBytes("CONNECT " + remoteHost + ":" + remotePort + " HTTP/1.0\r\n" +
+                    (authorization.Length > 0 ? "Proxy-Authorization: Basic " + authorization + "\r\n" : "") + "\r\n"));
+                string status = ReceiveLine(socket);
+                // Index 9 is the first digit of the status code in "HTTP/1.x NNN".
+                if (status.Length < 10 || status[9] != '2') throw new EngineException(118, "Firewall error. " + status + ".");
+                while (ReceiveLine(socket).Length > 0) {}
+                break;
+            }
+        }
+
+        // "Firewall error. CODE: TEXT." as the async twin words a SOCKS4 refusal (ProcessSocks4ReplyAsync), also for SOCKS5.
+        private static EngineException FirewallError(int code, string[] messages, int index)
+        {
+            string text = index >= 0 && index < messages.Length ? messages[index] : "<not known>";
+            return new EngineException(118, "Firewall error. " + code + ": " + text + ".");
+        }
+
+        private static void Send(Socket socket, params byte[][] parts)
+        {
+            System.IO.MemoryStream request = new System.IO.MemoryStream();
+            foreach (byte[] part in parts) request.Write(part, 0, part.Length);
+            socket.Send(request.ToArray());
+        }
+
+        // Exactly count bytes of the proxy's reply, so that what the SSH server sends after it stays on the socket.
+        private static byte[] Receive(Socket socket, int count)
+        {
+            byte[] reply = new byte[count];
+            for (int read = 0, n; read < count; read += n) {
+                n = socket.Receive(reply, read, count - read, SocketFlags.None);
+                if (n == 0) throw new EngineException(1120, "Connection dropped by remote host.");
+            }
+            return reply;
+        }
+
+        // One line of the proxy's HTTP reply, without its line end.
+        private static string ReceiveLine(Socket socket)
+        {
+            System.Text.StringBuilder line = new System.Text.StringBuilder();
+            for (byte c; (c = Receive(socket, 1)[0]) != '\n'; ) if (c != '\r') line.Append((char)c);
+            return line.ToString();
+        }
+
         // Callbacks from the TcpSocketClient.
         internal void BL(EngineException error)
         {
+            if (error == null && UsesFirewall()) {
+                try {
+                    ConnectThroughFirewall();
+                } catch (Exception e) {
+                    // The proxy's refusal ends the connect as a refused connection does: the waiting caller gets it.
+                    error = e as EngineException ?? new EngineException(e);
+                    if (izo == null) izo = error;
+                    OnConnected(error.GetCode(), error.Message);
+                    CloseConnection(false, false);
+                    return;
+                }
+            }
             if (error == null) {
                 lock (izr) {
                     connected = true;

@@ -527,43 +527,8 @@ namespace SftpClient {
       return machine.Builder.Task;
     }
 
-    private byte[] EncodeSocksAddress(string host) {
-      StringTokenizer2 parts = new StringTokenizer2(host, ".");
-
-      byte[] address = new byte[5];
-      address[0] = (byte)0x01;
-      int index = 1;
-
-      while (parts.Q()) {
-        try {
-          // A fifth numeric part means the host is not an IPv4 literal. Index 6 marks that case,
-          // and the name form is used instead.
-          if (index > 4) {
-            index = 6;
-            break;
-          }
-
-          address[index++] = (byte)int.Parse(parts.X().Trim());
-        }
-        catch (FormatException) {
-          // Any non-numeric part also marks the host for the name form. The loop keeps running,
-          // but index stays past 4.
-          index = 6;
-        }
-      }
-
-      // Name form: type 0x03, one length byte, then the host bytes. "host.example" (12 chars)
-      // becomes 03 0C followed by 12 bytes, 14 bytes in all.
-      if (index == 1 || index == 6) {
-        byte length = (byte)host.Length;
-        address = new byte[length + 2];
-        address[0] = 0x03;
-        address[1] = length;
-        Array.Copy(StringUtil.yG(host), 0, address, 2, length);
-      }
-
-      return address;
-    }
+    // EncodeSocksAddress (BuildProxyBytes in ConnectionSettings.8.cs) is shared with the sync owner:
+    // ClientConnection2 holds it.
 
     private Task OpenTunnelAsync() {
       OpenTunnelMachine machine = new OpenTunnelMachine();

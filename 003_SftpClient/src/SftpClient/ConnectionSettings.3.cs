@@ -188,16 +188,7 @@ internal partial class ConnectionSettings : CommandSource, IKeyListOps {
   public virtual void OnStatus(int code, string message, string detail) {
   }
 
-  /// <summary>
-  /// Indexed by the SOCKS5 reply code. Entry 0 stays blank because that code means success, and 1
-  /// to 8 follow the standard failure codes in order.
-  /// </summary>
-  private static string[] socksErrorMessages = new string[] { "", "General SOCKS server failure.", "Connection not allowed by ruleset.", "Network unreachable.", "Host unreachable.", "Connection refused.", "TTL expired.", "Command not supported.", "Address type not supported." };
-  /// <summary>
-  /// Entry 0 is blank. The other entries follow the SOCKS4 rejection replies in their standard
-  /// order.
-  /// </summary>
-  private static string[] authErrorMessages = new string[] { "", "Request rejected or failed.", "Request rejected because SOCKS server cannot connect to identd on the client.", "Request rejected because the client program and identd report different user-ids." };
+  // socksErrorMessages and authErrorMessages are shared with the sync owner: ClientConnection2 holds them.
   /// <summary>
   /// This field is static, so its value is shared by every instance.
   /// </summary>
