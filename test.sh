@@ -5,6 +5,7 @@ cd "$(dirname "$0")"
 dotnet build GCTools.slnx -nologo -v q
 stubs/gc990/start.sh >/dev/null && stubs/gc990/start.sh 2222 >/dev/null   # the 990 stand-in (stubs/gc990)
 tests/Ssh/sshd.sh >/dev/null   # Debian's OpenSSH sshd on 127.0.0.1:2200, the host of 003's SSH jobs
+tests/Ssh/proxies.sh >/dev/null   # tinyproxy, microsocks and ssh -D before it on 127.0.0.1:28470-28472, for 003's Firewall jobs
 # MainForm reads Instruments.xml from Application.StartupPath, the started exe's folder under Mono:
 # the console runner runs from beside Tests.dll.
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net452"
