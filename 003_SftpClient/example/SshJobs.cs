@@ -1,5 +1,7 @@
 // 003's SSH jobs against a real SSH server (tests/Ssh/sshd.sh starts Debian's OpenSSH and prints the five arguments):
-//   mono SftpClientExample.exe ssh HOST PORT USER PASSWORD KEYFILE
+//   mono SftpClientExample.exe ssh HOST PORT USER PASSWORD KEYFILE [FIREWALL]
+// FIREWALL, TYPE:HOST:PORT[:USER:PASSWORD] with TYPE a FirewallTypes name or number (fwTunnel 1, fwSOCKS4 2, fwSOCKS5 3,
+// fwSOCKS4A 10), is the proxy the SFTP job connects through (tests/Ssh/proxies.sh starts one of each and prints them).
 // Every component checks its runtime licence in its constructor and public methods, and no key passes that check in
 // this build, so the first job shows the refusal and the others start behind it: at the engine each component creates
 // in its constructor (Engines), with this program as the owner that receives the engine's events (SshOwners.cs),
@@ -15,18 +17,20 @@ using SftpClient;
 
 internal static class SshJobs
 {
-    static string host, user, password, key;
+    static string host, user, password, key, firewall;
     static int port;
     internal static readonly string Work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sshjobs-example")).FullName;
 
     public static int Run(string[] args)
     {
-        if (args.Length != 5)
+        if (args.Length != 5 && args.Length != 6)
         {
-            Console.WriteLine("usage: SftpClientExample.exe ssh HOST PORT USER PASSWORD KEYFILE   (tests/Ssh/sshd.sh prints them)");
+            Console.WriteLine("usage: SftpClientExample.exe ssh HOST PORT USER PASSWORD KEYFILE [FIREWALL]   (tests/Ssh/sshd.sh prints them;" +
+                " FIREWALL is TYPE:HOST:PORT[:USER:PASSWORD], one of the lines tests/Ssh/proxies.sh prints)");
             return 2;
         }
         host = args[0]; port = int.Parse(args[1]); user = args[2]; password = args[3]; key = args[4];
+        firewall = args.Length > 5 ? args[5] : null;
         int failed = 0;
         foreach (var job in new (string, Action)[] {
             ("licence check", Licence), ("SFTPClient", Sftp), ("SCP", Scp), ("SExec", Exec), ("SShell", Shell),
@@ -63,6 +67,26 @@ internal static class SshJobs
             owner.Password = secret;
         }
         engine.Connect(host, port);
+    }
+
+    /// <summary>
+    /// The Firewall settings FIREWALL names, TYPE:HOST:PORT[:USER:PASSWORD] with TYPE a FirewallTypes name or number
+    /// (none when FIREWALL is null): what the component's Firewall property hands its engine.
+    /// </summary>
+    internal static FirewallSettings2 Firewall(string firewall)
+    {
+        var settings = new FirewallSettings2();
+        if (firewall == null) return settings;
+        string[] part = firewall.Split(new[] { ':' }, 5);
+        settings.SetProxyType((int)Enum.Parse(typeof(nsoftware.RaldaRix.FirewallTypes), part[0]));
+        settings.SetHost(part[1]);
+        settings.SetPort(int.Parse(part[2]));
+        if (part.Length > 4)
+        {
+            settings.SetUser(part[3]);
+            settings.SetPassword(part[4]);
+        }
+        return settings;
     }
 
     /// <summary>Calls the component's DoEvents until the condition holds (10 s at most).</summary>
@@ -114,6 +138,8 @@ internal static class SshJobs
     {
         var owner = new SftpOwner { Print = Print };
         var sftp = Engines.Sftp(owner);
+        sftp.SetFirewall(Firewall(firewall));                                    // Firewall
+        if (firewall != null) Print("through the proxy " + firewall);
         Logon(sftp, owner, host, port, user, key, true);                        // SSHCert, SSHLogon
         Print("logged on with the key: " + sftp.IsConnected());
         sftp.Disconnect();                                                       // SSHLogoff
