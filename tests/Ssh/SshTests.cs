@@ -19,15 +19,21 @@ namespace Tests.Ssh
 
         static Sshd()
         {
-            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../Ssh/sshd.sh");
+            string[] line = Script("sshd.sh")[0].Split(' ');
+            Host = line[0]; Port = int.Parse(line[1]); User = line[2]; Password = line[3]; Key = line[4];
+        }
+
+        /// <summary>The lines a script beside the tests prints (sshd.sh, proxies.sh).</summary>
+        public static string[] Script(string name)
+        {
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../Ssh/" + name);
             var start = new ProcessStartInfo("bash", script) { UseShellExecute = false, RedirectStandardOutput = true };
-            string[] line;
             using (var process = Process.Start(start))
             {
-                line = process.StandardOutput.ReadToEnd().Trim().Split(' ');
+                string[] lines = process.StandardOutput.ReadToEnd().Trim().Split('\n');
                 process.WaitForExit();
+                return lines;
             }
-            Host = line[0]; Port = int.Parse(line[1]); User = line[2]; Password = line[3]; Key = line[4];
         }
 
         public static void Logon(SshClient engine, SshOwner owner, bool withKey = true)
