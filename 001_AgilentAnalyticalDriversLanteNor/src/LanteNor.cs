@@ -1240,8 +1240,8 @@ namespace Agilent.Analytical.Drivers.LanteNor {
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(ScheduleElement))]
         Agilent.Analytical.Drivers.LanteNor.SetTransferLineInfoResponse SetTransferLineInfo(Agilent.Analytical.Drivers.LanteNor.SetTransferLineInfoRequest request);
         
-        // CODEGEN: The optional operation SetConfiguration has multiple return values.
-        [System.ServiceModel.OperationContractAttribute(Action="urn:#SetConfiguration", ReplyAction="*")]
+        // CODEGEN: The optional operation SetUserConfiguration has multiple return values.
+        [System.ServiceModel.OperationContractAttribute(Action="urn:#SetUserConfiguration", ReplyAction="*")]
         [System.ServiceModel.XmlSerializerFormatAttribute()]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(VialSelector))]
         [System.ServiceModel.ServiceKnownTypeAttribute(typeof(TimeValuePair))]
