@@ -234,7 +234,7 @@ namespace SftpClient
 			// Sign-extends from the high bit of the first content byte. Content FF gives -1, and
 			// 00 FF gives 255.
 			value = ((this.PeekByte() & 128) != 0) ? -1 : 0;
-			for (int i = 0; i < ContentLength; i++)
+			for (int i = 0; i < Math.Min(ContentLength, 4); i++)
 			{
 				value = value << 8 | ReadByte();
 			}
