@@ -37,6 +37,15 @@ namespace SftpClient
 				}
 				else
 				{
+					if (this.isIndefinite)
+					{
+						// The end marker may follow the last element, or stand alone in an empty collection.
+						offset = this.AdvanceConsumed(0, data, offset);
+						if (this.isComplete || offset + 1 >= data.Length)
+						{
+							break;
+						}
+					}
 					element = this.CreateElement();
 					this.elements.Add(element);
 				}
