@@ -60,7 +60,7 @@ namespace SftpClient {
               string requestType = reader.AW();
 
               if (StringHelper.hF(field, "requestType")) {
-                 return new byte[] {command};
+                 return StringHelper.AP(requestType ?? "");
               }
 
               bool wantsReply = reader.y();
@@ -104,9 +104,9 @@ namespace SftpClient {
           } else if (StringHelper.hF(type, "b")) {
             value = StringHelper.AP(reader.t().ToString() ?? "");
           } else if (StringHelper.hF(type, "f")) {
-            // A boolean ends the read at once, so any type after an "f" in a format is never read;
-            // for "%s,f,s" on coreDumped the trailing string is skipped.
-            return StringHelper.AP(reader.y().ToString() ?? "");
+            // A boolean is read like any other type, so types after an "f" in a format are still
+            // read in order.
+            value = StringHelper.AP(reader.y().ToString() ?? "");
           } else {
 	        throw new EngineException(1500, "Cannot read parameter: field type unknown.");
 		  }
