@@ -94,6 +94,9 @@ namespace SftpClient {
 
             if (this.AuthAttributes.IsPresent()) {
               c = this.AuthAttributes.Decode(b, c);
+              if (!this.AuthAttributes.IsComplete) {
+                return c;
+              }
             }
 
             c = this.MacValue.Decode(b, c);
@@ -110,6 +113,9 @@ namespace SftpClient {
 
                 if (UnauthAttributes.IsPresent()) {
                   c = UnauthAttributes.Decode(b, c);
+                  if (!UnauthAttributes.IsComplete) {
+                    return c;
+                  }
                 }
               }
 
