@@ -26,7 +26,7 @@ namespace SftpClient
 		}
 
 		public CbcMacHash(BlockCipherBase blockCipher, byte[] keyBytes)
-			: this(blockCipher, keyBytes, new byte[16], blockCipher.h() / 2, PaddingMode.Zeros)
+			: this(blockCipher, keyBytes, new byte[16], blockCipher.h(), PaddingMode.Zeros)
 		{
 		}
 
