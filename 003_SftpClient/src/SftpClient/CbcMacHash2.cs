@@ -19,9 +19,9 @@ namespace SftpClient {
     }
 
     /// <summary>
-    /// Defaults to a 16-byte zero IV, a hash size of half of J() and zero padding.
+    /// Defaults to a 16-byte zero IV, a hash size of one block, J(), and zero padding.
     /// </summary>
-    public CbcMacHash2(SymmetricCipherBase algorithm, byte[] key) : this(algorithm, key, new byte[16], algorithm.J() / 2, PaddingMode.Zeros) {
+    public CbcMacHash2(SymmetricCipherBase algorithm, byte[] key) : this(algorithm, key, new byte[16], algorithm.J(), PaddingMode.Zeros) {
     }
 
     public CbcMacHash2(SymmetricCipherBase algorithm, byte[] key, byte[] iv, int hashSize, PaddingMode padding) {
