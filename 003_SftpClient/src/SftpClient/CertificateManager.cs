@@ -1355,6 +1355,7 @@ namespace SftpClient {
     this.N();
     flags = 0u;
     provName = GetProviderName(szProviderName);
+    providerNameLength = szProviderName.Length - 1;
     KeyEnumerator provider = new KeyEnumerator();
     try {
      provider.e(csp, provName, 0u);
