@@ -1607,6 +1607,7 @@ namespace SftpClient
             base.ThrowPendingErrors ();
             enumFlags = 0;
             container = ReadNullTerminated (buffer);
+            length = buffer.Length - 1;
             KeyHandle keyHandle = new KeyHandle ();
             try {
                keyHandle.j (csp, container, 0u);
