@@ -353,8 +353,8 @@ internal class CertificateStoreBase : SessionBase, IAsyncSession, System.IDispos
           found=record;
         }
       }
-      // found is null when nothing matched, and then this line throws NullReferenceException.
-      return GetPublicKeyFor(found.Certificate);
+      // found is null when nothing matched, and then no public key is returned, as callers expect.
+      return found==null ? null : GetPublicKeyFor(found.Certificate);
     }
   }
   protected internal IPropertyHolder GetPublicKeyFor(CertificateChoice3 certificate) {
