@@ -86,6 +86,8 @@ internal sealed class ChainValidator
 			validationFlags = value;
 	}
 	
+	// The name misleads: this sets the check time, as its place among the setters and the twin
+	// CertificateChainValidator show.
 	public void SetProposedUsage(string value) {
 			checkTime = value;
 	}
@@ -187,9 +189,8 @@ internal sealed class ChainValidator
 			for (int v = 0; v < required.Length; v++) {
 				if (!StringUtil.AW(actual, required[v])) {
 					flags[0] |= 16;
-					// v indexes the required usage, not a chain position. A required-usage list
-					// longer than the chain can overrun elementFlags.
-					if(elementFlags != null) elementFlags[v] |= 8;
+					// The usages are read from the leaf certificate, so its element is marked.
+					if(elementFlags != null) elementFlags[0] |= 8;
 				}
 			}
 		}
