@@ -39,9 +39,9 @@ namespace SftpClient {
 			Utilities.SyncSet(FieldTypes, "exit-status:status", "%i");						// uint32    exit status code
 
 			// exit-signal fields
-			Utilities.SyncSet(FieldTypes, "exit-signal:signalName", "%s");					// string    signal name
-			Utilities.SyncSet(FieldTypes, "exit-signal:coreDumped", "%s,f");				// boolean   core dump?
-			Utilities.SyncSet(FieldTypes, "exit-signal:errorMessage", "%s,f,s");			// string    error message
+			Utilities.SyncSet(FieldTypes, "exit-signal:signalname", "%s");					// string    signal name
+			Utilities.SyncSet(FieldTypes, "exit-signal:coredumped", "%s,f");				// boolean   core dump?
+			Utilities.SyncSet(FieldTypes, "exit-signal:errormessage", "%s,f,s");			// string    error message
 			Utilities.SyncSet(FieldTypes, "exit-signal:language", "%s,f,s,s");				// string    language
 
 			// subsystem fields
@@ -103,8 +103,8 @@ namespace SftpClient {
 				if (!id.StartsWith("%", StringComparison.Ordinal)) {
 					// lookup the field defintion(s).
 					id2 = requestType + ":" + id;
-					// Keys are lower-cased before lookup, so the mixed-case exit-signal keys
-					// stored in the table are never found this way.
+					// Keys are lower-cased before lookup, matching the lower-case keys
+					// stored in the table.
 					id2 = id2.ToLower(CultureInfo.InvariantCulture);
 					if (!FieldTypes.ContainsKey(id2)) {
 						throw new SshException(1500, "Cannot read parameter: field name unknown.");
@@ -138,7 +138,8 @@ namespace SftpClient {
 					continue;
 				}
 				else if (StringUtil.AreEqual(fldType, "f")) {
-					return StringUtil.GetBytes(br.ReadBool().ToString()??"");
+					retval = StringUtil.GetBytes(br.ReadBool().ToString()??"");
+					continue;
 				}
 				else {
 					throw new SshException(1500, "Cannot read parameter: field type unknown.");
@@ -218,14 +219,15 @@ namespace SftpClient {
 		}
 
 		/// <summary>
-		/// This method creates a new SSH channel message buffer with an empty channel id.
+		/// This method creates a new SSH packet buffer: zero packet length and padding length fields,
+		/// filled in when the packet is sent, then the message type.
 		/// </summary>
 		/// <param name="val">the value that signifies the type of the SSH channel message.</param>
 		public static PacketBuffer CreateMessage(byte val) {
 			PacketBuffer data = new PacketBuffer();
 	
-            data.WriteInt32(0); // channelId
-            data.WriteByte(0);
+            data.WriteInt32(0); // packet length
+            data.WriteByte(0); // padding length
             data.WriteRawByte(val);
 
 			return data;
