@@ -56,7 +56,7 @@ namespace SftpClient {
 			// A zero code is forwarded to the base only. A nonzero code reaches the policy only
 			// when not connected, and that needs a policy attached.
 			if (bd != 0) {
-				if (!IsConnected()) {
+				if (!IsConnected() && policy != null) {
 					policy.OnError(bd, be);
 				}
 			}
