@@ -25,7 +25,7 @@ namespace SftpClient {
       // presumably written afterwards by the caller.
       if (Data.Length == 0) {
         DerEncoder i = new DerEncoder();
-        i.SetIndefiniteLength(false);
+        i.SetIndefiniteLength(true);
         i.WrapInTag(Tag | 32);
         b.WriteEncoded(i.ToArray());
       }
