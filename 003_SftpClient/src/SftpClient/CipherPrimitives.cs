@@ -74,6 +74,7 @@
  				position = index;
  				break;
  			}
+ 			position = index;
  			// Every slot in the window was marked or used. The base moves past the window, and the
  			// result is null once it passes the limit.
  			if (position == sieve.Length)
