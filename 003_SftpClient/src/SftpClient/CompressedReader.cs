@@ -48,17 +48,18 @@ namespace SftpClient {
 
         if (this.expectedLength == -1) {
           while (!i.IsAtEnd()) {
+            byte[] be;
             try {
               c = i.GetPosition();
-              byte[] be = i.ReadOctetString();
+              be = i.ReadOctetString();
               TotalLength += be.Length;
-              TaskHelper.Wait(Transform.Process(be, 0, be.Length));
             }
             catch (System.Exception) {
               // A chunk that fails to parse resets c to its start, so it is re-read in full on the
               // next call.
               return c;
             }
+            TaskHelper.Wait(Transform.Process(be, 0, be.Length));
           }
 
           IsComplete = true;
@@ -67,18 +68,19 @@ namespace SftpClient {
         }
         else {
           while (consumed < this.expectedLength) {
+            byte[] bn;
             try {
               c = i.GetPosition();
-              byte[] bn = i.ReadOctetString();
+              bn = i.ReadOctetString();
               // Counts encoded bytes, header included, so the total compares against the outer
               // definite length.
               consumed += i.GetPosition() - c;
               TotalLength += bn.Length;
-              TaskHelper.Wait(Transform.Process(bn, 0, bn.Length));
             }
             catch (System.Exception) {
               return c;
             }
+            TaskHelper.Wait(Transform.Process(bn, 0, bn.Length));
           }
 
           IsComplete = true;
