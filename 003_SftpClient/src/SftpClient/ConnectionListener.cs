@@ -89,8 +89,8 @@ private void ResetDefaults()
 
 
 /// <summary>
-/// Enabling a component that has not been disposed first closes every existing connection.
-/// Disabling only passes the value to the base class.
+/// This is Dispose(disposing): disposing a component that has not been disposed yet first
+/// closes every existing connection. Otherwise it only passes the value to the base class.
 /// </summary>
 public override void SetEnabled(bool value)
 {
@@ -177,7 +177,8 @@ lock(this.syncRoot) {
 }
 try {
         // This blocks until the number of ids in pendingRemovals reaches the number of open
-        // connections. Ids are added there when a connection reports a disconnect with status 0.
+        // connections. Ids are added there when a connection reports Connected with status 0
+        // (SshServer.FireConnected calls HandleDisconnect), so no connection is still connecting.
         while (pendingRemovals.Count < ThreadHelper.Count(this.connections))
             WaitUntilDeadline();
 
@@ -739,8 +740,10 @@ if (hList[j].ToString().Equals(a))
             }
         }
         NotifyDisconnected((string)id, status, statusCode);
+        lock(syncRoot) {
         if(status != 0 && connections.ContainsKey(id)) {
         connections.Remove(id);
+        }
         }
         }
     }
