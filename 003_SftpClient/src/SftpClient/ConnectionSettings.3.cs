@@ -354,7 +354,7 @@ internal partial class ConnectionSettings : CommandSource, IKeyListOps {
             Interlocked.CompareExchange(ref owner.ReadyWaiter, (TaskCompletionSource<int>)null, timerSource);
             // Completing the source here ensures that anything still holding it is released before
             // the close begins.
-            timerSource.SetResult(1);
+            timerSource.TrySetResult(1);
             TaskAwaiter closeAwaiter = owner.a().GetAwaiter();
             if(!closeAwaiter.IsCompleted) {
               state = current = 1;
