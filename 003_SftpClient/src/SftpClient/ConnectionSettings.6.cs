@@ -158,7 +158,7 @@ namespace SftpClient{
                                                             Owner.bytesQueued = 0;
                                                             Owner.incomingQueue.a();
                                                             Owner.SetError(null);
-                                                            await ((AsyncConnection)Owner.Transport).X(true);
+                                                            await ((AsyncConnection)Owner.Transport).X(Owner.isSecure);
                                                 }
                                                 else
                                                 {
