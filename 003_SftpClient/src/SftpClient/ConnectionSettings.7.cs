@@ -268,7 +268,7 @@ internal partial class ConnectionSettings : CommandSource , IKeyListOps {
       this.credentials.SetCredentials(this.options.GetUser(), this.options.GetPassword());
       this.credentials.SetRequest("CONNECT", target, SessionBase.emptyBytes);
       authHeader = this.credentials.BuildResponse();
-      connectRequest = "CONNECT " + GetRemoteHost() + ":" + GetRemotePort().ToString()
+      connectRequest = "CONNECT " + target
         + " HTTP/1.0\r\n"
         + "Content-Length: 0\r\n"
         + "Proxy-Connection: Keep-Alive\r\n"
