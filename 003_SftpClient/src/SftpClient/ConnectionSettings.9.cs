@@ -86,8 +86,9 @@ namespace SftpClient {
         long deadlineTicks = ClockSource.GetTickCount() + TimeoutSeconds * 1000;
         int count = state;
 
-        // Each pass hands ProcessAsync only the milliseconds left before the deadline; the loop
-        // stops once InternalLevel reaches 3 or state changes.
+        // Each pass hands ProcessAsync only the milliseconds left before the deadline (past it, the
+        // negative value makes the wait throw its Timeout error); the loop stops once InternalLevel
+        // reaches 3 or state changes.
         while (InternalLevel != 3 && state == count) {
           await ProcessAsync((int)(deadlineTicks - ClockSource.GetTickCount()));
         }
@@ -230,13 +231,12 @@ namespace SftpClient {
     /// </summary>
     private async Task ResetConnectionAsync() {
       Task closeTask = ReleaseResourcesAsync();
+      await closeTask;
 
       try {
         await DoConnectAsync(false, false);
       } catch (SshException) {
       }
-
-      await ReleaseResourcesAsync();
     }
 
     internal async Task ConnectAsync(SshException error, object state, object data) {
@@ -272,17 +272,6 @@ namespace SftpClient {
     }
 
     internal async Task NegotiateAsync(SshException error, object state, object data, bool sendAlert) {
-      if (pendingError == null) {
-        Transport.SetReadEnabled(true);
-        await Transport.ReadAsync();
-      }
-      else {
-        try {
-          await DoConnectAsync(false, false);
-        } catch (SshException) {
-        }
-      }
-
       if (pendingError == null) {
         Transport.SetReadEnabled(true);
         await Transport.ReadAsync();
