@@ -257,6 +257,16 @@ namespace SftpClient {
       localCertificate = null;
 			ClientCertificate = null;
 			SslCertificate = null;
+      SslProvider = 0;
+      expectClose = true;
+      clientHello = SessionBase.emptyBytes;
+      serverCommonName = "";
+      certStore2 = new VerificationOptions();
+      PreferServerOrder = false;
+      MaxSessionCount = 0;
+      forceFullHandshake = false;
+      strictParsing = true;
+      isDisposing = false;
       InternalLevel = 0;
       verifyMode = 3;
       effectiveVerifyMode = 3;
