@@ -116,6 +116,7 @@ namespace SftpClient {
   IntPtr appendBuffer = IntPtr.Zero;
   IntPtr hashNameBuffer = IntPtr.Zero;
   BCryptDhNative.CryptBuffer[] kdfBuffers = new BCryptDhNative.CryptBuffer[3];
+  GCHandle kdfBuffersHandle = default(GCHandle);
   byte[] keyBlob = null;
 
   int status = BCryptDhNative.e(out algorithmHandle, BCryptDhNative.N, null, 0);
@@ -198,8 +199,9 @@ namespace SftpClient {
   kdfBuffers[2].q = appendBuffer;
 
   parameterList.A = kdfBuffers.Length;
-  // Takes the address of kdfBuffers' first element to pass the parameter array to native code.
-  parameterList.F = Marshal.UnsafeAddrOfPinnedArrayElement(kdfBuffers, 0);
+  // Pins kdfBuffers and takes the address of its first element to pass the parameter array to native code.
+  kdfBuffersHandle = GCHandle.Alloc(kdfBuffers, GCHandleType.Pinned);
+  parameterList.F = kdfBuffersHandle.AddrOfPinnedObject();
   parameterList.W = 0;
   }
   // The first call only reports the output length; the second call fills a buffer of that size.
@@ -224,6 +226,7 @@ namespace SftpClient {
   if (hashNameBuffer != IntPtr.Zero) {
   Marshal.FreeCoTaskMem(hashNameBuffer);
   }
+  if (kdfBuffersHandle.IsAllocated) kdfBuffersHandle.Free();
   if (appendBuffer != IntPtr.Zero) Marshal.FreeHGlobal(appendBuffer);
   if (prependBuffer != IntPtr.Zero) Marshal.FreeHGlobal(prependBuffer);
 
