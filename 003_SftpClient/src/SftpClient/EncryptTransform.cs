@@ -174,9 +174,9 @@ namespace SftpClient {
           throw new Exception("Length is not a multiple of InputBlockSize and Padding is set to None.");
         }
         if (paddingMode != PaddingMode.None) {
-          int padLength = blockBytes - remainder;
+          int padLength = (paddingMode == PaddingMode.Zeros && remainder == 0) ? 0 : blockBytes - remainder;
           // A multiple of the block size gets a whole padding block, since padLength is then the
-          // block size.
+          // block size, except with Zeros padding, which adds nothing.
           if (padLength > 0) {
             byte[] padded = new byte[inputCount + padLength];
             Array.Copy(inputBuffer, inputOffset, padded, 0, inputCount);
