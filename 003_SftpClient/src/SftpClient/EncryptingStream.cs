@@ -175,8 +175,8 @@ internal sealed class EncryptingStream : ByteStream
 
     public override void Flush()
     {
-        // Close finalizes the encryption and closes the inner stream before the flush.
-        this.Close();
+        // Flushing finalizes the encryption without closing the inner stream.
+        ProcessBuffer(true);
         inner.Flush();
     }
 }
