@@ -39,7 +39,7 @@ namespace SftpClient
         public static bool IsPathOutside(string path, string root)
         {
             // A path shorter than the root is taken as outside without normalizing it.
-            if (path.Length < root.Length) return true;
+            if (path.Length < root.TrimEnd('/', '\\').Length) return true;
             path = NormalizePath(path.ToLower(System.Globalization.CultureInfo.InvariantCulture));
             root = NormalizePath(root.ToLower(System.Globalization.CultureInfo.InvariantCulture));
             // The trailing slash stops a sibling from matching by prefix, so "/data2" is not
@@ -228,7 +228,7 @@ namespace SftpClient
         {
             LocalFileInfo file = new LocalFileInfo(path);
             // Reads the time back from the same fields that ApplyAttributes filled.
-            long time = attributes.GetAllocationSize() + attributes.GetExtendedFlags() / 1000000;
+            long time = attributes.GetAllocationSize() / 1000 * 1000 + attributes.GetExtendedFlags() / 1000000;
             file.L(time);
         }
 
@@ -469,11 +469,11 @@ namespace SftpClient
             if (priority == 2) queue.Add((object)packet);
             else {
                 ByteReader last = (ByteReader)ListUtil.r(queue);
-                if (last.k(1) < priority) queue.Add((object)packet);
+                if (last.k(1) <= priority) queue.Add((object)packet);
                 else {
                     for (int i = queue.Count - 2; i >= 0; i--) {
                         ByteReader current = (ByteReader)queue[i];
-                        if (current.k(1) < priority) {
+                        if (current.k(1) <= priority) {
                             queue.a(packet, i + 1);
                             return;
                         }
@@ -601,9 +601,11 @@ namespace SftpClient
             packet.Vu(offset);
             byte[] payload = null;
             if (textMode == 1 && IsPatternValid(pattern, replacement)) {
-                payload = ReplaceAll(data, pattern, replacement, length);
+                byte[] source = new byte[length];
+                StreamUtil.CopyArray(data, start, source, 0, length);
+                payload = ReplaceAll(source, pattern, replacement, length);
                 length = payload.Length;
-                packet.U(payload, start, length);
+                packet.U(payload, 0, length);
             } else {
                 packet.U(data, start, length);
                 payload = new byte[length];
