@@ -56,10 +56,12 @@ namespace SftpClient
             else
             {
                 // Both sides are lower-cased with the invariant culture and normalised, so the
-                // prefix test ignores case, separator style and "."/".." segments.
+                // prefix test ignores case, separator style and "."/".." segments. The path must
+                // equal the root or continue after a separator.
                 b = NormalizePath(b.ToLower(System.Globalization.CultureInfo.InvariantCulture));
                 c = NormalizePath(c.ToLower(System.Globalization.CultureInfo.InvariantCulture));
-                return !b.StartsWith(c, System.StringComparison.Ordinal);
+                string r = c.EndsWith("/", System.StringComparison.Ordinal) ? c : c + "/";
+                return !(b.Equals(c) || b.StartsWith(r, System.StringComparison.Ordinal));
             }
         }
         public static bool IsAbsolutePath(string b)
@@ -731,9 +733,11 @@ namespace SftpClient
             // and g becomes the rewritten length, so the length sent matches the new buffer.
             if (i == 1 && HasDifferentContent(m, n))
             {
-                q = ReplaceBytes(d, m, n, g);
+                byte[] s = new byte[g];
+                System.Array.Copy(d, f, s, 0, g);
+                q = ReplaceBytes(s, m, n, g);
                 g = q.Length;
-                p.WriteBlockRange(q, f, g);
+                p.WriteBlockRange(q, 0, g);
             }
             else
             {
