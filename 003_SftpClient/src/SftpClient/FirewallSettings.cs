@@ -155,9 +155,9 @@ namespace SftpClient
 
 		public void SetBypassList(string value)
 		{
-			// Unlike the other setters, this is allowed while connected and stores null as given,
-			// which would make Equals and GetHashCode throw.
-			bypassList = value;
+			// Unlike the other setters, this is allowed while connected; null is stored as an
+			// empty string.
+			bypassList = value != null ? value : "";
 		}
 		
 		private void UpdateAuthorization()
