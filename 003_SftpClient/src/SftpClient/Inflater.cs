@@ -660,6 +660,7 @@ namespace SftpClient {
         public void Reset() {
             readPos = 0;
             writePos = 0;
+            bitBuffer = 0;
             bitCount = 0;
         }
 
