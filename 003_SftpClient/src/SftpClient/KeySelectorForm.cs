@@ -1489,9 +1489,10 @@ namespace SftpClient
 			// if no certificate was selected, try to create one:
 			if(selectedCert == null)
 			{
-				// A PFX tab with no certificate loaded is not opened here, so OK can close the
-				// dialog with nothing selected.
-				if(MainTabs.SelectedTab == PemTab)
+				// The active file tab's file is opened here so OK can pick up its certificate.
+				if(MainTabs.SelectedTab == PfxTab)
+					OnOpenClick(PfxOpenButton, null);
+				else if(MainTabs.SelectedTab == PemTab)
 					OnOpenClick(PemOpenButton, null);
 				else if(MainTabs.SelectedTab == PpkTab)
 					OnOpenClick(PpkOpenButton, null);
@@ -1503,8 +1504,8 @@ namespace SftpClient
 					OnOpenClick(KeyFileOpenButton, null);
 			}
 
-			// Approve the dialog
-			DialogResult = DialogResult.OK;
+			// Approve the dialog only when a certificate is selected; otherwise keep it open
+			DialogResult = selectedCert != null ? DialogResult.OK : DialogResult.None;
 		}
 
 		/// <summary>
