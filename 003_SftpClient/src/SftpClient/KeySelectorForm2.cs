@@ -41,10 +41,13 @@ namespace SftpClient {
         else if (MainTabs.SelectedTab == KeyFileTab) {
           this.OnOpenClick(this.KeyFileOpenButton, null);
         }
+        else if (MainTabs.SelectedTab == PfxFileTab) {
+          this.OnOpenClick(this.PfxOpenButton, null);
+        }
       }
       // A Tag set by the load shows up in selectedKey only through the UpdateButtons call inside
-      // the Show* methods.
-      this.DialogResult = System.Windows.Forms.DialogResult.OK;
+      // the Show* methods. Without a key the dialog stays open.
+      this.DialogResult = selectedKey != null ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.None;
     }
 
     private async void OnTabSelected(object sender, System.EventArgs e) {
@@ -803,7 +806,7 @@ namespace SftpClient {
       // A new path makes the loaded password and key text out of date.
       this.PpkPasswordBox.ResetText();
       this.PpkKeyText.ResetText();
-      this.KeyFileTab.Tag = null;
+      this.PpkTab.Tag = null;
       this.UpdateButtons();
     }
 
@@ -811,7 +814,7 @@ namespace SftpClient {
 
       this.PemPasswordBox.ResetText();
       this.PemKeyText.ResetText();
-      this.KeyFileTab.Tag = null;
+      this.PemTab.Tag = null;
       this.UpdateButtons();
     }
 
@@ -820,7 +823,7 @@ namespace SftpClient {
       // A new PFX path drops the certificates listed from the old file.
       PfxPasswordBox.ResetText();
       this.PfxCertificateList.Items.Clear();
-      this.KeyFileTab.Tag = null;
+      this.PfxFileTab.Tag = null;
       this.UpdateButtons();
     }
 
