@@ -525,6 +525,7 @@ namespace SftpClient
             this.entityStart = 0;
             this.entityEnd = 0;
             this.openElements.Clear();
+            this.elementStack.Clear();
             this.namespaceScope.W();
             this.documentRoot = null;
             this.currentNode = null;
@@ -745,7 +746,7 @@ namespace SftpClient
             }
             for (int digit = 0x30; digit < 0x3a; digit++)
             {
-                this.charClasses[digit] = (byte) (this.charClasses[digit] | 2);
+                this.charClasses[digit] = value ? (byte) (this.charClasses[digit] | 2) : (byte) (this.charClasses[digit] & ~2);
             }
             this.allowLeadingDigit = value;
         }
@@ -1646,9 +1647,12 @@ namespace SftpClient
                 }
                 localName = StringHelper.hk(qualifiedName, index + 1);
             }
-            // The lookup result replaces any URI set above, so the "xml" prefix also needs a
+            // The lookup runs only when no URI was set above, so the "xml" prefix needs no
             // binding in scope.
-            uri = this.LookupAttributeNamespace(prefix);
+            if (uri.Length == 0)
+            {
+                uri = this.LookupAttributeNamespace(prefix);
+            }
             return new ElementName(prefix, localName, uri, qualifiedName);
         }
 
@@ -2245,6 +2249,12 @@ namespace SftpClient
                         }
                         if (ch == '&')
                         {
+                            if (!this.hasAttributeValue)
+                            {
+                                this.hasAttributeValue = true;
+                                this.attributeValue.e(0);
+                            }
+                            this.nameEnd = this.position - 1;
                             this.state = 15;
                             this.entityStart = this.position;
                         }
