@@ -155,7 +155,6 @@ namespace SftpClient {
 
     public override void Encode(DerEncoder output) {
       DerEncoder encoder = new DerEncoder();
-      encoder.Wrap(this.Tag);
       // The name kind comes from the low four bits of Tag. Kinds 1, 2 and 6 are written as text,
       // and 7 is written as four address bytes.
       switch(TagType = (Tag & 0x0F)) {
@@ -180,6 +179,7 @@ namespace SftpClient {
       default:
         throw new SshException("SubjectAltName:" + Tag.ToString() + " not supported.");
       }
+      encoder.Wrap(this.Tag);
       output.Write(encoder.ToArray());
     }
 
@@ -188,7 +188,7 @@ namespace SftpClient {
         return i;
       int j = i;
       DerValue value = null;
-      // Only kinds 0, 1, 2, 6 and 7 create a value. Any other kind leaves value null.
+      // Kinds 0, 1, 2, 6 and 7 create a typed value. Any other kind is read as raw bytes.
       int kind = PeekTag(b, i) & 0x0F;
       switch(TagType = kind) {
       case 0:
@@ -204,6 +204,9 @@ namespace SftpClient {
         value = new DerText();
         break;
       case 7:
+        value = new DerAny();
+        break;
+      default:
         value = new DerAny();
         break;
       }
@@ -560,9 +563,8 @@ namespace SftpClient {
       this.Exponent2.Encode(encoder);
       this.Coefficient.Encode(encoder);
       /* if */if (this.OtherPrimes.IsPresent()) {
-        // The tag is switched to 160 just before writing. A list that was decoded with tag 48 is
-        // therefore written with a different tag.
-        this.OtherPrimes.SetTag(128 + 32);
+        // The tag is set to 48 just before writing, the same tag the list is decoded with.
+        this.OtherPrimes.SetTag(32 + 16);
         this.OtherPrimes.Encode(encoder);
       }
       encoder.Wrap(this.Tag);
