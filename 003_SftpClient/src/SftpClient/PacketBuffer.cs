@@ -210,10 +210,9 @@ namespace SftpClient
 			while ((length < bytes.Length) && (bytes[length] != 0))
 				length++;
 			AppendRange(bytes, 0, length);
-			// If a zero was found in the bytes, nothing is appended after the cut and no
-			// terminator is written.
-			if (length == bytes.Length)
-				WriteByte(0);
+			// If a zero was found in the bytes, nothing is appended after the cut; the
+			// terminator is written in either case.
+			WriteByte(0);
 		}
 		
 		public void WriteBool(bool value)
@@ -349,11 +348,11 @@ namespace SftpClient
 		{
 			int end = 0;
 			end = this.position;
-			// The scan stops at dataLength, so end never exceeds it. A missing terminator reads to
-			// the end and moves position one past dataLength.
+			// The scan stops at dataLength, so end never exceeds it. A missing terminator leaves
+			// end at dataLength and is rejected.
 			while ((end < dataLength) && (data[end] != 0))
 				end++;
-			if (end > dataLength)
+			if (end >= dataLength)
 			{
 				string message = "Could not find null terminator for string.";
 				throw new SshException(0, message);
