@@ -154,11 +154,11 @@ namespace SftpClient
     {
       // Only the pointers and state are cleared here. finalize is never called, so the library
       // sees no C_Finalize before it is unloaded.
+      SetMonitoring(false);
       initialize = null;
       getSlotList = null;
       getSlotInfo = null;
       openSession = null;
-      closeSession = null;
       login = null;
       logout = null;
       findObjectsInit = null;
@@ -197,6 +197,7 @@ namespace SftpClient
       if (sessionHandle != IntPtr.Zero && closeSession != null)
         closeSession(sessionHandle);
       sessionHandle = IntPtr.Zero;
+      closeSession = null;
       finalize = null;
       if (libraryHandle != IntPtr.Zero)
       {
@@ -338,7 +339,8 @@ namespace SftpClient
           string model = (tokenInfo.Model == null) ? "" : StringUtil.Trim(StringUtil.GetString(tokenInfo.Model), new[] { ' ' });
           string serialNumber = (tokenInfo.SerialNumber == null) ? "" : StringUtil.Trim(StringUtil.GetString(tokenInfo.SerialNumber), new[] { ' ' });
 
-          // Bit 2 of the slot flags is CKF_TOKEN_PRESENT.
+          // Bit 2 of the slot flags is CKF_REMOVABLE_DEVICE, the bit Pkcs11Token reports as
+          // removable; the name tokenAvailable misleads.
           bool tokenAvailable = (flags & 2L) != 0;
           {// log
             this.NotifySlot((int)slotList[i], desc, manufacturerId, tokenAvailable, label, model, serialNumber);
@@ -789,9 +791,8 @@ namespace SftpClient
               break;
             }
           }
-          // The second argument is 0 when the slot is still listed and 1 when it is gone.
-          // RaiseSlotEvent reads 0 as a removal, so a change seen on a present slot is reported as
-          // IsRemoval.
+          // The second argument is 0 when the slot holds a token and 1 when it does not, as in
+          // Pkcs11Token, which maps 0 to its present flag; the name IsRemoval misleads.
           RaiseSlotEvent((int)slot, present ? 0 : 1);
         }
       }
