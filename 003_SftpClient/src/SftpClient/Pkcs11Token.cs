@@ -238,6 +238,7 @@ namespace SftpClient
             public IntPtr TotalPublicMemory;
             public IntPtr FreePublicMemory;
             public IntPtr TotalPrivateMemory;
+            public IntPtr FreePrivateMemory;
             public VersionInfo HardwareVersion;
             public VersionInfo FirmwareVersion;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
@@ -514,6 +515,7 @@ namespace SftpClient
         /// </summary>
         public void ResetState()
         {
+            SetPollingEnabled(false);
             initializeFunc = null;
             getSlotList = null;
             getSlotInfo = null;
@@ -618,7 +620,12 @@ namespace SftpClient
             result = login(sessionHandle, userType, userPin, new IntPtr(userPin.Length));
             // 256 is CKR_USER_ALREADY_LOGGED_IN. Login state is shared across sessions of one
             // application on a token, so another session's login counts as success.
-            if (result != 0 && result != 256) CheckResult(result, "C_Login");
+            if (result != 0 && result != 256)
+            {
+                closeSession(sessionHandle);
+                sessionHandle = IntPtr.Zero;
+                CheckResult(result, "C_Login");
+            }
             loggedIn = true;
             // The PIN is kept so that certificates built later in this session can carry it into
             // the exported store.
@@ -732,12 +739,19 @@ namespace SftpClient
                     AttributeTemplate[] attributes = null;
                     try
                     {
-                        attributes = GetAttributes(handles[i], attributeTypes);
+                        try
+                        {
+                            attributes = GetAttributes(handles[i], attributeTypes);
+                        }
+                        catch (EngineException)
+                        {
+                            attributes = GetAttributes(handles[i], new int[] { 0, 256, 258, 3 });
+                        }
                         // Index 1 is CKA_KEY_TYPE, a CK_ULONG. Only its low 32 bits are read.
                         int keyType = Marshal.ReadInt32(attributes[1].ValuePointer);
                         byte[] id = CopyValue(attributes[2]);
                         byte[] label = CopyValue(attributes[3]);
-                        byte[] value = CopyValue(attributes[4]);
+                        byte[] value = attributes.Length > 4 ? CopyValue(attributes[4]) : new byte[0];
                         ReportKeyObject(id, StringHelper.AI(label), value, "SecretKey", keyType, -1);
                     }
                     finally
