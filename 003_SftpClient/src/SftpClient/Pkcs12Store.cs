@@ -314,7 +314,7 @@ namespace SftpClient {
         throw new SshException(289, "Unable to parse private key");
       }
       try {
-        byte[] keyData = NormalizePrivateKey(entry.EncryptedKey.D());
+        byte[] keyData = entry.EncryptedKey != null ? NormalizePrivateKey(entry.EncryptedKey.D()) : NormalizeDecodedKey(entry.PlainKey.D());
         if ((keyAlgorithm.Equals("1.2.840.113549.1.1.1") || keyAlgorithm.Equals("1.2.840.10040.4.1") || keyAlgorithm.Equals("1.2.840.10045.2.1") || keyAlgorithm.Equals("1.3.101.112") || keyAlgorithm.Equals("1.3.101.113"))) {
           return StringUtil.pN(StringUtil.f(keyData, "PRIVATE KEY"));
         }
@@ -334,6 +334,10 @@ namespace SftpClient {
     private byte[] NormalizePrivateKey(byte[] encryptedKey) {
       byte[] decrypted = null;
       if (encryptedKey != null) decrypted = DecryptPrivateKey(encryptedKey);
+      return NormalizeDecodedKey(decrypted);
+    }
+
+    private byte[] NormalizeDecodedKey(byte[] decrypted) {
       CertificateKeyInfo keyInfo = new CertificateKeyInfo();
       keyInfo.f(decrypted);
 
@@ -417,7 +421,7 @@ namespace SftpClient {
     public override int GetKeyType() {
       if (keyEntries.Count > 0) {
         EncryptedPrivateKey encryptedKey = ((KeyBagEntry)keyEntries[0]).EncryptedKey;
-        byte[] decrypted = DecryptPrivateKey(encryptedKey.D());
+        byte[] decrypted = encryptedKey != null ? DecryptPrivateKey(encryptedKey.D()) : ((KeyBagEntry)keyEntries[0]).PlainKey.D();
         CertificateKeyInfo keyInfo = new CertificateKeyInfo();
         keyInfo.f(decrypted);
 
@@ -454,6 +458,7 @@ namespace SftpClient {
         }
         else if (entry.PlainKey != null) {
           keyInfo = entry.PlainKey;
+          keyData = keyInfo.D();
         }
         if (keyInfo == null) {
           keyInfo = new CertificateKeyInfo();
@@ -485,7 +490,7 @@ namespace SftpClient {
         }
         if (keyAlgorithm.Equals("1.2.840.10045.2.1")) {
           KeyStore store = new KeyStore();
-          // The EC and Ed paths use keyData directly. For a plain key bag keyData stays null here.
+          // The EC and Ed paths use keyData directly. For a plain key bag keyData holds its encoding.
           ChainVerifier.RS(store, 3, keyData);
           IStreamHolder password = Password;
           return ChainVerifier.mP(store, password).pA();
