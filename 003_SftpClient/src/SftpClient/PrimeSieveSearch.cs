@@ -111,7 +111,9 @@ namespace SftpClient
         public BigNumber2 NextCandidate()
         {
             // Try to find a number that cannot be factored by any of the small primes.
-            for (int i = nextIndex /* Give hint where to start looking for a free entry */; i < sieved.Length; i++)
+            int hint = nextIndex;
+            nextIndex = sieved.Length;  // Stays at the end unless a free entry is found.
+            for (int i = hint /* Give hint where to start looking for a free entry */; i < sieved.Length; i++)
             {
                 if (!sieved[i])
                 {
@@ -120,8 +122,8 @@ namespace SftpClient
                 }
             }
             
-            // When every entry is flagged, the loop leaves nextIndex unchanged, so this check only
-            // catches a hint that already sits at the end of the array.
+            // When every remaining entry is flagged, the loop leaves nextIndex at the end of the
+            // array, so this check catches it.
             if (nextIndex == sieved.Length)
             {
                 // Did not find any free slot. So we are done with this bit of
@@ -166,10 +168,10 @@ namespace SftpClient
             }
             
             // Calculate array size
-            int Length = limit.Subtract(start).Divide(step).Add(BigNumber2.One).ToInt32();
+            BigNumber2 count = limit.Subtract(start).Divide(step).Add(BigNumber2.One);
             // A chunk holds at most 32768 integers. For example, start 1, limit 100001 and step 2
             // give 50001, which is capped to 32768.
-            Length = (Length < 32768 /* Limit the chunk size. */) ? Length : 32768;
+            int Length = (count.CompareTo(BigNumber2.FromInt64(32768)) < 0 /* Limit the chunk size. */) ? count.ToInt32() : 32768;
           
             sieved = new bool[Length];
             
