@@ -179,9 +179,10 @@ namespace SftpClient
             if ((openFlags & 8) == 0) {
                 if (!file.P()) return 2;
             }
-            // Bit 0x10 (truncate) calls t() on an existing file before the stream opens.
+            // Bit 0x10 (truncate) calls t() on an existing file before the stream opens, unless
+            // bit 0x20 (exclusive) is also set, which fails below instead.
             if ((openFlags & 0x10) != 0) {
-                if (file.P()) file.t();
+                if (file.P() && (openFlags & 0x20) == 0) file.t();
             }
             // Bit 0x20 (exclusive) fails with code 11, "File already exists.", if the file is
             // present.
