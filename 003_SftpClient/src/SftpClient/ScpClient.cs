@@ -817,9 +817,9 @@ internal sealed class ScpClient : SshClient {
             SyncFileTime(currentLocalFile, false);
 
             if (izo != null) {
-              // Only error 201 ends the download here; other per-file errors left in izo are
-              // cleared when the next entry starts.
-              if (izo.S() == 201) {
+              // Error 201, or any error in a single-file download, ends the download here; other
+              // per-file errors left in izo are cleared when the next entry starts.
+              if (izo.S() == 201 || !multiple) {
                 throw izo;
               }
             }
