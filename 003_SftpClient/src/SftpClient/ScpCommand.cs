@@ -553,7 +553,7 @@ namespace SftpClient {
 							if (item.IsStart) {   // start
 								string[] mode = new string[] {directoryPermissions};
 								Session.ForwardStartTransfer(TransferId,0,item.LocalPath,"",item.RemoteFile,mode);
-								header = "D"+mode[0]+" 0 "+QuoteIfNeeded(item.DirectoryName)+OsVersionInfo.LineFeed;
+								header = "D"+mode[0]+" 0 "+item.DirectoryName+OsVersionInfo.LineFeed;
 								DeliverAll(StringHelper.ToBytes(header));
 							} else {      //end
 								header = "E"+OsVersionInfo.LineFeed;
@@ -579,7 +579,7 @@ namespace SftpClient {
 								}
 							}
 
-							string header = "C"+mode[0]+" "+item.Size.ToString()+" "+QuoteIfNeeded(item.RemoteFile)+OsVersionInfo.LineFeed;
+							string header = "C"+mode[0]+" "+item.Size.ToString()+" "+item.RemoteFile+OsVersionInfo.LineFeed;
 							DeliverAll(StringHelper.ToBytes(header));
 
 							string answer = ReadResponseLine(false);
@@ -616,9 +616,10 @@ namespace SftpClient {
 						int count = 0;
 						try {
 							count = item.Stream.Read(data, 0, data.Length);
-						} catch (System.Exception) {
+						} catch (System.Exception ex) {
+							throw new EngineException(ex);
 						}
-						// A read failure leaves count at 0, which sends an empty chunk. A negative
+						// A read failure ends this item with an error. A negative
 						// count skips this pass.
 						if (count < 0) {
 							continue;
@@ -761,6 +762,7 @@ namespace SftpClient {
 			} catch (System.IO.IOException ex) {
 				string message = "Cannot open LocalFile: "+EngineException.Describe(ex);
 				Session.OnError(TransferId, 303, message);
+				return;
 			}
 			TransferItem item = new TransferItem();
 			item.Stream = stream;
