@@ -852,10 +852,11 @@ namespace SftpClient
 							}
 							catch (Exception)
 							{
+								throw;
 							}
 
-							// A read failure leaves count at 0, so nothing is sent and the same
-							// entry is retried next pass.
+							// A read failure ends this entry through the outer catch, so only a
+							// successful read reaches here.
 							if (count >= 0)
 							{
 								await WriteRangeAsync(buffer, 0, count);
@@ -981,9 +982,10 @@ namespace SftpClient
 			{
 				string message = "Cannot open LocalFile: " + SshException.P(ex);
 				Connection.a(ChannelId, 303, message);
+				return;
 			}
 
-			// If the listing failed, directory is still null here.
+			// Only a successful listing reaches this point.
 			string[] names = directory.FL();
 			if (names == null)
 			{
@@ -1066,6 +1068,7 @@ namespace SftpClient
 				{
 					string message = "Cannot open LocalFile: " + SshException.P(ex);
 					Connection.a(ChannelId, 303, message);
+					return;
 				}
 
 				CommandOptions entry = new CommandOptions();
