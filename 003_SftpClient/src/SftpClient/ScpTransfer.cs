@@ -505,7 +505,7 @@ namespace SftpClient
 									// Directory header with size 0; every D must be matched by the
 									// E sent after its contents, or the remote side's directory
 									// nesting goes out of step.
-									string cmd = "D" + permissions[0] + " 0 " + QuoteIfNeeded(name) + "\n";
+									string cmd = "D" + permissions[0] + " 0 " + name + "\n";
 									await this.SendChannelDataAsync(this.channel, StringUtil.ToBytes(cmd));
 									await this.SendDirectoryAsync(pattern, localPath, remoteEntryPath);
 									await this.SendChannelDataAsync(this.channel, StringUtil.ToBytes("E\n"));
@@ -607,7 +607,7 @@ namespace SftpClient
 
 				// C header format: mode, size in bytes, name, line feed. Example: "C0600 1500
 				// a.txt\n".
-				string str = "C" + permissions[0] + " " + size + " " + QuoteIfNeeded(remoteFileName) + "\n";
+				string str = "C" + permissions[0] + " " + size + " " + remoteFileName + "\n";
 				await this.SendChannelDataAsync(this.channel, StringUtil.ToBytes(str));
 
 				string response = await this.ReadResponseAsync();
@@ -1097,9 +1097,9 @@ namespace SftpClient
 
 						}
 						this.UpdateFileTimes(this.currentLocalPath, false);
-						// Code 201 is rethrown and stops the download; other pending errors were
-						// already reported.
-						if (this.pendingError != null && this.pendingError.GetCode() == 201)
+						// Code 201, or any pending error in a single-file download, is rethrown
+						// and stops the download; other pending errors were already reported.
+						if (this.pendingError != null && (!multiple || this.pendingError.GetCode() == 201))
 						{
 							throw this.pendingError;
 
