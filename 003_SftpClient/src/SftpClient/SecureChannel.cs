@@ -507,7 +507,7 @@ namespace SftpClient
 						await this.transport.K(this.sendBuffer, 0, encrypted, 1, chunk);
 						if (_mode == 2)
 						{
-							byte[] copy = new byte[_count];
+							byte[] copy = new byte[chunk];
 							Array.Copy(_buffer, _offset, copy, 0, chunk);
 							this.transport.Tj(copy);
 						}
