@@ -368,6 +368,10 @@ namespace SftpClient {
 
         await DownloadAsync();
 
+        if (pendingError != null) {
+          throw pendingError;
+        }
+
       }
       catch (Exception eq)
       {
