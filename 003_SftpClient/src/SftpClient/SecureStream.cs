@@ -421,7 +421,7 @@ namespace SftpClient{
 						bool flag3 = mode == 2;
 						if (flag3)
 						{
-							byte[] array = new byte[count];
+							byte[] array = new byte[num2];
 							Array.Copy(data, offset, array, 0, num2);
 							stream.WriteAll(array);
 						}
@@ -497,6 +497,11 @@ namespace SftpClient{
 				{
 					SSLSockFilter.FreeContextBuffer(secBuffer);
 				}
+			}
+			else if (num4 < 0)
+			{
+				handshaking = false;
+				throw new EngineException(276, string.Format("Error during handshake: {0}", NSSystem.FormatMessage(num4)));
 			}
 		}
 		private bool ContinueHandshake()
@@ -767,10 +772,12 @@ namespace SftpClient{
 									string[] array4 = new string[1];
 									string[] array5 = new string[1];
 									// This runs only after an earlier failure. Success against the
-									// configured trusted CA path overrides the system verdict and
-									// sets the status text to "OK".
+									// configured trusted CA path, with the host name (unless the
+									// high policy bit skips it) and any configured revocation check
+									// passing, overrides the system verdict and sets the status
+									// text to "OK".
 									uint num6 = CertEncoder.a(list[0], text9, trustedCertificatesPath, options.ExpectedHash, "", 0, array4, array5, 0, true, "");
-									bool flag27 = num6 == 0;
+									bool flag27 = num6 == 0 && (flag || (policyFlags & 2147483648L) != 0 || StringHelper.AN(serverName) || CertEncoder.z(serverName, list[0], null) == CertPolicyResult.F) && ((options.PrimaryMode <= 0 && options.SecondaryMode <= 0) || CertEncoder.o(list[0], "", text7, "", 0, array4, array5, options.GetFlags()) == 0);
 									if (flag27)
 									{
 										receiver.ReceiveMessage("Verified certificate chain with trusted CA certificates successfully");
