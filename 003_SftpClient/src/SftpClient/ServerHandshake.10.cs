@@ -270,7 +270,8 @@ namespace SftpClient
             if (Owner.SecurityParameters.dme == null)
             {
               // An empty certificate list is an error only on this branch. Other cases go on to
-              // chain validation with a null leaf.
+              // chain validation with a null leaf. IsServer is true on the client (the peer is the
+              // server), so this is the server side.
               if (!Owner.IsServer && Owner.RequireClientCertificate)
               {
                 throw new SshException(276, "Client did not send any certificates and SSLAuthenticateClients is true");
@@ -1574,6 +1575,10 @@ namespace SftpClient
                 else if (SignatureScheme == 1025)
                 {
                   HashName = "SHA256";
+                }
+                else if (SignatureScheme == 1281)
+                {
+                  HashName = "SHA384";
                 }
                 else if (SignatureScheme == 1537)
                 {
