@@ -185,10 +185,11 @@ if (this.SecurityParameters.LocalRecordState.j.hs()) {
 hashName = "SHA256";
 if (this.SecurityParameters.ProtocolVersionIndex == 2) hashName = "SHA384";
 }
-// 513, 1025 and 1537 are RSA PKCS#1 schemes; 2052 to 2054 and 2057 to 2059 are RSA-PSS. An unknown
+// 513, 1025, 1281 and 1537 are RSA PKCS#1 schemes; 2052 to 2054 and 2057 to 2059 are RSA-PSS. An unknown
 // value keeps the default hash and is only logged.
 if (signatureScheme == 513) hashName = "SHA1";
 else if (signatureScheme == 1025) hashName = "SHA256";
+else if (signatureScheme == 1281) hashName = "SHA384";
 else if (signatureScheme == 1537) hashName = "SHA512";
 else if (signatureScheme == 2052 || signatureScheme == 2057) {
 hashName = "SHA256";
