@@ -778,9 +778,9 @@ namespace SftpClient
 
 							while (chain != null && derIndex < chain.Length)
 							{
-								// In a chain of two or more, the last element is never sent. A
-								// lone certificate is always sent.
-								if (derIndex == chain.Length - 1 && derIndex > 0)
+								// In a chain of two or more, the last element is not sent when it
+								// passes Sz. A lone certificate is always sent.
+								if (derIndex == chain.Length - 1 && derIndex > 0 && chain[derIndex].Sz())
 								{
 									break;
 								}
