@@ -37,7 +37,7 @@ namespace SftpClient {
 		}
 
 		private protected async Task ShutdownAsync() {
-			if (bzd!=null) await bzc.pq();
+			if (bzc!=null) await bzc.pq();
 		}
 
 		private protected async Task ReleaseRecordAsync() {
