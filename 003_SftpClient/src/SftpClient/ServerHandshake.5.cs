@@ -398,7 +398,7 @@ namespace SftpClient
                     // The padding bytes sit just before the padding-length byte, and each must
                     // equal that length. The loop ORs the differences together instead of stopping
                     // at the first mismatch.
-                    for (int i = length - 2; i > length - 1 - paddingLength; i--)
+                    for (int i = length - 2; i >= length - 1 - paddingLength; i--)
                     {
                         paddingDiff |= decrypted[i] ^ (byte)paddingLength;
                     }
