@@ -59,7 +59,8 @@ namespace SftpClient {
 
     private async Task FlushPendingAsync() {
       if (innerStream != null && pendingOutput != null) {
-        await FailWithAlert(pendingOutput, 0, pendingOutput.Length);
+        int consumed = await FailWithAlert(pendingOutput, 0, pendingOutput.Length);
+        pendingOutput = (consumed < pendingOutput.Length) ? StringUtil.SubArray(pendingOutput, consumed, pendingOutput.Length - consumed) : null;
       }
     }
 
@@ -132,9 +133,9 @@ namespace SftpClient {
       }
       buffer.ResetPosition();
       // Each record is a 1-byte type followed by a 3-byte big-endian length and the body, so a
-      // record needs at least 4 header bytes; a buffer holding exactly 4 bytes waits for more
+      // record needs at least 4 header bytes; a buffer holding fewer than 4 bytes waits for more
       // data.
-      while (buffer.GetRemaining() > 4) {
+      while (buffer.GetRemaining() >= 4) {
         int recordLength = StringUtil.ToInt(buffer.GetSegment(buffer.GetPosition() + 1, 3), 0, 3);
         // A record whose body has not fully arrived stops the loop; its bytes stay in the buffer
         // and are saved as partialRecord for the next call.
