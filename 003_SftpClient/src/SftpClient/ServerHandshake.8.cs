@@ -232,6 +232,11 @@ namespace SftpClient
 						// resets both stored verify data values to empty.
 						if (RenegotiationLength == 0)
 						{
+							if (Owner.HandshakeState == 10)
+							{
+								await Owner.RaiseAlert(2, 47);
+								throw new SshException(286, "Invalid EXT_RENEGOTIATION_INFO");
+							}
 							Owner.ServerVerifyData = Owner.ClientVerifyData = SessionBase.emptyBytes;
 						}
 						else
@@ -404,14 +409,14 @@ namespace SftpClient
 					{
 						SuiteKeyBytes = TlsUtilities.Tls13DowngradeTls12Marker;
 					}
-					else if (NegotiatedSuite == 770)
+					else if (NegotiatedSuite == 770 || NegotiatedSuite == 769)
 					{
 						SuiteKeyBytes = TlsUtilities.Tls13DowngradeTls11Marker;
 					}
 					if (SuiteKeyBytes != null)
 					{
 						// The downgrade marker overwrites the last bytes of PreMasterSecret in
-						// place. It is written only for 771 and 770, and only when 1.3 is not in
+						// place. It is written only for 771, 770 and 769, and only when 1.3 is not in
 						// play.
 						Array.Copy(SuiteKeyBytes, 0, Owner.SecurityParameters.PreMasterSecret, Owner.SecurityParameters.PreMasterSecret.Length - SuiteKeyBytes.Length, SuiteKeyBytes.Length);
 					}
