@@ -193,9 +193,9 @@ internal sealed class DigestAuthenticator {
           break;
       }
     }
-    // With no terminating comma, the value runs to the end of the header, dropping its final
-    // character, which for the last quoted token is the closing quote.
-    if (toppos == -1) toppos = header.Length-1; // value not quoted
+    // With no terminating comma, the value runs to the end of the header, dropping a final
+    // closing quote when the last token is quoted.
+    if (toppos == -1) toppos = (header[header.Length-1] == '"') ? header.Length-1 : header.Length; // value not quoted
     return StringHelper.TZ(header, startpos, toppos);
   }
 
