@@ -188,9 +188,9 @@ namespace SftpClient {
 			}
 
 			exists = new LocalFileInfo(path).Exists();
-			// A missing first part is an error, but partIndex has already been incremented when
-			// the name is numbered, so this check only applies to names without '?'.
-			if (partIndex == 0 && !exists) {
+			// A missing first part is an error; partIndex has already been incremented when
+			// the name is numbered, so the first numbered part is seen with partIndex 1.
+			if (partIndex <= 1 && !exists) {
 				throw new EngineException(4, "File \"" + path + "\" does not exist.");
 			}
 
@@ -199,7 +199,7 @@ namespace SftpClient {
 			} catch (System.IO.IOException) {
 				// When a later part cannot be opened, the sequence is taken as finished: inner
 				// becomes null and reads report end of stream.
-				if (partIndex > 0) {
+				if (partIndex > 1) {
 					inner = null;
 					isSplit = false;
 					partIndex--;
