@@ -475,11 +475,11 @@
       }
       private void PolyHashBlock(byte[] b)
       {
-          Word64 bigElem = new Word64(268435455uL);
+          Word64 bigElem = new Word64(4294967295uL);
           for (int i = 0; i < this.streamCount; i++)
           {
               Word64 elem = new Word64(b, i * 8);
-              // Words whose high half equals 2^28 - 1 (268435455) are taken as out of range for
+              // Words whose high half equals 2^32 - 1 (4294967295) are taken as out of range for
               // the 64-bit prime. Such a word is fed as two steps, the marker value prime minus 1
               // and then the word minus 59, so the mapping stays injective.
               if (elem.ShiftRight(32).Compare(bigElem) == 0)
