@@ -113,7 +113,7 @@ namespace SftpClient {
                         // 0x08 is the SOCKS5 reply for an unsupported address type.
                         replyCode = 0x08;
                     }
-                    targetPort = request.ReadInt16();
+                    targetPort = request.ReadInt16() & 0xffff;
                 } else {
                     replyCode = 0x07;
                 }
