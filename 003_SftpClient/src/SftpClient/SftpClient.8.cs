@@ -321,7 +321,7 @@ internal sealed class AttributeTypeAndValue2 {
       // A zero tag means the value was built from text and never decoded, so the string type is
       // chosen from the OID and the value. Once chosen it sticks for later writes.
       if (this.tag == 0) {
-         this.tag = AttributeTypeAndValue2.ChooseValueTag(this.Oid, this.Value);
+         this.tag = AttributeTypeAndValue2.ChooseValueTag(AttributeTypeAndValue2.LookupAttributeName(this.Oid), this.Value);
       }
 
       String text = AttributeTypeAndValue2.UnquoteIfQuoted(this.Value);
