@@ -981,15 +981,14 @@ namespace SftpClient
                     // and copied over, with the count clipped to the space left after offset d.
                     if (d == 0 && e == c.Length)
                     {
-                        // Every byte filled here is non-zero, so this random source never returns
-                        // a zero byte.
-                        this.AsRng().GetNonZeroBytes(c);
+                        // Every byte is filled straight from the generator, zero included.
+                        this.AsRng().GetBytes(c);
                     }
                     else
                     {
                         e = Math.Min(e, c.Length - d);
                         byte[] array = new byte[e];
-                        this.AsRng().GetNonZeroBytes(array);
+                        this.AsRng().GetBytes(array);
                         Array.Copy(array, 0, c, d, e);
                     }
                 }
