@@ -479,7 +479,7 @@ namespace SftpClient {
                 this.ReadDirectoryEntry(handleName, name, attrs[i], error);
                 names[i] = name[0];
                 longNames[i] = this.longName;
-                if (error[0] == 1) {
+                if (error[0] == 1 || error[0] == 9) {
                     count = i;
                     break;
                 }
@@ -1225,6 +1225,8 @@ namespace SftpClient {
                     } catch (IOException e) {
                         string message = "Can't read from file \"" + handle.GetFullPath() + "\": " + SshException.P(e);
                         OnStatus(305, message);
+                        error[0] = 4;
+                        SetStatusText(message);
                     }
                 }
 
@@ -1273,12 +1275,13 @@ namespace SftpClient {
         public void RenameFile(string oldPath, string newPath, int flags, int[] error) {
             oldPath = this.ResolvePath(oldPath);
             newPath = this.ResolvePath(newPath);
+            this.NotifyRename(GetConnectionId(), this.IsChannelEnabled(), oldPath, newPath, flags, true, error);
+            if (error[0] != 0) return;
+
             if (GetHostKeyAlgorithmNames()) {
                 try {
                     string oldLocalPath = ResolveLocalPath(oldPath);
                     string newLocalPath = ResolveLocalPath(newPath);
-                    this.NotifyRename(GetConnectionId(), this.IsChannelEnabled(), oldLocalPath, newLocalPath, flags, true, error);
-                    if (error[0] != 0) return;
 
                     ErrorNotifier file = new ErrorNotifier(oldLocalPath);
                     if (!file.D(new ErrorNotifier(newLocalPath))) {
