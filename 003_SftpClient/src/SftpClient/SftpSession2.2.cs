@@ -45,6 +45,7 @@ namespace SftpClient  {
         {
           f = g;
           RemoveOperation(c);
+          throw f;
         }
         return c.Retries;
     }
