@@ -317,6 +317,7 @@ namespace SftpClient
                             // 5000.
                             this.bytesSent = unusedOnDevice > 0L ? unusedOnDevice : unusedAvailableToUser;
                             this.bytesReceived = bytesOnDevice > 0L ? bytesOnDevice : bytesAvailableToUser;
+                            operation.LastException = null;
                         }
                         catch (SshException ex)
                         {
