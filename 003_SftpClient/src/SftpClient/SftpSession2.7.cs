@@ -157,7 +157,7 @@ namespace SftpClient
 								// Each read asks for NextSequence bytes, capped at what remains of
 								// WindowSize; with WindowSize 100000, BytesReceived 98000 and
 								// NextSequence 32768 the request is 2000 bytes.
-								int chunkSize = (int)(job.NextSequence < job.WindowSize - job.BytesReceived ? job.NextSequence : job.WindowSize - job.BytesReceived);
+								int chunkSize = (int)(job.WindowSize == 0L || job.NextSequence < job.WindowSize - job.BytesReceived ? job.NextSequence : job.WindowSize - job.BytesReceived);
 								PacketBuffer readRequest = FileProtocol.CreateWriteRequest(job.SessionId, job.BytesReceived, chunkSize);
 								int readId = await this.ReadHandleAsync(readRequest);
 								job.BytesReceived += chunkSize;
@@ -217,6 +217,7 @@ namespace SftpClient
 									}
 									catch (IOException)
 									{
+										throw;
 									}
 								}
 
@@ -303,7 +304,7 @@ namespace SftpClient
 					partialFile.D();
 				}
 				this.logger.x(job.Banner, 1, job.Language, job.UserName, job.HostName);
-				if (job.IsBusy) this.SetFileTimes(job.Language, job.AuthState.AccessTime, job.AuthState.ModifiedTime, job.AuthState.CreatedTime);
+				if (job.IsBusy && job.AuthState != null) this.SetFileTimes(job.Language, job.AuthState.AccessTime, job.AuthState.ModifiedTime, job.AuthState.CreatedTime);
 				if (!StringUtil.yi(job.Banner))
 				{
 					int code = job.LastException == null ? 0 : job.LastException.y();
