@@ -189,6 +189,7 @@ namespace SftpClient {
                            Job.BytesReceived += position;
                            Job.Offset += position;
                         } catch (IOException) {
+                           throw;
                         }
                      }
                      Job.ErrorCode = nextStep;
