@@ -241,8 +241,7 @@ namespace SftpClient {
 				case 3:
 					// At most five write requests are outstanding at once, and writing stops once
 					// Offset reaches Timeout, which acts as the total length here. An IOException
-					// skips the counter updates, so the same chunk is built again on the next
-					// pass.
+					// skips the counter updates and is passed on to the caller.
 					while (operation.GetRequestIdCount() < 5 && operation.Offset < operation.Timeout)
 					{
 						try
@@ -259,9 +258,15 @@ namespace SftpClient {
 						}
 						catch (IOException)
 						{
+							throw;
 						}
 					}
 					operation.ErrorCode = 4;
+					if (operation.GetRequestIdCount() == 0 && operation.Offset == operation.Timeout)
+					{
+						operation.ErrorCode = 99;
+						RemoveOperation(operation);
+					}
 					break;
 				case 4:
 					{
