@@ -82,6 +82,7 @@ namespace SftpClient
 			AllocateBuffers(32768);
 			useDirectConnection = true;
 			localRoot = ".";
+			this.syncLock = new System.Object();
 		}
 
 		internal SftpSession2(SshSession conn, string host, string port_) : base(conn, host, port_)
@@ -406,8 +407,8 @@ namespace SftpClient
 
 		public void EnqueuePacket(PacketBuffer newMessage)
 		{
-			// Adds and removals lock syncLock. That field is null when the single-host constructor
-			// is used, and lock throws on null, so queue calls on such a session fail.
+			// Adds and removals lock syncLock. The single-host constructor gives that field its own
+			// lock object; the connection-based one uses the connection's.
 			lock (this.syncLock)
 			{
 				this.pendingPackets.Add(newMessage);
