@@ -484,7 +484,7 @@ internal sealed class SftpSession3 : SshServerConnection, IFileListOps {
 			ReadDirectoryEntries(handle, name, attributes[i], returnCode);
 			names[i] = name[0];
 			longNames[i] = mLastPath;
-			if (returnCode[0] == 1) {
+			if (returnCode[0] == 1 || returnCode[0] == 9) {
 				count = i;
 				break;
 			}
@@ -1245,6 +1245,8 @@ internal sealed class SftpSession3 : SshServerConnection, IFileListOps {
 				catch (IOException e) {
 					string msg = "Can't read from file \"" + file.GetFullPath() + "\": " + SftpException.GetMessage(e);
 					OnError(305, msg);
+					returnCode[0] = 4;
+					SetStatusMessage(msg);
 				}
 			}
 			byte[] baseBuffer = mBuffer;
@@ -1291,12 +1293,12 @@ internal sealed class SftpSession3 : SshServerConnection, IFileListOps {
 	public void RenameFile(String oldPath, String newPath, int flags, int[] returnCode) {
 		oldPath = ResolveVirtualPath(oldPath);
 		newPath = ResolveVirtualPath(newPath);
+		NotifyRename(base.GetConnectionName(), GetActiveDirectory(), oldPath, newPath, flags, true, returnCode);
+		if (returnCode[0] != 0) return;
 		if (GetFilePermissions()) {
 			try {
 				string loldPath = ResolveLocalPath(oldPath);
 				string lnewPath = ResolveLocalPath(newPath);
-				NotifyRename(base.GetConnectionName(), GetActiveDirectory(), loldPath, lnewPath, flags, true, returnCode);
-				if (returnCode[0] != 0) return;
 				LocalFile file = new LocalFile(loldPath);
 				if (!file.RenameTo(new LocalFile(lnewPath))) {
 					returnCode[0] = 4;
