@@ -933,6 +933,12 @@ internal sealed class GeneralNameEntry : Asn1Object
 				entry = new Asn1OctetString();
 				break;
 			}
+
+			default:
+			{
+				entry = new Asn1Object();
+				break;
+			}
 		}
 
 		// The tag is stored as context-specific (128 | kind), so rewriting it keeps the same kind.
@@ -1400,6 +1406,7 @@ internal sealed class RsaPrivateKey2 : Asn1Object
 	public RsaPrivateKey2() : base()
 	{
 		this.tag = 48;
+		this.OtherPrimes.SetTopLevel(false);
 	}
 
 	public override void WriteTo(Asn1Codec output)
@@ -1416,7 +1423,7 @@ internal sealed class RsaPrivateKey2 : Asn1Object
 		this.Coefficient.WriteTo(encoder);
 		if (this.OtherPrimes.IsTopLevel())
 		{
-			this.OtherPrimes.SetTag(160);
+			this.OtherPrimes.SetTag(48);
 			this.OtherPrimes.WriteTo(encoder);
 		}
 
