@@ -137,7 +137,7 @@ namespace SftpClient
                 }
                 else
                 {
-                    this.pendingBuffer.Remove(0, count);
+                    this.pendingBuffer = this.pendingBuffer.Remove(0, count);
                 }
             }
         }
