@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
@@ -763,6 +764,9 @@ namespace SftpClient
                 PacketBuffer keyAccepted = SshSession.CreateMessage(60);
                 keyAccepted.WriteString(algorithm);
                 keyAccepted.WriteBlock(keyBlob);
+                string approvedUser = user;
+                string approvedService = service;
+                string approvedAlgorithm = algorithm;
                 request = await this.SendPacketAsync(keyAccepted, 50);
                 if (this.server.b())
                   user = request.ReadEncoded("UTF-8");
@@ -772,7 +776,14 @@ namespace SftpClient
                 method = request.ReadDecoded().ToLower(CultureInfo.InvariantCulture);
                 hasSignature = request.ReadBool();
                 algorithm = request.ReadDecoded();
-                request.ReadBlock();
+                byte[] signedKeyBlob = request.ReadBlock();
+                if (!string.Equals(user, approvedUser, StringComparison.Ordinal) || !string.Equals(service, approvedService, StringComparison.Ordinal) ||
+                    !StringUtil.Ao(method, "publickey") || !string.Equals(algorithm, approvedAlgorithm, StringComparison.Ordinal) ||
+                    signedKeyBlob == null || !signedKeyBlob.SequenceEqual(keyBlob))
+                {
+                  succeeded[0] = false;
+                  partial[0] = false;
+                }
                 keyAccepted = null;
               }
               if (hasSignature)
