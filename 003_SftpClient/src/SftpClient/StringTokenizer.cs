@@ -136,6 +136,8 @@ namespace SftpClient
 					{
 						break;
 					}
+					index--;
+					continue;
 				}
 				if (current <= maxDelimiter && !(this.delimiters.IndexOf(current) < 0))
 				{
