@@ -251,10 +251,12 @@ namespace SftpClient
 				try
 				{
 	    			this.Owner.ReleaseResources();
+	    			this.Owner.LastError = null;
     				new Thread(new ThreadStart(this.ResolveRemoteHostThread)).Start();
-					// Waits for the resolver's NotifyAll. The wait loop has no error condition,
-					// unlike SetLocalHost.
-					while (remoteAddress == null)
+					// Waits for the resolver's NotifyAll. Also stops when the resolver records an
+					// error, because remoteAddress then stays null; an earlier error is cleared
+					// first so it does not end the wait.
+					while (remoteAddress == null && this.Owner.LastError == null)
 						this.Owner.WaitUntilDeadline();
 				}
 				finally
