@@ -130,8 +130,10 @@ namespace SftpClient {
                 try {
                     switch (WindowSize) {
                         case 0:
-                            // With no command set, nothing is sent and the state stays at 0.
+                            // With no command set, nothing is sent; the state stays at 0 on an
+                            // active channel and moves to the reporting step otherwise.
                             if (StringUtil.yi(base.GetFileName())) {
+                                if (!Active) WindowSize = 3;
                                 break;
                             }
                             if (Active) {
