@@ -275,7 +275,7 @@ namespace SftpClient{
 				}
 			}
 			
-			remoteFile = c;
+			localFile = c;
 			closeStreams = true;
 			idle = false;
 		}
