@@ -82,7 +82,7 @@ namespace SftpClient
             }
             catch (System.IO.IOException ioe)
             {
-              OnStatus (305, "Failed to skip '" + startByte + "' bytes for upload stream.") ;
+              throw new SshException (305, "Failed to skip '" + startByte + "' bytes for upload stream.") ;
             }
             pio.BeginDownloadToStream ("", uploadStream, closeStreamOnFinish);
 
@@ -577,6 +577,8 @@ namespace SftpClient
               if (isQueueOwner)
                 throw transferError ;
               FireError (transferError.GetCode (), transferError.GetMessage (), item.GetRemoteFile () , item.GetLocalFile ()) ;
+              item.Pending.SetState (10) ;
+              transferError = null ;
             }
             else if (closed)
             {
