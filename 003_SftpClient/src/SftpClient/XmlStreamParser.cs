@@ -354,6 +354,9 @@ internal sealed class XmlStreamParser: SessionBase {
   valueEnd = 0;
   entityStart = 0;
   entityEnd = 0;
+  hasEntityValue = false;
+  entityValue.Q(0);
+  elementStack.Clear();
   OpenElements.Clear();
   namespaceStack.V();
   RootNode = null;
@@ -632,16 +635,13 @@ internal sealed class XmlStreamParser: SessionBase {
   return allowLeadingDigit;
  }
  /// <summary>
- /// Setting false does not clear the digit start bits already set, and they are set in both cases.
- /// The copy is made only when allow is true, so a false call on an uncopied parser changes the
- /// shared table.
+ /// Setting true sets the digit start bits and setting false clears them. The shared table is
+ /// copied first, so the change never reaches other parsers.
  /// </summary>
  public  void SetAllowLeadingDigit(bool allow) {
-  if (allow) {
-   CopyCharClasses();
-  }
+  CopyCharClasses();
   for (int digit = 48; digit < 58; digit++) {
-   charClasses[digit] |= 0x2;
+   if (allow) charClasses[digit] |= 0x2; else charClasses[digit] = (byte)(charClasses[digit] & ~0x2);
   }
   allowLeadingDigit = allow;
  }
@@ -1978,6 +1978,11 @@ internal sealed class XmlStreamParser: SessionBase {
     while (true) {
      bool isClose=ch=='>';
      if (ch=='&') {
+      if (!hasEntityValue) {
+       hasEntityValue=true;
+       entityValue.Q(0);
+      }
+      valueEnd=position-1;
       state=0xf;
       entityStart=position;
       break;
@@ -2601,6 +2606,11 @@ internal sealed class XmlStreamParser: SessionBase {
     while (true) {
      bool isClose=ch=='>';
      if (ch=='&') {
+      if (!hasEntityValue) {
+       hasEntityValue=true;
+       entityValue.Q(0);
+      }
+      valueEnd=position-1;
       state=0xf;
       entityStart=position;
       break;
