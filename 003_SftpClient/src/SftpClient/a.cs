@@ -714,6 +714,12 @@ namespace SftpClient {
 			}
 		}
 
+		private void FillWithRandom(byte[] buffer, int offset, int count) {
+			if (buffer == null || count == 0) return;
+			count = System.Math.Min(count, buffer.Length - offset);
+			this.RandomEngine().GetBytes(buffer, offset, count);
+		}
+
 		public void InitializeRandomSource(string source) {
 			this.algorithmId = 54;
 			string name = source.ToLower(System.Globalization.CultureInfo.InvariantCulture);
@@ -750,19 +756,18 @@ namespace SftpClient {
 				if (DrbgRandom.IsUninitialized()) {
 					DrbgRandom.InitializeRandomSource("hash_drbg");
 				}
-				// Every path fills with non-zero bytes, so no byte from these helpers is ever
-				// zero.
-				DrbgRandom.FillWithNonZeroRandom(buffer, offset, count);
+				// Every path fills with uniformly random bytes, which may include zero.
+				DrbgRandom.FillWithRandom(buffer, offset, count);
 			} else if (IsFipsEnforced()) {
 				if (FipsRandom.IsUninitialized()) {
 					FipsRandom.InitializeRandomSource("rng");
 				}
-				FipsRandom.FillWithNonZeroRandom(buffer, offset, count);
+				FipsRandom.FillWithRandom(buffer, offset, count);
 			} else {
 				if (DefaultRandom.IsUninitialized()) {
 					DefaultRandom.InitializeRandomSource("rng");
 				}
-				DefaultRandom.FillWithNonZeroRandom(buffer, offset, count);
+				DefaultRandom.FillWithRandom(buffer, offset, count);
 			}
 		}
 
@@ -918,7 +923,7 @@ namespace SftpClient {
 			int id;
 			// AES-CCM and AES-OCB share id 0 with plain AES, so they are excluded by name before
 			// the id checks.
-			if (algorithm.Equals("aes-ccm") || algorithm.Equals("aes-ocb")) return false;
+			if (algorithm.Equals("aes-ccm", StringComparison.OrdinalIgnoreCase) || algorithm.Equals("aes-ocb", StringComparison.OrdinalIgnoreCase)) return false;
 			id = GetSymmetricId(algorithm);
 			if (ICharsetProvider.W()) {
 				if (id == 15 && ivLength == 12) return true;
