@@ -603,7 +603,7 @@ namespace SftpClient
             // At least four code-length lengths are always sent. d ends just past the last nonzero
             // entry in transmission order.
             int d = 4;
-            for (int i = 18; i > d; i--)
+            for (int i = 18; i >= d; i--)
                 if (CodeLengthTree.Lengths[(int)CodeLengthOrder[i]] != 0)
                     d = i + 1;
             // The first bit marks the final block, and type 2 means dynamic Huffman codes.
