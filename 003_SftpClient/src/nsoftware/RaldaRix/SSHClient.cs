@@ -1248,12 +1248,15 @@ namespace nsoftware.RaldaRix {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception error = null;
 
 				// Post queues the work and returns at once, so the loop below does the waiting.
 				// Post is used here rather than Send.
 				invoker.Post(new System.Threading.SendOrPostCallback((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					} catch (System.Exception ex) {
+						error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
 					} finally {
 						// This is set in finally so that the wait loop ends even when the handler
 						// throws.
@@ -1266,6 +1269,8 @@ namespace nsoftware.RaldaRix {
 				while (!finished) {
 					SftpClient.ThreadHelper.Wait(syncObj, 10);
 				}
+				if (error != null)
+					throw error;
 			}
 		}
 
