@@ -12,6 +12,7 @@ namespace nsoftware.async.RaldaRix{
 		#region Async Method Definitions
 		private sealed partial class UploadStreamStateMachine : IAsyncStateMachine
 		{
+			private bool guardHeld;
 			void IAsyncStateMachine.MoveNext()
 			{
 				int num = State;
@@ -44,6 +45,7 @@ namespace nsoftware.async.RaldaRix{
 									GuardAwaiter = default(TaskAwaiter);
 									num = (State = -1);
 									awaiter.GetResult();
+									guardHeld = true;
 								}
 								else if (!Owner.disposed)
 								{
@@ -57,6 +59,7 @@ namespace nsoftware.async.RaldaRix{
 										return;
 									}
 									awaiter.GetResult();
+									guardHeld = true;
 								}
 								((SftpClient.SessionBase)Owner.obj).SetCancellationToken(cancellationToken);
 								// The token is set on the session before the call so the call can
@@ -96,8 +99,9 @@ namespace nsoftware.async.RaldaRix{
 							// After disposal the guard was never taken on entry, so it must not be
 							// released here either; releasing it would raise the semaphore count
 							// above what the acquire path expects.
-							if (!Owner.disposed)
+							if (!Owner.disposed && guardHeld)
 							{
+								guardHeld = false;
 								Owner.SetUploadStreamGuard.Release();
 							}
 						}
@@ -125,6 +129,7 @@ namespace nsoftware.async.RaldaRix{
 		private sealed class LogoffStateMachine : IAsyncStateMachine
 		{
 			public SSHPlex Owner;
+			private bool guardHeld;
 			public CancellationToken cancellationToken;
 			public int State;
 			public AsyncTaskMethodBuilder Builder;
@@ -162,6 +167,7 @@ namespace nsoftware.async.RaldaRix{
 									awaiter = default(TaskAwaiter);
 									num = (State = -1);
 									current.GetResult();
+									guardHeld = true;
 								}
 								else if (!Owner.disposed)
 								{
@@ -175,6 +181,7 @@ namespace nsoftware.async.RaldaRix{
 										return;
 									}
 									current.GetResult();
+									guardHeld = true;
 								}
 								((SftpClient.SessionBase)Owner.obj).SetCancellationToken(cancellationToken);
 								current = Owner.obj.K().GetAwaiter();
@@ -203,8 +210,9 @@ namespace nsoftware.async.RaldaRix{
 						if (num < 0)
 						{
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(CancellationToken.None);
-							if (!Owner.disposed)
+							if (!Owner.disposed && guardHeld)
 							{
+								guardHeld = false;
 								Owner.SSHLogoffGuard.Release();
 							}
 						}
@@ -234,6 +242,7 @@ namespace nsoftware.async.RaldaRix{
 			public SSHPlex Owner;
 			public string SSHHost;
 			public int SSHPort;
+			private bool guardHeld;
 			public CancellationToken cancellationToken;
 			public int State;
 			public AsyncTaskMethodBuilder Builder;
@@ -269,12 +278,13 @@ namespace nsoftware.async.RaldaRix{
 									awaiter = default(TaskAwaiter);
 									num = (State = -1);
 									current.GetResult();
+									guardHeld = true;
 								}
 								else if (!Owner.disposed)
 								{
 									// A cancelled token makes WaitAsync fault, and GetResult
-									// rethrows that; num is then -1, so the finally block releases
-									// a guard this call never acquired.
+									// rethrows that; the guard is then not held, so the finally
+									// block leaves it alone.
 									current = Owner.SSHLogonGuard.WaitAsync(cancellationToken).GetAwaiter();
 									if (!current.IsCompleted)
 									{
@@ -285,6 +295,7 @@ namespace nsoftware.async.RaldaRix{
 										return;
 									}
 									current.GetResult();
+									guardHeld = true;
 								}
 								((SftpClient.SessionBase)Owner.obj).SetCancellationToken(cancellationToken);
 								current = Owner.obj.T(SSHHost, SSHPort).GetAwaiter();
@@ -311,8 +322,9 @@ namespace nsoftware.async.RaldaRix{
 						if (num < 0)
 						{
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(CancellationToken.None);
-							if (!Owner.disposed)
+							if (!Owner.disposed && guardHeld)
 							{
+								guardHeld = false;
 								Owner.SSHLogonGuard.Release();
 							}
 						}
@@ -340,6 +352,7 @@ namespace nsoftware.async.RaldaRix{
 		private sealed class UpdateFileAttributesStateMachine : IAsyncStateMachine
 		{
 			public SSHPlex Owner;
+			private bool guardHeld;
 			public CancellationToken cancellationToken;
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
@@ -377,6 +390,7 @@ namespace nsoftware.async.RaldaRix{
 								awaiter = default(TaskAwaiter);
 								num = (State = -1);
 								current.GetResult();
+								guardHeld = true;
 							}
 							else if (!Owner.disposed)
 							{
@@ -390,6 +404,7 @@ namespace nsoftware.async.RaldaRix{
 									return;
 								}
 								current.GetResult();
+								guardHeld = true;
 							}
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(cancellationToken);
 							pending = Owner.obj.Kr().GetAwaiter();
@@ -418,8 +433,9 @@ namespace nsoftware.async.RaldaRix{
 						if (num < 0)
 						{
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(CancellationToken.None);
-							if (!Owner.disposed)
+							if (!Owner.disposed && guardHeld)
 							{
+								guardHeld = false;
 								Owner.UpdateFileAttributesGuard.Release();
 							}
 						}
@@ -447,6 +463,7 @@ namespace nsoftware.async.RaldaRix{
 		private sealed class UploadStateMachine : IAsyncStateMachine
 		{
 			public SSHPlex Owner;
+			private bool guardHeld;
 			public CancellationToken cancellationToken;
 			public int State;
 			public AsyncTaskMethodBuilder<string> Builder;
@@ -484,6 +501,7 @@ namespace nsoftware.async.RaldaRix{
 								awaiter = default(TaskAwaiter);
 								num = (State = -1);
 								current.GetResult();
+								guardHeld = true;
 							}
 							else if (!Owner.disposed)
 							{
@@ -499,6 +517,7 @@ namespace nsoftware.async.RaldaRix{
 									return;
 								}
 								current.GetResult();
+								guardHeld = true;
 							}
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(cancellationToken);
 							pending = Owner.obj.Kl().GetAwaiter();
@@ -525,8 +544,9 @@ namespace nsoftware.async.RaldaRix{
 						if (num < 0)
 						{
 							((SftpClient.SessionBase)Owner.obj).SetCancellationToken(CancellationToken.None);
-							if (!Owner.disposed)
+							if (!Owner.disposed && guardHeld)
 							{
+								guardHeld = false;
 								Owner.UploadGuard.Release();
 							}
 						}
