@@ -70,7 +70,7 @@ namespace ugc_fwupdate_cli.Services
 
                                 var command = "top -n 1 -b";
                                 var subCommand = @"grep " + ObservedProcessList[i];
-                                StringReader tmpResultStringReader = new StringReader(sshClient.CreateCommand(command + " | " + subCommand).Execute());
+                                StringReader tmpResultStringReader = new StringReader(sshClient.CreateCommand(command + " | grep '" + ObservedProcessList[i] + "'").Execute());
 
                                 #region Store to CSV file
                                 while (true)
