@@ -140,6 +140,7 @@ namespace Tests.Cli
                 Assert.StartsWith("Time,ProcessName,CPU%,Virtual Memory(%)", csv);
                 Assert.Contains(",4900app.exe,", csv);
                 Assert.Contains(",redis-server,", csv);
+                Assert.Contains(",nginx: worker process,", csv);
             }
             finally
             {
