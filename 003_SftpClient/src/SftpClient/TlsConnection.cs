@@ -1401,6 +1401,10 @@ namespace SftpClient {
                     ByteReader renegotiationInfo = new ByteReader(data);
                     int infoLength = renegotiationInfo.t();
                     if (infoLength == 0) {
+                        if (handshakeState == 10) {
+                            SendAlert(2, 47);
+                            throw new EngineException(286, "Invalid EXT_RENEGOTIATION_INFO");
+                        }
                         clientVerifyData = serverVerifyData = ICharsetProvider.izg;
                     } else {
                         if (infoLength != 12 && infoLength != 36) {
@@ -1509,7 +1513,7 @@ namespace SftpClient {
                 byte[] sentinel = null;
                 if (version == 771) {
                     sentinel = CertPolicyResult.WS;
-                } else if (version == 770) {
+                } else if (version == 770 || version == 769) {
                     sentinel = CertPolicyResult.Wf;
                 }
                 if (sentinel != null) {
