@@ -2303,7 +2303,7 @@ namespace SftpClient {
                         hashName = "SHA256";
                         if (pendingState.jtp == 2) hashName = "SHA384";
                     }
-                    if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
+                    if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1281) hashName = "SHA384"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
                         hashName = "SHA256";
                         pss = true;
                     } else if (scheme == 2053 || scheme == 2058) {
@@ -2336,7 +2336,7 @@ namespace SftpClient {
                     hashName = "SHA256";
                     if (pendingState.jtp == 2) hashName = "SHA384";
                 }
-                if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
+                if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1281) hashName = "SHA384"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
                     hashName = "SHA256";
                     pss = true;
                 } else if (scheme == 2053 || scheme == 2058) {
