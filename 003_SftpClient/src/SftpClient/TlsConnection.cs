@@ -3016,7 +3016,7 @@ namespace SftpClient {
                     chain = new NativeCertificate[]{localCertificate};
                 }
                 for (int index = 0; chain != null && index < chain.Length; index++) {
-                    if (index == chain.Length - 1 && index > 0) {
+                    if (index == chain.Length - 1 && index > 0 && chain[index].IsSelfSigned()) {
                         break;
                     }
                     byte[] encoded = chain[index].GetRawData();
