@@ -574,6 +574,11 @@ namespace SftpClient
 					SSLSockFilter.FreeContextBuffer(pvSecBufferHolder);
 				}
 			}
+			else if (num3 < 0)
+			{
+				this.inHandshake = false;
+				throw new SshException(276, string.Format("Error during handshake: {0}", NSSystem.FormatMessage(num3)));
+			}
 		}
 
 		/// <summary>
@@ -757,7 +762,9 @@ namespace SftpClient
 								string[] details = new string[1];
 								string[] errors = new string[1];
 								uint verifyResult = await ChainVerifier.a(certificates[0], intermediates, this.trustedCertificates, this.verificationOptions.R, "", 0, details, errors, 0, true, "");
-								if (verifyResult == 0U)
+								// The host name (unless the high policy bit skips it) and any
+								// configured revocation check must pass as well.
+								if (verifyResult == 0U && (isServer || (this.policyFlags & 2147483648L) != 0L || StringUtil.yi(this.serverName) || ChainVerifier.o(this.serverName, certificates[0], null) == TlsUtilities.NullCipherSuite) && ((this.verificationOptions.d <= 0 && this.verificationOptions.Q <= 0) || await ChainVerifier.c(certificates[0], "", chain, "", 0, details, errors, this.verificationOptions.h()) == 0U))
 								{
 									this.logSink.SendMessage("Verified certificate chain with trusted CA certificates successfully");
 									result = 0;
