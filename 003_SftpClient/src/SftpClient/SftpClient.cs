@@ -1295,7 +1295,7 @@ namespace SftpClient
         private static bool IsCngSymmetricSupported(string c, int d, CipherMode e, string m)
         {
             // CCM and OCB share the AES id but are never offered to CNG.
-            if (c.Equals("aes-ccm") || c.Equals("aes-ocb"))
+            if (c.Equals("aes-ccm", StringComparison.OrdinalIgnoreCase) || c.Equals("aes-ocb", StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
