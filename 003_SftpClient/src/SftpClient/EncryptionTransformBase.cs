@@ -224,9 +224,10 @@ namespace SftpClient
 				}
 				if (padding != PaddingMode.None)
 				{
-					// Full padding is added even when the input is block-aligned. Example: 16-byte
-					// blocks and 32 bytes add 16 bytes of value 16 under PKCS7.
-					int num2 = inputBlockSize - num;
+					// Full padding is added even when the input is block-aligned, except with Zeros
+					// padding, which adds nothing. Example: 16-byte blocks and 32 bytes add 16 bytes
+					// of value 16 under PKCS7.
+					int num2 = (padding == PaddingMode.Zeros && num == 0) ? 0 : inputBlockSize - num;
 					if (num2 > 0)
 					{
 						byte[] array2 = new byte[inputCount + num2];
