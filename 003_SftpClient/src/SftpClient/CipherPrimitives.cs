@@ -103,11 +103,10 @@
  			{
  				throw new CryptographicException("m_Step should not be ZERO.");
  			}
- 			int size = limit.B(current).s(step).k(BigNum.afc)
- 				.l();
+ 			BigNum count = limit.B(current).s(step).k(BigNum.afc);
  			// One sieve window covers at most 32768 candidates. Larger ranges are scanned window
  			// by window in NextKey.
- 			size = (size < 32768) ? size : 32768;
+ 			int size = (count.w(BigNum.e(32768)) < 0) ? count.l() : 32768;
  			sieve = new bool[size];
  			BigNum residue = null;
  			int index = 0;
