@@ -968,16 +968,17 @@ namespace SftpClient {
       if (expectedLength == -1) {
         // We do not know the total.
         while (!q.dX()) {
+          byte[] br;
           try {    
             g = q.dj();
-            byte[] br = q.dz();
+            br = q.dz();
             TotalLength += br.Length;
-            // Sink must be set on this path; the parameterless constructor leaves it null.
-            Sink.Write(br, 0, br.Length);
           }
           catch (System.Exception) {
             return g;
           }
+          // Sink must be set on this path; the parameterless constructor leaves it null.
+          Sink.Write(br, 0, br.Length);
         } // while.
           
         isComplete = true;
@@ -986,18 +987,19 @@ namespace SftpClient {
       
       while (bytesRead < expectedLength) {
         // We know the total length.
+        byte[] bg;
         try {
           g = q.dj();
-          byte[] bg = q.dz();
+          bg = q.dz();
           // bytesRead counts encoded bytes consumed, not decompressed output, so the loop ends
           // once the encoded total is reached.
           bytesRead += (q.dj() - g);
           TotalLength += bg.Length;
-          Sink.Write(bg, 0, bg.Length);
         }
         catch (System.Exception) {
           return g;
         }
+        Sink.Write(bg, 0, bg.Length);
       } // while.
       
       isComplete = true;
