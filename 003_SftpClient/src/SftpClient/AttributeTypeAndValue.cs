@@ -48,7 +48,7 @@ internal sealed class AttributeTypeAndValue {
 		// Tag 0 means the value was not read from DER, so a string type is chosen from the OID and
 		// text.
 		if (this.tag == 0) {
-			this.tag = SelectStringTag(TypeOid, this.Value);
+			this.tag = SelectStringTag(LookupOidName(TypeOid), this.Value);
 		}
 		string value = UnescapeValue(this.Value);
 		writer.BeginSequence();
