@@ -261,8 +261,7 @@ namespace SftpClient
         throw new SshException(202, "Please set the slot id first");
 
       // Flags value 6 is CKF_SERIAL_SESSION plus CKF_RW_SESSION, so the session is serial and
-      // read-write. The session handle is written here before login, so a failed login still
-      // leaves an open session behind.
+      // read-write. A failed login closes the session again.
       int ret = openSession(slotId, new IntPtr(6), IntPtr.Zero, null, ref sessionHandle);
       this.CheckResult(ret, "C_OpenSession");
 
@@ -270,7 +269,11 @@ namespace SftpClient
       // 0x100 is CKR_USER_ALREADY_LOGGED_IN. Another session on the same token may already be
       // logged in, so that result counts as success and is not raised as an error.
       if (ret != 0 && ret != 0x100)
+      {
+        closeSession(sessionHandle);
+        sessionHandle = IntPtr.Zero;
         this.CheckResult(ret, "C_Login");
+      }
 
       loggedIn = true;
       // The PIN is kept only for the life of the session. ResetSession clears it, and
@@ -381,7 +384,14 @@ namespace SftpClient
 
           try
           {
-            keyAttr = GetAttributes(result[i], attrCodes);
+            try
+            {
+              keyAttr = GetAttributes(result[i], attrCodes);
+            }
+            catch (SshException)
+            {
+              keyAttr = GetAttributes(result[i], new[] { CKA_CLASS, CKA_KEY_TYPE, CKA_ID, CKA_LABEL });
+            }
 
             // CKK_* and CKO_* values are CK_ULONG in PKCS#11. Reading 4 bytes takes the low half
             // of the value on little-endian platforms.
@@ -390,8 +400,8 @@ namespace SftpClient
             Marshal.Copy(keyAttr[2].Value, id, 0, keyAttr[2].Length);
             byte[] label = new byte[keyAttr[3].Length];
             Marshal.Copy(keyAttr[3].Value, label, 0, keyAttr[3].Length);
-            byte[] value = new byte[keyAttr[4].Length];
-            Marshal.Copy(keyAttr[4].Value, value, 0, value.Length);
+            byte[] value = new byte[keyAttr.Length > 4 ? keyAttr[4].Length : 0];
+            if (value.Length > 0) Marshal.Copy(keyAttr[4].Value, value, 0, value.Length);
 
             NotifyKeyFound(id, StringUtil.GetString(label), value, "SecretKey", keyType, -1);
           }
@@ -1469,6 +1479,7 @@ namespace SftpClient
       public IntPtr TotalPublicMemory;
       public IntPtr FreePublicMemory;
       public IntPtr TotalPrivateMemory;
+      public IntPtr FreePrivateMemory;
       public Version2 HardwareVersion;
       public Version2 FirmwareVersion;
       [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
