@@ -190,7 +190,8 @@ namespace SftpClient
 					if (!StringHelper.hx(polc, polp[i]))
 					{
 						ps[0] |= 0x10;
-						if (certstat != null) certstat[i] |= 0x8;
+						// The usages are read from the leaf certificate, so its element is marked.
+						if (certstat != null) certstat[0] |= 0x8;
 					}
 				}
 			}
