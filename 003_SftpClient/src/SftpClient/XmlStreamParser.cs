@@ -1370,14 +1370,13 @@ internal sealed class XmlStreamParser: SessionBase {
   int separator=name.IndexOf(':');
   if (separator > 0){
    prefix = StringUtil.P(name, 0, separator);
-   // The "xml" URI set here is replaced by AttributeNamespace below, which needs a binding on the
-   // stack.
+   // The "xml" URI set here is kept; AttributeNamespace below runs only when no URI is set.
    if (prefix.Equals("xml")){
     uri = "http://www.w3.org/XML/1998/namespace";
    }
    localName = StringUtil.Au(name, separator + 1);
   }
-  uri=AttributeNamespace(prefix);
+  if (uri.Length==0) uri=AttributeNamespace(prefix);
   return new ElementInfo(prefix, localName, uri, name);
  }
  private  void ParseTo(int end){
