@@ -524,6 +524,8 @@ namespace SftpClient
             this.nameEnd = 0;
             this.entityStart = 0;
             this.entityEnd = 0;
+            this.hasAttributeValue = false;
+            this.attributeValue.e(0);
             this.openElements.Clear();
             this.elementStack.Clear();
             this.namespaceScope.W();
