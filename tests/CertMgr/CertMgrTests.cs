@@ -86,6 +86,15 @@ namespace Tests.CertMgr
         }
 
         [Fact]
+        public void SubjectAltNamesWithANameOfAnotherKind()
+        {
+            pki.OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout san.key -out san.pem -days 30 -subj /CN=san.test -addext subjectAltName=DNS:san.test,RID:1.2.3.4");
+            CertificateManager obj = Engine();
+            obj.SaveCertificate(pki.Path("san.pem"));
+            Assert.StartsWith("DNS:san.test, RID:", obj.GetOrSetConfig("SubjectAltNames"));
+        }
+
+        [Fact]
         public void ReadCsr()
         {
             CertificateManager obj = Engine();
