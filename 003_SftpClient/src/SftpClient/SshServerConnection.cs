@@ -867,6 +867,7 @@ namespace SftpClient
                 SftpClient.ByteReader reply = SftpClient.SshTransportBase.CreateMessage(60);
                 reply.WriteString (algorithm);
                 reply.WriteBlob (keyBlob);
+                String approvedUser = user, approvedService = service, approvedAlgorithm = algorithm;
                 packet = SendAndWait (reply, 50);
                 if (_server.UsesUtf8())
                 {
@@ -882,7 +883,14 @@ namespace SftpClient
                   System.Globalization.CultureInfo.InvariantCulture);
                 hasSignature = packet.ReadBoolean ();
                 algorithm = packet.ReadString ();
-                packet.ReadBlob ();
+                byte[] signedKeyBlob = packet.ReadBlob ();
+                // The signed request must name the approved user, service, method and key.
+                if (user != approvedUser || service != approvedService || method != "publickey" ||
+                    algorithm != approvedAlgorithm || !SftpClient.StringHelper.BytesEqual(signedKeyBlob, keyBlob))
+                {
+                  success[0] = false;
+                  partialSuccess[0] = false;
+                }
               }
               if(hasSignature) {
                 SftpClient.NativeCertificate certificate;
