@@ -105,12 +105,11 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> Append(CancellationToken cancellationToken) {
             RTKCheck();
 
+            // Each operation kind has its own guard, so a second Append waits for the first to
+            // finish while other kinds of call can run at the same time. After disposal the
+            // guard is skipped on entry and exit alike.
+            if (!disposed) await AppendGuard.WaitAsync(cancellationToken);
             try {
-
-                // Each operation kind has its own guard, so a second Append waits for the first to
-                // finish while other kinds of call can run at the same time. After disposal the
-                // guard is skipped on entry and exit alike.
-                if (!disposed) await AppendGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.z();
             }
@@ -136,11 +135,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task CancelOperation(string operationId, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // CancelOperation calls are serialized among themselves only, so a cancel request
+            // does not wait behind the operation it targets.
+            if (!disposed) await CancelOperationGuard.WaitAsync(cancellationToken);
             try {
-
-                // CancelOperation calls are serialized among themselves only, so a cancel request
-                // does not wait behind the operation it targets.
-                if (!disposed) await CancelOperationGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // The operation id is passed to the engine as given.
                 await obj.yb(operationId);
@@ -164,11 +162,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task ChangeRemotePath(string remotePath, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Only ChangeRemotePath calls are serialized here. Other kinds of call that run
+            // concurrently share the same remote working directory.
+            if (!disposed) await ChangeRemotePathGuard.WaitAsync(cancellationToken);
             try {
-
-                // Only ChangeRemotePath calls are serialized here. Other kinds of call that run
-                // concurrently share the same remote working directory.
-                if (!disposed) await ChangeRemotePathGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.h(remotePath);
             }
@@ -191,9 +188,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<bool> CheckFileExists(CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await CheckFileExistsGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await CheckFileExistsGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // The check runs under its own guard. The result is taken from the engine as
                 // returned.
@@ -219,9 +215,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // Config calls are serialized with each other, so two settings are never applied
                 // to the engine at the same moment.
@@ -246,11 +241,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task Connect(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Connect is guarded only against other Connect calls, not against Disconnect or
+            // the logon calls.
+            if (!disposed) await ConnectGuard.WaitAsync(cancellationToken);
             try {
-
-                // Connect is guarded only against other Connect calls, not against Disconnect or
-                // the logon calls.
-                if (!disposed) await ConnectGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.g();
             }
@@ -273,10 +267,9 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> CreateFile(string fileName, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // This creates an empty file. The file name is passed to the engine unchanged.
+            if (!disposed) await CreateFileGuard.WaitAsync(cancellationToken);
             try {
-
-                // This creates an empty file. The file name is passed to the engine unchanged.
-                if (!disposed) await CreateFileGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.w(fileName);
             }
@@ -299,11 +292,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> DeleteFile(string fileName, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // The file name is passed to the engine unchanged. Deletes are serialized only
+            // against other deletes.
+            if (!disposed) await DeleteFileGuard.WaitAsync(cancellationToken);
             try {
-
-                // The file name is passed to the engine unchanged. Deletes are serialized only
-                // against other deletes.
-                if (!disposed) await DeleteFileGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.x(fileName);
             }
@@ -326,11 +318,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task Disconnect(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Disconnect takes only its own guard, so it can run while calls of other kinds
+            // are still in progress.
+            if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
             try {
-
-                // Disconnect takes only its own guard, so it can run while calls of other kinds
-                // are still in progress.
-                if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.f();
             }
@@ -382,11 +373,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> Download(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Download, Upload and Append use separate guards, so transfers in different
+            // directions can overlap on one connection.
+            if (!disposed) await DownloadGuard.WaitAsync(cancellationToken);
             try {
-
-                // Download, Upload and Append use separate guards, so transfers in different
-                // directions can overlap on one connection.
-                if (!disposed) await DownloadGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.A();
             }
@@ -409,11 +399,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> Execute(string command, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Only one Execute runs at a time. Execute, SendCommand and the stdin senders each
+            // use their own guard.
+            if (!disposed) await ExecuteGuard.WaitAsync(cancellationToken);
             try {
-
-                // Only one Execute runs at a time. Execute, SendCommand and the stdin senders each
-                // use their own guard.
-                if (!disposed) await ExecuteGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.y(command);
             }
@@ -436,11 +425,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task Interrupt(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Interrupt has a separate guard, so it is not blocked by a running Execute or
+            // SendCommand.
+            if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
             try {
-
-                // Interrupt has a separate guard, so it is not blocked by a running Execute or
-                // SendCommand.
-                if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.s();
             }
@@ -463,11 +451,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> ListDirectory(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Listings are serialized among themselves only, so a listing may run while a
+            // directory is being created or removed.
+            if (!disposed) await ListDirectoryGuard.WaitAsync(cancellationToken);
             try {
-
-                // Listings are serialized among themselves only, so a listing may run while a
-                // directory is being created or removed.
-                if (!disposed) await ListDirectoryGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.v();
             }
@@ -490,10 +477,9 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> MakeDirectory(string newDir, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Directory creation is serialized only against other MakeDirectory calls.
+            if (!disposed) await MakeDirectoryGuard.WaitAsync(cancellationToken);
             try {
-
-                // Directory creation is serialized only against other MakeDirectory calls.
-                if (!disposed) await MakeDirectoryGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.l(newDir);
             }
@@ -516,9 +502,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task QueryFileAttributes(CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await QueryFileAttributesGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await QueryFileAttributesGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // The query returns nothing directly. Whatever it produces is left to the engine.
                 await obj.n();
@@ -542,11 +527,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> QueryRemotePath(CancellationToken cancellationToken) {
             RTKCheck();
             
+            // The result reflects the shared working directory, which a concurrent
+            // ChangeRemotePath may alter.
+            if (!disposed) await QueryRemotePathGuard.WaitAsync(cancellationToken);
             try {
-
-                // The result reflects the shared working directory, which a concurrent
-                // ChangeRemotePath may alter.
-                if (!disposed) await QueryRemotePathGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.j();
             }
@@ -569,10 +553,9 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> RemoveDirectory(string dirName, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Directory removal is serialized only against other RemoveDirectory calls.
+            if (!disposed) await RemoveDirectoryGuard.WaitAsync(cancellationToken);
             try {
-
-                // Directory removal is serialized only against other RemoveDirectory calls.
-                if (!disposed) await RemoveDirectoryGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.k(dirName);
             }
@@ -595,10 +578,9 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> RenameFile(string newName, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Only the new name is passed here. Renames are serialized against each other.
+            if (!disposed) await RenameFileGuard.WaitAsync(cancellationToken);
             try {
-
-                // Only the new name is passed here. Renames are serialized against each other.
-                if (!disposed) await RenameFileGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.m(newName);
             }
@@ -621,9 +603,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SendCommand(string command, CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await SendCommandGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await SendCommandGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // Commands sent this way are serialized only against other SendCommand calls.
                 await obj.t(command);
@@ -647,11 +628,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SendStdinBytes(byte[] data, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Sequential SendStdinBytes calls reach the engine one at a time, in the order in
+            // which each one enters the guard.
+            if (!disposed) await SendStdinBytesGuard.WaitAsync(cancellationToken);
             try {
-
-                // Sequential SendStdinBytes calls reach the engine one at a time, in the order in
-                // which each one enters the guard.
-                if (!disposed) await SendStdinBytesGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.c(data);
             }
@@ -674,11 +654,10 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SendStdinText(string text, CancellationToken cancellationToken) {
             RTKCheck();
             
+            // Text and byte sends use different guards, so a text send and a byte send can run
+            // at the same time.
+            if (!disposed) await SendStdinTextGuard.WaitAsync(cancellationToken);
             try {
-
-                // Text and byte sends use different guards, so a text send and a byte send can run
-                // at the same time.
-                if (!disposed) await SendStdinTextGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 await obj.C(text);
             }
@@ -701,9 +680,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SetDownloadStream(System.IO.Stream downloadStream, CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await SetDownloadStreamGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await SetDownloadStreamGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // Only the stream reference is handed to the engine here. It is not read or
                 // written until a later Download.
@@ -728,9 +706,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SetUploadStream(System.IO.Stream uploadStream, CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await SetUploadStreamGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await SetUploadStreamGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // Only the stream reference is handed to the engine here. It is not read until a
                 // later Upload or Append.
@@ -755,9 +732,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SSHLogoff(CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await SSHLogoffGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await SSHLogoffGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // The token is given both to the session and directly to the logoff call.
                 await obj.g(cancellationToken);
@@ -781,9 +757,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task SSHLogon(string SSHHost, int SSHPort, CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await SSHLogonGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await SSHLogonGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // The host and port are passed through unchanged. As with logoff, the token
                 // reaches the engine by both routes.
@@ -808,9 +783,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> UpdateFileAttributes(CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await UpdateFileAttributesGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await UpdateFileAttributesGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 // Attribute updates are serialized only against other updates, not against
                 // QueryFileAttributes.
@@ -835,9 +809,8 @@ namespace nsoftware.@async.RaldaRix {
         public async Task<string> Upload(CancellationToken cancellationToken) {
             RTKCheck();
             
+            if (!disposed) await UploadGuard.WaitAsync(cancellationToken);
             try {
-
-                if (!disposed) await UploadGuard.WaitAsync(cancellationToken);
                 ((SessionBase)obj).SetCancellationToken(cancellationToken);
                 return await obj.D();
             }
