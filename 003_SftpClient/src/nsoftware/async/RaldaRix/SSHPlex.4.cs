@@ -17,11 +17,11 @@ namespace nsoftware.@async.RaldaRix {
       /// </summary>
       public async Task<bool> CheckFileExistsAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        // The semaphore is awaited only while the component is not disposed. After disposal,
+        // calls go straight to the engine unserialized, and the finally block skips Release to
+        // match.
+        if (!disposed) await CheckFileExistsGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          // The semaphore is awaited only while the component is not disposed. After disposal,
-          // calls go straight to the engine unserialized, and the finally block skips Release to
-          // match.
-          if (!disposed) await CheckFileExistsGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           bool result = await obj.h().ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -36,8 +36,8 @@ namespace nsoftware.@async.RaldaRix {
           // The token is reset on every exit path, including failure and cancellation, so a later
           // call never runs under a token left behind by an earlier one.
           obj.SetCancellationToken(System.Threading.CancellationToken.None);
-          // This release pairs with the wait above. If WaitAsync throws because the token was
-          // already cancelled, this still runs and releases a slot that was never taken.
+          // This release pairs with the wait above. The wait stands before the try, so a wait
+          // that throws because the token was already cancelled releases nothing.
           if (!disposed) CheckFileExistsGuard.Release();
         }
       }
@@ -62,10 +62,10 @@ namespace nsoftware.@async.RaldaRix {
           SftpClient.LicenseKeyReader.G(runtimeKey);
         }
         RTKCheck();
+        // Every other key goes to the engine under ConfigGuard. Each operation has its own
+        // guard, so a Config call is not blocked by a running Execute or Download.
+        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          // Every other key goes to the engine under ConfigGuard. Each operation has its own
-          // guard, so a Config call is not blocked by a running Execute or Download.
-          if (!disposed) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           string result = await obj.GetConfigAsync(configurationString).ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -82,8 +82,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task ConnectAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await ConnectGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await ConnectGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           await obj.BO().ConfigureAwait(continueOnCapturedContext: false);
         }
@@ -99,8 +99,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task<string> CreateFileAsync(string fileName, CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await CreateFileGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await CreateFileGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           string result = await obj.pk(fileName).ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -117,8 +117,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task<string> DeleteFileAsync(string fileName, CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           string result = await obj.pQ(fileName).ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -135,8 +135,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task DisconnectAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           await obj.BT().ConfigureAwait(continueOnCapturedContext: false);
         }
@@ -156,8 +156,8 @@ namespace nsoftware.@async.RaldaRix {
       /// </summary>
       public async Task DoEventsAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           await obj.RunAsync().ConfigureAwait(continueOnCapturedContext: false);
         }
@@ -173,8 +173,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task<string> DownloadAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await DownloadGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await DownloadGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           string result = await obj.KT().ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -191,8 +191,8 @@ namespace nsoftware.@async.RaldaRix {
 
       public async Task<string> ExecuteAsync(string command, CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await ExecuteGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await ExecuteGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           string result = await obj.yu(command).ConfigureAwait(continueOnCapturedContext: false);
           return result;
@@ -213,8 +213,8 @@ namespace nsoftware.@async.RaldaRix {
       /// </summary>
       public async Task InterruptAsync(CancellationToken cancellationToken) {
         RTKCheck();
+        if (!disposed) await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
         try {
-          if (!disposed) await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
           obj.SetCancellationToken(cancellationToken);
           await obj.TE().ConfigureAwait(continueOnCapturedContext: false);
         }
