@@ -126,11 +126,10 @@ internal sealed class FirewallSettings2 : CloneableBase {
   }
 
   /// <summary>
-  /// Description is not guarded by the connected state and may be null, which breaks Equals and
-  /// GetHashCode.
+  /// Description is not guarded by the connected state; null is stored as an empty string.
   /// </summary>
   public void SetDescription(string value) {
-    description = value;
+    description = (value != null) ? value : "";
   }
 
   /// <summary>
