@@ -23,9 +23,9 @@ namespace SftpClient {
       ThreadHelper.e(fieldFormats, "env:variablevalue", "%s,s");
       ThreadHelper.e(fieldFormats, "exec:command", "%s");
       ThreadHelper.e(fieldFormats, "exit-status:status", "%i");
-      ThreadHelper.e(fieldFormats, "exit-signal:signalName", "%s");
-      ThreadHelper.e(fieldFormats, "exit-signal:coreDumped", "%s,f");
-      ThreadHelper.e(fieldFormats, "exit-signal:errorMessage", "%s,f,s");
+      ThreadHelper.e(fieldFormats, "exit-signal:signalname", "%s");
+      ThreadHelper.e(fieldFormats, "exit-signal:coredumped", "%s,f");
+      ThreadHelper.e(fieldFormats, "exit-signal:errormessage", "%s,f,s");
       ThreadHelper.e(fieldFormats, "exit-signal:language", "%s,f,s,s");
       ThreadHelper.e(fieldFormats, "subsystem:subsystem", "%s");
       ThreadHelper.e(fieldFormats, "xon-xoff:clientcando", "%f");
