@@ -401,9 +401,13 @@ namespace nsoftware.RaldaRix {
     private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception error = null;
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          }
+          catch (System.Exception ex) {
+            error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
           }
           finally {
             finished = true;
@@ -411,6 +415,8 @@ namespace nsoftware.RaldaRix {
         }, null);
         while (!finished)
           ThreadHelper.Wait(syncObj, 10);
+        if (error != null)
+          throw error;
       }
     }
     
