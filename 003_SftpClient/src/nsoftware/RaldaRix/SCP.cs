@@ -545,9 +545,12 @@ namespace nsoftware.RaldaRix
 			// client's own locking also waits here.
 			lock (syncObj) {
 				bool finished = false;
+				System.Exception error = null;
 				invoker.Post(state => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Exception ex) {
+						error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
 					} finally {
 						finished = true;
 					}
@@ -558,6 +561,8 @@ namespace nsoftware.RaldaRix
 				while (!finished) {
 					ThreadHelper.Wait(syncObj, 10);
 				}
+				if (error != null)
+					throw error;
 			}
 		}
 
