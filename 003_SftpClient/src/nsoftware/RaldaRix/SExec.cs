@@ -657,17 +657,22 @@ namespace nsoftware.RaldaRix {
             // here until the current handler has run on the target context.
             lock (syncObj) {
 				bool finished = false;
+				System.Exception error = null;
                 System.Threading.SendOrPostCallback callback = new System.Threading.SendOrPostCallback(((object obj) => 
                     {
                         try
                         {
                             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                         }
+						catch (System.Exception ex)
+						{
+							error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
+						}
 						finally
 						{
 							// This is set in a finally block so the waiting thread is released
-							// even if the handler throws. The exception itself is raised on the
-							// invoker's thread and is not caught by the Fire methods.
+							// even if the handler throws. The exception itself is kept and thrown
+							// again on the waiting thread, where the Fire methods catch it.
 							finished = true;
 						}
                     }
@@ -684,6 +689,8 @@ namespace nsoftware.RaldaRix {
 					// completion is noticed within about 10 ms of the handler returning.
 					SftpClient.ThreadHelper.W(syncObj, 10);
 				}
+				if (error != null)
+					throw error;
 			}
 		}
 
