@@ -601,6 +601,7 @@ namespace nsoftware.RaldaRix {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception error = null;
         // Blocks the posting thread until the synchronization context has run the handler, so
         // by-reference results copied back after the call (cancel, accept, response, packet) hold
         // what the handler set. The finally ensures the flag is set even when the handler throws,
@@ -608,6 +609,9 @@ namespace nsoftware.RaldaRix {
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          }
+          catch (System.Exception ex) {
+            error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
           }
           finally {
             finished = true;
@@ -619,6 +623,8 @@ namespace nsoftware.RaldaRix {
         while(!finished) {
           ThreadHelper.W(syncObj, 10);
         }
+        if (error != null)
+          throw error;
       }
     }
   
