@@ -946,9 +946,12 @@ if (rtk != null) {
 			lock (syncObj)
 			{
 				bool _isDone = false;
-				invoker.Post(delegate(object state) { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } finally { _isDone = true; } }, null);
+				System.Exception error = null;
+				invoker.Post(delegate(object state) { try { onEventDelegate.DynamicInvoke(this, onEventArgs); } catch (System.Exception ex) { error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex; } finally { _isDone = true; } }, null);
 				while (!_isDone)
 					global::SftpClient.ThreadHelper.W(syncObj, 10);
+				if (error != null)
+					throw error;
 			}
 		}
 #endregion
