@@ -752,9 +752,13 @@ if (value == "-") rtk = null; }
       lock (syncObj) { // we can't allow data events to
         // be invoked while other events are being processed.
         bool finished = false;
+        System.Exception error = null;
         invoker.Post(delegate(Object obj) {
           try {
             onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
+          }
+          catch (System.Exception ex) {
+            error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
           }
           finally {
             // Set in finally so the waiting loop ends even when the handler throws. Without it the
@@ -767,6 +771,8 @@ if (value == "-") rtk = null; }
         while (!finished) {
           SftpClient.ThreadHelper.WaitOn(syncObj, 10); // a timeout is necessary to ensure no deadlock.
         }
+        if (error != null)
+          throw error;
       }
     }
 
