@@ -904,12 +904,15 @@ namespace nsoftware.RaldaRix {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (this.syncObj) {
         // Set inside the posted callback's finally block, so it is set even if the handler throws
-        // and the wait loop can end. A handler exception thrown on the target context does not
-        // come back to this thread.
+        // and the wait loop can end. A handler exception thrown on the target context is kept
+        // and thrown again on this thread.
         bool finished = false;
+        System.Exception error = null;
         invoker.Post(new SendOrPostCallback(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Exception ex) {
+            error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
           } finally {
             finished = true;
           }
@@ -919,6 +922,8 @@ namespace nsoftware.RaldaRix {
         while (!finished) {
           SftpClient.ThreadHelper.Wait(syncObj, 10);
         }
+        if (error != null)
+          throw error;
       }
     }
     #endregion Events Helpers
