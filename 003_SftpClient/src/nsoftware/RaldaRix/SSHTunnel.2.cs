@@ -653,13 +653,16 @@ using SftpClient;
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        System.Exception error = null;
         // The lambda parameter shadows the engine field obj and is not used; only the captured
         // delegate and args are needed.
         invoker.Post((object obj) => {
           try {
-            // An exception thrown here surfaces on the invoker's thread. It does not reach the
-            // catch in the Fire method that asked for the call.
+            // An exception thrown here is kept and thrown again on the waiting thread, so it
+            // reaches the catch in the Fire method that asked for the call.
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Exception ex) {
+            error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
           } finally {
             finished = true;
           }
@@ -670,6 +673,8 @@ using SftpClient;
         while (!finished) {
           ThreadHelper.Wait(syncObj, 10);
         }
+        if (error != null)
+          throw error;
       }
     }
 
