@@ -663,13 +663,18 @@ obj.SetTimeoutUnits(0);
 			lock (syncObj)
 			{
 				bool finished = false;
+				System.Exception error = null;
 				invoker.Post(new SendOrPostCallback(delegate(object obj) {
 					try
 					{
 						// The handler runs on the context's thread. An exception it throws is
-						// raised there and never reaches the catch block in the Fire method that
-						// called this one.
+						// kept and thrown again below, so it reaches the catch block in the Fire
+						// method that called this one.
 						onEventDelegate.DynamicInvoke(new [] {this, onEventArgs});
+					}
+					catch (System.Exception ex)
+					{
+						error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
 					}
 					finally 
 					{
@@ -684,6 +689,8 @@ obj.SetTimeoutUnits(0);
 				while (!finished) {
 					ThreadHelper.W(syncObj, 10);
 				}
+				if (error != null)
+					throw error;
                             }
 		}
 
