@@ -347,11 +347,14 @@ namespace nsoftware.@async.RaldaRix {
       private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
          lock(syncObj) {
             bool finished = false;
+            System.Exception error = null;
             invoker.Post(delegate(object state) {
                try {
-                  // DynamicInvoke runs on the context's thread. An exception there is raised on
-                  // that thread, so the catch in the Fire method never sees it.
+                  // DynamicInvoke runs on the context's thread. An exception there is kept and
+                  // thrown again on the waiting thread, so the catch in the Fire method sees it.
                   onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+               } catch (System.Exception ex) {
+                  error = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
                } finally {
                   // Set in finally so the waiting thread is released even when the handler throws.
                   finished = true;
@@ -362,6 +365,8 @@ namespace nsoftware.@async.RaldaRix {
             // finished.
             while (!finished)
                nsoftware.async.RaldaRix.SftpClient.Utilities.Delay(syncObj, 10);
+            if (error != null)
+               throw error;
          }
       }
       #region Properties
