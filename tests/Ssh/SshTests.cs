@@ -198,6 +198,32 @@ namespace Tests.Ssh
             ssh.Disconnect();
         }
 
+        // Keeps the exit-signal request the server sends on a channel.
+        class ExitSignalOwner : SshClientOwner, ISshChannelEvents
+        {
+            public byte[] ExitSignal;
+            public new void FireSSHChannelRequest(string channelId, string requestType, byte[] packet, bool[] success)
+            {
+                if (requestType == "exit-signal") ExitSignal = packet;
+            }
+        }
+
+        [Fact]
+        public void ChannelReadsTheExitSignalOfAKilledCommandByFieldName()
+        {
+            var owner = new ExitSignalOwner();
+            var ssh = Engines.Channels(owner);
+            Sshd.Logon(ssh, owner);
+            string channel = ssh.OpenChannelAndGetId("session");
+            ssh.StartService(channel, "exec", "kill -TERM $$");
+            Assert.True(SshJobs.Pump(ssh.WaitBriefly, () => owner.ExitSignal != null));
+            Assert.Equal("exit-signal", ssh.ReadRequestFieldText(owner.ExitSignal, "requestType"));
+            Assert.Equal("TERM", ssh.ReadRequestFieldText(owner.ExitSignal, "signalName"));
+            Assert.Equal("False", ssh.ReadRequestFieldText(owner.ExitSignal, "coreDumped"));
+            Assert.Equal("", ssh.ReadRequestFieldText(owner.ExitSignal, "errorMessage"));
+            ssh.Disconnect();
+        }
+
         [Fact]
         public void PlexRunsSftpAndACommandOverOneConnection()
         {
