@@ -376,6 +376,16 @@ namespace Tests.Ssh
         }
 
         [Fact]
+        public void UnknownHostGivesTheAddressErrorAtOnce()
+        {
+            var e = Assert.Throws<EngineException>(() => SshJobs.Logon(sftp, owner, "no-such-host.invalid", Sshd.Port, Sshd.User, Sshd.Password, false));
+            Assert.Equal(102, e.S());
+            SshJobs.Logon(sftp, owner, "localhost", Sshd.Port, Sshd.User, Sshd.Password, false);   // the corrected name
+            Assert.True(sftp.IsConnected());
+            sftp.Disconnect();
+        }
+
+        [Fact]
         public void HostKeyTheOwnerRefusesEndsTheConnection()
         {
             owner.AcceptHostKey = false;
