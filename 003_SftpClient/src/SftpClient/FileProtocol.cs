@@ -47,9 +47,9 @@ namespace SftpClient
         }
         public static bool IsOutsideRoot(string b, string c)
         {
-            // A path shorter than the root cannot lie inside it. This is checked before
-            // normalising.
-            if (b.Length < c.Length)
+            // A path shorter than the root (without its trailing separators) cannot lie inside
+            // it. This is checked before normalising.
+            if (b.Length < c.TrimEnd('/', '\\').Length)
             {
                 return true;
             }
@@ -297,9 +297,9 @@ namespace SftpClient
         public static void TouchFile(string b, ArchiveEntry c)
         {
             ErrorNotifier d = new ErrorNotifier(b);
-            // The sub-second value is divided down with integer division, so anything below
-            // 1,000,000 adds nothing.
-            long f = c.GetAccessTime() + (c.GetAccessSubsecond() / 1000000);
+            // The whole seconds of the time are taken and the sub-second value, divided down to
+            // milliseconds, is added to them.
+            long f = c.GetAccessTime() / 1000 * 1000 + (c.GetAccessSubsecond() / 1000000);
             d.L(f);
         }
         public static void ApplyStatAttributes(ArchiveEntry b, string c)
@@ -540,19 +540,19 @@ namespace SftpClient
                     return;
                 }
                 PacketBuffer f = (PacketBuffer)ElementStackUtil.W(c);
-                if (f.ReadIntAt(1) < d)
+                if (f.ReadIntAt(1) <= d)
                 {
                     c.Add(b);
                 }
                 else
                 {
-                    // The scan walks back to the last entry with a smaller value and inserts after
-                    // it. A new item therefore goes before existing items that have the same
-                    // value, or at index 0 if none is smaller.
+                    // The scan walks back to the last entry with a smaller or equal value and
+                    // inserts after it, so items with the same value keep their arrival order;
+                    // at index 0 if none is smaller or equal.
                     for (int n = c.Count - 2; !(n < 0); n--)
                     {
                         PacketBuffer p = (PacketBuffer)c[n];
-                        if (p.ReadIntAt(1) < d)
+                        if (p.ReadIntAt(1) <= d)
                         {
                             c.a(b, n + 1);
                             return;
