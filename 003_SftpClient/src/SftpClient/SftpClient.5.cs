@@ -656,7 +656,7 @@ namespace SftpClient
             }
             if ((flags & 0x0010) != 0)
             { // Overwrite
-                if (file.h())
+                if (file.h() && (flags & 0x0020) == 0)
                     file.D();
             }
             if ((flags & 0x0020) != 0)
