@@ -365,7 +365,7 @@ internal sealed class ScpClient : SshClient {
             // the D line is written from permissions[0].
             string[] permissions = {directoryPermissions};
             NotifyStartTransfer(0, localPath, "", targetPath, permissions);
-            string header = "D" + permissions[0] + " 0 " + QuotePath(name) + "\n";
+            string header = "D" + permissions[0] + " 0 " + name + "\n";
             WriteChannelDataBlocking(channel, StringHelper.Ay(header));
             UploadDirectory(pattern, localPath, targetPath);
             //send E(ndDirectory).
@@ -434,7 +434,7 @@ internal sealed class ScpClient : SshClient {
     }
 
     //send the header: "C|permission|size|path"
-    string header = "C" + permissions[0] + " " + length + " " + QuotePath(fileName) + "\n";
+    string header = "C" + permissions[0] + " " + length + " " + fileName + "\n";
     WriteChannelDataBlocking(channel, StringHelper.Ay(header));
 
     string headerResponse = ReadResponse();
