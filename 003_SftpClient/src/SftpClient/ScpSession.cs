@@ -776,7 +776,7 @@ namespace SftpClient
 							{
 								string[] modes = new string[] { directoryMode };
 								Connection.T(ChannelId, 0, current.CommandText, "", current.FilePath, modes);
-								string record = "D" + modes[0] + " 0 " + QuoteIfNeeded(current.ErrorText) + PlatformInfo.W;
+								string record = "D" + modes[0] + " 0 " + current.ErrorText + PlatformInfo.W;
 								await WriteBufferAsync(StringUtil.yp(record));
 							}
 							else
@@ -805,7 +805,7 @@ namespace SftpClient
 									throw new SshException(1103, "SCP protocol error. " + timeReply + ".");
 							}
 
-							string fileRecord = "C" + modes[0] + " " + current.ByteCount.ToString() + " " + QuoteIfNeeded(current.FilePath) + PlatformInfo.W;
+							string fileRecord = "C" + modes[0] + " " + current.ByteCount.ToString() + " " + current.FilePath + PlatformInfo.W;
 							await WriteBufferAsync(StringUtil.yp(fileRecord));
 							string fileReply = await ReadLineAsync(false);
 							if (!StringUtil.yi(fileReply))
