@@ -708,6 +708,7 @@ namespace SftpClient {
 			} catch (System.IO.IOException ex) {
 				string message = "Cannot open LocalFile: "+EngineException.Describe(ex);
 				Session.OnError(TransferId, 303, message);
+				return;
 			}
 			string[] names = folder.List();
 			if (names == null) return;
