@@ -828,9 +828,10 @@ namespace SftpClient
                     this.DispatchPending();
                 }
             }
-            catch (SftpException)
+            catch (SftpException ex)
             {
                 this.RemoveRequest(request);
+                throw ex;
             }
 
             return request.RetryCount;
@@ -2101,6 +2102,7 @@ namespace SftpClient
                             spaceResponse.N();
                             _totalSpace = unusedOnDevice > 0 ? unusedOnDevice : unusedForUser;
                             _availableSpace = bytesOnDevice > 0 ? bytesOnDevice : bytesForUser;
+                            request.LastError = null;
                         }
                         catch (SftpException spaceError)
                         {
@@ -2270,7 +2272,7 @@ namespace SftpClient
                     case 5:
                         while (!(request.GetRequestIdCount() >= request.DirBufferSize || request.BytesReceived >= request.LastActivityTicks) || request.LastActivityTicks == 0)
                         {
-                            int chunkSize = (int)(request.MaxRetries < (request.LastActivityTicks - request.BytesReceived) ? request.MaxRetries : (request.LastActivityTicks - request.BytesReceived));
+                            int chunkSize = (int)(request.LastActivityTicks == 0 || request.MaxRetries < (request.LastActivityTicks - request.BytesReceived) ? request.MaxRetries : (request.LastActivityTicks - request.BytesReceived));
                             SftpPacket readPacket = FileHelpers.CreateWriteRequest(request.SessionKey, request.BytesReceived, chunkSize);
                             int readId = SendPacket(readPacket);
                             request.BytesReceived += chunkSize;
@@ -2320,6 +2322,7 @@ namespace SftpClient
                                 }
                                 catch (System.IO.IOException)
                                 {
+                                    throw;
                                 }
                             }
 
@@ -2456,7 +2459,7 @@ namespace SftpClient
                                 }
                                 catch (System.IO.IOException)
                                 {
-                                    _callbacks.OnError(305,
+                                    throw new SftpException(305,
                                         "Failed to skip '" + request.TimeoutTicks.ToString() + "' bytes for upload stream.");
                                 }
 
@@ -2602,6 +2605,7 @@ namespace SftpClient
                             }
                             catch (System.IO.IOException)
                             {
+                                throw;
                             }
                         }
 
@@ -3024,10 +3028,16 @@ namespace SftpClient
                         }
                         catch (System.IO.IOException)
                         {
+                            throw;
                         }
                     }
 
                     request.ReadTimeout = 4;
+                    if (request.GetRequestIdCount() == 0 && request.ConnectedTicks == request.ErrorCount)
+                    {
+                        request.ReadTimeout = 99;
+                        this.RemoveRequest(request);
+                    }
                     break;
                 case 4:
                     if (request.GetPacketCount() == 0)
