@@ -2221,7 +2221,7 @@ namespace SftpClient {
                             try {
                                 if (this.startByte > 0L) this.uploadStream.Skip(this.startByte);
                             } catch (System.IO.IOException) { 
-                                this.OnError(305, "Failed to skip '" + this.startByte.ToString() + "' bytes for upload stream.");
+                                throw new EngineException(305, "Failed to skip '" + this.startByte.ToString() + "' bytes for upload stream.");
                             }
                             transfer.StartUpload("", this.uploadStream, this.closeStreamsAfterUse);
                             try {
@@ -2589,7 +2589,7 @@ namespace SftpClient {
                             try {
                                 if (this.startByte > 0L) this.uploadStream.Skip(this.startByte);
                             } catch (System.IO.IOException) { 
-                                this.OnError(305, "Failed to skip '" + this.startByte.ToString() + "' bytes for upload stream.");
+                                throw new EngineException(305, "Failed to skip '" + this.startByte.ToString() + "' bytes for upload stream.");
                             }
                             transfer.StartUpload("", this.uploadStream, this.closeStreamsAfterUse);
                             try {
