@@ -47,7 +47,7 @@ namespace SftpClient {
                            try {
                               if (Job.Position > 0L) Job.SecondaryTransport.Skip(Job.Position);
                            } catch (IOException) {
-                              logger.Log(305, "Failed to skip '" + Job.Position + "' bytes for upload stream.");
+                              throw new SshException(305, "Failed to skip '" + Job.Position + "' bytes for upload stream.");
                            }
                            Job.ShouldCloseStreams = logger.IsCloseStreamsEnabled();
                            try {
