@@ -138,6 +138,14 @@ namespace Tests.Ssh
             Assert.False(sftp.FileExists(dir));
             sftp.Disconnect();
         }
+
+        [Fact]
+        public void DownloadRangeOfAMissingFileFails()
+        {
+            Sshd.Logon(sftp, owner);
+            Assert.Throws<EngineException>(() => sftp.TransferData("", "missing-" + Guid.NewGuid().ToString("N"), 0, 10, new byte[10]));
+            sftp.Disconnect();
+        }
     }
 
     /// <summary>The other clients' jobs, each at the engine its component creates.</summary>
