@@ -168,6 +168,26 @@ namespace Tests.Ssh
         }
 
         [Fact]
+        public void ScpUploadIntoAFolderKeepsANameWithASpace()
+        {
+            var owner = new ScpOwner();
+            var scp = Engines.Scp(owner);
+            Sshd.Logon(scp, owner);
+            string folder = Directory.CreateDirectory(Path.Combine(SshJobs.Work, "scp-" + Guid.NewGuid().ToString("N"))).FullName;
+            string name = "with space " + Path.GetFileName(folder) + ".bin", down = SshJobs.Fresh("scp-space-down.bin");
+            File.WriteAllText(Path.Combine(folder, name), "spaced");
+            scp.SetLocalFile(Path.Combine(folder, "*.bin"));          // a pattern goes into the folder of RemoteFile
+            scp.SetRemoteFile("/tmp/x");
+            scp.TryReconnect();
+            scp.SetLocalFile(down);
+            scp.SetRemoteFile("/tmp/" + name);
+            scp.GetAutoReconnect();
+            Assert.Equal("spaced", File.ReadAllText(down));
+            scp.Disconnect();
+            File.Delete("/tmp/" + name);                               // sshd runs on this machine
+        }
+
+        [Fact]
         public void ExecReturnsStdoutStderrAndExitStatus()
         {
             var owner = new ExecOwner();
