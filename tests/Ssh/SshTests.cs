@@ -188,6 +188,21 @@ namespace Tests.Ssh
         }
 
         [Fact]
+        public void ScpDownloadThatCannotBeWrittenFails()
+        {
+            var owner = new ScpOwner();
+            var scp = Engines.Scp(owner);
+            Sshd.Logon(scp, owner);
+            scp.SetLocalFile(SshJobs.LocalFile("scp-full.bin", 70000));
+            scp.SetRemoteFile("scp-full.bin");
+            scp.TryReconnect();
+            scp.SetLocalFile("/dev/full");                             // every write fails: no space left
+            scp.SetOverwriteEnabled(true);
+            Assert.Equal(304, Assert.Throws<EngineException>(() => scp.GetAutoReconnect()).S());
+            scp.Disconnect();
+        }
+
+        [Fact]
         public void ExecReturnsStdoutStderrAndExitStatus()
         {
             var owner = new ExecOwner();
