@@ -289,6 +289,23 @@ namespace Tests.Ssh
             Assert.Equal("", owner.Completed[upload] + owner.Completed[execute]);
             plex.Disconnect();
         }
+
+        [Fact]
+        public void PlexDownloadsAFileWhoseSizeIsReportedAsZero()
+        {
+            var owner = new PlexOwner();
+            var plex = Engines.Plex(owner);
+            Sshd.Logon(plex, owner);
+            plex.SetMaxFileData(3);
+            string down = SshJobs.Fresh("plex-version.txt");
+            plex.SetFingerprintHashAlgorithm(down);
+            plex.SetServerCaKey("/proc/version");                    // procfs gives its files the size 0
+            string download = plex.DownloadContent();
+            Assert.True(SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
+            Assert.Equal("", owner.Completed[download]);
+            Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
+            plex.Disconnect();
+        }
     }
 
     /// <summary>SSHTunnel (SshEngine2) and SSHReverseTunnel (SSHEngine): data both ways between a local service and sshd.</summary>
