@@ -138,6 +138,14 @@ namespace Tests.Ssh
             Assert.False(sftp.FileExists(dir));
             sftp.Disconnect();
         }
+
+        [Fact]
+        public void DownloadRangeOfAMissingFileFails()
+        {
+            Sshd.Logon(sftp, owner);
+            Assert.Throws<EngineException>(() => sftp.TransferData("", "missing-" + Guid.NewGuid().ToString("N"), 0, 10, new byte[10]));
+            sftp.Disconnect();
+        }
     }
 
     /// <summary>The other clients' jobs, each at the engine its component creates.</summary>
@@ -156,6 +164,41 @@ namespace Tests.Ssh
             scp.SetLocalFile(down);
             scp.GetAutoReconnect();
             Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
+            scp.Disconnect();
+        }
+
+        [Fact]
+        public void ScpUploadIntoAFolderKeepsANameWithASpace()
+        {
+            var owner = new ScpOwner();
+            var scp = Engines.Scp(owner);
+            Sshd.Logon(scp, owner);
+            string folder = Directory.CreateDirectory(Path.Combine(SshJobs.Work, "scp-" + Guid.NewGuid().ToString("N"))).FullName;
+            string name = "with space " + Path.GetFileName(folder) + ".bin", down = SshJobs.Fresh("scp-space-down.bin");
+            File.WriteAllText(Path.Combine(folder, name), "spaced");
+            scp.SetLocalFile(Path.Combine(folder, "*.bin"));          // a pattern goes into the folder of RemoteFile
+            scp.SetRemoteFile("/tmp/x");
+            scp.TryReconnect();
+            scp.SetLocalFile(down);
+            scp.SetRemoteFile("/tmp/" + name);
+            scp.GetAutoReconnect();
+            Assert.Equal("spaced", File.ReadAllText(down));
+            scp.Disconnect();
+            File.Delete("/tmp/" + name);                               // sshd runs on this machine
+        }
+
+        [Fact]
+        public void ScpDownloadThatCannotBeWrittenFails()
+        {
+            var owner = new ScpOwner();
+            var scp = Engines.Scp(owner);
+            Sshd.Logon(scp, owner);
+            scp.SetLocalFile(SshJobs.LocalFile("scp-full.bin", 70000));
+            scp.SetRemoteFile("scp-full.bin");
+            scp.TryReconnect();
+            scp.SetLocalFile("/dev/full");                             // every write fails: no space left
+            scp.SetOverwriteEnabled(true);
+            Assert.Equal(304, Assert.Throws<EngineException>(() => scp.GetAutoReconnect()).S());
             scp.Disconnect();
         }
 
@@ -198,6 +241,32 @@ namespace Tests.Ssh
             ssh.Disconnect();
         }
 
+        // Keeps the exit-signal request the server sends on a channel.
+        class ExitSignalOwner : SshClientOwner, ISshChannelEvents
+        {
+            public byte[] ExitSignal;
+            public new void FireSSHChannelRequest(string channelId, string requestType, byte[] packet, bool[] success)
+            {
+                if (requestType == "exit-signal") ExitSignal = packet;
+            }
+        }
+
+        [Fact]
+        public void ChannelReadsTheExitSignalOfAKilledCommandByFieldName()
+        {
+            var owner = new ExitSignalOwner();
+            var ssh = Engines.Channels(owner);
+            Sshd.Logon(ssh, owner);
+            string channel = ssh.OpenChannelAndGetId("session");
+            ssh.StartService(channel, "exec", "kill -TERM $$");
+            Assert.True(SshJobs.Pump(ssh.WaitBriefly, () => owner.ExitSignal != null));
+            Assert.Equal("exit-signal", ssh.ReadRequestFieldText(owner.ExitSignal, "requestType"));
+            Assert.Equal("TERM", ssh.ReadRequestFieldText(owner.ExitSignal, "signalName"));
+            Assert.Equal("False", ssh.ReadRequestFieldText(owner.ExitSignal, "coreDumped"));
+            Assert.Equal("", ssh.ReadRequestFieldText(owner.ExitSignal, "errorMessage"));
+            ssh.Disconnect();
+        }
+
         [Fact]
         public void PlexRunsSftpAndACommandOverOneConnection()
         {
@@ -218,6 +287,23 @@ namespace Tests.Ssh
             Assert.True(run(execute));
             Assert.Equal("40000", owner.Stdout.Trim());
             Assert.Equal("", owner.Completed[upload] + owner.Completed[execute]);
+            plex.Disconnect();
+        }
+
+        [Fact]
+        public void PlexDownloadsAFileWhoseSizeIsReportedAsZero()
+        {
+            var owner = new PlexOwner();
+            var plex = Engines.Plex(owner);
+            Sshd.Logon(plex, owner);
+            plex.SetMaxFileData(3);
+            string down = SshJobs.Fresh("plex-version.txt");
+            plex.SetFingerprintHashAlgorithm(down);
+            plex.SetServerCaKey("/proc/version");                    // procfs gives its files the size 0
+            string download = plex.DownloadContent();
+            Assert.True(SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
+            Assert.Equal("", owner.Completed[download]);
+            Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
             plex.Disconnect();
         }
     }
@@ -347,6 +433,16 @@ namespace Tests.Ssh
         {
             var e = Assert.Throws<EngineException>(() => SshJobs.Logon(sftp, owner, Sshd.Host, SshJobs.FreePort(), Sshd.User, Sshd.Password, false));
             Assert.Equal(700, e.S());
+        }
+
+        [Fact]
+        public void UnknownHostGivesTheAddressErrorAtOnce()
+        {
+            var e = Assert.Throws<EngineException>(() => SshJobs.Logon(sftp, owner, "no-such-host.invalid", Sshd.Port, Sshd.User, Sshd.Password, false));
+            Assert.Equal(102, e.S());
+            SshJobs.Logon(sftp, owner, "localhost", Sshd.Port, Sshd.User, Sshd.Password, false);   // the corrected name
+            Assert.True(sftp.IsConnected());
+            sftp.Disconnect();
         }
 
         [Fact]

@@ -365,7 +365,7 @@ internal sealed class ScpClient : SshClient {
             // the D line is written from permissions[0].
             string[] permissions = {directoryPermissions};
             NotifyStartTransfer(0, localPath, "", targetPath, permissions);
-            string header = "D" + permissions[0] + " 0 " + QuotePath(name) + "\n";
+            string header = "D" + permissions[0] + " 0 " + name + "\n";
             WriteChannelDataBlocking(channel, StringHelper.Ay(header));
             UploadDirectory(pattern, localPath, targetPath);
             //send E(ndDirectory).
@@ -434,7 +434,7 @@ internal sealed class ScpClient : SshClient {
     }
 
     //send the header: "C|permission|size|path"
-    string header = "C" + permissions[0] + " " + length + " " + QuotePath(fileName) + "\n";
+    string header = "C" + permissions[0] + " " + length + " " + fileName + "\n";
     WriteChannelDataBlocking(channel, StringHelper.Ay(header));
 
     string headerResponse = ReadResponse();
@@ -817,9 +817,9 @@ internal sealed class ScpClient : SshClient {
             SyncFileTime(currentLocalFile, false);
 
             if (izo != null) {
-              // Only error 201 ends the download here; other per-file errors left in izo are
-              // cleared when the next entry starts.
-              if (izo.S() == 201) {
+              // Error 201, or any error in a single-file download, ends the download here; other
+              // per-file errors left in izo are cleared when the next entry starts.
+              if (izo.S() == 201 || !multiple) {
                 throw izo;
               }
             }

@@ -776,7 +776,7 @@ namespace SftpClient
 							{
 								string[] modes = new string[] { directoryMode };
 								Connection.T(ChannelId, 0, current.CommandText, "", current.FilePath, modes);
-								string record = "D" + modes[0] + " 0 " + QuoteIfNeeded(current.ErrorText) + PlatformInfo.W;
+								string record = "D" + modes[0] + " 0 " + current.ErrorText + PlatformInfo.W;
 								await WriteBufferAsync(StringUtil.yp(record));
 							}
 							else
@@ -805,7 +805,7 @@ namespace SftpClient
 									throw new SshException(1103, "SCP protocol error. " + timeReply + ".");
 							}
 
-							string fileRecord = "C" + modes[0] + " " + current.ByteCount.ToString() + " " + QuoteIfNeeded(current.FilePath) + PlatformInfo.W;
+							string fileRecord = "C" + modes[0] + " " + current.ByteCount.ToString() + " " + current.FilePath + PlatformInfo.W;
 							await WriteBufferAsync(StringUtil.yp(fileRecord));
 							string fileReply = await ReadLineAsync(false);
 							if (!StringUtil.yi(fileReply))
@@ -852,10 +852,11 @@ namespace SftpClient
 							}
 							catch (Exception)
 							{
+								throw;
 							}
 
-							// A read failure leaves count at 0, so nothing is sent and the same
-							// entry is retried next pass.
+							// A read failure ends this entry through the outer catch, so only a
+							// successful read reaches here.
 							if (count >= 0)
 							{
 								await WriteRangeAsync(buffer, 0, count);
@@ -981,9 +982,10 @@ namespace SftpClient
 			{
 				string message = "Cannot open LocalFile: " + SshException.P(ex);
 				Connection.a(ChannelId, 303, message);
+				return;
 			}
 
-			// If the listing failed, directory is still null here.
+			// Only a successful listing reaches this point.
 			string[] names = directory.FL();
 			if (names == null)
 			{
@@ -1066,6 +1068,7 @@ namespace SftpClient
 				{
 					string message = "Cannot open LocalFile: " + SshException.P(ex);
 					Connection.a(ChannelId, 303, message);
+					return;
 				}
 
 				CommandOptions entry = new CommandOptions();

@@ -981,15 +981,14 @@ namespace SftpClient
                     // and copied over, with the count clipped to the space left after offset d.
                     if (d == 0 && e == c.Length)
                     {
-                        // Every byte filled here is non-zero, so this random source never returns
-                        // a zero byte.
-                        this.AsRng().GetNonZeroBytes(c);
+                        // Every byte is filled straight from the generator, zero included.
+                        this.AsRng().GetBytes(c);
                     }
                     else
                     {
                         e = Math.Min(e, c.Length - d);
                         byte[] array = new byte[e];
-                        this.AsRng().GetNonZeroBytes(array);
+                        this.AsRng().GetBytes(array);
                         Array.Copy(array, 0, c, d, e);
                     }
                 }
@@ -1296,7 +1295,7 @@ namespace SftpClient
         private static bool IsCngSymmetricSupported(string c, int d, CipherMode e, string m)
         {
             // CCM and OCB share the AES id but are never offered to CNG.
-            if (c.Equals("aes-ccm") || c.Equals("aes-ocb"))
+            if (c.Equals("aes-ccm", StringComparison.OrdinalIgnoreCase) || c.Equals("aes-ocb", StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }

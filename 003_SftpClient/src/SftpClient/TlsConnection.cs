@@ -1401,6 +1401,10 @@ namespace SftpClient {
                     ByteReader renegotiationInfo = new ByteReader(data);
                     int infoLength = renegotiationInfo.t();
                     if (infoLength == 0) {
+                        if (handshakeState == 10) {
+                            SendAlert(2, 47);
+                            throw new EngineException(286, "Invalid EXT_RENEGOTIATION_INFO");
+                        }
                         clientVerifyData = serverVerifyData = ICharsetProvider.izg;
                     } else {
                         if (infoLength != 12 && infoLength != 36) {
@@ -1509,7 +1513,7 @@ namespace SftpClient {
                 byte[] sentinel = null;
                 if (version == 771) {
                     sentinel = CertPolicyResult.WS;
-                } else if (version == 770) {
+                } else if (version == 770 || version == 769) {
                     sentinel = CertPolicyResult.Wf;
                 }
                 if (sentinel != null) {
@@ -2299,7 +2303,7 @@ namespace SftpClient {
                         hashName = "SHA256";
                         if (pendingState.jtp == 2) hashName = "SHA384";
                     }
-                    if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
+                    if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1281) hashName = "SHA384"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
                         hashName = "SHA256";
                         pss = true;
                     } else if (scheme == 2053 || scheme == 2058) {
@@ -2332,7 +2336,7 @@ namespace SftpClient {
                     hashName = "SHA256";
                     if (pendingState.jtp == 2) hashName = "SHA384";
                 }
-                if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
+                if (scheme == 513) hashName = "SHA1"; else if (scheme == 1025) hashName = "SHA256"; else if (scheme == 1281) hashName = "SHA384"; else if (scheme == 1537) hashName = "SHA512"; else if (scheme == 2052 || scheme == 2057) {
                     hashName = "SHA256";
                     pss = true;
                 } else if (scheme == 2053 || scheme == 2058) {
@@ -3012,7 +3016,7 @@ namespace SftpClient {
                     chain = new NativeCertificate[]{localCertificate};
                 }
                 for (int index = 0; chain != null && index < chain.Length; index++) {
-                    if (index == chain.Length - 1 && index > 0) {
+                    if (index == chain.Length - 1 && index > 0 && chain[index].IsSelfSigned()) {
                         break;
                     }
                     byte[] encoded = chain[index].GetRawData();
