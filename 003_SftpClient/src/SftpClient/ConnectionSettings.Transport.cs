@@ -527,7 +527,7 @@ namespace SftpClient {
       return machine.Builder.Task;
     }
 
-    // EncodeSocksAddress (BuildProxyBytes in ConnectionSettings.8.cs) is shared with the sync owner:
+    // EncodeSocksAddress (BuildProxyBytes in ConnectionSettings.ProxyHandshake.cs) is shared with the sync owner:
     // ClientConnection2 holds it.
 
     private Task OpenTunnelAsync() {
