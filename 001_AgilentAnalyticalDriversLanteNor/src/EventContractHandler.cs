@@ -135,129 +135,129 @@ namespace Agilent.Analytical.Drivers.LanteNor
             switch (selector)
             {
                 case EventSelector2.AsynchronousErrorEvent:
-                    AsynchronousErrorEventArgs errorEventArgs12 = new AsynchronousErrorEventArgs();
+                    AsynchronousErrorEventArgs errorArgs = new AsynchronousErrorEventArgs();
                     // The ErrorDetail is created up front so that fields without a matching
                     // Specified flag keep their defaults instead of leaving ErrorCode null.
-                    errorEventArgs12.ErrorCode = new ErrorDetail();
+                    errorArgs.ErrorCode = new ErrorDetail();
                     if (request.EventSimpleNotification.errorCodeSpecified == true)
                     {
-                        errorEventArgs12.ErrorCode.ErrorCode = request.EventSimpleNotification.errorCode;
+                        errorArgs.ErrorCode.ErrorCode = request.EventSimpleNotification.errorCode;
                     }
                     if (request.EventSimpleNotification.errorSeveritySpecified == true)
                     {
-                        errorEventArgs12.ErrorCode.Severity = request.EventSimpleNotification.errorSeverity;
+                        errorArgs.ErrorCode.Severity = request.EventSimpleNotification.errorSeverity;
                     }
                     if (request.EventSimpleNotification.subsystemSpecified == true)
                     {
-                        errorEventArgs12.ErrorCode.Context = request.EventSimpleNotification.subsystem;
+                        errorArgs.ErrorCode.Context = request.EventSimpleNotification.subsystem;
                     }
                     // Arguments is copied whether or not it was sent, so it may be null.
-                    errorEventArgs12.ErrorCode.Arguments = request.EventSimpleNotification.sParm1;
+                    errorArgs.ErrorCode.Arguments = request.EventSimpleNotification.sParm1;
                     // eventTime is counted in seconds from 1970-01-01; for example, 86400 gives
                     // 1970-01-02 00:00:00. The resulting DateTime has Kind Unspecified, because
                     // the constructor is given no kind. Every case below converts the time the
                     // same way.
-                    errorEventArgs12.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    errorEventArgs12.WhenSpecified = true;
-                    this.OnAsynchronousErrorEvent(this, new LanteNorConnectionEventArgs<AsynchronousErrorEventArgs>(errorEventArgs12));
+                    errorArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    errorArgs.WhenSpecified = true;
+                    this.OnAsynchronousErrorEvent(this, new LanteNorConnectionEventArgs<AsynchronousErrorEventArgs>(errorArgs));
                     break;
 
                 case EventSelector2.BarcodeReadEvent:
-                    BarcodeReadEventArgs readEventArgs2 = new BarcodeReadEventArgs();
-                    readEventArgs2.Barcode = request.EventSimpleNotification.sParm1;
-                    readEventArgs2.Symbology = request.EventSimpleNotification.barcodeSymbology;
-                    readEventArgs2.VialID = request.EventSimpleNotification.vialID;
-                    readEventArgs2.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    readEventArgs2.WhenSpecified = true;
-                    this.OnBarcodeReadEvent(this, new LanteNorConnectionEventArgs<BarcodeReadEventArgs>(readEventArgs2));
+                    BarcodeReadEventArgs barcodeArgs = new BarcodeReadEventArgs();
+                    barcodeArgs.Barcode = request.EventSimpleNotification.sParm1;
+                    barcodeArgs.Symbology = request.EventSimpleNotification.barcodeSymbology;
+                    barcodeArgs.VialID = request.EventSimpleNotification.vialID;
+                    barcodeArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    barcodeArgs.WhenSpecified = true;
+                    this.OnBarcodeReadEvent(this, new LanteNorConnectionEventArgs<BarcodeReadEventArgs>(barcodeArgs));
                     break;
 
                 case EventSelector2.ChallengeLicenseEvent:
-                    ChallengeLicenseEventArgs licenseEvent2 = new ChallengeLicenseEventArgs();
-                    licenseEvent2.LicenseKey = request.EventSimpleNotification.sParm1;
-                    licenseEvent2.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    licenseEvent2.WhenSpecified = true;
-                    this.OnChallengeLicenseEvent(this, new LanteNorConnectionEventArgs<ChallengeLicenseEventArgs>(licenseEvent2));
+                    ChallengeLicenseEventArgs challengeEvent = new ChallengeLicenseEventArgs();
+                    challengeEvent.LicenseKey = request.EventSimpleNotification.sParm1;
+                    challengeEvent.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    challengeEvent.WhenSpecified = true;
+                    this.OnChallengeLicenseEvent(this, new LanteNorConnectionEventArgs<ChallengeLicenseEventArgs>(challengeEvent));
                     break;
 
                 case EventSelector2.ConfigurationChangeEvent:
-                    ConfigurationChangeEventArgs args7 = new ConfigurationChangeEventArgs();
-                    args7.FixedConfigurationRevision = request.EventSimpleNotification.fixedConfigurationRevision;
-                    args7.UserConfigurationRevision = request.EventSimpleNotification.userConfigurationRevision;
-                    args7.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args7.WhenSpecified = true;
-                    args7.Which = request.EventSimpleNotification.configurationSelection;
-                    this.OnConfigurationChangeEvent(this, new LanteNorConnectionEventArgs<ConfigurationChangeEventArgs>(args7));
+                    ConfigurationChangeEventArgs configurationArgs = new ConfigurationChangeEventArgs();
+                    configurationArgs.FixedConfigurationRevision = request.EventSimpleNotification.fixedConfigurationRevision;
+                    configurationArgs.UserConfigurationRevision = request.EventSimpleNotification.userConfigurationRevision;
+                    configurationArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    configurationArgs.WhenSpecified = true;
+                    configurationArgs.Which = request.EventSimpleNotification.configurationSelection;
+                    this.OnConfigurationChangeEvent(this, new LanteNorConnectionEventArgs<ConfigurationChangeEventArgs>(configurationArgs));
                     break;
 
                 case EventSelector2.MethodChangeEvent:
-                    MethodChangeEventArgs args8 = new MethodChangeEventArgs();
-                    args8.Method = new StorageObjectSelector();
-                    args8.Method.Domain = request.EventSimpleNotification.storageDomain;
-                    args8.Method.ID = request.EventSimpleNotification.methodID;
-                    args8.Revision = request.EventSimpleNotification.methodRevision;
-                    args8.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args8.WhenSpecified = true;
-                    this.OnMethodChangeEvent(this, new LanteNorConnectionEventArgs<MethodChangeEventArgs>(args8));
+                    MethodChangeEventArgs methodArgs = new MethodChangeEventArgs();
+                    methodArgs.Method = new StorageObjectSelector();
+                    methodArgs.Method.Domain = request.EventSimpleNotification.storageDomain;
+                    methodArgs.Method.ID = request.EventSimpleNotification.methodID;
+                    methodArgs.Revision = request.EventSimpleNotification.methodRevision;
+                    methodArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    methodArgs.WhenSpecified = true;
+                    this.OnMethodChangeEvent(this, new LanteNorConnectionEventArgs<MethodChangeEventArgs>(methodArgs));
                     break;
 
                 // In the compact form the old and new values arrive as text in sParm1 and sParm2.
                 // The loop and transfer-line numbers come through their own optional fields.
                 case EventSelector2.ParameterIncrementedEvent:
-                    ParameterIncrementedEventArgs args11 = new ParameterIncrementedEventArgs();
+                    ParameterIncrementedEventArgs incrementArgs = new ParameterIncrementedEventArgs();
                     // When no selector is sent, NONE is used, so What always holds a defined
                     // value.
                     if (request.EventSimpleNotification.methodIncrementSelectorSpecified == true)
                     {
-                        args11.What = request.EventSimpleNotification.methodIncrementSelector;
+                        incrementArgs.What = request.EventSimpleNotification.methodIncrementSelector;
                     }
                     else
                     {
-                        args11.What = MethodIncrementSelector.NONE;
+                        incrementArgs.What = MethodIncrementSelector.NONE;
                     }
                     // Each Specified flag is copied only when the incoming value was sent. This
                     // lets clients tell a real zero from an absent value.
                     if (request.EventSimpleNotification.newLoopValueSpecified == true)
                     {
-                        args11.NewLoopValue = (ushort)request.EventSimpleNotification.newLoopValue;
-                        args11.NewLoopValueSpecified = true;
+                        incrementArgs.NewLoopValue = (ushort)request.EventSimpleNotification.newLoopValue;
+                        incrementArgs.NewLoopValueSpecified = true;
                     }
                     if (request.EventSimpleNotification.oldLoopValueSpecified == true)
                     {
-                        args11.OldLoopValue = (ushort)request.EventSimpleNotification.oldLoopValue;
-                        args11.OldLoopValueSpecified = true;
+                        incrementArgs.OldLoopValue = (ushort)request.EventSimpleNotification.oldLoopValue;
+                        incrementArgs.OldLoopValueSpecified = true;
                     }
                     if (request.EventSimpleNotification.newTransferLineValueSpecified == true)
                     {
-                        args11.NewTransferLineValue = (ushort)request.EventSimpleNotification.newTransferLineValue;
-                        args11.NewTransferLineValueSpecified = true;
+                        incrementArgs.NewTransferLineValue = (ushort)request.EventSimpleNotification.newTransferLineValue;
+                        incrementArgs.NewTransferLineValueSpecified = true;
                     }
                     if (request.EventSimpleNotification.oldTransferLineValueSpecified == true)
                     {
-                        args11.OldTransferLineValue = (ushort)request.EventSimpleNotification.oldTransferLineValue;
-                        args11.OldTransferLineValueSpecified = true;
+                        incrementArgs.OldTransferLineValue = (ushort)request.EventSimpleNotification.oldTransferLineValue;
+                        incrementArgs.OldTransferLineValueSpecified = true;
                     }
                     // A null or empty string is treated as absent and replaced with readable
                     // placeholder text, so OldValue and NewValue are never null or empty.
                     if (request.EventSimpleNotification.sParm1 != null && request.EventSimpleNotification.sParm1 != "")
                     {
-                        args11.OldValue = request.EventSimpleNotification.sParm1;
+                        incrementArgs.OldValue = request.EventSimpleNotification.sParm1;
                     }
                     else
                     {
-                        args11.OldValue = "Unknown old Value";
+                        incrementArgs.OldValue = "Unknown old Value";
                     }
                     if (request.EventSimpleNotification.sParm2 != null && request.EventSimpleNotification.sParm2 != "")
                     {
-                        args11.NewValue = request.EventSimpleNotification.sParm2;
+                        incrementArgs.NewValue = request.EventSimpleNotification.sParm2;
                     }
                     else
                     {
-                        args11.NewValue = "Unknown new value";
+                        incrementArgs.NewValue = "Unknown new value";
                     }
-                    args11.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args11.WhenSpecified = true;
-                    this.OnParameterIncrementedEvent(this, new LanteNorConnectionEventArgs<ParameterIncrementedEventArgs>(args11));
+                    incrementArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    incrementArgs.WhenSpecified = true;
+                    this.OnParameterIncrementedEvent(this, new LanteNorConnectionEventArgs<ParameterIncrementedEventArgs>(incrementArgs));
                     break;
 
                 case EventSelector2.ReleaseLicenseEvent:
@@ -269,171 +269,171 @@ namespace Agilent.Analytical.Drivers.LanteNor
                     break;
 
                 case EventSelector2.SequenceChangeEvent:
-                    SequenceChangeEventArgs args2 = new SequenceChangeEventArgs();
-                    args2.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args2.WhenSpecified = true;
+                    SequenceChangeEventArgs sequenceArgs = new SequenceChangeEventArgs();
+                    sequenceArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    sequenceArgs.WhenSpecified = true;
                     // In this form the sequence ID travels in iParm1. The storage domain value is
                     // cast directly into the StorageDomain enum.
-                    args2.Sequence = new StorageObjectSelector((StorageDomain)(request.EventSimpleNotification.storageDomain),request.EventSimpleNotification.iParm1);
+                    sequenceArgs.Sequence = new StorageObjectSelector((StorageDomain)(request.EventSimpleNotification.storageDomain),request.EventSimpleNotification.iParm1);
                     // The compact form carries no sequence revision, so 0 is reported.
-                    args2.Revision = 0;
-                    this.OnSequenceChangeEvent(this, new LanteNorConnectionEventArgs<SequenceChangeEventArgs>(args2));
+                    sequenceArgs.Revision = 0;
+                    this.OnSequenceChangeEvent(this, new LanteNorConnectionEventArgs<SequenceChangeEventArgs>(sequenceArgs));
                     break;
 
                 case EventSelector2.SequencePauseEvent:
-                    EventArgs args3 = new EventArgs();
-                    args3.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args3.WhenSpecified = true;
-                    this.OnSequencePauseEvent(this, new LanteNorConnectionEventArgs<EventArgs>(args3));
+                    EventArgs pauseArgs = new EventArgs();
+                    pauseArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    pauseArgs.WhenSpecified = true;
+                    this.OnSequencePauseEvent(this, new LanteNorConnectionEventArgs<EventArgs>(pauseArgs));
                     break;
 
                 case EventSelector2.SequenceResumeEvent:
-                    EventArgs args4 = new EventArgs();
-                    args4.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args4.WhenSpecified = true;
-                    this.OnSequenceResumeEvent(this, new LanteNorConnectionEventArgs<EventArgs>(args4));
+                    EventArgs resumeArgs = new EventArgs();
+                    resumeArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    resumeArgs.WhenSpecified = true;
+                    this.OnSequenceResumeEvent(this, new LanteNorConnectionEventArgs<EventArgs>(resumeArgs));
                     break;
 
                 case EventSelector2.SequenceStartEvent:
-                    EventArgs args5 = new EventArgs();
-                    args5.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args5.WhenSpecified = true;
-                    this.OnSequenceStartEvent(this, new LanteNorConnectionEventArgs<EventArgs>(args5));
+                    EventArgs startArgs = new EventArgs();
+                    startArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    startArgs.WhenSpecified = true;
+                    this.OnSequenceStartEvent(this, new LanteNorConnectionEventArgs<EventArgs>(startArgs));
                     break;
 
                 case EventSelector2.SequenceStopEvent:
-                    SequenceStopEventArgs args6 = new SequenceStopEventArgs();
-                    args6.Reason = request.EventSimpleNotification.stopReason;
-                    args6.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args6.WhenSpecified = true;
-                    this.OnSequenceStopEvent(this, new LanteNorConnectionEventArgs<SequenceStopEventArgs>(args6));
+                    SequenceStopEventArgs stopArgs = new SequenceStopEventArgs();
+                    stopArgs.Reason = request.EventSimpleNotification.stopReason;
+                    stopArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    stopArgs.WhenSpecified = true;
+                    this.OnSequenceStopEvent(this, new LanteNorConnectionEventArgs<SequenceStopEventArgs>(stopArgs));
                     break;
 
                 case EventSelector2.SleepWakeEvent:
-                    SleepWakeEventArgs args12 = new SleepWakeEventArgs();
-                    args12.NewState = request.EventSimpleNotification.newState;
-                    args12.OldState = request.EventSimpleNotification.oldState;
-                    args12.UsePriorActive = request.EventSimpleNotification.usePreviousActiveMethod;
+                    SleepWakeEventArgs sleepWakeArgs = new SleepWakeEventArgs();
+                    sleepWakeArgs.NewState = request.EventSimpleNotification.newState;
+                    sleepWakeArgs.OldState = request.EventSimpleNotification.oldState;
+                    sleepWakeArgs.UsePriorActive = request.EventSimpleNotification.usePreviousActiveMethod;
                     // UsePriorActive is always marked as specified, even though the incoming field
                     // has no Specified check here.
-                    args12.UsePriorActiveSpecified = true;
-                    args12.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args12.WhenSpecified = true;
-                    this.OnSleepWakeEvent(this, new LanteNorConnectionEventArgs<SleepWakeEventArgs>(args12));
+                    sleepWakeArgs.UsePriorActiveSpecified = true;
+                    sleepWakeArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    sleepWakeArgs.WhenSpecified = true;
+                    this.OnSleepWakeEvent(this, new LanteNorConnectionEventArgs<SleepWakeEventArgs>(sleepWakeArgs));
                     break;
 
                 case EventSelector2.StatusChangeEvent:
-                    StatusChangeEventArgs args13 = new StatusChangeEventArgs();
-                    args13.State = request.EventSimpleNotification.readyState;
-                    args13.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args13.WhenSpecified = true;
-                    this.OnStatusChangeEvent(this, new LanteNorConnectionEventArgs<StatusChangeEventArgs>(args13));
+                    StatusChangeEventArgs statusArgs = new StatusChangeEventArgs();
+                    statusArgs.State = request.EventSimpleNotification.readyState;
+                    statusArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    statusArgs.WhenSpecified = true;
+                    this.OnStatusChangeEvent(this, new LanteNorConnectionEventArgs<StatusChangeEventArgs>(statusArgs));
                     break;
 
                 case EventSelector2.TestZoneEvent:
                     // Only the time is filled. The compact form carries no zone test results.
-                    ZoneTestResultEventArgs args14 = new ZoneTestResultEventArgs();
-                    args14.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args14.WhenSpecified = true;
-                    this.OnTestZoneEvent(this, new LanteNorConnectionEventArgs<ZoneTestResultEventArgs>(args14));
+                    ZoneTestResultEventArgs zoneTestArgs = new ZoneTestResultEventArgs();
+                    zoneTestArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    zoneTestArgs.WhenSpecified = true;
+                    this.OnTestZoneEvent(this, new LanteNorConnectionEventArgs<ZoneTestResultEventArgs>(zoneTestArgs));
                     break;
 
                 case EventSelector2.TestEvent:
-                    TestEventArgs args15 = new TestEventArgs();
-                    args15.Message = request.EventSimpleNotification.sParm1;
-                    args15.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args15.WhenSpecified = true;
-                    this.OnTestEvent(this, new LanteNorConnectionEventArgs<TestEventArgs>(args15));
+                    TestEventArgs testArgs = new TestEventArgs();
+                    testArgs.Message = request.EventSimpleNotification.sParm1;
+                    testArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    testArgs.WhenSpecified = true;
+                    this.OnTestEvent(this, new LanteNorConnectionEventArgs<TestEventArgs>(testArgs));
                     break;
 
                 case EventSelector2.TickEvent:
-                    EventArgs args16 = new EventArgs();
-                    args16.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args16.WhenSpecified = true;
-                    this.OnTickEvent(this, new LanteNorConnectionEventArgs<EventArgs>(args16));
+                    EventArgs tickArgs = new EventArgs();
+                    tickArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    tickArgs.WhenSpecified = true;
+                    this.OnTickEvent(this, new LanteNorConnectionEventArgs<EventArgs>(tickArgs));
                     break;
 
                 case EventSelector2.VialNotFoundEvent:
-                    VialNotFoundEventArgs args17 = new VialNotFoundEventArgs();
-                    args17.Domain = request.EventSimpleNotification.fromVialDomain;
-                    args17.Location = request.EventSimpleNotification.fromLocation;
-                    args17.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args17.WhenSpecified = true;
-                    this.OnVialNotFoundEvent(this, new LanteNorConnectionEventArgs<VialNotFoundEventArgs>(args17));
+                    VialNotFoundEventArgs notFoundArgs = new VialNotFoundEventArgs();
+                    notFoundArgs.Domain = request.EventSimpleNotification.fromVialDomain;
+                    notFoundArgs.Location = request.EventSimpleNotification.fromLocation;
+                    notFoundArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    notFoundArgs.WhenSpecified = true;
+                    this.OnVialNotFoundEvent(this, new LanteNorConnectionEventArgs<VialNotFoundEventArgs>(notFoundArgs));
                     break;
 
                 case EventSelector2.VialProcessEvent:
-                    VialProcessEventArgs args18 = new VialProcessEventArgs();
+                    VialProcessEventArgs processArgs = new VialProcessEventArgs();
                     // The schedule element and its Sequence are created first, because the fields
                     // copied from the JSON are assigned into them below.
-                    args18.ScheduleElement = new AbsoluteScheduleElement();
-                    args18.ScheduleElement.Sequence = new ScheduleElementSequence();
-                    args18.OvenPosition = request.EventSimpleNotification.ovenPosition;
-                    args18.PriorityVial = request.EventSimpleNotification.priorityVial;
+                    processArgs.ScheduleElement = new AbsoluteScheduleElement();
+                    processArgs.ScheduleElement.Sequence = new ScheduleElementSequence();
+                    processArgs.OvenPosition = request.EventSimpleNotification.ovenPosition;
+                    processArgs.PriorityVial = request.EventSimpleNotification.priorityVial;
                     // SW sends a string JSON-encoded AbsoluteScheduleElement (unlike many other events)
                     // So, we first JSON deserialize into the local private class, then parse/assign everything we got:
-                    JavaScriptSerializer sr4 = new JavaScriptSerializer();
+                    JavaScriptSerializer serializer = new JavaScriptSerializer();
                     // sParm1 must hold JSON whose keys match AbsSchedElement. A nested Sequence
                     // object is required, because its fields are read below without a null check.
-                    var ase = sr4.Deserialize<AbsSchedElement>(request.EventSimpleNotification.sParm1);
-                    args18.ScheduleElement.Action = StringToAction(ase.Action);
-                    args18.ScheduleElement.Active = ase.Active;
-                    args18.ScheduleElement.Done = ase.Done;
-                    args18.ScheduleElement.Duration = ase.Duration;
+                    var ase = serializer.Deserialize<AbsSchedElement>(request.EventSimpleNotification.sParm1);
+                    processArgs.ScheduleElement.Action = StringToAction(ase.Action);
+                    processArgs.ScheduleElement.Active = ase.Active;
+                    processArgs.ScheduleElement.Done = ase.Done;
+                    processArgs.ScheduleElement.Duration = ase.Duration;
                     // N and OfN are always marked as specified. The JSON always yields a number,
                     // defaulting to 0 when the key is absent.
-                    args18.ScheduleElement.NSpecified = true;
-                    args18.ScheduleElement.N = ase.N;
-                    args18.ScheduleElement.OfNSpecified = true;
-                    args18.ScheduleElement.OfN = ase.OfN;
-                    args18.ScheduleElement.Skipped = ase.Skipped;
+                    processArgs.ScheduleElement.NSpecified = true;
+                    processArgs.ScheduleElement.N = ase.N;
+                    processArgs.ScheduleElement.OfNSpecified = true;
+                    processArgs.ScheduleElement.OfN = ase.OfN;
+                    processArgs.ScheduleElement.Skipped = ase.Skipped;
                     DateTime aseStart;
                     // TryParse uses the current culture. A time without a zone is read as local,
                     // so ToUniversalTime then shifts it by the machine's offset from UTC.
                     if (DateTime.TryParse(ase.Start, out aseStart) == true)
                     {
-                        args18.ScheduleElement.Start = aseStart.ToUniversalTime();
+                        processArgs.ScheduleElement.Start = aseStart.ToUniversalTime();
                     }
                     else
                     {
                         // If Start is missing or unreadable, the time of receipt is used instead,
                         // so Start is always set.
-                        args18.ScheduleElement.Start = DateTime.UtcNow;
+                        processArgs.ScheduleElement.Start = DateTime.UtcNow;
                     }
-                    args18.ScheduleElement.VialID = (byte)ase.VialID;
+                    processArgs.ScheduleElement.VialID = (byte)ase.VialID;
                     // The domain is sent as a name, so it goes through the same name-to-enum
                     // mapping, with UNKNOWN for anything unlisted.
-                    args18.ScheduleElement.Sequence.Domain = StringToStorageDomainSelector(ase.Sequence.Domain);
-                    args18.ScheduleElement.Sequence.Element = ase.Sequence.Element;
-                    args18.ScheduleElement.Sequence.ID = ase.Sequence.ID;
+                    processArgs.ScheduleElement.Sequence.Domain = StringToStorageDomainSelector(ase.Sequence.Domain);
+                    processArgs.ScheduleElement.Sequence.Element = ase.Sequence.Element;
+                    processArgs.ScheduleElement.Sequence.ID = ase.Sequence.ID;
                     // When comes from the notification's eventTime, not from the Start field
                     // inside the JSON.
-                    args18.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args18.WhenSpecified = true;
-                    this.OnVialProcessEvent(this, new LanteNorConnectionEventArgs<VialProcessEventArgs>(args18));
+                    processArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    processArgs.WhenSpecified = true;
+                    this.OnVialProcessEvent(this, new LanteNorConnectionEventArgs<VialProcessEventArgs>(processArgs));
                     break;
 
                 case EventSelector2.VialSkippedEvent:
-                    VialSkippedEventArgs args19 = new VialSkippedEventArgs();
-                    args19.Vial = request.EventSimpleNotification.vialID;
-                    args19.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args19.WhenSpecified = true;
-                    this.OnVialSkippedEvent(this, new LanteNorConnectionEventArgs<VialSkippedEventArgs>(args19));
+                    VialSkippedEventArgs skippedArgs = new VialSkippedEventArgs();
+                    skippedArgs.Vial = request.EventSimpleNotification.vialID;
+                    skippedArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    skippedArgs.WhenSpecified = true;
+                    this.OnVialSkippedEvent(this, new LanteNorConnectionEventArgs<VialSkippedEventArgs>(skippedArgs));
                     break;
 
                 case EventSelector2.VialTransferEvent:
-                    VialTransferEventArgs args20 = new VialTransferEventArgs();
+                    VialTransferEventArgs transferArgs = new VialTransferEventArgs();
                     // From and To are created before their fields are assigned.
-                    args20.From = new VialTransferEventArgsFrom();
-                    args20.From.Domain = request.EventSimpleNotification.fromVialDomain;
-                    args20.From.Location = request.EventSimpleNotification.fromLocation;
-                    args20.To = new VialTransferEventArgsTO();
-                    args20.To.Domain = request.EventSimpleNotification.toVialDomain;
-                    args20.To.Location = request.EventSimpleNotification.toLocation;
-                    args20.Vial = request.EventSimpleNotification.vialID;
-                    args20.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
-                    args20.WhenSpecified = true;
-                    this.OnVialTransferEvent(this, new LanteNorConnectionEventArgs<VialTransferEventArgs>(args20));
+                    transferArgs.From = new VialTransferEventArgsFrom();
+                    transferArgs.From.Domain = request.EventSimpleNotification.fromVialDomain;
+                    transferArgs.From.Location = request.EventSimpleNotification.fromLocation;
+                    transferArgs.To = new VialTransferEventArgsTO();
+                    transferArgs.To.Domain = request.EventSimpleNotification.toVialDomain;
+                    transferArgs.To.Location = request.EventSimpleNotification.toLocation;
+                    transferArgs.Vial = request.EventSimpleNotification.vialID;
+                    transferArgs.When = new DateTime(1970, 1, 1).AddSeconds(request.EventSimpleNotification.eventTime);
+                    transferArgs.WhenSpecified = true;
+                    this.OnVialTransferEvent(this, new LanteNorConnectionEventArgs<VialTransferEventArgs>(transferArgs));
                     break;
             }
         }
