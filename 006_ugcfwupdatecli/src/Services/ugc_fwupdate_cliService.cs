@@ -662,7 +662,7 @@ namespace ugc_fwupdate_cli.Services
                 return commandResult;
             }
 
-            bool result2 = false;
+            bool updateSucceeded = false;
             try
             {
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
@@ -671,7 +671,7 @@ namespace ugc_fwupdate_cli.Services
                     client.Connect();
                     StatusUpdate?.Invoke(this, "Start to install firmware...This will take a few minutes.");
                     ProgressUpdate?.Invoke(this, 45);
-                    result2 = SendFirmwareUpdateCommand(client);
+                    updateSucceeded = SendFirmwareUpdateCommand(client);
                     ProgressUpdate?.Invoke(this, 90);
 
                     //重启安装会可能会关闭ssh，所以update firmware命令在外面执行
@@ -696,7 +696,7 @@ namespace ugc_fwupdate_cli.Services
                 Console.WriteLine(ex.Message);
             }
 
-            if (result2 == false)
+            if (updateSucceeded == false)
             {
                 commandResult.ResultCode = ResultCode.ERROR;
                 StatusUpdate?.Invoke(this, "Update Firmware failed");

@@ -28,8 +28,8 @@ namespace ugc_fwupdate_cli.Services
             int progressTo = 90;
             PrintAndLog("Start to update firmware", true);
             SshCommand sshCommand = client.CreateCommand(@"/home/agilent/webupdate/GasifierFwUpdate -f " + this.FirmwareFileTargetPath);
-            int progress = 0;
-            ReadResponse(client, sshCommand, 500, 500, 0, false, ref progress, (normalRespone, errorResponse) =>
+            int commandTimeout = 0;
+            ReadResponse(client, sshCommand, 500, 500, 0, false, ref commandTimeout, (normalRespone, errorResponse) =>
             {
                 if(this.Verbose)
                 {
