@@ -87,7 +87,7 @@ namespace Agilent.Analytical.FirmwareUpdate
         {
             get
             {
-                return m_device as Updateable990Device;
+                return m_device;
             }
         }
 

@@ -32,7 +32,7 @@ namespace ugc_fwupdate_cli.Services
             }
             else
             {
-                execCommand = client.CreateCommand(string.Format(@"/home/agilent/webupdate/fwUpdate -t {0} -f {1}", QuoteForShell(Convert.ToString(this.FirmwareType)), QuoteForShell(this.FirmwareFileTargetPath)));
+                execCommand = client.CreateCommand(string.Format(@"/home/agilent/webupdate/fwUpdate -t {0} -f {1}", QuoteForShell(this.FirmwareType), QuoteForShell(this.FirmwareFileTargetPath)));
 
             }
             int command_timeout = 0;

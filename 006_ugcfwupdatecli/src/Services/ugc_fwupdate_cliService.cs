@@ -386,14 +386,14 @@ namespace ugc_fwupdate_cli.Services
                     client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
 
                     client.Connect();
-                    string lsStore = client.RunCommand("ls /mnt/store").Result as string;
+                    string lsStore = client.RunCommand("ls /mnt/store").Result;
                     string[] lines = lsStore.Split('\n');
                     if (!string.IsNullOrEmpty(lsStore) && lines != null && lines.Length > 0)
                     {
                         if (Array.Exists(lines, item => item == "log"))
                         {
                             client.RunCommand("/usr/local/bin/redis-cli --raw get gc.config");
-                            string version = client.RunCommand("/usr/local/bin/redis-cli --raw get gc.version").Result as string;
+                            string version = client.RunCommand("/usr/local/bin/redis-cli --raw get gc.version").Result;
                             if (!string.IsNullOrEmpty(version))
                             {
                                 gCVersionInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ugc_fwupdate_cli.Models.MicroGC990VersionInfo>(version);

@@ -165,7 +165,7 @@ namespace ugc_fwupdate_cli.Services
                                     string command = string.Join(" ", tempArray);
                                     if (command == subCommandString)
                                     {
-                                        sshClient.CreateCommand("kill " + pid.ToString()).Execute();
+                                        sshClient.CreateCommand("kill " + pid).Execute();
                                     }
 
                                 }

@@ -30,7 +30,7 @@ namespace ugc_fwupdate_cli.Services
             int fromProgress = 45;
             int toProgress = 90;
             this.PrintAndLog("Start to update firmware", true);
-            SshCommand execCommand = client.CreateCommand(string.Format(@"/home/agilent/webupdate/fwUpdate -t {0} -f {1}", QuoteForShell(Convert.ToString(this.FirmwareType)), QuoteForShell(this.FirmwareFileTargetPath)));
+            SshCommand execCommand = client.CreateCommand(string.Format(@"/home/agilent/webupdate/fwUpdate -t {0} -f {1}", QuoteForShell(this.FirmwareType), QuoteForShell(this.FirmwareFileTargetPath)));
             int command_timeout = 0;
             ReadResponse(client, execCommand, 500, 500, 0, false, ref command_timeout, (string normalRespone, string errorResponse) =>
             {
