@@ -27,8 +27,6 @@ namespace ugc_fwupdate_cli.CommandHandler
 
             string account = "root";
 
-            string passwd = AppConfigHelper.GetValueByKey("account");
-
             if (!string.IsNullOrWhiteSpace(AppConfigHelper.GetValueByKey("account")))
             {
                 account = AppConfigHelper.GetValueByKey("account");
