@@ -124,8 +124,8 @@ namespace Agilent.Analytical.FirmwareUpdate
                             // example, picking x.7z gives a target path ending in ".7z".
                             string ext = Path.GetExtension(fwUpdateFile);
                             service.FirmwareFileTargetPath += ext;
-                            // Copied back into the component because line 145 sets the service
-                            // target path from the component again.
+                            // Copied back into the component because the service target path is
+                            // set from the component again after the switch.
                             component.FirmwareFileTargetPath = service.FirmwareFileTargetPath;
                             break;
                         case "chan1":
@@ -141,8 +141,8 @@ namespace Agilent.Analytical.FirmwareUpdate
                             || (m_device.MainBoard.Version.Major == fw1760[0] && m_device.MainBoard.Version.Minor > fw1760[1])
                             || ((m_device.MainBoard.Version.Major == fw1760[0] && m_device.MainBoard.Version.Minor == fw1760[1]) && m_device.MainBoard.Version.Build >= fw1760[2]))
                             {
-                                // Line 144 replaces this source path with the chosen file, so only
-                                // the target path and the command added here take effect.
+                                // After the switch the source path is replaced with the chosen file,
+                                // so only the target path and the command added here take effect.
                                 service.FirmwareFileSourcePath = @"./990ChanBoard_update.tgz";
                                 service.FirmwareFileTargetPath = @"/home/agilent/webupdate/990ChanBoard_update.tgz";
                                 component.FirmwareFileTargetPath = service.FirmwareFileTargetPath;
