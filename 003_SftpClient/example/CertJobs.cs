@@ -52,7 +52,7 @@ public static class CertJobs
         ((ICharsetProvider)obj).SetBuildNumber("9045");
         obj.SetStoreContent(StringHelper.ToBytes("MY"));
         obj.SetStorePassword("");
-        obj.SetValidityOffset(0);
+        obj.SetCertStoreType(0);
         obj.SetExportFormat("PFX");
         obj.SetExportPrivateKey(true);
         return obj;
@@ -61,7 +61,7 @@ public static class CertJobs
     // CertMgr's CertStoreType, CertStore and CertStorePassword.
     static void Store(CertificateManager obj, string type, string store, string password)
     {
-        obj.SetValidityOffset(int.Parse(type));
+        obj.SetCertStoreType(int.Parse(type));
         obj.SetStoreContent(StringHelper.ToBytes(store));
         obj.SetStorePassword(password);
     }
@@ -82,11 +82,11 @@ public static class CertJobs
             switch (a[0])
             {
                 case "read":
-                    obj.SaveCertificate(a[1]);
+                    obj.ReadCertificate(a[1]);
                     Show(obj.GetCertificate());
                     break;
                 case "csr":
-                    Console.WriteLine("subject: " + obj.LoadCertificateFromFile(a[1]));
+                    Console.WriteLine("subject: " + obj.ReadCsr(a[1]));
                     IFieldSource key = (IFieldSource)obj.GetCertificate().GetPublicKeyObject();
                     Console.WriteLine("public key: RSA modulus {0} exponent {1}", Hex(key.GetModulus()), Hex(key.GetPublicExponent()));
                     break;
@@ -116,7 +116,7 @@ public static class CertJobs
                 case "signcsr":
                     Select(obj, a[1], a[2], a[3]);
                     File.WriteAllText(a[6], obj.SignCsr(File.ReadAllBytes(a[4]), int.Parse(a[5])));
-                    obj.SaveCertificate(a[6]);
+                    obj.ReadCertificate(a[6]);
                     Show(obj.GetCertificate());
                     break;
                 case "importcsr":
@@ -141,17 +141,17 @@ public static class CertJobs
                     break;
                 case "delete":
                     obj.SetCertificate(new NativeCertificate(0, StringHelper.ToBytes(a[1]), "", a[2]));
-                    obj.ResetCertificate();
+                    obj.DeleteCertificate();
                     Store(obj, "0", a[1], "");
                     Console.Write(obj.ListCertificates());
                     break;
                 case "chain":
                     Select(obj, a[1], a[2], a.Length > 3 ? a[3] : "");
-                    Console.Write(obj.ListCertificateDetails());
+                    Console.Write(obj.ShowCertificateChain());
                     break;
                 case "crl":
                 case "ocsp":
-                    obj.SaveCertificate(a[1]);
+                    obj.ReadCertificate(a[1]);
                     obj.GetOrSetConfig("CACertFilePaths=" + a[2]);
                     if (a[0] == "crl") obj.CheckCrlRevocation(); else obj.CheckOcspRevocation();
                     Console.WriteLine("{0}: {1} is not revoked", a[0], obj.GetCertificate().GetSubject());

@@ -36,10 +36,10 @@ namespace Tests.CertMgr
         // The engine as CertMgr's constructor creates and sets it up (the example's), with the test as its owner.
         private CertificateManager Engine() { return CertJobs.Engine(this); }
 
-        // CertMgr's CertStoreType (its setter calls SetValidityOffset), CertStore and CertStorePassword.
+        // CertMgr's CertStoreType (its setter calls SetCertStoreType), CertStore and CertStorePassword.
         private static void Store(CertificateManager obj, int type, string store, string password)
         {
-            obj.SetValidityOffset(type);
+            obj.SetCertStoreType(type);
             obj.SetStoreContent(StringHelper.ToBytes(store));
             obj.SetStorePassword(password);
         }
@@ -74,7 +74,7 @@ namespace Tests.CertMgr
             foreach (string file in new[] { "root.pem", "root.der" })
             {
                 CertificateManager obj = Engine();
-                obj.SaveCertificate(pki.Path(file));
+                obj.ReadCertificate(pki.Path(file));
                 NativeCertificate cert = obj.GetCertificate();
                 Assert.Equal(X509("root.pem", "-subject -nameopt RFC2253"), cert.GetSubject().Replace(", ", ","));
                 Assert.Equal(X509("root.pem", "-issuer -nameopt RFC2253"), cert.GetIssuer().Replace(", ", ","));
@@ -90,7 +90,7 @@ namespace Tests.CertMgr
         {
             pki.OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout san.key -out san.pem -days 30 -subj /CN=san.test -addext subjectAltName=DNS:san.test,RID:1.2.3.4");
             CertificateManager obj = Engine();
-            obj.SaveCertificate(pki.Path("san.pem"));
+            obj.ReadCertificate(pki.Path("san.pem"));
             Assert.StartsWith("DNS:san.test, RID:", obj.GetOrSetConfig("SubjectAltNames"));
         }
 
@@ -98,7 +98,7 @@ namespace Tests.CertMgr
         public void ReadCsr()
         {
             CertificateManager obj = Engine();
-            Assert.Equal("CN=good.test", obj.LoadCertificateFromFile(pki.Path("good.csr")));
+            Assert.Equal("CN=good.test", obj.ReadCsr(pki.Path("good.csr")));
             IFieldSource key = (IFieldSource)obj.GetCertificate().GetPublicKeyObject();
             string modulus = pki.OpenSsl("req -in good.csr -noout -modulus").Trim().Substring("Modulus=".Length);
             Assert.Equal(modulus.ToLowerInvariant(), StringHelper.ToHex(key.GetModulus().ToByteArray()).TrimStart('0'));
@@ -133,7 +133,7 @@ namespace Tests.CertMgr
             Store(obj, 0, Pki.Store, "");
             obj.IssueCertificate("CN=issued by " + pki.RootName, 11);
             File.WriteAllBytes(pki.Path("issued.pem"), obj.GetCertificate().GetEncoded());
-            obj.ResetCertificate();
+            obj.DeleteCertificate();
             Assert.Contains("issued.pem: OK", pki.OpenSsl("verify -CAfile root.pem issued.pem"));
             Assert.Equal("CN=issued by " + pki.RootName, X509("issued.pem", "-subject -nameopt RFC2253"));
         }
@@ -190,7 +190,7 @@ namespace Tests.CertMgr
             obj.ImportCertificate(pki.Path("export.pem"), "", "*");
             Assert.Contains("O=Cert Jobs, CN=" + pki.RootName + "|False", List(0, Pki.Store, ""));
             Select(obj, 0, Pki.Store, pki.RootName);
-            obj.ResetCertificate();
+            obj.DeleteCertificate();
             Assert.DoesNotContain("O=Cert Jobs, CN=" + pki.RootName + "|False", List(0, Pki.Store, ""));
         }
 
@@ -199,7 +199,7 @@ namespace Tests.CertMgr
         {
             CertificateManager obj = Engine();
             Select(obj, 6, pki.Path("chain.pem"), "*");
-            obj.ListCertificateDetails();
+            obj.ShowCertificateChain();
             Assert.Equal(new[] { "CN=good.test|32", "O=Cert Jobs, CN=" + pki.RootName + "|32" }, chain); // UntrustedRoot
 
             CertificateManager roots = Engine();
@@ -208,13 +208,13 @@ namespace Tests.CertMgr
             try
             {
                 chain.Clear();
-                obj.ListCertificateDetails();
+                obj.ShowCertificateChain();
                 Assert.Equal(new[] { "CN=good.test|0", "O=Cert Jobs, CN=" + pki.RootName + "|0" }, chain);
             }
             finally
             {
                 Select(roots, 0, "Root", pki.RootName);
-                roots.ResetCertificate();
+                roots.DeleteCertificate();
             }
         }
 
@@ -226,9 +226,9 @@ namespace Tests.CertMgr
             CertificateManager obj = Engine();
             obj.GetOrSetConfig("CACertFilePaths=" + pki.Path("root.pem"));
             Action check = ocsp ? (Action)obj.CheckOcspRevocation : obj.CheckCrlRevocation;
-            obj.SaveCertificate(pki.Path("good.pem"));
+            obj.ReadCertificate(pki.Path("good.pem"));
             check();
-            obj.SaveCertificate(pki.Path("revoked.pem"));
+            obj.ReadCertificate(pki.Path("revoked.pem"));
             EngineException e = Assert.Throws<EngineException>(check);
             Assert.Equal(280, e.GetCode());
             Assert.Contains("The certificate was revoked", e.GetDescription());
@@ -239,7 +239,7 @@ namespace Tests.CertMgr
         {
             CertificateManager obj = Engine();
             Select(obj, 6, pki.Path("root.key"), "*");
-            Assert.Equal(272, Assert.Throws<EngineException>(() => obj.ListCertificateDetails()).GetCode());
+            Assert.Equal(272, Assert.Throws<EngineException>(() => obj.ShowCertificateChain()).GetCode());
         }
     }
 }

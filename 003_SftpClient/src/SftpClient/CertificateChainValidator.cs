@@ -85,7 +85,7 @@ namespace SftpClient
 		{
 			validationFlags = v;
 		}
-		public void SetExpectedHostname(String v)
+		public void SetValidationTime(String v)
 		{
 			validationTime = v;
 		}

@@ -88,7 +88,7 @@ namespace SftpClient {
 	private string pkcs11SlotId = "";
 	private string tpmMigrationPassword = "";
 
- internal CertificateList GetCustomExtensions() {
+ internal CertificateList GetCertExtensions() {
   return certExtensions;
  }
 
@@ -105,7 +105,7 @@ namespace SftpClient {
  /// <summary>
  /// Despite the name, this sets the certificate store type, not the validity offset.
  /// </summary>
- internal void SetValidityOffset(int storeType) {
+ internal void SetCertStoreType(int storeType) {
   certStoreType = storeType;
  }
  internal int GetCertStoreType() {
@@ -210,10 +210,10 @@ namespace SftpClient {
  /// <summary>
  /// MaskSensitiveData is stored here; when true, passwords are masked as asterisks in log output.
  /// </summary>
- internal void SetKeyExportEnabled(bool value) {
+ internal void SetMaskSensitiveData(bool value) {
   maskSensitiveData = value;
  }
- internal bool IsKeyExportEnabled() {
+ internal bool IsMaskSensitiveData() {
   return maskSensitiveData;
  }
 
@@ -594,10 +594,10 @@ namespace SftpClient {
 	if (pkcs11Token == null) return "";
 	pkcs11Token.LoadSlotList();
 	string retVal = "";
-	List<Pkcs11SlotInfo> slots = pkcs11Token.GetTimeoutUnits();
+	List<Pkcs11SlotInfo> slots = pkcs11Token.GetSlots();
 	for (int i = 0; i < slots.Count; i++) {
 		Pkcs11SlotInfo slot = slots[i];
-		retVal += slot.G + ";" + slot.j + ";" + slot.d + ";" + slot.A + ";" + slot.kbr + ";" + slot.c + ";" + slot.v + "\r\n";
+		retVal += slot.SlotId + ";" + slot.Description + ";" + slot.Manufacturer + ";" + slot.IsRemovable + ";" + slot.Label + ";" + slot.Model + ";" + slot.SerialNumber + "\r\n";
 	}
 	return retVal;
   }
@@ -662,9 +662,9 @@ namespace SftpClient {
   }
   else if (request.a("MaskSensitiveData") || request.a("MaskSensitive")) {
    if (request.U()) {
-    return String.Concat(IsKeyExportEnabled());
+    return String.Concat(IsMaskSensitiveData());
    }
-   SetKeyExportEnabled(request.D());
+   SetMaskSensitiveData(request.D());
   }
   else {
    return base.dR (request);
@@ -672,7 +672,7 @@ namespace SftpClient {
   return "";
  }
 
- internal void SaveCertificate(String source) {
+ internal void ReadCertificate(String source) {
   SetCertificate(new NativeCertificate(source));
  }
 
@@ -764,7 +764,7 @@ namespace SftpClient {
 	   certStoreType == 7)
    {
    LogInfo("Creating PFX certificate and setting it to the Certificate property.");
-   byte[] certBuffer = CertEncoder.q(subject, serialNumber, storePassword, this.validityOffset, this.validityTime, null, certificate == null ? null : certificate.e(), (customExtensions.W() > 0 ? customExtensions : this.GetCustomExtensions()), this.keyLength, this.signatureAlgorithm, this.publicKeyAlgorithm, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
+   byte[] certBuffer = CertEncoder.q(subject, serialNumber, storePassword, this.validityOffset, this.validityTime, null, certificate == null ? null : certificate.e(), (customExtensions.W() > 0 ? customExtensions : this.GetCertExtensions()), this.keyLength, this.signatureAlgorithm, this.publicKeyAlgorithm, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
    if(certStoreType == 1 || certStoreType == 0) {
     LogInfo("Adding newly created certificate into Windows " + (certStoreType == 1 ? "machine" : "user") + " store.");
     CertStore newCert = new CertStore();
@@ -832,7 +832,7 @@ namespace SftpClient {
    if(certStoreType == 0 || certStoreType == 1)
    {
     LogInfo("Issuing certificate and setting it to the Certificate property.");
-    byte[] certBuffer = CertEncoder.q(subject, serialNumber, this.storePassword, this.validityOffset, this.validityTime, this.certificate, certificate.e(), (this.customExtensions.W() > 0 ? this.customExtensions : GetCustomExtensions()), this.keyLength, this.signatureAlgorithm, this.publicKeyAlgorithm, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
+    byte[] certBuffer = CertEncoder.q(subject, serialNumber, this.storePassword, this.validityOffset, this.validityTime, this.certificate, certificate.e(), (this.customExtensions.W() > 0 ? this.customExtensions : GetCertExtensions()), this.keyLength, this.signatureAlgorithm, this.publicKeyAlgorithm, this.GetPbesOid(this.pfxKeyEncryptionAlgorithm), this.GetPbesOid(this.pfxCertEncryptionAlgorithm));
     LogInfo("Adding newly issued certificate into Windows " + (certStoreType == 1 ? "machine" : "user") + " store.");
     CertStore newCert = new CertStore();
     newCert.g(certBuffer, false, this.storePassword);
@@ -848,7 +848,7 @@ namespace SftpClient {
    SetCertificate(new NativeCertificate(certStoreType, this.storeContent, this.storePassword, subject));
  }
 
- internal void ResetCertificate() {
+ internal void DeleteCertificate() {
   if (certificate == null) {
    string message = "A certificate must be specified prior to this operation.";
    throw new EngineException(272, message);
@@ -862,7 +862,7 @@ namespace SftpClient {
   if (this.ksp.Equals("Microsoft Platform Crypto Provider") && !CanUseInternalApi()) {
    throw new EngineException(702,"TPM functionality is not supported when UseInternalSecurityAPI=true");
   }
-  LogInfo("Parsing the input certificate. (data: " + data + ", password: " + (IsKeyExportEnabled() ? "******" : password) + ", subject: " + subject + ")");
+  LogInfo("Parsing the input certificate. (data: " + data + ", password: " + (IsMaskSensitiveData() ? "******" : password) + ", subject: " + subject + ")");
   LogCertificate(StringHelper.At(data), "Input certificate");
   CertStore handle = new CertStore();
   try {
@@ -1020,7 +1020,7 @@ namespace SftpClient {
    "\n\tExport Format: " + exportFormat +
    "\n\tExport Private Key: " + pk +
    "\n\tPFXFile: " + path +
-   "\n\tPassword: " + (IsKeyExportEnabled() ? "******" : password) +
+   "\n\tPassword: " + (IsMaskSensitiveData() ? "******" : password) +
    "\n\tCurrent Certificate Type: " + CertEncoder.Dx(certHandle.X()));
   bool isExported = false;
   // A TPM-held key is re-exported through the Windows store only when a private key is wanted, the
@@ -1148,7 +1148,7 @@ namespace SftpClient {
  internal void DeleteKeyContainer (string keyName) {
   if (!ICharsetProvider.W()) throw new EngineException(702, "Functionality not available on " + OsVersionInfo.r() + ".");
   String providerName = csp;
-  uint provParam = KeyEnumerator.S(ref providerName);
+  uint provParam = KeyEnumerator.GetProviderType(ref providerName);
   if (CanUseInternalApi()) {
    IntPtr hDesProv = IntPtr.Zero;
    try {
@@ -1306,7 +1306,7 @@ namespace SftpClient {
   return signature;
  }
 
- internal String LoadCertificateFromFile(string path) {
+ internal String ReadCsr(string path) {
   String[] subj = new String[1];
   certificate = CertEncoder.WE(path, subj);
   return subj[0];
@@ -1349,16 +1349,16 @@ namespace SftpClient {
    output = new System.IO.StringWriter();
 
    KeyEnumerator provType = new KeyEnumerator();
-   provType.e(csp, (string)null, verifyContextFlag);
+   provType.AcquireContext(csp, (string)null, verifyContextFlag);
    string provName = "";
-   while (NativeMethods.jaf(provType.e(), 2u, szProviderName, ref providerNameLength, flags)) {
+   while (NativeMethods.jaf(provType.GetProvider(), 2u, szProviderName, ref providerNameLength, flags)) {
     this.N();
     flags = 0u;
     provName = GetProviderName(szProviderName);
     providerNameLength = szProviderName.Length - 1;
     KeyEnumerator provider = new KeyEnumerator();
     try {
-     provider.e(csp, provName, 0u);
+     provider.AcquireContext(csp, provName, 0u);
      AddKeyIfPresent(provider, 1, provName);
      AddKeyIfPresent(provider, 2, provName);
     }
@@ -1400,14 +1400,14 @@ else {
   }
  }
  internal void AddKeyIfPresent(KeyEnumerator provider, int keySpec, String providerName) {
-  if (provider.J(keySpec) && provider.L() != IntPtr.Zero) {
+  if (provider.GetUserKey(keySpec) && provider.GetUserKeyHandle() != IntPtr.Zero) {
    int uidata = 0;
    byte[] bufData = new byte[1000];
    int szData = bufData.Length;
    String sidata = "";
-   if (NativeMethods.j(provider.L(), 7u, bufData, ref szData, 0u))
+   if (NativeMethods.j(provider.GetUserKeyHandle(), 7u, bufData, ref szData, 0u))
     sidata = NativeMethods.P(NativeMethods.e(3u,bufData, 0));
-   if (NativeMethods.j(provider.L(), 9u, bufData, ref szData, 0u))
+   if (NativeMethods.j(provider.GetUserKeyHandle(), 9u, bufData, ref szData, 0u))
     uidata = System.BitConverter.ToInt32(bufData, 0);
    FireKeyList(providerName, keySpec, sidata, uidata);
   }
@@ -1485,7 +1485,7 @@ else {
 		Pkcs11Token pk11obj = new Pkcs11Token(null, new object());
 		try {
 			pk11obj.LoadAllSlots(StringHelper.Af(this.storeContent), this.pkcs11SlotId, this.storePassword);
-			CertificateList certs = pk11obj.WaitUntilDeadline();
+			CertificateList certs = pk11obj.GetCertificates();
 			for(int i = 0; i < certs.W(); i ++) {
 			   NativeCertificate item = (NativeCertificate)certs.P(i);
 			   this.FireCertList(item.GetEncoded(), 
@@ -1513,7 +1513,7 @@ else {
  }
 
  private IFileSession OpenStore() {
-  LogInfo("Opening certificate store: \nStore Type: " + CertEncoder.Dx(this.certStoreType) + "\nPassword: " + (IsKeyExportEnabled() ? "******" : this.storePassword));
+  LogInfo("Opening certificate store: \nStore Type: " + CertEncoder.Dx(this.certStoreType) + "\nPassword: " + (IsMaskSensitiveData() ? "******" : this.storePassword));
   LogCertificate(storeContent, "Store content");
   IFileSession store = null;
 
@@ -1538,7 +1538,7 @@ else {
   return store;
  }
 
- internal String ListCertificateDetails() {
+ internal String ShowCertificateChain() {
   if (certificate == null) {
    string message = "A certificate must be specified prior to this operation.";
    throw new EngineException(272, message);

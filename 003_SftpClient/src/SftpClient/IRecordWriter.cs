@@ -7,11 +7,11 @@ namespace SftpClient {
     /// <summary>
     /// critical and oid describe a certificate extension entry.
     /// </summary>
-    void WriteEntry(int index, string name, string value, bool critical, string oid, string valueType, string detail);
-    void WriteRange(int start, int count);
+    void WriteSlotInfo(int index, string name, string value, bool critical, string oid, string valueType, string detail);
+    void WriteSlotEvent(int start, int count);
     /// <summary>
     /// index and total give this certificate's place in a sequence, for example 1 of 3.
     /// </summary>
-    void WriteCertificate(byte[] certEncoded, string certSubject, byte[] keyData, string certIssuer, int index, int total);
+    void WriteKeyObject(byte[] certEncoded, string certSubject, byte[] keyData, string certIssuer, int index, int total);
   }
 }

@@ -1684,7 +1684,7 @@ namespace SftpClient
 			storelist.Items.Clear();
 			// The same setter picks the store type: 0 lists user stores and 1 lists machine
 			// stores.
-			certManager.SetValidityOffset(which);
+			certManager.SetCertStoreType(which);
 			switch(which)
 			{
 				case 0:
@@ -1704,7 +1704,7 @@ namespace SftpClient
 		}
 		private void FillListFromStore(int which, string store, string password)
 		{
-			certManager.SetValidityOffset(which);
+			certManager.SetCertStoreType(which);
 			certManager.SetStorePassword(password);
 			certManager.SetStoreContent(StringHelper.AP(store));
 		}
@@ -2409,7 +2409,7 @@ namespace SftpClient
 				// the placeholder entry this is the whole placeholder text.
 				string PKCS11SlotId = PkcsSlotCombo.SelectedItem == null ? "" : ((string)PkcsSlotCombo.SelectedItem).Split(new char[] { ':' })[0];
 				//Create the certificate from the values obtained from GUI and PKCS#11 slot list
-				certManager.SetValidityOffset(20);
+				certManager.SetCertStoreType(20);
 				certManager.SetStoreContent(System.Text.Encoding.UTF8.GetBytes(PkcsLibraryTextBox.Text));
 				certManager.SetStorePassword(PkcsPinTextBox.Text);
 				this.CallGeneric("PKCS11SlotId=" + PKCS11SlotId);

@@ -189,20 +189,20 @@ namespace SftpClient
     private IntPtr provider = IntPtr.Zero;
     private IntPtr key = IntPtr.Zero;
 
-    public void e(string providerName, string container, uint flags) {
-      uint type = S(ref providerName);
+    public void AcquireContext(string providerName, string container, uint flags) {
+      uint type = GetProviderType(ref providerName);
       if (!NativeMethods.jae(ref provider, container, providerName, type, flags))
         throw new EngineException(221, "Could not open key container: error " + NativeMethods.e());
     }
 
-    public IntPtr e() { return provider; }
+    public IntPtr GetProvider() { return provider; }
 
-    public bool J(int keySpec) { return CryptGetUserKey(provider, (uint)keySpec, out key); }
+    public bool GetUserKey(int keySpec) { return CryptGetUserKey(provider, (uint)keySpec, out key); }
 
-    public IntPtr L() { return key; }
+    public IntPtr GetUserKeyHandle() { return key; }
 
     // PROV_DSS_DH (13) for DSS providers, PROV_RSA_AES (24) for the AES ones, else PROV_RSA_FULL (1).
-    public static uint S(ref string providerName) {
+    public static uint GetProviderType(ref string providerName) {
       if (providerName == null) providerName = "";
       if (providerName.IndexOf("DSS", StringComparison.Ordinal) >= 0) return 13u;
       if (providerName.IndexOf("AES", StringComparison.Ordinal) >= 0) return 24u;

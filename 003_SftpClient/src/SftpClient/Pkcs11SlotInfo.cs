@@ -5,22 +5,22 @@ namespace SftpClient {
   /// model (c) and token serial number (v).
   /// </summary>
   internal sealed class Pkcs11SlotInfo {
-    public int G;
-    public string j;
-    public string d;
-    public bool A;
-    public string kbr;
-    public string c;
-    public string v;
+    public int SlotId;
+    public string Description;
+    public string Manufacturer;
+    public bool IsRemovable;
+    public string Label;
+    public string Model;
+    public string SerialNumber;
 
     public Pkcs11SlotInfo(int slotId, string description, string manufacturer, bool removable, string label, string model, string serialNumber) {
-      G = slotId;
-      j = description;
-      d = manufacturer;
-      A = removable;
-      kbr = label;
-      c = model;
-      v = serialNumber;
+      SlotId = slotId;
+      Description = description;
+      Manufacturer = manufacturer;
+      IsRemovable = removable;
+      Label = label;
+      Model = model;
+      SerialNumber = serialNumber;
     }
   }
 }

@@ -456,7 +456,7 @@ namespace SftpClient
             dataToSign = data;
         }
 
-        public byte[] StartWait()
+        public byte[] GetSignature()
         {
             return signature;
         }
@@ -466,7 +466,7 @@ namespace SftpClient
             mechanism = value;
         }
 
-        public bool GetUseCustomEventQueue()
+        public bool IsLoggedIn()
         {
             return loggedIn;
         }
@@ -498,12 +498,12 @@ namespace SftpClient
             return pollingThread != null;
         }
 
-        public List<Pkcs11SlotInfo> GetTimeoutUnits()
+        public List<Pkcs11SlotInfo> GetSlots()
         {
             return slots;
         }
 
-        public CertificateList WaitUntilDeadline()
+        public CertificateList GetCertificates()
         {
             return certificates;
         }
@@ -636,7 +636,7 @@ namespace SftpClient
         /// Logs out and closes the session, then clears all per-session state, including the slot
         /// id. A slot must be set again before the next Login.
         /// </summary>
-        public void GetRecordToFile()
+        public void Logout()
         {
             CheckDllPath();
             if (!loggedIn) throw new EngineException(202, "Please login first");
@@ -717,7 +717,7 @@ namespace SftpClient
         /// reported. Certificates are reported and also wrapped as NativeCertificate entries, each
         /// linked to its matching private key handle.
         /// </summary>
-        public void GetThreadUICulture()
+        public void LoadCertificates()
         {
             CheckDllPath();
             if (!loggedIn) throw new EngineException(202, "Please login first.");
@@ -840,16 +840,16 @@ namespace SftpClient
             int slotNumber = slot.Length > 0 ? int.Parse(slot) : -1;
             for (int i = 0; i < slots.Count; i++)
             {
-                if (slot.Length > 0 && slotNumber != slots[i].G) continue;
+                if (slot.Length > 0 && slotNumber != slots[i].SlotId) continue;
                 try
                 {
                     try
                     {
-                        SetSlotId(slots[i].G);
+                        SetSlotId(slots[i].SlotId);
                         Login(userPin);
                         anyLogin = true;
-                        GetThreadUICulture();
-                        // The certificates must be copied out before GetRecordToFile runs, because
+                        LoadCertificates();
+                        // The certificates must be copied out before Logout runs, because
                         // that call clears the per-session list.
                         allCertificates.U(certificates);
                     }
@@ -864,11 +864,11 @@ namespace SftpClient
                 {
                     // Each slot is logged out before the next is opened, because the object holds
                     // only one session at a time.
-                    if (GetUseCustomEventQueue())
+                    if (IsLoggedIn())
                     {
                         try
                         {
-                            GetRecordToFile();
+                            Logout();
                         }
                         catch (Exception)
                         {
@@ -1069,7 +1069,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.WriteEntry(slot, description, manufacturer, removable, label, model, serialNumber);
+                writer.WriteSlotInfo(slot, description, manufacturer, removable, label, model, serialNumber);
             }
         }
 
@@ -1077,7 +1077,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.WriteRange(slot, status);
+                writer.WriteSlotEvent(slot, status);
             }
             // The field is copied to a local first, so a concurrent removal cannot null it between
             // the check and the call.
@@ -1085,8 +1085,8 @@ namespace SftpClient
             if (handler != null)
             {
                 StatusChangedArgs args = new StatusChangedArgs();
-                args.j = slot;
-                args.q = status == 0;
+                args.SlotId = slot;
+                args.IsPresent = status == 0;
                 handler(this, args);
             }
         }
@@ -1103,7 +1103,7 @@ namespace SftpClient
         {
             if (writer != null)
             {
-                writer.WriteCertificate(id, label, value, objectType, keyType, index);
+                writer.WriteKeyObject(id, label, value, objectType, keyType, index);
             }
         }
 

@@ -1189,8 +1189,8 @@ public override void SendVersionString( string value ) {
 
               publicKeyBlob = EncodeHostKeyBlob( GetHostKeyCertificate() );
             } catch ( Exception ) {
-              if ( token.GetUseCustomEventQueue() )
-                token.GetRecordToFile();
+              if ( token.IsLoggedIn() )
+                token.Logout();
 
               token.ResetState();
               token = null;
@@ -1243,7 +1243,7 @@ public override void SendVersionString( string value ) {
 
                 token.Sign();
 
-                byte[] signature = token.StartWait();
+                byte[] signature = token.GetSignature();
 
                 if ( keyType == 3 ) {
                   ByteReader encoded = new ByteReader();
@@ -1257,7 +1257,7 @@ public override void SendVersionString( string value ) {
                 request.Vc( signatureAlgorithm );
                 request.VQ( signature );
               } finally {
-                if ( token.GetUseCustomEventQueue() ) token.GetRecordToFile();
+                if ( token.IsLoggedIn() ) token.Logout();
                 token.ResetState();
                 token = null;
               }

@@ -1,7 +1,7 @@
 namespace SftpClient {
   /// <summary>A PKCS #11 slot changed: the slot (j) and whether a token is now present (q).</summary>
   internal sealed class StatusChangedArgs : System.EventArgs {
-    public int j;
-    public bool q;
+    public int SlotId;
+    public bool IsPresent;
   }
 }

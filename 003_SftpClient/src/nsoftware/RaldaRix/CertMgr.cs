@@ -60,7 +60,7 @@ namespace nsoftware.RaldaRix {
         // values as changes and serialise them.
         obj.SetStoreContent(StringHelper.ToBytes("MY"));
         obj.SetStorePassword("");
-        obj.SetValidityOffset(0);
+        obj.SetCertStoreType(0);
         obj.SetExportFormat("PFX");
         obj.SetExportPrivateKey(true);
       }
@@ -475,7 +475,7 @@ namespace nsoftware.RaldaRix {
       get {
         try {
           return new CertExtensionList(
-            obj.GetCustomExtensions(), false);
+            obj.GetCertExtensions(), false);
         }
         catch (EngineException ex) {
           throw new RaldaRixException(ex, "CertMgr");
@@ -586,7 +586,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetValidityOffset((int)value);
+          obj.SetCertStoreType((int)value);
         }
         catch (EngineException ex) {
           throw new RaldaRixException(ex, "CertMgr");
@@ -755,7 +755,7 @@ namespace nsoftware.RaldaRix {
     public void DeleteCertificate() {
       this.RTKCheck();
       try {
-        this.obj.ResetCertificate();
+        this.obj.DeleteCertificate();
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "CertMgr");
@@ -875,7 +875,7 @@ namespace nsoftware.RaldaRix {
     public void ReadCertificate(string fileName) {
       this.RTKCheck();
       try {
-        this.obj.SaveCertificate(fileName);
+        this.obj.ReadCertificate(fileName);
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "CertMgr");
@@ -885,7 +885,7 @@ namespace nsoftware.RaldaRix {
     public string ReadCSR(string CSR) {
       this.RTKCheck();
       try {
-        return this.obj.LoadCertificateFromFile(CSR);
+        return this.obj.ReadCsr(CSR);
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "CertMgr");
@@ -919,7 +919,7 @@ namespace nsoftware.RaldaRix {
     public string ShowCertificateChain() {
       this.RTKCheck();
       try {
-        return this.obj.ListCertificateDetails();
+        return this.obj.ShowCertificateChain();
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "CertMgr");
