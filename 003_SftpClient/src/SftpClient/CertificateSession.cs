@@ -844,7 +844,7 @@ namespace SftpClient
                   DeviceRecord device = devices [index];
                   // Each slot is written as one line of seven fields separated by ";": slot
                   // number, code, location, active flag, model, category and serial number.
-                  slots = slots + device.SlotNumber.ToString () + ";" + device.Code + ";" + device.Location + ";" + device.IsActive.ToString () + ";" + device.Model + ";" + device.Category + ";" + device.SerialNumber + "\r\n";
+                  slots = slots + device.SlotNumber.ToString () + ";" + device.Description + ";" + device.Manufacturer + ";" + device.IsRemovable.ToString () + ";" + device.Label + ";" + device.Model + ";" + device.SerialNumber + "\r\n";
                }
                result = slots;
             }

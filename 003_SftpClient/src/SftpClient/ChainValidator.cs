@@ -88,7 +88,7 @@ internal sealed class ChainValidator
 	
 	// The name misleads: this sets the check time, as its place among the setters and the twin
 	// CertificateChainValidator show.
-	public void SetProposedUsage(string value) {
+	public void SetCheckTime(string value) {
 			checkTime = value;
 	}
 	

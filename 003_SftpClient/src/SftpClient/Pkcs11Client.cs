@@ -732,7 +732,7 @@ namespace SftpClient
       {
         DeviceChangedEventArgs e = new DeviceChangedEventArgs();
         // A change index of a = 0 is reported as a removal.
-        e.ChangeIndex = p; e.IsRemoval = (a == 0);
+        e.SlotId = p; e.IsPresent = (a == 0);
         handler(this, e);
       }
     }
