@@ -36,7 +36,7 @@ namespace Tests.CertMgr
         // The engine as CertMgr's constructor creates and sets it up (the example's), with the test as its owner.
         private CertificateManager Engine() { return CertJobs.Engine(this); }
 
-        // CertMgr's CertStoreType (its setter calls SetCertStoreType), CertStore and CertStorePassword.
+        // CertMgr's CertStoreType, CertStore and CertStorePassword.
         private static void Store(CertificateManager obj, int type, string store, string password)
         {
             obj.SetCertStoreType(type);

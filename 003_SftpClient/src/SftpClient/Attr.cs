@@ -38,7 +38,7 @@ namespace SftpClient {
   internal sealed class DeviceChangedEventArgs : EventArgs  {
     public int SlotId;
     /// <summary>
-    /// True when the device at SlotId was removed, false when added.
+    /// True when the slot SlotId now holds a token, false when it does not.
     /// </summary>
     public bool IsPresent;
     public DeviceChangedEventArgs()  {

@@ -102,9 +102,6 @@ namespace SftpClient {
   }
  }
 
- /// <summary>
- /// Despite the name, this sets the certificate store type, not the validity offset.
- /// </summary>
  internal void SetCertStoreType(int storeType) {
   certStoreType = storeType;
  }

@@ -843,7 +843,7 @@ namespace SftpClient
                for (int index = 0; index < devices.Count; index++) {
                   DeviceRecord device = devices [index];
                   // Each slot is written as one line of seven fields separated by ";": slot
-                  // number, code, location, active flag, model, category and serial number.
+                  // number, description, manufacturer, removable flag, label, model and serial number.
                   slots = slots + device.SlotNumber.ToString () + ";" + device.Description + ";" + device.Manufacturer + ";" + device.IsRemovable.ToString () + ";" + device.Label + ";" + device.Model + ";" + device.SerialNumber + "\r\n";
                }
                result = slots;

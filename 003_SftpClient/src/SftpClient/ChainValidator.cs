@@ -86,8 +86,6 @@ internal sealed class ChainValidator
 			validationFlags = value;
 	}
 	
-	// The name misleads: this sets the check time, as its place among the setters and the twin
-	// CertificateChainValidator show.
 	public void SetCheckTime(string value) {
 			checkTime = value;
 	}

@@ -1682,8 +1682,7 @@ namespace SftpClient
 			// must be cleared both before listing and after it has been copied into the combo.
 			storeNames.Clear();
 			storelist.Items.Clear();
-			// The same setter picks the store type: 0 lists user stores and 1 lists machine
-			// stores.
+			// Store type 0 lists user stores and 1 lists machine stores.
 			certManager.SetCertStoreType(which);
 			switch(which)
 			{

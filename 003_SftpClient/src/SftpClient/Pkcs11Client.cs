@@ -731,7 +731,7 @@ namespace SftpClient
       if (handler != null)
       {
         DeviceChangedEventArgs e = new DeviceChangedEventArgs();
-        // A change index of a = 0 is reported as a removal.
+        // a = 0 means the slot now holds a token.
         e.SlotId = p; e.IsPresent = (a == 0);
         handler(this, e);
       }
@@ -802,7 +802,7 @@ namespace SftpClient
             }
           }
           // The second argument is 0 when the slot holds a token and 1 when it does not, as in
-          // Pkcs11Token, which maps 0 to its present flag; the name IsRemoval misleads.
+          // Pkcs11Token, which maps 0 to its present flag.
           RaiseSlotEvent((int)slot, present ? 0 : 1);
         }
       }

@@ -1,8 +1,7 @@
 namespace SftpClient {
   /// <summary>
-  /// One PKCS #11 slot as LoadSlotList found it. Fields in the order PKCS11ListSlots prints them:
-  /// slot id (G), description (j), manufacturer (d), removable (A), token label (kbr), token
-  /// model (c) and token serial number (v).
+  /// One PKCS #11 slot as LoadSlotList found it. Fields in the order PKCS11ListSlots prints them;
+  /// Label, Model and SerialNumber are the token's.
   /// </summary>
   internal sealed class Pkcs11SlotInfo {
     public int SlotId;
