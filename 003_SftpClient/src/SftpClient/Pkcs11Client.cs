@@ -343,12 +343,12 @@ namespace SftpClient
           string serialNumber = (tokenInfo.SerialNumber == null) ? "" : StringUtil.Trim(StringUtil.GetString(tokenInfo.SerialNumber), new[] { ' ' });
 
           // Bit 2 of the slot flags is CKF_REMOVABLE_DEVICE, the bit Pkcs11Token reports as
-          // removable; the name tokenAvailable misleads.
-          bool tokenAvailable = (flags & 2L) != 0;
+          // removable.
+          bool removable = (flags & 2L) != 0;
           {// log
-            this.NotifySlot((int)slotList[i], desc, manufacturerId, tokenAvailable, label, model, serialNumber);
+            this.NotifySlot((int)slotList[i], desc, manufacturerId, removable, label, model, serialNumber);
           }
-          slots.Add(new DeviceRecord((int)slotList[i], desc, manufacturerId, tokenAvailable, label, model, serialNumber));
+          slots.Add(new DeviceRecord((int)slotList[i], desc, manufacturerId, removable, label, model, serialNumber));
         }
         finally
         {
