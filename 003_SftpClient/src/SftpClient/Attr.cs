@@ -9,13 +9,13 @@ namespace SftpClient {
     public string Label;
     public string Model;
     public string SerialNumber;
-    public DeviceRecord(int slotNumber, string code, string location, bool isActive, string model, string category, string serialNumber) {
+    public DeviceRecord(int slotNumber, string description, string manufacturer, bool removable, string label, string model, string serialNumber) {
       this.SlotNumber = slotNumber;
-      this.Description = code;
-      this.Manufacturer = location;
-      this.IsRemovable = isActive;
-      this.Label = model;
-      this.Model = category;
+      this.Description = description;
+      this.Manufacturer = manufacturer;
+      this.IsRemovable = removable;
+      this.Label = label;
+      this.Model = model;
       this.SerialNumber = serialNumber;
     }
     public override string ToString() {

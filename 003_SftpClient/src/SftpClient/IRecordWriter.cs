@@ -1,17 +1,19 @@
 namespace SftpClient {
+  /// <summary>
+  /// Receives Pkcs11Token's reports: messages, the slots LoadSlotList finds, slot events and the
+  /// token objects LoadCertificates finds.
+  /// </summary>
   internal interface IRecordWriter {
-    /// <summary>
-    /// Writes error, entry, range and certificate records.
-    /// </summary>
     void WriteError(int errorCode, string description);
+    void WriteSlotInfo(int slot, string description, string manufacturer, bool removable, string label, string model, string serialNumber);
     /// <summary>
-    /// critical and oid describe a certificate extension entry.
+    /// status is 0 when the slot now holds a token and 1 when it does not.
     /// </summary>
-    void WriteSlotInfo(int index, string name, string value, bool critical, string oid, string valueType, string detail);
-    void WriteSlotEvent(int start, int count);
+    void WriteSlotEvent(int slot, int status);
     /// <summary>
-    /// index and total give this certificate's place in a sequence, for example 1 of 3.
+    /// objectType is "SecretKey" (index -1) or "PublicKey" for a certificate, whose PEM is value and
+    /// whose place in Pkcs11Token's certificate list is index.
     /// </summary>
-    void WriteKeyObject(byte[] certEncoded, string certSubject, byte[] keyData, string certIssuer, int index, int total);
+    void WriteKeyObject(byte[] id, string label, byte[] value, string objectType, int keyType, int index);
   }
 }
