@@ -197,9 +197,9 @@ internal static class SshJobs
         string up = LocalFile("scp-up.bin", 70000), down = Fresh("scp-down.bin");
         scp.SetLocalFile(up);                                                    // LocalFile
         scp.SetRemoteFile("scp-job.bin");                                        // RemoteFile
-        scp.TryReconnect();                                                      // Upload
+        scp.PerformUpload();                                                      // Upload
         scp.SetLocalFile(down);
-        scp.GetAutoReconnect();                                                  // Download
+        scp.PerformDownload();                                                  // Download
         Print("downloaded file is byte-identical: " + Same(up, down));
         scp.Disconnect();
     }
@@ -209,8 +209,8 @@ internal static class SshJobs
         var owner = new ExecOwner { Print = Print };
         var exec = Engines.Exec(owner);
         Logon(exec, owner, host, port, user, key, true);
-        exec.HandleText("echo to stdout; echo to stderr >&2; exit 3");           // Execute
-        Print("stdout: " + owner.Stdout.Trim() + "; stderr: " + owner.Stderr.Trim() + "; exit status " + exec.GetAcceptAnyServerCert());
+        exec.RunCommand("echo to stdout; echo to stderr >&2; exit 3");           // Execute
+        Print("stdout: " + owner.Stdout.Trim() + "; stderr: " + owner.Stderr.Trim() + "; exit status " + exec.GetExitStatus());
         exec.Disconnect();
     }
 
@@ -219,7 +219,7 @@ internal static class SshJobs
         var owner = new ExecOwner { Print = Print };
         var shell = Engines.Shell(owner);
         Logon(shell, owner, host, port, user, key, true);                        // SSHLogon opens the shell
-        shell.WriteText2("echo shell-$((6*7))");                                 // Execute
+        shell.Execute("echo shell-$((6*7))");                                 // Execute
         Pump(shell.WaitBriefly, () => owner.Stdout.Contains("shell-42"));         // DoEvents
         Print("output: " + owner.Stdout.Split('\n').Last(l => l.Contains("shell-42")).Trim());
         shell.Disconnect();
@@ -388,7 +388,7 @@ internal static class SshJobs
         Print("put arrived byte-identical: " + (File.Exists(Path.Combine(root, "uploaded.bin")) && Same(up, Path.Combine(root, "uploaded.bin"))));
         Print("got served.txt: " + (File.Exists(got) ? File.ReadAllText(got).Trim() : "(missing)"));
         ((ConnectionListener)server).Shutdown();                                 // Shutdown
-        server.GetDefaultHost();                                                 // StopListening
+        server.Deactivate();                                                 // StopListening
     }
 
     static void Errors()

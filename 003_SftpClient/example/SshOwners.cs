@@ -307,9 +307,9 @@ internal static class Engines
         var obj = new SshEngine2(owner, new object());
         ((ICharsetProvider)obj).SetProductName("RaldaRix");
         obj.SetBuildNumber("9045");
-        obj.SetHostKey(new byte[0]);
-        obj.SetExclusiveBind(false);
-        obj.SetReceiveBufferSize(0);
+        obj.SetDefaultEol(new byte[0]);
+        obj.SetDefaultSingleLineMode(false);
+        obj.SetDefaultTimeout(0);
         obj.SetKeepAlive(false);
         obj.SetLinger(true);
         obj.SetLocalPort(0);
@@ -342,7 +342,7 @@ internal static class Engines
         ((ICharsetProvider)obj).D("RaldaRix");
         ((ICharsetProvider)obj).o("9045");
         obj.b("password,publickey");
-        obj.SetReceiveBufferSize(60);
+        obj.SetDefaultTimeout(60);
         obj.J("");
         obj.SetLocalPort(22);
         obj.SetRootDirectory("");

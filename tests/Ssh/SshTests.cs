@@ -160,9 +160,9 @@ namespace Tests.Ssh
             string up = SshJobs.LocalFile("scp-up.bin", 70000), down = SshJobs.Fresh("scp-down.bin");
             scp.SetLocalFile(up);
             scp.SetRemoteFile("scp-test.bin");
-            scp.TryReconnect();
+            scp.PerformUpload();
             scp.SetLocalFile(down);
-            scp.GetAutoReconnect();
+            scp.PerformDownload();
             Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
             scp.Disconnect();
         }
@@ -178,10 +178,10 @@ namespace Tests.Ssh
             File.WriteAllText(Path.Combine(folder, name), "spaced");
             scp.SetLocalFile(Path.Combine(folder, "*.bin"));          // a pattern goes into the folder of RemoteFile
             scp.SetRemoteFile("/tmp/x");
-            scp.TryReconnect();
+            scp.PerformUpload();
             scp.SetLocalFile(down);
             scp.SetRemoteFile("/tmp/" + name);
-            scp.GetAutoReconnect();
+            scp.PerformDownload();
             Assert.Equal("spaced", File.ReadAllText(down));
             scp.Disconnect();
             File.Delete("/tmp/" + name);                               // sshd runs on this machine
@@ -195,10 +195,10 @@ namespace Tests.Ssh
             Sshd.Logon(scp, owner);
             scp.SetLocalFile(SshJobs.LocalFile("scp-full.bin", 70000));
             scp.SetRemoteFile("scp-full.bin");
-            scp.TryReconnect();
+            scp.PerformUpload();
             scp.SetLocalFile("/dev/full");                             // every write fails: no space left
             scp.SetOverwriteEnabled(true);
-            Assert.Equal(304, Assert.Throws<EngineException>(() => scp.GetAutoReconnect()).S());
+            Assert.Equal(304, Assert.Throws<EngineException>(() => scp.PerformDownload()).S());
             scp.Disconnect();
         }
 
@@ -208,10 +208,10 @@ namespace Tests.Ssh
             var owner = new ExecOwner();
             var exec = Engines.Exec(owner);
             Sshd.Logon(exec, owner);
-            exec.HandleText("echo out; echo err >&2; exit 3");
+            exec.RunCommand("echo out; echo err >&2; exit 3");
             Assert.Equal("out\n", owner.Stdout);
             Assert.Equal("err\n", owner.Stderr);
-            Assert.Equal(3, exec.GetAcceptAnyServerCert());
+            Assert.Equal(3, exec.GetExitStatus());
             exec.Disconnect();
         }
 
@@ -221,7 +221,7 @@ namespace Tests.Ssh
             var owner = new ExecOwner();
             var shell = Engines.Shell(owner);
             Sshd.Logon(shell, owner);
-            shell.WriteText2("echo shell-$((6*7))");
+            shell.Execute("echo shell-$((6*7))");
             Assert.True(SshJobs.Pump(shell.WaitBriefly, () => owner.Stdout.Contains("shell-42")), owner.Stdout);
             shell.Disconnect();
         }
@@ -404,7 +404,7 @@ namespace Tests.Ssh
             finally
             {
                 ((ConnectionListener)server).Shutdown();
-                server.GetDefaultHost();
+                server.Deactivate();
             }
         }
     }

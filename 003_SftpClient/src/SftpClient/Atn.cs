@@ -342,7 +342,7 @@ internal sealed class ExitSignalInfo : SshChannel3 {
 
 
 /// <summary>
-/// Runs one remote command per HandleText call and passes its output, errors and connection events
+/// Runs one remote command per RunCommand call and passes its output, errors and connection events
 /// to the owner when it implements ITunnelEvents2; otherwise they are dropped.
 /// </summary>
 internal sealed class CommandChannel : ExecChannel {
@@ -382,7 +382,7 @@ internal sealed class CommandChannel : ExecChannel {
 
 	protected internal override string GetOrSetConfig(ChannelRequest request) {
 	  if (request.a("CommandHasExited")) {
-		return eofReceived.ToString() ?? "";
+		return channelClosed.ToString() ?? "";
       } else {
         // Closing stdin waits for the remote process to finish, then always pops the thread even
         // if the wait throws.
@@ -399,7 +399,7 @@ internal sealed class CommandChannel : ExecChannel {
 	  }
 	}
 
-	public override void HandleText(string command) {
+	public override void RunCommand(string command) {
 	  lock (izr) {
 	    // Records whether the call must connect itself, so the finally block disconnects only a
 	    // connection it opened.
@@ -409,10 +409,10 @@ internal sealed class CommandChannel : ExecChannel {
 		  try {
 		    ResetForNewCommand();
 
-		    // The terminator from TryReconnect is added once, so a command already ending with it
+		    // The terminator from GetCommandEol is added once, so a command already ending with it
 		    // is not doubled.
-		    if (!command.EndsWith(TryReconnect(), System.StringComparison.Ordinal)) {
-		      command += TryReconnect();
+		    if (!command.EndsWith(GetCommandEol(), System.StringComparison.Ordinal)) {
+		      command += GetCommandEol();
 		    }
 
 		    pendingCommandText = command;
@@ -440,13 +440,13 @@ internal sealed class CommandChannel : ExecChannel {
 		    base.PumpStdInStream();
 
 		    // A stdin file is sent only when one is set, after the stdin stream has been pumped.
-		    if (StringHelper.AN(pendingStdInText) == false) {
-		      SendStdInFile(pendingStdInText);
+		    if (StringHelper.AN(pendingStdInFile) == false) {
+		      SendStdInFile(pendingStdInFile);
 		    }
 
 		    // Closing the channel before the wait lets the remote process see the end of its
 		    // input.
-		    stdChannel.SendClose();
+		    stdChannel.SendEof();
 
 		    if (TimeoutUnits > 0) {
 		      WaitForExit();
@@ -480,10 +480,10 @@ internal sealed class CommandChannel : ExecChannel {
 	  lock (izr) {
 	    // The wait is checked again after each wake-up; losing the connection before end of file
 	    // throws 1001 and clears the channel.
-	    while (eofReceived == false) {
+	    while (channelClosed == false) {
 		  ((RecordingSession) this).WaitUntilDeadline();
 
-		  if (eofReceived) {
+		  if (channelClosed) {
 		    break;
 		  }
 
@@ -499,7 +499,7 @@ internal sealed class CommandChannel : ExecChannel {
 		// always cleared.
 		try {
 		  if (stdChannel != null) {
-		    stdChannel.SendEof();
+		    stdChannel.SendClose();
 		  }
 		} catch (EngineException ex)  {
 		  OnError(ex.S(), ex.J());

@@ -34,8 +34,8 @@ namespace SftpClient
             Session = session;
             SyncRoot = session.izr;
             SetOwner(session);
-            SetEofSent(false);
             SetCloseSent(false);
+            SetEofSent(false);
             ThreadHelper.Put(session.GetChannels(), GetChannelArgs() ?? "", this);
             if (!(this is SftpSession4)) session.SendChannelOpen(this, null);
         }

@@ -16,11 +16,11 @@ protected internal IAttributeEvents eventHandler = null; // the parent itemhandl
 protected internal CertificateCache2 protocolSettings = new CertificateCache2();
 private int dhGroupBits = 2048; // dh group to use, in bits
 public System.Collections.Hashtable connections = new System.Collections.Hashtable(); //The table of clients.
-public CertificateList pendingRemovals = new CertificateList(); // this will be the arraylist where we'll list the connections for removal.
-private byte[] hostKey = ICharsetProvider.EmptyBytes;
-private bool explicitTls = false;
-private int receiveBufferSize = 0;
+public CertificateList connectedIds = new CertificateList(); // this will be the arraylist where we'll list the connections for removal.
+private byte[] defaultEol = ICharsetProvider.EmptyBytes;
+private bool defaultSingleLineMode = false;
 private int defaultTimeout = 0;
+private int defaultConnectionTimeout = 0;
 private int maxLineLength = 2048; // line buffer size
 private int defaultIdleTimeout = 0;
 private string allowedClients = "*"; // AllowedClients
@@ -69,11 +69,11 @@ private void ResetDefaults()
         this.SetSslEnabledProtocols(0x00000c00);
         dhGroupBits = 2048;
         this.connections = new System.Collections.Hashtable();
-        pendingRemovals = new CertificateList();
-        hostKey = ICharsetProvider.EmptyBytes;
-        explicitTls = false;
-                receiveBufferSize = 0;
+        connectedIds = new CertificateList();
+        defaultEol = ICharsetProvider.EmptyBytes;
+        defaultSingleLineMode = false;
                 defaultTimeout = 0;
+                defaultConnectionTimeout = 0;
                 maxLineLength = 2048;
                 this.SetTimeoutUnits(0);
                 // The larger buffer sizes are applied only when the OS major version is 6 or
@@ -149,7 +149,7 @@ public void Activate()
 /**
 *  Stop the SSH server listening for connections on the specified binding(s).
 **/
-public void GetDefaultHost()
+public void Deactivate()
 {
     SetListening(false);
 }
@@ -176,10 +176,10 @@ lock(this.syncRoot) {
 
 }
 try {
-        // This blocks until the number of ids in pendingRemovals reaches the number of open
+        // This blocks until the number of ids in connectedIds reaches the number of open
         // connections. Ids are added there when a connection reports Connected with status 0
-        // (SshServer.FireConnected calls HandleDisconnect), so no connection is still connecting.
-        while (pendingRemovals.Count < ThreadHelper.Count(this.connections))
+        // (SshServer.FireConnected calls HandleConnected), so no connection is still connecting.
+        while (connectedIds.Count < ThreadHelper.Count(this.connections))
             WaitUntilDeadline();
 
         // The loop runs over a copy because closing a connection removes its entry from the live
@@ -198,13 +198,13 @@ try {
             }
         }
 
-        // This waits until HandleClosed or HandleDisconnect has removed every entry. Only then is
+        // This waits until HandleClosed or HandleConnected has removed every entry. Only then is
         // the shutdown treated as complete.
         while (ThreadHelper.Count(this.connections) > 0) {
             WaitUntilDeadline();
         }
 
-        pendingRemovals.Clear();
+        connectedIds.Clear();
 }
 finally
 {
@@ -299,14 +299,14 @@ protected internal override System.String ProcessOption(ChannelRequest parms)  /
          SetLinger(parms.GetBoolValue());
     } else if(parms.Is("DefaultConnectionTimeout")) {
                 if (parms.IsGet()) {
-                     return this.GetDefaultTimeout().ToString();
+                     return this.GetDefaultConnectionTimeout().ToString();
                 }
-         SetDefaultTimeout(parms.GetIntValue());
+         SetDefaultConnectionTimeout(parms.GetIntValue());
     } else if(parms.Is("AllowedClients")) {
-                if (parms.IsGet()) return this.GetBacklog();
+                if (parms.IsGet()) return this.GetAllowedClients();
          SetAllowedClients(parms.GetValue());
     } else if(parms.Is("BlockedClients")) {
-                if (parms.IsGet()) return this.GetExclusiveBind();
+                if (parms.IsGet()) return this.GetBlockedClients();
          SetBlockedClients(parms.GetValue());
     } else if(parms.Is("DefaultIdleTimeout")) {
                 if (parms.IsGet()) return this.GetDefaultIdleTimeout().ToString();
@@ -339,28 +339,28 @@ protected internal override System.String ProcessOption(ChannelRequest parms)  /
     return "";
 }
 #endregion
-public byte[] GetHostKey()
+public byte[] GetDefaultEol()
 {
-           return hostKey;
+           return defaultEol;
 }
 
-public void SetHostKey(byte[] value)
+public void SetDefaultEol(byte[] value)
 {
-    hostKey = value;
+    defaultEol = value;
 }
 
-public bool IsExplicitTls()
+public bool IsDefaultSingleLineMode()
 {
-    return explicitTls;
+    return defaultSingleLineMode;
 }
 
-public void SetExclusiveBind(bool value)
+public void SetDefaultSingleLineMode(bool value)
 {
-    explicitTls = value;
+    defaultSingleLineMode = value;
 }
 
 
-public String GetBacklog()
+public String GetAllowedClients()
 {
     return this.allowedClients;
 }
@@ -372,7 +372,7 @@ public void SetAllowedClients(String value)
 }
 
 
-public String GetExclusiveBind()
+public String GetBlockedClients()
 {
         // The blocked list is read and written under syncRoot.
         lock(this.syncRoot) {
@@ -387,29 +387,29 @@ public void SetBlockedClients(String value)
         this.blockedClients = value;
     }
 }
-public int Stop()
+public int GetDefaultTimeout()
 {
-        return receiveBufferSize;
+        return defaultTimeout;
 }
 
 
-public virtual void SetReceiveBufferSize(int value)
+public virtual void SetDefaultTimeout(int value)
 {
-        receiveBufferSize = value;
+        defaultTimeout = value;
         // A value above 0 starts the base timer, and 0 or less stops it.
         base.timer.SetActive(value > 0);
 }
 
 
-public int GetDefaultTimeout()
+public int GetDefaultConnectionTimeout()
 {
-    return defaultTimeout;
+    return defaultConnectionTimeout;
 }
 
 
-public void SetDefaultTimeout(int value)
+public void SetDefaultConnectionTimeout(int value)
 {
-        defaultTimeout = value;
+        defaultConnectionTimeout = value;
 }
 
 
@@ -499,10 +499,10 @@ protected internal override bool AcceptSocket(Socket socket) {
                     arg.Owner = this;
         arg.Connection = CreateConnection(socket, id);
         arg.Connection.SetClientSide(false);
-        arg.Connection.SetTimeoutUnits(this.Stop());
-        arg.Connection.SetConnectionTimeout(this.GetDefaultTimeout());
-        arg.Connection.SetHostKey(this.GetHostKey());
-        arg.Connection.SetExplicitTls(this.IsExplicitTls());
+        arg.Connection.SetTimeoutUnits(this.GetDefaultTimeout());
+        arg.Connection.SetConnectionTimeout(this.GetDefaultConnectionTimeout());
+        arg.Connection.SetHostKey(this.GetDefaultEol());
+        arg.Connection.SetExplicitTls(this.IsDefaultSingleLineMode());
         arg.Connection.SetMaxLineLength(this.GetMaxLineLength());
         arg.Connection.SetLinger(this.GetLinger());
         arg.Connection.SetTcpNoDelay(this.GetTcpNoDelay());
@@ -620,7 +620,7 @@ catch
         }
     }
 
-    public System.Collections.Hashtable IsListening()
+    public System.Collections.Hashtable GetConnections()
     {
         return this.connections;
     }
@@ -693,7 +693,7 @@ if (hList[j].ToString().Equals(a))
         {
             // A null or empty list blocks no one. Items are matched the same way as in
             // IsClientAllowed, including the DNS lookup for host names.
-            string str = GetExclusiveBind();
+            string str = GetBlockedClients();
             if (StringHelper.IsNullOrEmpty(str))
                 return false;
             else
@@ -732,14 +732,14 @@ if (hList[j].ToString().Equals(a))
     /// it. Any other status removes the id right after the Disconnected event. Ids not in the table
     /// are ignored.
     /// </summary>
-    public void HandleDisconnect(object id, int status, string statusCode) {
+    public void HandleConnected(object id, int status, string statusCode) {
         if(connections.ContainsKey(id)) {
         if(status == 0) {
             lock(syncRoot) {
-                pendingRemovals.Add(id);
+                connectedIds.Add(id);
             }
         }
-        NotifyDisconnected((string)id, status, statusCode);
+        NotifyConnected((string)id, status, statusCode);
         lock(syncRoot) {
         if(status != 0 && connections.ContainsKey(id)) {
         connections.Remove(id);
@@ -748,32 +748,32 @@ if (hList[j].ToString().Equals(a))
         }
     }
 
-	protected internal virtual void NotifyDisconnected(String connectionID, int status, String statusCode) {
+	protected internal virtual void NotifyConnected(String connectionID, int status, String statusCode) {
 		if (events != null) {
 			this.events.OnConnected(connectionID, status, statusCode);
 		}
 	}
 
 
-    public void SendBinary(object id, byte[] data, bool EOF) {
-    OnDataSent((string)id, data, EOF);
+    public void HandleDataIn(object id, byte[] data, bool EOF) {
+    OnDataIn((string)id, data, EOF);
     }
 
-	protected internal virtual void OnDataSent(String connectionID, byte[] data, bool EOF) {
+	protected internal virtual void OnDataIn(String connectionID, byte[] data, bool EOF) {
 		if (events != null) {
 			this.events.OnDataIn(connectionID, data, EOF);
 		}
 	}
     /// <summary>
-    /// The id is removed from both pendingRemovals and the connection table under the same lock.
+    /// The id is removed from both connectedIds and the connection table under the same lock.
     /// This keeps the counts compared in ShutdownConnections consistent.
     /// </summary>
     public void HandleClosed(object id, int status, string statusCode) {
         if(connections.ContainsKey(id)) {
             OnClosed((string)id, status, statusCode);
             lock(syncRoot) {
-                if(pendingRemovals.Contains(id))
-                    pendingRemovals.Remove(id);
+                if(connectedIds.Contains(id))
+                    connectedIds.Remove(id);
             connections.Remove(id);
             }
 
@@ -786,7 +786,7 @@ if (hList[j].ToString().Equals(a))
 		}
 	}
 
-    public void NotifyError(object id) {
+    public void HandleReadyToSend(object id) {
     OnError((string)id);
     }
 

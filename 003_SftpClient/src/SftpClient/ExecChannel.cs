@@ -5,7 +5,7 @@ using System;
 /// stderr both to optional streams and to abstract handlers.
 /// </summary>
 internal abstract class ExecChannel : SshClient {
-  public abstract void HandleText(string text) /* throws EngineException */;
+  public abstract void RunCommand(string text) /* throws EngineException */;
   
   public abstract void OnStdErrData(byte[] data) /* throws EngineException */;
   
@@ -15,12 +15,12 @@ internal abstract class ExecChannel : SshClient {
   protected internal string terminalType = "vt100";
   protected internal string commandEol = "\n";
   protected internal string pendingCommandText = "";
-  protected internal string pendingStdInText = "";
+  protected internal string pendingStdInFile = "";
   protected internal SshChannel3 stdChannel = null;
   protected internal byte[] encodedTerminalModes = new byte[1];
   protected internal int exitStatus = 0;
-  protected internal string exitSignal = "";
-  protected internal bool eofReceived = false;
+  protected internal string errorMessage = "";
+  protected internal bool channelClosed = false;
   protected internal TransferStream stdInStream = null;
   protected internal TransferStream stdOutStream = null;
   protected internal TransferStream stdErrStream = null;
@@ -40,8 +40,8 @@ internal abstract class ExecChannel : SshClient {
     stdChannel = null;
     encodedTerminalModes = new byte[1];
     exitStatus = 0;
-    exitSignal = "";
-    eofReceived = false;
+    errorMessage = "";
+    channelClosed = false;
     terminalWidth = 80;
     terminalHeight = 24;
     terminalUsePixel = false;
@@ -77,8 +77,8 @@ internal abstract class ExecChannel : SshClient {
     }
   }
 
-  public void WriteText2(string text) /* throws EngineException */ {
-    HandleText(text);
+  public void Execute(string text) /* throws EngineException */ {
+    RunCommand(text);
   }
 
   public bool HasOutputFilter() {
@@ -89,7 +89,7 @@ internal abstract class ExecChannel : SshClient {
     if (enabled) outputFilter = new EscapeSequenceFilter2(); else outputFilter = null;
   }
 
-  public string TryReconnect() {
+  public string GetCommandEol() {
     return commandEol;
   }
 
@@ -97,7 +97,7 @@ internal abstract class ExecChannel : SshClient {
     commandEol = value != null ? value : "";
   }
 
-  public string GetUser() {
+  public string GetTerminalType() {
     return terminalType;
   }
 
@@ -105,7 +105,7 @@ internal abstract class ExecChannel : SshClient {
     terminalType = value;
   }
 
-  public string EncodeTerminalModes() {
+  public string GetTerminalModes() {
     ByteReader reader = new ByteReader(encodedTerminalModes);
     byte opcode = 0;
     StringAccumulator text = new StringAccumulator();
@@ -116,13 +116,13 @@ internal abstract class ExecChannel : SshClient {
         text.ci(",");
       }
       // Renders each pair as "opcode=value" joined by commas, such as "53=0,128=38400";
-      // DecodeTerminalModes reads this same form back.
+      // SetTerminalModes reads this same form back.
       text.ci(opcode.ToString() + "=" + reader.N());
     }
     return text.U();
   }
 
-  public void DecodeTerminalModes(string modes) /* throws EngineException */ {
+  public void SetTerminalModes(string modes) /* throws EngineException */ {
     string[] pairs = StringHelper.Tu(modes, ",", true);
     ByteReader writer = new ByteReader();
 
@@ -141,12 +141,12 @@ internal abstract class ExecChannel : SshClient {
     encodedTerminalModes = writer.I();
   }
 
-  public int GetAcceptAnyServerCert() {
+  public int GetExitStatus() {
     return exitStatus;
   }
 
-  public string GetGssapiMechanisms() {
-    return exitSignal;
+  public string GetErrorMessage() {
+    return errorMessage;
   }
 
   public void WriteStdIn(byte[] data) {
@@ -185,8 +185,8 @@ internal abstract class ExecChannel : SshClient {
 
   protected internal void SendStdInFile(string fileName) /* throws EngineException */ {
     //Not overwrite any existing data.
-    if (stdChannel == null || stdChannel.IsEofSent()) {
-      pendingStdInText = fileName;
+    if (stdChannel == null || stdChannel.IsCloseSent()) {
+      pendingStdInFile = fileName;
     }
     else {
       TransferStream file = null;
@@ -227,7 +227,7 @@ internal abstract class ExecChannel : SshClient {
           file = null;
         }
         //flag to notify that sending files is done.
-        pendingStdInText = "";
+        pendingStdInFile = "";
       }
     }
   }
@@ -237,8 +237,8 @@ internal abstract class ExecChannel : SshClient {
     base.ResetOnReset();
   }
 
-  public void SendCommandLine(string text) /* throws EngineException */ {
-    WriteText2(text);
+  public void SendCommand(string text) /* throws EngineException */ {
+    Execute(text);
   }
 
   public override void WriteBytes(byte[] data) /* throws EngineException */ {
@@ -257,11 +257,11 @@ internal abstract class ExecChannel : SshClient {
 
   protected internal override string GetOrSetConfig(ChannelRequest request) /* throws EngineException */ {
     if (request.a("CommandEOL")) {
-      if (request.U()) return TryReconnect();
+      if (request.U()) return GetCommandEol();
       SetCommandEol(request.P());
     } else if (request.a("TerminalModes")) {
-      if (request.U()) return EncodeTerminalModes();
-      DecodeTerminalModes(request.P());
+      if (request.U()) return GetTerminalModes();
+      SetTerminalModes(request.P());
     } else if (request.a("EncodedTerminalModes")) {
       if (request.U()) return StringHelper.AV(encodedTerminalModes);
       encodedTerminalModes = StringHelper.AP(request.P());
@@ -283,7 +283,7 @@ internal abstract class ExecChannel : SshClient {
       if (request.U()) return "" + useTerminal;
       useTerminal = request.D();      
     } else if (request.a("TerminalType")) {
-      if (request.U()) return GetUser();
+      if (request.U()) return GetTerminalType();
       SetTerminalType(request.I());
     } else {
       return base.GetOrSetConfig(request);
@@ -293,14 +293,14 @@ internal abstract class ExecChannel : SshClient {
 
   internal void ResetForNewCommand() {
     pendingCommandText = "";
-    eofReceived = false;
+    channelClosed = false;
 
     ReleaseResources();
   }
 
   protected internal override void OnChannelClosed(SshChannel3 ch) /* throws EngineException */ {
     if (ch == stdChannel) {
-      eofReceived = true;
+      channelClosed = true;
       // Wakes threads waiting on izr so they see that the command channel has finished.
       ThreadHelper.k(izr);
       if (disconnectOnChannelClose) Disconnect();
@@ -361,7 +361,7 @@ internal abstract class ExecChannel : SshClient {
         // kept.
         packet.AW();
         packet.y();
-        exitSignal = packet.Vf("UTF-8");
+        errorMessage = packet.Vf("UTF-8");
         packet.AW();
       } else if (IsOpenSshCompatible() && requestType.Equals("keepalive@openssh.com")) {
         // When OpenSSHCompatible is set, the keepalive request on this channel is not passed on.

@@ -78,12 +78,12 @@ namespace SftpClient
 
 		public override void TY(int code, string description)
 		{
-			listener.HandleDisconnect(ConnectionId, code, description);
+			listener.HandleConnected(ConnectionId, code, description);
 		}
 
 		public override void dx()
 		{
-			listener.NotifyError(ConnectionId);
+			listener.HandleReadyToSend(ConnectionId);
 		}
 
 		public override void TA(byte[] data, bool isEnd)
@@ -95,7 +95,7 @@ namespace SftpClient
 			else
 			{
 				this.skipState = 0;
-				listener.SendBinary(ConnectionId, data, isEnd);
+				listener.HandleDataIn(ConnectionId, data, isEnd);
 			}
 		}
 		

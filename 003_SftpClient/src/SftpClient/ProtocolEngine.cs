@@ -95,7 +95,7 @@ internal sealed class ProtocolEngine : ExecChannel {
     WaitForPrompt();
   }
 
-  public override void HandleText(string command) {
+  public override void RunCommand(string command) {
     lock (izr) {
       if (command == null || command.Length == 0) return;
       try {
@@ -104,7 +104,7 @@ internal sealed class ProtocolEngine : ExecChannel {
         promptSeen = false;
         recent = "";
         // The line ending is added once: a command that already ends with it is sent as is.
-        if (!command.EndsWith(TryReconnect(), StringComparison.Ordinal)) command += TryReconnect();
+        if (!command.EndsWith(GetCommandEol(), StringComparison.Ordinal)) command += GetCommandEol();
         pendingCommandText = command;
         WriteStdInText(command);
         WaitForPrompt();
@@ -171,7 +171,7 @@ internal sealed class ProtocolEngine : ExecChannel {
   private void Answer(byte[] text, string charset) {
     recent = "";
     string line = StringHelper.AI(text, charset);
-    if (!line.EndsWith(TryReconnect(), StringComparison.Ordinal)) line += TryReconnect();
+    if (!line.EndsWith(GetCommandEol(), StringComparison.Ordinal)) line += GetCommandEol();
     WriteStdInText(line);
   }
 }

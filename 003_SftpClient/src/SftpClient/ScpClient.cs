@@ -125,7 +125,7 @@ internal sealed class ScpClient : SshClient {
     localFile = value;
   }
 
-  public string IsAuthenticated() {
+  public string GetLocalFile() {
     return localFile;
   }
 
@@ -166,11 +166,11 @@ internal sealed class ScpClient : SshClient {
     this.ResetState();
   }
 
-  public void GetAutoReconnect() /* throws EngineException */ {
+  public void PerformDownload() /* throws EngineException */ {
     PerformAction(3);
   }
 
-  public void TryReconnect() /* throws EngineException */ {
+  public void PerformUpload() /* throws EngineException */ {
     PerformAction(4);
   }
 

@@ -205,14 +205,14 @@ namespace SftpClient {
 			do {
 				// Stops once the session is gone or EOF is sent; the GetFingerprintHashAlgorithm
 				// check also ends this pass early.
-				if (!((Session == null || Session.IsConnected()) && !IsEofSent()) || Session.GetFingerprintHashAlgorithm()) break;
+				if (!((Session == null || Session.IsConnected()) && !IsCloseSent()) || Session.GetFingerprintHashAlgorithm()) break;
 
 				// stop direction
 				if (LastError != null) {
 					// After an error the channel is closed and the loop waits for EOF, so the
 					// remote side isn't left waiting for an acknowledgement.
-					SendClose();
-					while(!IsEofSent())((RecordingSession)Session).WaitUntilDeadline();
+					SendEof();
+					while(!IsCloseSent())((RecordingSession)Session).WaitUntilDeadline();
 					break;
 				}
 
@@ -236,7 +236,7 @@ namespace SftpClient {
 						// An empty line means only an acknowledgement or nothing has arrived yet,
 						// so it waits again.
 						if (StringHelper.IsNullOrEmpty(responseLine)) continue;
-						if (IsEofSent()) {
+						if (IsCloseSent()) {
 							try {
 								ReadResponseLine(true);
 							} catch (EngineException e) {
@@ -458,7 +458,7 @@ namespace SftpClient {
 
 			bool wasAsync = Async;
 			EngineException error = LastError;
-			if (IsEofSent()) {
+			if (IsCloseSent()) {
 				if (sourceFile != null && Session != null && Session.IsOpen()) {
 					try {
 						sourceFile.Close();
@@ -665,9 +665,9 @@ namespace SftpClient {
 					// Once the queue is empty the channel is closed, which ends the remote
 					// receiver.
 					if (uploadQueue.Count == 0) {
-						SendClose();
+						SendEof();
 
-						while(!IsEofSent())((RecordingSession)Session).WaitUntilDeadline();
+						while(!IsCloseSent())((RecordingSession)Session).WaitUntilDeadline();
 					}
 
 					Step = 0;
@@ -677,7 +677,7 @@ namespace SftpClient {
 
 			bool wasAsync = Async;
 			EngineException error = LastError;
-			if (IsEofSent()) {
+			if (IsCloseSent()) {
 				Direction = 0;
 				uploadQueue = null;
 				if (wasAsync) {
@@ -790,7 +790,7 @@ namespace SftpClient {
 		/// </summary>
 		private string ReadResponseLine(bool once) {
 			string line = "";
-			while (!IsEofSent() | once) {
+			while (!IsCloseSent() | once) {
 				lock (SyncRoot) {
 					((RecordingSession)Session).WaitUntilDeadline();
 					if (responseBuffer.Length() > 0) {

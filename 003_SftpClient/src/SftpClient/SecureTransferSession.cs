@@ -1111,10 +1111,10 @@ namespace SftpClient {
                         // SCP channels that have sent EOF and are no longer open are collected
                         // here and removed after the loop. Removing them inside the loop would
                         // change the table while it is being enumerated.
-                        if (channel.IsEofSent() && !channel.IsOpen()) closedKeys.Add((object)channel.GetChannelArgs());
+                        if (channel.IsCloseSent() && !channel.IsOpen()) closedKeys.Add((object)channel.GetChannelArgs());
                     }
                 } else if ((object)channel is SftpSession4) {
-                    if (channel != null && !channel.IsEofSent()) {
+                    if (channel != null && !channel.IsCloseSent()) {
                         channel.DispatchPending();
                     }
                 }

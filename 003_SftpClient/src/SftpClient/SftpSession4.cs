@@ -787,7 +787,7 @@ namespace SftpClient
             {
                 while (!(request.ReadTimeout == 99))
                 {
-                    if (IsEofSent()) throw new SftpException("Channel is closed.");
+                    if (IsCloseSent()) throw new SftpException("Channel is closed.");
                     if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();
@@ -822,7 +822,7 @@ namespace SftpClient
             {
                 while (!(request.ReadTimeout == 99))
                 {
-                    if (IsEofSent()) throw new SftpException("Channel is closed.");
+                    if (IsCloseSent()) throw new SftpException("Channel is closed.");
                     if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();
@@ -3545,7 +3545,7 @@ namespace SftpClient
             {
                 while (!(request.ReadTimeout == 99))
                 {
-                    if (IsEofSent()) throw new SftpException("Channel is closed.");
+                    if (IsCloseSent()) throw new SftpException("Channel is closed.");
                     if (!GetOwner().IsConnected())
                         throw new SftpException("Connection disconnected.");
                     this.DispatchPending();

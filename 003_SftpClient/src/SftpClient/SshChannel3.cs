@@ -214,7 +214,7 @@ namespace SftpClient {
     }
 
     /// <summary>
-    /// The owner is null after SendEof, and the methods that send check for null first.
+    /// The owner is null after SendClose, and the methods that send check for null first.
     /// </summary>
     private SshTransportBase owner = null;
     private string channelType = null;
@@ -225,8 +225,8 @@ namespace SftpClient {
     private int recipientChannel = 0;
     private long credit = 0l;
     private int remoteMaxPacket = 0;
-    private bool closeSent = false;
     private bool eofSent = false;
+    private bool closeSent = false;
     private BufferUtil incoming = new BufferUtil();
     private bool receiveEnabled = true;
     private int readThreshold = 0;
@@ -426,24 +426,24 @@ namespace SftpClient {
       requestCount = value;
     }
 
-    public bool IsEofSent() {
-      return eofSent;
+    public bool IsCloseSent() {
+      return closeSent;
     }
 
-    public void SetEofSent(bool value) {
-      eofSent = value;
+    public void SetCloseSent(bool value) {
+      closeSent = value;
     }
 
     /// <summary>
-    /// Clears owner before building the packet, so any later SendEof, SendClose, Deliver or
-    /// ForwardData on this channel sends nothing. After this, SendClose only marks closeSent.
-    /// eofSent is set even when the transport check fails and no packet is written.
+    /// Clears owner before building the packet, so any later SendClose, SendEof, Deliver or
+    /// ForwardData on this channel sends nothing. After this, SendEof only marks eofSent.
+    /// closeSent is set even when the transport check fails and no packet is written.
     /// </summary>
-    public void SendEof() {
-      if (!eofSent && owner != null) {
+    public void SendClose() {
+      if (!closeSent && owner != null) {
         SshTransportBase transport = owner;
         owner = null;
-        eofSent = true;
+        closeSent = true;
         ByteReader packet = ChannelRequestCodec.CreateRequestPacket(97);
         packet.Vp(recipientChannel);
         // The packet is built regardless, but it is written only when the transport reports it can
@@ -454,20 +454,20 @@ namespace SftpClient {
       }
     }
 
-    public void SetCloseSent(bool value) {
-      closeSent = value;
+    public void SetEofSent(bool value) {
+      eofSent = value;
     }
 
-    public bool IsCloseSent() {
-      return closeSent;
+    public bool IsEofSent() {
+      return eofSent;
     }
 
     /// <summary>
-    /// closeSent is set unconditionally, so a second call never sends a second close, and a call
+    /// eofSent is set unconditionally, so a second call never sends a second close, and a call
     /// without an owner still counts as closed.
     /// </summary>
-    public void SendClose() {
-      if (!closeSent && owner != null) {
+    public void SendEof() {
+      if (!eofSent && owner != null) {
         ByteReader packet = ChannelRequestCodec.CreateRequestPacket(96);
         packet.Vp(recipientChannel);
         if (owner.IsConnected()) {
@@ -475,7 +475,7 @@ namespace SftpClient {
         }
       }
 
-      closeSent = true;
+      eofSent = true;
     }
 
     public void SendPacket(ByteReader packet) {

@@ -599,7 +599,7 @@ _sshEvents = null;
             while ( keys.MoveNext() ) {
               string key = (string)keys.Current;
               try {
-                ( (SshChannel3)ThreadHelper.f( channels, key ) ).SendEof();
+                ( (SshChannel3)ThreadHelper.f( channels, key ) ).SendClose();
               } catch ( Exception ) {
               }
             }

@@ -119,7 +119,7 @@ internal sealed class SshEngine2 : ConnectionListener {
   }
 
   // A connection was accepted (the listener's "connected" call): its channel opens now.
-  protected internal override void NotifyDisconnected(string connectionId, int status, string description) {
+  protected internal override void NotifyConnected(string connectionId, int status, string description) {
     if (status == 0) {
       try {
         lock (ssh.SyncObject) {
@@ -142,7 +142,7 @@ internal sealed class SshEngine2 : ConnectionListener {
   }
 
   // Data from a local connection goes on through its channel.
-  protected internal override void OnDataSent(string connectionId, byte[] data, bool eol) {
+  protected internal override void OnDataIn(string connectionId, byte[] data, bool eol) {
     if (events != null) events.FireDataIn(connectionId, data, eol);
     SshChannel3 channel = ChannelOf(connectionId);
     if (channel != null && data.Length > 0) channel.ForwardData(data, 0, data.Length);

@@ -235,7 +235,7 @@ namespace SftpClient
         // The Connected event may name this connection's own host key (store type, store, password, subject).
         public void FireConnected(string connectionId, int code, string description)
         {
-            HandleDisconnect(connectionId, code, description);
+            HandleConnected(connectionId, code, description);
             int[] certStoreType = { 0 };
             string[] certStore = { "" }, certPassword = { "" }, certSubject = { "" };
             OnConnected(connectionId, code, description, certStoreType, certStore, certPassword, certSubject);

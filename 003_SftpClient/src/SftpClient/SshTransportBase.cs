@@ -1734,7 +1734,7 @@ namespace SftpClient
                 while (channel.GetCredit() == 0L)
                 {
                     WaitUntilDeadline();
-                    if (!IsConnected() || channel.IsEofSent())
+                    if (!IsConnected() || channel.IsCloseSent())
                     {
                         string text = "Cannot send channel data: remote end disconnected before adjusting window.";
                         throw new EngineException(1001, text);
@@ -3187,9 +3187,9 @@ namespace SftpClient
         {
             if (this._sendEofBeforeClose)
             {
-                channel.SendClose();
+                channel.SendEof();
             }
-            channel.SendEof();
+            channel.SendClose();
         }
         protected internal void RequestService(string serviceName)
         {

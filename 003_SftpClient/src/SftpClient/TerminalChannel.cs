@@ -42,7 +42,7 @@ namespace SftpClient
         public void SetStdInData(byte[] value) { stdInData = value; }
         public void SetStdInFile(string value) { stdInFile = value ?? ""; }
         public bool HasExited() { return Exited; }
-        public void CloseStdIn() { SendEof(); }
+        public void CloseStdIn() { SendClose(); }
 
         public override void CopyFrom(ChannelCore other)
         {

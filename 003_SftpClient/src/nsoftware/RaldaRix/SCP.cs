@@ -657,7 +657,7 @@ namespace nsoftware.RaldaRix
 		public string LocalFile {
 			get {
 				try {
-					return obj.IsAuthenticated();
+					return obj.GetLocalFile();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -1074,7 +1074,7 @@ namespace nsoftware.RaldaRix
 		public void Download() {
 			RTKCheck();
 			try {
-				obj.GetAutoReconnect();
+				obj.PerformDownload();
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1181,7 +1181,7 @@ namespace nsoftware.RaldaRix
 		public void Upload() {
 			RTKCheck();
 			try {
-				obj.TryReconnect();
+				obj.PerformUpload();
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}

@@ -752,7 +752,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.GetGssapiMechanisms();
+				return obj.GetErrorMessage();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -773,7 +773,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.GetAcceptAnyServerCert();
+				return obj.GetExitStatus();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1258,7 +1258,7 @@ namespace nsoftware.RaldaRix {
 				// The command runs on the channel of the current session. Output arrives through
 				// OnStdout and OnStderr as complete lines, and ExitStatus and ErrorMessage are
 				// read afterwards.
-				obj.HandleText(command);
+				obj.RunCommand(command);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}

@@ -67,7 +67,7 @@ namespace nsoftware.RaldaRix
 ((SftpClient.ICharsetProvider)obj).D("RaldaRix");
 ((SftpClient.ICharsetProvider)obj).o("9045");
 obj.b("password,publickey");
-obj.SetReceiveBufferSize(60);
+obj.SetDefaultTimeout(60);
 obj.J("");
 obj.SetLocalPort(22);
 obj.SetRootDirectory("");
@@ -1035,14 +1035,14 @@ if (rtk != null) {
 		public int DefaultTimeout {
 			get {
 				try {
-					return ((SftpClient.ConnectionListener)obj).Stop();
+					return ((SftpClient.ConnectionListener)obj).GetDefaultTimeout();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
 				} 
 			}
 			set {
-				try { obj.SetReceiveBufferSize(value); }
+				try { obj.SetDefaultTimeout(value); }
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 			}
 		}
@@ -1366,7 +1366,7 @@ RTKCheck();
 			public void StopListening()
 			{RTKCheck();
 				try {
-					((SftpClient.ConnectionListener)obj).GetDefaultHost();
+					((SftpClient.ConnectionListener)obj).Deactivate();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");

@@ -70,9 +70,9 @@ using SftpClient;
 
         ((ICharsetProvider)obj).SetProductName("RaldaRix");
         obj.SetBuildNumber("9045");
-        obj.SetHostKey(new byte[0]);
-        obj.SetExclusiveBind(false);
-        obj.SetReceiveBufferSize(0);
+        obj.SetDefaultEol(new byte[0]);
+        obj.SetDefaultSingleLineMode(false);
+        obj.SetDefaultTimeout(0);
         obj.SetKeepAlive(false);
         obj.SetLinger(true);
         obj.SetLocalPort(0);
@@ -732,7 +732,7 @@ using SftpClient;
         try {
           // A new ConnectionMap is built on every read, so callers should keep the result rather
           // than read the property again in a loop.
-          return new ConnectionMap(obj.IsListening());
+          return new ConnectionMap(obj.GetConnections());
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -746,7 +746,7 @@ using SftpClient;
     public byte[] DefaultEOLB {
       get {
         try {
-          return obj.GetHostKey();
+          return obj.GetDefaultEol();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -756,7 +756,7 @@ using SftpClient;
         try {
           // The array is cloned so later changes to the caller's array do not reach the engine. A
           // null value is passed on as null.
-          obj.SetHostKey(value != null ? (byte[])value.Clone(): null);
+          obj.SetDefaultEol(value != null ? (byte[])value.Clone(): null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -772,7 +772,7 @@ using SftpClient;
         try {
           // Converted with the engine's current charset, so changing the charset later changes how
           // the same bytes read back.
-          return TextDecoder2.Decode(obj.GetHostKey(), ((ICharsetProvider)obj).GetCharset());
+          return TextDecoder2.Decode(obj.GetDefaultEol(), ((ICharsetProvider)obj).GetCharset());
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -780,7 +780,7 @@ using SftpClient;
       }
       set {
         try {
-          obj.SetHostKey(TextDecoder2.Encode(value, ((ICharsetProvider)obj).GetCharset()));
+          obj.SetDefaultEol(TextDecoder2.Encode(value, ((ICharsetProvider)obj).GetCharset()));
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -793,7 +793,7 @@ using SftpClient;
     /// </summary>
     public void SetDefaultEOL(byte[] value, int offset, int length) {
       try {
-        obj.SetHostKey(StringHelper.CopyRange(value, offset, length));
+        obj.SetDefaultEol(StringHelper.CopyRange(value, offset, length));
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHTunnel");
@@ -807,7 +807,7 @@ using SftpClient;
     public bool DefaultSingleLineMode {
       get {
         try {
-          return obj.IsExplicitTls();
+          return obj.IsDefaultSingleLineMode();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -815,7 +815,7 @@ using SftpClient;
       }
       set {
         try {
-          obj.SetExclusiveBind(value);
+          obj.SetDefaultSingleLineMode(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -830,7 +830,7 @@ using SftpClient;
     public int DefaultTimeout {
       get {
         try {
-          return ((ConnectionListener)obj).Stop();
+          return ((ConnectionListener)obj).GetDefaultTimeout();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -838,7 +838,7 @@ using SftpClient;
       }
       set {
         try {
-          obj.SetReceiveBufferSize(value);
+          obj.SetDefaultTimeout(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -1400,7 +1400,7 @@ using SftpClient;
     public void StopListening() {
       RTKCheck();
       try {
-        obj.GetDefaultHost();
+        obj.Deactivate();
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "SSHTunnel");

@@ -744,7 +744,7 @@ obj.SetTimeoutUnits(0);
 		public string ErrorMessage {
 			get {
 				try {
-					return (string) obj.GetGssapiMechanisms();
+					return (string) obj.GetErrorMessage();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1197,7 +1197,7 @@ obj.SetTimeoutUnits(0);
 			try {
 				// The command is passed to the engine unchanged, and any engine failure is
 				// rethrown as RaldaRixException.
-				obj.WriteText2(command);
+				obj.Execute(command);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1277,7 +1277,7 @@ obj.SetTimeoutUnits(0);
 		public void SendCommand(string command) {
 			RTKCheck();
 			try {
-				obj.SendCommandLine(command);
+				obj.SendCommand(command);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
