@@ -30,7 +30,7 @@ namespace SftpClient {
 		}
 
 		protected internal async override Task NotifyWindowAsync(bool bd) {
-			if (channel != null && !channel.IsEof() && channel.IsEnabled() != bd) {
+			if (channel != null && !channel.IsCloseSent() && channel.IsEnabled() != bd) {
 				await channel.SetEnabledAsync(bd);
 			}
 		}
@@ -39,14 +39,14 @@ namespace SftpClient {
 			// Server-side policies never drain here; with no policy, draining depends on IsActive,
 			// which is then false.
 			if (policy == null || !policy.IsServerSide()) {
-				if (channel != null && !channel.IsEof() && IsActive()) {
+				if (channel != null && !channel.IsCloseSent() && IsActive()) {
 					await base.DrainPendingAsync();
 				}
 			}
 		}
 
 		protected internal async override Task SendPayloadAsync(byte[] bd) {
-			if (channel != null && !channel.IsEof()) {
+			if (channel != null && !channel.IsCloseSent()) {
 				await channel.WriteBufferAsync(bd);
 			}
 		}

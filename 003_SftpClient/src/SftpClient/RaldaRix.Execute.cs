@@ -116,7 +116,7 @@ namespace SftpClient
 				
 					// Closing the channel after all standard input is sent signals end of input; a
 					// command that reads stdin would otherwise never finish.
-					await Channel.SendCloseAsync().ConfigureAwait(false);
+					await Channel.SendEofAsync().ConfigureAwait(false);
 				
 					if (bcp > 0)
 					{
@@ -188,7 +188,7 @@ namespace SftpClient
 				try
 				{
 					if (Channel != null)
-						await Channel.OpenChannelAsync().ConfigureAwait(false);
+						await Channel.SendCloseAsync().ConfigureAwait(false);
 				}
 				catch (SshException ex)
 				{

@@ -70,7 +70,7 @@ WindowSize = 3;
 // State 3 sends the close, waits for the remote exit when the session still has channels, then
 // resets to state 0.
 if (WindowSize == 3) {
-await SendCloseAsync();
+await SendEofAsync();
 if (GetSession() != null &&
 GetSession().GetChannelCount() > 0) {
 await IsDisposed();
@@ -154,7 +154,7 @@ throw new SshException(1001, "Command execution failed: server disconnected befo
 }
 }
 try {
-await OpenChannelAsync();
+await SendCloseAsync();
 }
 catch (SshException e) {
 Connection.OnCommandComplete(ChannelId, e.GetCode(), e.GetDescription());

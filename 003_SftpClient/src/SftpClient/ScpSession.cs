@@ -296,13 +296,13 @@ namespace SftpClient
 
 			do
 			{
-				if ((Connection != null && !Connection.Tw()) || IsEof() || Connection.Q())
+				if ((Connection != null && !Connection.Tw()) || IsCloseSent() || Connection.Q())
 					break;
 
 				if (Failure != null)
 				{
-					await SendCloseAsync();
-					while (!IsEof())
+					await SendEofAsync();
+					while (!IsCloseSent())
 						await ((CommandSource)Connection).a();
 					break;
 				}
@@ -344,7 +344,7 @@ namespace SftpClient
 						{
 							state = -1;
 						}
-						else if (IsEof())
+						else if (IsCloseSent())
 						{
 							try
 							{
@@ -639,7 +639,7 @@ namespace SftpClient
 
 			// Final cleanup runs only once the channel hits EOF; until then the method can be
 			// resumed through CloseAsync.
-			if (IsEof())
+			if (IsCloseSent())
 			{
 				if (sourceFile != null && Connection != null && Connection.Tm())
 				{
@@ -917,8 +917,8 @@ namespace SftpClient
 					{
 						// After the last entry, the channel is closed and the connection pumped
 						// until EOF so the server finishes.
-						await SendCloseAsync();
-						while (!IsEof())
+						await SendEofAsync();
+						while (!IsCloseSent())
 						{
 							await ((CommandSource)Connection).a();
 						}
@@ -932,7 +932,7 @@ namespace SftpClient
 			bool wasActive = Active;
 			SshException failure = Failure;
 
-			if (IsEof())
+			if (IsCloseSent())
 			{
 				Counter = 0;
 				uploadQueue = null;
@@ -1111,7 +1111,7 @@ namespace SftpClient
 		private async Task<string> ReadLineAsync(bool readOnce)
 		{
 			string line = "";
-			while (!IsEof() || readOnce)
+			while (!IsCloseSent() || readOnce)
 			{
 				// Get next packet and process.
 				await ((CommandSource)Connection).a();

@@ -15,7 +15,7 @@ namespace SftpClient  {
           // dropped connection.
           while (c.ErrorCode != 99)
           {
-            if (this.IsEof()) throw new SshException("Channel is closed.");
+            if (this.IsCloseSent()) throw new SshException("Channel is closed.");
             if (!this.GetSession().Tw()) throw new SshException("Connection disconnected.");
             await this.CloseAsync();
           }
@@ -36,7 +36,7 @@ namespace SftpClient  {
         {
           while (c.ErrorCode != 99)
           {
-            if (this.IsEof()) throw new SshException("Channel is closed.");
+            if (this.IsCloseSent()) throw new SshException("Channel is closed.");
             if (!this.GetSession().Tw()) throw new SshException("Connection disconnected.");
             await this.CloseAsync();
           }

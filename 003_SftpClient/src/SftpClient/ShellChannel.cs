@@ -205,7 +205,7 @@ namespace SftpClient {
 
       // With no channel, or one already at end of input, the path is only stored in ExtraText and
       // nothing is read.
-      if ((Channel == null) || (Channel.IsEof())) {
+      if ((Channel == null) || (Channel.IsCloseSent())) {
         ExtraText = str1;
         return;
       }

@@ -59,8 +59,8 @@ namespace SftpClient
             this.Connection = connection;
             this.Handle = this.Connection.Handle;
             this.SetSession(connection);
-            this.SetEof(false);
-            this.SetOpenSent(false);
+            this.SetCloseSent(false);
+            this.SetEofSent(false);
             // The channel is registered in the connection's attributes under its name, or under ""
             // when it has none.
             Utilities.SyncSet(connection.GetAttributes(), this.GetChannelName() ?? "", this);

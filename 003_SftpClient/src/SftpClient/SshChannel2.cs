@@ -18,9 +18,9 @@ namespace SftpClient
 
         public bool IsClosed = false;
 
-        private bool openSent = false;
+        private bool eofSent = false;
 
-        private bool eof = false;
+        private bool closeSent = false;
 
         private BufferComparer pendingBuffer = new BufferComparer();
         private bool enabled = true;
@@ -399,33 +399,33 @@ namespace SftpClient
             this.exitStatus = value;
         }
 
-        public bool IsEof()
+        public bool IsCloseSent()
         {
-            return this.eof;
+            return this.closeSent;
         }
 
-        public void SetEof(bool value)
+        public void SetCloseSent(bool value)
         {
-            this.eof = value;
+            this.closeSent = value;
         }
 
         /// <summary>
-        /// Sends message 97 at most once. The session is detached and eof is set before the await,
-        /// so a second or overlapping call finds eof true and does nothing. Afterwards the session
+        /// Sends message 97 at most once. The session is detached and closeSent is set before the await,
+        /// so a second or overlapping call finds closeSent true and does nothing. Afterwards the session
         /// is null, so later writes through this channel are skipped.
         /// </summary>
-        public async Task OpenChannelAsync()
+        public async Task SendCloseAsync()
         {
-            if (!this.eof)
+            if (!this.closeSent)
             {
                 if (this.session != null)
                 {
                     SshSession owner = this.session;
                     this.session = null;
-                    this.eof = true;
+                    this.closeSent = true;
                     PacketBuffer message = ChannelMessages.CreateMessage(97);
                     message.WriteInt32(this.localWindow);
-                    // The message is only handed on while the owner is still connected. Eof and
+                    // The message is only handed on while the owner is still connected. closeSent and
                     // the detached session stay set either way.
                     if (owner.IsConnected()) await owner.ProcessPacketAsync(message);
                     owner = null;
@@ -434,35 +434,35 @@ namespace SftpClient
             }
         }
 
-        public void SetOpenSent(bool value)
+        public void SetEofSent(bool value)
         {
-            this.openSent = value;
+            this.eofSent = value;
         }
 
-        public bool IsOpenSent()
+        public bool IsEofSent()
         {
-            return this.openSent;
+            return this.eofSent;
         }
 
         /// <summary>
         /// Sends message 96 only if it has not been sent yet and a session is attached. The flag is
         /// set even when nothing went out, so later calls never send it.
         /// </summary>
-        public async Task SendCloseAsync()
+        public async Task SendEofAsync()
         {
-            if ((!this.openSent) && (this.session != null))
+            if ((!this.eofSent) && (this.session != null))
             {
                 PacketBuffer message = ChannelMessages.CreateMessage(96);
                 message.WriteInt32(this.localWindow);
                 if (this.session.IsConnected()) await this.session.ProcessPacketAsync(message);
                 message = null;
             }
-            this.openSent = true;
+            this.eofSent = true;
         }
 
         /// <summary>
         /// Unlike the write methods, this does not check for a null session. It fails once
-        /// OpenChannelAsync has detached the session.
+        /// SendCloseAsync has detached the session.
         /// </summary>
         public async Task SendPacketAsync(PacketBuffer packet)
         {

@@ -61,7 +61,7 @@ namespace SftpClient {
                 while (channel.GetLocalWindowBytes() == 0)
                 {
                     await ThrowPendingErrors();
-                    if (!IsConnected() || channel.IsEof())
+                    if (!IsConnected() || channel.IsCloseSent())
                     {
                         message = "Cannot send channel data: remote end disconnected before adjusting window.";
                         throw new SshException(1001, message);

@@ -111,10 +111,10 @@ namespace SftpClient
 		{
 			{
 				if (this.isFirstKex) {
-					await Channel.SendCloseAsync();
+					await Channel.SendEofAsync();
 				}
 
-				await Channel.OpenChannelAsync();
+				await Channel.SendCloseAsync();
 			}
 		}
 
