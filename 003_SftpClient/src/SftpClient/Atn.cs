@@ -444,8 +444,7 @@ internal sealed class CommandChannel : ExecChannel {
 		      SendStdInFile(pendingStdInFile);
 		    }
 
-		    // Closing the channel before the wait lets the remote process see the end of its
-		    // input.
+		    // Sending EOF before the wait lets the remote process see the end of its input.
 		    stdChannel.SendEof();
 
 		    if (TimeoutUnits > 0) {
@@ -478,8 +477,8 @@ internal sealed class CommandChannel : ExecChannel {
 
 	private void WaitForExit() {
 	  lock (izr) {
-	    // The wait is checked again after each wake-up; losing the connection before end of file
-	    // throws 1001 and clears the channel.
+	    // The wait is checked again after each wake-up; losing the connection before the channel
+	    // closes throws 1001 and clears the channel.
 	    while (channelClosed == false) {
 		  ((RecordingSession) this).WaitUntilDeadline();
 
@@ -495,7 +494,7 @@ internal sealed class CommandChannel : ExecChannel {
 		  }
 		}
 
-		// Failure to send EOF is reported through OnError rather than thrown, and the channel is
+		// Failure to send the close is reported through OnError rather than thrown, and the channel is
 		// always cleared.
 		try {
 		  if (stdChannel != null) {

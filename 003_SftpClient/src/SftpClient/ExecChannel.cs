@@ -357,8 +357,8 @@ internal abstract class ExecChannel : SshClient {
       if (requestType.Equals("exit-status")) {
         exitStatus = packet.N();
       } else if (requestType.Equals("exit-signal")) {
-        // Skips the fields before the signal text and the one after it, so only the signal name is
-        // kept.
+        // Skips the signal name and core-dumped flag before the error message and the language tag
+        // after it, so only the error message is kept.
         packet.AW();
         packet.y();
         errorMessage = packet.Vf("UTF-8");

@@ -114,7 +114,7 @@ namespace SftpClient
 					await PumpStdInAsync().ConfigureAwait(false);
 					if (!StringUtil.yi(ExtraText)) await SendStdInFileAsync(ExtraText).ConfigureAwait(false);
 				
-					// Closing the channel after all standard input is sent signals end of input; a
+					// Sending EOF after all standard input is sent signals end of input; a
 					// command that reads stdin would otherwise never finish.
 					await Channel.SendEofAsync().ConfigureAwait(false);
 				

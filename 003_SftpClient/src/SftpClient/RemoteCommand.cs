@@ -67,7 +67,7 @@ Failure = ex as SshException ?? new SshException(ex);
 Connection.OnCommandComplete(ChannelId, Failure.GetCode(), Failure.GetDescription());
 WindowSize = 3;
 }
-// State 3 sends the close, waits for the remote exit when the session still has channels, then
+// State 3 sends EOF, waits for the remote exit when the session still has channels, then
 // resets to state 0.
 if (WindowSize == 3) {
 await SendEofAsync();

@@ -463,8 +463,8 @@ namespace SftpClient {
     }
 
     /// <summary>
-    /// eofSent is set unconditionally, so a second call never sends a second close, and a call
-    /// without an owner still counts as closed.
+    /// eofSent is set unconditionally, so a second call never sends a second EOF, and a call
+    /// without an owner still counts as sent.
     /// </summary>
     public void SendEof() {
       if (!eofSent && owner != null) {

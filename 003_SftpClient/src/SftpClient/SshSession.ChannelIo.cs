@@ -57,7 +57,7 @@ namespace SftpClient {
             {
                 // This loop spins without awaiting anything that yields when no errors are
                 // pending; it only ends when another path refills the window, the connection drops
-                // or the channel hits EOF.
+                // or the channel is closed.
                 while (channel.GetLocalWindowBytes() == 0)
                 {
                     await ThrowPendingErrors();
