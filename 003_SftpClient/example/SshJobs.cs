@@ -197,9 +197,9 @@ internal static class SshJobs
         string up = LocalFile("scp-up.bin", 70000), down = Fresh("scp-down.bin");
         scp.SetLocalFile(up);                                                    // LocalFile
         scp.SetRemoteFile("scp-job.bin");                                        // RemoteFile
-        scp.PerformUpload();                                                      // Upload
+        scp.PerformUpload();                                                     // Upload
         scp.SetLocalFile(down);
-        scp.PerformDownload();                                                  // Download
+        scp.PerformDownload();                                                   // Download
         Print("downloaded file is byte-identical: " + Same(up, down));
         scp.Disconnect();
     }
@@ -219,7 +219,7 @@ internal static class SshJobs
         var owner = new ExecOwner { Print = Print };
         var shell = Engines.Shell(owner);
         Logon(shell, owner, host, port, user, key, true);                        // SSHLogon opens the shell
-        shell.Execute("echo shell-$((6*7))");                                 // Execute
+        shell.Execute("echo shell-$((6*7))");                                    // Execute
         Pump(shell.WaitBriefly, () => owner.Stdout.Contains("shell-42"));         // DoEvents
         Print("output: " + owner.Stdout.Split('\n').Last(l => l.Contains("shell-42")).Trim());
         shell.Disconnect();
@@ -388,7 +388,7 @@ internal static class SshJobs
         Print("put arrived byte-identical: " + (File.Exists(Path.Combine(root, "uploaded.bin")) && Same(up, Path.Combine(root, "uploaded.bin"))));
         Print("got served.txt: " + (File.Exists(got) ? File.ReadAllText(got).Trim() : "(missing)"));
         ((ConnectionListener)server).Shutdown();                                 // Shutdown
-        server.Deactivate();                                                 // StopListening
+        server.Deactivate();                                                     // StopListening
     }
 
     static void Errors()
