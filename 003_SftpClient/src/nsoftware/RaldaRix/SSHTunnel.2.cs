@@ -224,10 +224,10 @@ using SftpClient;
         } catch (Exception exc) {
           // Handler exceptions are not rethrown to the engine. They are wrapped with code -1,
           // reported to OnError, and then passed to the engine's ReportError.
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the Connected event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the Connected event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
       }
     }
@@ -261,10 +261,10 @@ using SftpClient;
           else
             connectionRequestHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the ConnectionRequest event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the ConnectionRequest event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
         // Written back even when the handler threw, so the engine sees whatever Accept held when
         // the handler stopped.
@@ -301,10 +301,10 @@ using SftpClient;
           else
             dataInHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the DataIn event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the DataIn event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
       }
     }
@@ -338,10 +338,10 @@ using SftpClient;
           else
             disconnectedHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the Disconnected event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the Disconnected event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
       }
     }
@@ -375,9 +375,9 @@ using SftpClient;
           else
             errorHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the Error event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the Error event handler: " + exc.Message);
 
-          obj.ReportError(bribeNexError);
+          obj.ReportError(error);
         }
 
       }
@@ -412,10 +412,10 @@ using SftpClient;
           else
             logHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the Log event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the Log event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
       }
     }
@@ -455,10 +455,10 @@ using SftpClient;
           else
             reconnectAttemptHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the ReconnectAttempt event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the ReconnectAttempt event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
         cancel[0] = e._Cancel;
       }
@@ -491,10 +491,10 @@ using SftpClient;
           else
             sshCustomAuthHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the SSHCustomAuth event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
         packet[0] = e._Packet;
       }
@@ -531,10 +531,10 @@ using SftpClient;
           else
             sshKeyboardInteractiveHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the SSHKeyboardInteractive event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
         response[0] = e._Response;
       }
@@ -573,10 +573,10 @@ using SftpClient;
           else
             sshServerAuthenticationHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the SSHServerAuthentication event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
         accept[0] = e._Accept;
       }
@@ -609,10 +609,10 @@ using SftpClient;
           else
             sshStatusHandler(this, e);
         } catch (Exception exc) {
-          EngineException bribeNexError = new EngineException(exc, -1, "An unhandled error occurred in the SSHStatus event handler: " + exc.Message);
+          EngineException error = new EngineException(exc, -1, "An unhandled error occurred in the SSHStatus event handler: " + exc.Message);
 
-          ReportEventError(bribeNexError);
-          obj.ReportError(bribeNexError);
+          ReportEventError(error);
+          obj.ReportError(error);
         }
       }
     }
