@@ -230,7 +230,7 @@ internal static class Engines
         ((ICharsetProvider)obj).D("RaldaRix");
         obj.o("9045");
         obj.SetLocalFile("");
-        obj.SetResumeEnabled(false);
+        obj.SetOverwrite(false);
         obj.SetRemoteFile2("");
         obj.SetStartByte(0L);
         Client(obj, 60);
@@ -291,12 +291,12 @@ internal static class Engines
         var obj = new SecureTransferSession(owner, new object());
         obj.SetProductName("RaldaRix");
         obj.SetBuildNumber("9045");
-        obj.SetMaxFileData(0);
-        obj.SetRemoteFile3("0600");
-        obj.SetFingerprintHashAlgorithm("");
-        obj.SetBoolOption(false);
-        obj.SetServerCaKey("");
-        obj.SetTransferOffset(0L);
+        obj.SetChannelType(0);
+        obj.SetScpFilePermissions("0600");
+        obj.SetLocalFile("");
+        obj.SetOverwrite(false);
+        obj.SetRemoteFileName("");
+        obj.SetStartByte(0L);
         Client(obj, 60);
         return obj;
     }
@@ -341,13 +341,13 @@ internal static class Engines
         var obj = new SftpServer(owner, new object());
         ((ICharsetProvider)obj).D("RaldaRix");
         ((ICharsetProvider)obj).o("9045");
-        obj.b("password,publickey");
+        obj.SetAuthMethods("password,publickey");
         obj.SetDefaultTimeout(60);
-        obj.J("");
+        obj.SetKeyboardInteractiveMessage("");
         obj.SetLocalPort(22);
         obj.SetRootDirectory("");
-        obj.r("none,zlib");
-        obj.o(Ciphers);
+        obj.SetSshCompressionAlgorithms("none,zlib");
+        obj.SetSshEncryptionAlgorithms(Ciphers);
         return obj;
     }
 

@@ -90,7 +90,7 @@ namespace Tests.Ssh
             Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
 
             sftp.SetLocalFile(more);
-            sftp.ResumeUpload();
+            sftp.StartAppend();
             sftp.SetLocalFile(down);
             sftp.SetStartByte(100000);
             sftp.StartDownload();
@@ -143,7 +143,7 @@ namespace Tests.Ssh
         public void DownloadRangeOfAMissingFileFails()
         {
             Sshd.Logon(sftp, owner);
-            Assert.Throws<EngineException>(() => sftp.TransferData("", "missing-" + Guid.NewGuid().ToString("N"), 0, 10, new byte[10]));
+            Assert.Throws<EngineException>(() => sftp.DownloadRange("", "missing-" + Guid.NewGuid().ToString("N"), 0, 10, new byte[10]));
             sftp.Disconnect();
         }
     }
@@ -274,16 +274,16 @@ namespace Tests.Ssh
             var plex = Engines.Plex(owner);
             Sshd.Logon(plex, owner);
             Func<string, bool> run = id => SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
-            plex.SetMaxFileData(3);
-            plex.SetFingerprintHashAlgorithm(SshJobs.LocalFile("plex.bin", 40000));
+            plex.SetChannelType(3);
+            plex.SetLocalFile(SshJobs.LocalFile("plex.bin", 40000));
             string remote = "plex-" + Guid.NewGuid().ToString("N");
-            plex.SetServerCaKey(remote);
-            string upload = plex.UploadContent();
+            plex.SetRemoteFileName(remote);
+            string upload = plex.UploadFileResult();
             Assert.True(run(upload));
-            Assert.True(run(plex.ListDirectoryEntries()));
+            Assert.True(run(plex.ListDirectoryResult()));
             Assert.Contains(remote, owner.Listing);
-            plex.SetMaxFileData(1);
-            string execute = plex.ExecuteCommandOutput("wc -c < " + remote + "; rm " + remote);
+            plex.SetChannelType(1);
+            string execute = plex.ExecuteCommandResult("wc -c < " + remote + "; rm " + remote);
             Assert.True(run(execute));
             Assert.Equal("40000", owner.Stdout.Trim());
             Assert.Equal("", owner.Completed[upload] + owner.Completed[execute]);
@@ -296,11 +296,11 @@ namespace Tests.Ssh
             var owner = new PlexOwner();
             var plex = Engines.Plex(owner);
             Sshd.Logon(plex, owner);
-            plex.SetMaxFileData(3);
+            plex.SetChannelType(3);
             string down = SshJobs.Fresh("plex-version.txt");
-            plex.SetFingerprintHashAlgorithm(down);
-            plex.SetServerCaKey("/proc/version");                    // procfs gives its files the size 0
-            string download = plex.DownloadContent();
+            plex.SetLocalFile(down);
+            plex.SetRemoteFileName("/proc/version");                    // procfs gives its files the size 0
+            string download = plex.DownloadFileResult();
             Assert.True(SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
             Assert.Equal("", owner.Completed[download]);
             Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
@@ -386,7 +386,7 @@ namespace Tests.Ssh
             int port = SshJobs.FreePort();
             server.SetLocalPort(port);
             server.SetRootDirectory(root);
-            server.y(Engines.Key(Sshd.Key));
+            server.SetSshCert(Engines.Key(Sshd.Key));
             server.Activate();
             try
             {

@@ -4,7 +4,7 @@ namespace SftpClient {
   /// </summary>
   internal interface ITransferCallbacks {
     bool IsOpen();
-    string GetStatusText();
+    string NextOperationId();
     void OnError(int errorCode, string description);
     void ForwardError(string requestId, int errorCode, string description, string localFile, string remoteFile);
     /// <summary>
@@ -18,22 +18,22 @@ namespace SftpClient {
     /// <summary>
     /// The remote file comes before the local file here, unlike the trace and warning methods.
     /// </summary>
-    void OnDebugMessage(string requestId, int errorCode, string description, string remoteFile, string localFile, string detail);
-    void OnTraceMessage(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
-    void OnWarningMessage(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
+    void OnDownloadComplete(string requestId, int errorCode, string description, string remoteFile, string localFile, string detail);
+    void OnUploadComplete(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
+    void OnAppendComplete(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
     /// <summary>
     /// These message methods differ only in which file or path arguments they carry, so match the
     /// arguments when routing a message.
     /// </summary>
-    void OnInfoMessage(string requestId, int errorCode, string description, string fileName, string detail);
-    void OnVerboseMessage(string requestId, int errorCode, string description, string fileName, string detail);
-    void OnPromptMessage(string requestId, int errorCode, string description, string remotePath);
-    void OnSecretMessage(string requestId, int errorCode, string description, string directoryName);
-    void OnDiagnosticMessage(string requestId, int errorCode, string description, string directoryName, string detail);
+    void OnCreateFileComplete(string requestId, int errorCode, string description, string fileName, string detail);
+    void OnDeleteFileComplete(string requestId, int errorCode, string description, string fileName, string detail);
+    void OnListDirectoryComplete(string requestId, int errorCode, string description, string remotePath);
+    void OnMakeDirectoryComplete(string requestId, int errorCode, string description, string directoryName);
+    void OnRemoveDirectoryComplete(string requestId, int errorCode, string description, string directoryName, string detail);
     /// <summary>
     /// Carries both the old and the new file name, as a rename does.
     /// </summary>
-    void OnAlertMessage(string requestId, int errorCode, string description, string fileName, string newFileName, string detail);
-    void OnNoticeMessage(string requestId, int errorCode, string description, string fileName, string detail);
+    void OnRenameFileComplete(string requestId, int errorCode, string description, string fileName, string newFileName, string detail);
+    void OnUpdateFileAttributesComplete(string requestId, int errorCode, string description, string fileName, string detail);
   }
 }

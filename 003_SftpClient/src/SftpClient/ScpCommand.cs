@@ -197,15 +197,15 @@ namespace SftpClient {
 				directoryStack.Clear();
 				Direction = 1;
 				LastError = null;
-				if (Async) TransferId = Session.GetStatusText();
+				if (Async) TransferId = Session.NextOperationId();
 				// The first acknowledgement tells the remote sender to start emitting records.
 				DeliverAll(Ack);
 			}
 
 			do {
-				// Stops once the session is gone or EOF is sent; the GetFingerprintHashAlgorithm
+				// Stops once the session is gone or CLOSE is sent; the IsScpCloseRequested
 				// check also ends this pass early.
-				if (!((Session == null || Session.IsConnected()) && !IsCloseSent()) || Session.GetFingerprintHashAlgorithm()) break;
+				if (!((Session == null || Session.IsConnected()) && !IsCloseSent()) || Session.IsScpCloseRequested()) break;
 
 				// stop direction
 				if (LastError != null) {
@@ -350,7 +350,7 @@ namespace SftpClient {
 								fileSize = size;
 								filePermissions = mode;
 
-								if (Session.GetFingerprintHashAlgorithm()) continue;
+								if (Session.IsScpCloseRequested()) continue;
 								Step = 3;
 
 							} else {
@@ -469,7 +469,7 @@ namespace SftpClient {
 				if (wasAsync) {
 					int errorCode = (error != null ? error.GetCode() : 0);
 					string errorText = (error != null ? error.GetMessage() : "");
-					Session.OnDebugMessage(TransferId, errorCode, errorText, localPath, remoteFileName, remoteDirectory);
+					Session.OnDownloadComplete(TransferId, errorCode, errorText, localPath, remoteFileName, remoteDirectory);
 				}
 
 				base.HasIncomingData();
@@ -490,7 +490,7 @@ namespace SftpClient {
 				bool multiple = false;
 				Direction = 2;
 				LastError = null;
-				if (Async) TransferId = Session.GetStatusText();
+				if (Async) TransferId = Session.NextOperationId();
 				uploadQueue = new CertificateList();
 				if (inputStream != null) {
 					TransferItem item = new TransferItem();
@@ -532,7 +532,7 @@ namespace SftpClient {
 			}
 
 			do {
-				if (uploadQueue.Count == 0 || Session.GetFingerprintHashAlgorithm()) break;
+				if (uploadQueue.Count == 0 || Session.IsScpCloseRequested()) break;
 
 				TransferItem item = (TransferItem)uploadQueue[0];
 				try {
@@ -609,7 +609,7 @@ namespace SftpClient {
 						} catch (EngineException e) {
 							throw new EngineException(e.GetCode(), e.GetMessage());
 						}
-						if (Session.GetFingerprintHashAlgorithm()) continue;
+						if (Session.IsScpCloseRequested()) continue;
 
 						//send
 						byte[] data = new byte[1024];
@@ -683,7 +683,7 @@ namespace SftpClient {
 				if (wasAsync) {
 					int errorCode = (error != null ? error.GetCode() : 0);
 					string errorText = (error != null ? error.GetMessage() : "");
-					Session.OnTraceMessage(TransferId, errorCode, errorText, localPath, remoteFileName, remoteDirectory);
+					Session.OnUploadComplete(TransferId, errorCode, errorText, localPath, remoteFileName, remoteDirectory);
 				}
 
 				base.HasIncomingData();

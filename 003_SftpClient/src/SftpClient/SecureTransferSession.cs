@@ -56,19 +56,19 @@ namespace SftpClient {
         /// Stores the channel type code (0 to 3). Nothing is validated here; an unknown value makes
         /// RequireChannelType reject every operation.
         /// </summary>
-        public void SetMaxFileData(int channelType) {
+        public void SetChannelType(int channelType) {
             _channelType = channelType;
         }
-        public void SetRemoteFile3(string value) {
+        public void SetScpFilePermissions(string value) {
             _scpChannel.SetFilePermissions(value);
         }
-        public void SetTransferOffset(long offset) {
+        public void SetStartByte(long offset) {
             _sftpChannel.SetStartOffset(offset);
         }
-        public bool GetFingerprintHashAlgorithm() {
+        public bool IsScpCloseRequested() {
             return _scpCloseRequested;
         }
-        public int GetPendingOutput() {
+        public int GetChannelType() {
             return _channelType;
         }
         /// <summary>
@@ -76,23 +76,23 @@ namespace SftpClient {
         /// that only grows. For example, a hash of 1234 and the third call give "1234.3". The
         /// counter is not synchronized.
         /// </summary>
-        public string GetStatusText() {
+        public string NextOperationId() {
             this._operationCounter++;
             return GetHashCode().ToString() + "." + this._operationCounter.ToString();
         }
-        public long GetConnectionName() {
+        public long GetStartByte() {
             return _sftpChannel.GetStartOffset();
         }
-        public string FormatPermissions() {
+        public string GetScpFilePermissions() {
             return _scpChannel.FilePermissions();
         }
-        public void SetPendingArgument(string command) {
+        public void RunCommand(string command) {
             this.ExecuteCommand(command);
         }
-        public void QueueCommand(string command) {
-            SetPendingArgument(command);
+        public void SendCommand(string command) {
+            RunCommand(command);
         }
-        public void SetBoolOption(bool value) {
+        public void SetOverwrite(bool value) {
             if (_channelType == 2) {
                 _scpChannel.SetOverwrite(value);
             }
@@ -100,7 +100,7 @@ namespace SftpClient {
                 _sftpChannel.SetOverwriteTargets(value);
             }
         }
-        public void SetFingerprintHashAlgorithm(string path) {
+        public void SetLocalFile(string path) {
             if (_channelType == 2) {
                 _scpChannel.SetLocalPath(path);
             }
@@ -108,14 +108,14 @@ namespace SftpClient {
                 _sftpChannel.SetLocalPath(path);
             }
         }
-        public void SetText(string path) {
-            this.SetPassword(path);
+        public void ChangeRemotePath(string path) {
+            this.SetRemotePath(path);
         }
         /// <summary>
         /// SCP only records the remote directory. SFTP runs operation 9, which changes directory on
         /// the server and clears the cached listing.
         /// </summary>
-        public void SetPassword(string path) {
+        public void SetRemotePath(string path) {
             if (_channelType == 2) {
                 _scpChannel.SetRemoteDirectory(path);
             }
@@ -123,36 +123,36 @@ namespace SftpClient {
                 this.RunOperation(9, (object)path);
             }
         }
-        public string ReadResponse() {
-            return GetRetryInterval();
+        public string QueryRemotePath() {
+            return GetRemotePath();
         }
-        public void SetServerCaKey(string name) {
+        public void SetRemoteFileName(string name) {
             if (_channelType == 2) {
                 _scpChannel.SetRemoteFileName(name);
             }
             if (_channelType == 3) {
-                _sftpChannel.SetRemotePath(name);
+                _sftpChannel.SetRemoteFile(name);
             }
         }
         /// <summary>
         /// Returns false when the channel type is shell or exec, since only SCP and SFTP have an
         /// overwrite setting.
         /// </summary>
-        public bool GetMaxRetryCount() {
+        public bool GetOverwrite() {
             if (_channelType == 2) {
                 return _scpChannel.Overwrite();
             } else if (_channelType == 3) {
                 return _sftpChannel.IsOverwriteTargets();
             } else return false;
         }
-        public string TryReconnect() {
+        public string GetLocalFile() {
             if (_channelType == 2) {
                 return _scpChannel.LocalPath();
             } else if (_channelType == 3) {
                 return _sftpChannel.GetLocalPath();
             } else return "";
         }
-        public string GetRetryInterval() {
+        public string GetRemotePath() {
             if (_channelType == 2) {
                 return _scpChannel.RemoteDirectory();
             } else if (_channelType == 3) {
@@ -162,11 +162,11 @@ namespace SftpClient {
                 return _sftpChannel.GetCurrentDirectory();
             } else return "";
         }
-        public string GetProtocolVersion() {
+        public string GetRemoteFileName() {
             if (_channelType == 2) {
                 return _scpChannel.RemoteFileName();
             } else if (_channelType == 3) {
-                return _sftpChannel.GetRemotePath();
+                return _sftpChannel.GetRemoteFile();
             } else return "";
         }
         /// <summary>
@@ -208,7 +208,7 @@ namespace SftpClient {
             this.RequireChannelType(3);
             this.RunOperation(17, (object)null);
         }
-        public SftpAttributes GetGssapiMechanisms() {
+        public SftpAttributes GetFileAttributes() {
             RequestFileAttributes();
             return _fileAttributes;
         }
@@ -216,17 +216,17 @@ namespace SftpClient {
         /// Returns false without contacting the server when not connected. Otherwise operation 16
         /// stores the file-exists result in _fileExists, and that value is returned.
         /// </summary>
-        public bool IsAuthenticated() {
+        public bool CheckRemoteFileExists() {
             this.RequireChannelType(3);
             if (!IsConnected()) return false; else {
                 this.RunOperation(16, (object)null);
                 return _fileExists;
             }
         }
-        public bool GetServerCaKey() {
-            return IsAuthenticated();
+        public bool CheckFileExists() {
+            return CheckRemoteFileExists();
         }
-        public CertificateList IsOverwriteEnabled() {
+        public CertificateList GetDirectoryEntries() {
             return _directoryEntries;
         }
         /// <summary>
@@ -425,14 +425,14 @@ namespace SftpClient {
                         if (_channelType == 3) _sftpChannel.SetPreserveTimestamps(setting.GetBool());
                     } else if (setting.Matches("FileTimeFormat")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.GetTimeZoneId();
+                            return _sftpChannel.GetFileTimeFormat();
                         }
-                        _sftpChannel.SetTimeZoneId(setting.GetText());
+                        _sftpChannel.SetFileTimeFormat(setting.GetText());
                     } else if (setting.Matches("TransferMode")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.GetPermissionMask().ToString() ?? "";
+                            return _sftpChannel.GetTransferMode().ToString() ?? "";
                         }
-                        _sftpChannel.SetPermissionMask(setting.GetInt());
+                        _sftpChannel.SetTransferMode(setting.GetInt());
                     } else if (setting.Matches("DisableRealPath")) {
                         if (setting.IsGet()) {
                             return (!_sftpChannel.IsAutoResolvePath()).ToString() ?? "";
@@ -450,9 +450,9 @@ namespace SftpClient {
                         _sftpChannel.SetRequestedVersion(setting.GetInt());
                     } else if (setting.Matches("IgnoreFileMaskCasing")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.IsCaseSensitive().ToString() ?? "";
+                            return _sftpChannel.IsIgnoreFileMaskCase().ToString() ?? "";
                         }
-                        _sftpChannel.SetCaseSensitive(setting.GetBool());
+                        _sftpChannel.SetIgnoreFileMaskCase(setting.GetBool());
                     } else if (setting.Matches("TransferredDataLimit")) {
                         if (setting.IsGet()) {
                             return _sftpChannel.GetByteLimit().ToString() ?? "";
@@ -465,9 +465,9 @@ namespace SftpClient {
                         _sftpChannel.SetCurrentDirectory(setting.GetValue());
                     } else if (setting.Matches("LocalEOL")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.GetPathEncodingName() ?? "";
+                            return _sftpChannel.GetLocalEol() ?? "";
                         }
-                        _sftpChannel.SetPathEncodingName(setting.GetText());
+                        _sftpChannel.SetLocalEol(setting.GetText());
                     } else if (setting.Matches("ServerEOL")) {
                         if (setting.IsGet()) {
                             return _sftpChannel.GetNewline() ?? "";
@@ -475,14 +475,14 @@ namespace SftpClient {
                         _sftpChannel.SetNewline(setting.GetText());
                     } else if (setting.Matches("RealTimeUpload")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.IsResumable().ToString() ?? "";
+                            return _sftpChannel.IsRealTimeUpload().ToString() ?? "";
                         }
-                        _sftpChannel.SetResumable(setting.GetBool());
+                        _sftpChannel.SetRealTimeUpload(setting.GetBool());
                     } else if (setting.Matches("RealTimeUploadAgeLimit")) {
                         if (setting.IsGet()) {
-                            return _sftpChannel.GetProgressIntervalMs().ToString() ?? "";
+                            return _sftpChannel.GetRealTimeUploadAgeLimit().ToString() ?? "";
                         }
-                        _sftpChannel.SetProgressIntervalMs(setting.GetInt());
+                        _sftpChannel.SetRealTimeUploadAgeLimit(setting.GetInt());
                     } else if (setting.Matches("IgnoreEntries")) {
                         if (setting.IsGet()) {
                             return StringHelper.Join(_ignoredEntries, ",");
@@ -510,9 +510,9 @@ namespace SftpClient {
                                 _sftpChannel.SetMaxPendingRequests(setting.GetInt());
                             } else if (setting.Matches("FileMaskDelimiter")) {
                                 if (setting.IsGet()) {
-                                    return _sftpChannel.GetFilterPattern();
+                                    return _sftpChannel.GetFileMaskDelimiter();
                                 }
-                                _sftpChannel.SetFilterPattern(setting.GetText());
+                                _sftpChannel.SetFileMaskDelimiter(setting.GetText());
                             } else if (setting.Matches("GetSymLinkAttrs")) {
                                 if (setting.IsGet()) {
                                     return _sftpChannel.IsResolveLinks().ToString() ?? "";
@@ -527,10 +527,10 @@ namespace SftpClient {
                                 if (setting.Matches("AttrAccessTime") && setting.IsGet()) {
                                     // Each Attr* get reads the current SFTP entry. When there is
                                     // no entry, the get returns "" or "-1" instead of throwing.
-                                    return _sftpChannel.GetCurrentEntry() == null ? "" : FileHelpers.FormatTimestamp(_sftpChannel.GetCurrentEntry().Size, _sftpChannel.GetTimeZoneId(), "MM/dd/yyyy HH:mm:ss");
+                                    return _sftpChannel.GetCurrentEntry() == null ? "" : FileHelpers.FormatTimestamp(_sftpChannel.GetCurrentEntry().Size, _sftpChannel.GetFileTimeFormat(), "MM/dd/yyyy HH:mm:ss");
                                 }
                                 if (setting.Matches("AttrCreationTime") && setting.IsGet()) {
-                                    return _sftpChannel.GetCurrentEntry() == null ? "" : FileHelpers.FormatTimestamp(_sftpChannel.GetCurrentEntry().CreateTime, _sftpChannel.GetTimeZoneId(), "MM/dd/yyyy HH:mm:ss");
+                                    return _sftpChannel.GetCurrentEntry() == null ? "" : FileHelpers.FormatTimestamp(_sftpChannel.GetCurrentEntry().CreateTime, _sftpChannel.GetFileTimeFormat(), "MM/dd/yyyy HH:mm:ss");
                                 }
                                 if (setting.Matches("AttrFileType") && setting.IsGet()) {
                                     string fileType;
@@ -595,7 +595,7 @@ namespace SftpClient {
         /// the next odd number is the form that returns an identifier. Here 31 is the
         /// identifier-returning form of append, with 30 as the blocking form.
         /// </summary>
-        public string AppendContent() {
+        public string AppendFileResult() {
             this.RequireChannelType(3);
             return this.RunOperation(31, (object)null);
         }
@@ -648,14 +648,14 @@ namespace SftpClient {
                     OnError(1101, "You must set RemoteFile or RemotePath before attempting a download or upload.");
                 } else this.RunOperation(5, (object)null);
             } else if (_channelType == 3) {
-                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemotePath())) {
+                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemoteFile())) {
                     string message = "You must set RemoteFile before attempting a download or upload.";
                     throw new EngineException(1107, message);
                 }
                 this.RunOperation(26, (object)null);
             }
         }
-        public string DownloadContent() {
+        public string DownloadFileResult() {
             RequireChannelType(2, 3);
             if (_channelType == 2) {
                 if (_scpChannel.SourceFile() == null && StringHelper.IsNullOrEmpty(_scpChannel.LocalPath())) {
@@ -666,7 +666,7 @@ namespace SftpClient {
                     return "";
                 } else return this.RunOperation(6, (object)null);
             } else if (_channelType == 3) {
-                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemotePath())) {
+                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemoteFile())) {
                     string message = "You must set RemoteFile before attempting a download or upload.";
                     throw new EngineException(1107, message);
                 }
@@ -684,7 +684,7 @@ namespace SftpClient {
             }
             this.RunOperation(24, (object)null);
         }
-        public string ListDirectoryEntries() {
+        public string ListDirectoryResult() {
             this.RequireChannelType(3);
             if (((ChannelCore)_sftpChannel).IsOpen() && _sftpChannel.GetCurrentDirectory().Length == 0) {
                 throw new EngineException(1106, "You must set RemotePath before attempting to list the directory.");
@@ -715,7 +715,7 @@ namespace SftpClient {
             this.RequireChannelType(3);
             return this.RunOperation(15, (object)newName);
         }
-        public void SetTransferFilter(TransferStream stream) {
+        public void SetDownloadStream(TransferStream stream) {
             if (_channelType == 2) {
                 _scpChannel.SetSourceFile(stream);
             } else if (_channelType == 3) {
@@ -755,14 +755,14 @@ namespace SftpClient {
                     OnError(1101, "You must set LocalFile or DownloadStream before attempting to download.");
                 } else this.RunOperation(7, (object)null);
             } else if (_channelType == 3) {
-                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemotePath())) {
+                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemoteFile())) {
                     string message = "You must set RemoteFile before attempting a download or upload.";
                     throw new EngineException(1107, message);
                 }
                 this.RunOperation(28, (object)null);
             }
         }
-        public string UploadContent() {
+        public string UploadFileResult() {
             RequireChannelType(2, 3);
             if (_channelType == 2) {
                 if (StringHelper.IsNullOrEmpty(_scpChannel.RemoteFileName()) && StringHelper.IsNullOrEmpty(_scpChannel.RemoteDirectory())) {
@@ -773,14 +773,14 @@ namespace SftpClient {
                     return "";
                 } else return this.RunOperation(8, (object)null);
             } else if (_channelType == 3) {
-                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemotePath())) {
+                if (StringHelper.IsNullOrEmpty(_sftpChannel.GetRemoteFile())) {
                     string message = "You must set RemoteFile before attempting a download or upload.";
                     throw new EngineException(1107, message);
                 }
                 return this.RunOperation(29, (object)null);
             } else return "";
         }
-        public void SetFilterMask(TransferStream stream) {
+        public void SetUploadStream(TransferStream stream) {
             if (_channelType == 2) {
                 _scpChannel.SetInputStream(stream);
             } else if (_channelType == 3) {
@@ -805,7 +805,7 @@ namespace SftpClient {
         /// The asynchronous exec runs on a copy of the exec prototype. Afterwards the prototype's
         /// stdin file and data are cleared, so the next command does not send the same input again.
         /// </summary>
-        public string ExecuteCommandOutput(string command) {
+        public string ExecuteCommandResult(string command) {
             RequireChannelType(0, 1);
             if (StringHelper.IsNullOrEmpty(command)) return ""; else if (_channelType == 0) {
                 return this.RunOperation(2, (object)command);
@@ -910,14 +910,14 @@ namespace SftpClient {
                 case 10:
                 case 11:
                     sftp = _sftpChannel;
-                    sftp.SetRemotePath((string)argument);
+                    sftp.SetRemoteFile((string)argument);
                     operationId = sftp.OpenWriteHandle(operation == 11);
                     owner = sftp;
                     break;
                 case 12:
                 case 13:
                     sftp = _sftpChannel;
-                    sftp.SetRemotePath((string)argument);
+                    sftp.SetRemoteFile((string)argument);
                     operationId = sftp.DeleteRemoteFile(operation == 13);
                     owner = sftp;
                     break;
@@ -1033,7 +1033,7 @@ namespace SftpClient {
             message += "' is required but does not exist. Set ChannelType and try again.";
             throw new EngineException(1039, message);
         }
-        public void ReportInfo(ByteReader packet, bool outgoing) {
+        public void LogPacket(ByteReader packet, bool outgoing) {
             // Packets are logged only above level 1. Above level 2, more detail is requested from
             // the formatter.
             if (GetLogLevel() > 1) {
@@ -1285,61 +1285,61 @@ namespace SftpClient {
                 _events.FireExecuteComplete(operationId, errorCode, description, exitStatus);
             }
         }
-        public void OnDebugMessage(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
+        public void OnDownloadComplete(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireDownloadComplete(operationId, errorCode, description, localFile, remoteFile, extra);
             }
         }
-        public void OnTraceMessage(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
+        public void OnUploadComplete(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireUploadComplete(operationId, errorCode, description, localFile, remoteFile, extra);
             }
         }
-        public void OnWarningMessage(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
+        public void OnAppendComplete(string operationId, int errorCode, string description, string localFile, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireAppendComplete(operationId, errorCode, description, localFile, remoteFile, extra);
             }
         }
-        public void OnInfoMessage(string operationId, int errorCode, string description, string remoteFile, string extra) {
+        public void OnCreateFileComplete(string operationId, int errorCode, string description, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireCreateFileComplete(operationId, errorCode, description, remoteFile, extra);
             }
         }
-        public void OnVerboseMessage(string operationId, int errorCode, string description, string remoteFile, string extra) {
+        public void OnDeleteFileComplete(string operationId, int errorCode, string description, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireDeleteFileComplete(operationId, errorCode, description, remoteFile, extra);
             }
         }
-        public void OnPromptMessage(string operationId, int errorCode, string description, string remotePath) {
+        public void OnListDirectoryComplete(string operationId, int errorCode, string description, string remotePath) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireListDirectoryComplete(operationId, errorCode, description, remotePath);
             }
         }
-        public void OnSecretMessage(string operationId, int errorCode, string description, string remotePath) {
+        public void OnMakeDirectoryComplete(string operationId, int errorCode, string description, string remotePath) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireMakeDirectoryComplete(operationId, errorCode, description, remotePath);
             }
         }
-        public void OnDiagnosticMessage(string operationId, int errorCode, string description, string remotePath, string extra) {
+        public void OnRemoveDirectoryComplete(string operationId, int errorCode, string description, string remotePath, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireRemoveDirectoryComplete(operationId, errorCode, description, remotePath, extra);
             }
         }
-        public void OnAlertMessage(string operationId, int errorCode, string description, string oldName, string newName, string extra) {
+        public void OnRenameFileComplete(string operationId, int errorCode, string description, string oldName, string newName, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireRenameFileComplete(operationId, errorCode, description, oldName, newName, extra);
             }
         }
-        public void OnNoticeMessage(string operationId, int errorCode, string description, string remoteFile, string extra) {
+        public void OnUpdateFileAttributesComplete(string operationId, int errorCode, string description, string remoteFile, string extra) {
             _pendingOperations.Remove((object)operationId);
             if (_events != null) {
                 _events.FireUpdateFileAttributesComplete(operationId, errorCode, description, remoteFile, extra);

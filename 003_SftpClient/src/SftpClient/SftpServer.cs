@@ -16,9 +16,9 @@ private void InitDefaults(){
 protocolVersion = (int)(3);
 rootDirectory = "";
 serverEol = "\r\n";
-this.kG((int)(262144));
-this.kD((int)(262144));
-a((bool)(true));
+this.SetConnectionInBufferSize((int)(262144));
+this.SetConnectionOutBufferSize((int)(262144));
+SetUseUtf8((bool)(true));
 }
 public override void SetActive(bool active){
 if(active == ((TcpServer)this).IsListening()){
@@ -36,8 +36,8 @@ if(value is IFileOps){
 listener = (IFileOps)(value);
 }
 }
-public SftpSession3 GetHandle(string connectionId){
-return (SftpSession3)(M(connectionId));
+public SftpSession3 GetSession(string connectionId){
+return (SftpSession3)(FindConnection(connectionId));
 }
 public int GetProtocolVersion(){
 return protocolVersion;
@@ -72,8 +72,8 @@ private bool unixStyleDateFormat = (bool)(false);
 public bool GetUnixStyleDateFormat(){
 return unixStyleDateFormat;
 }
-public void SetUserPublicKeys(string connectionId, string[] keys){
-SftpSession3 session = (SftpSession3)(M(connectionId));
+public void SetFileList(string connectionId, string[] keys){
+SftpSession3 session = (SftpSession3)(FindConnection(connectionId));
 if(session != null){
 session.SetExtensions(keys);
 }
@@ -93,7 +93,7 @@ return this.GetServerEol();
 }else this.SetServerEol(request.P());
 } else if(request.a("LongName")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return session.GetLastPath();
@@ -101,7 +101,7 @@ return session.GetLastPath();
 }
 } else if(request.a("DirListBufferSize")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return (session.GetMaxBatchSize()).ToString();
@@ -109,7 +109,7 @@ return (session.GetMaxBatchSize()).ToString();
 }
 } else if(request.a("SFTPErrorMessage") || request.a("StatusDescription")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return session.GetErrorText();
@@ -117,7 +117,7 @@ return session.GetErrorText();
 }
 } else if(request.a("RestrictUserToHomeDir")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return (session.GetConnectionName()).ToString();
@@ -125,7 +125,7 @@ return (session.GetConnectionName()).ToString();
 }
 } else if(request.a("RootDirectory") || request.a("UserRootDirectory")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return session.GetCurrentDirectory();
@@ -133,7 +133,7 @@ return session.GetCurrentDirectory();
 }
 } else if(request.a("ResolveOwnerAndGroup")){
 string connectionId = request.e();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 if(session != null){
 if(request.U()){
 return (session.GetPassword()).ToString();
@@ -151,32 +151,32 @@ return "";
 }
 protected internal override ClientConnection2 CreateConnection(System.Net.Sockets.Socket socket, string connectionId){
 SftpSession3 connection = (SftpSession3)(new SftpSession3(this, socket, connectionId));
-connection.pN(Q());
-connection.pM(h());
-connection.pD(a());
-connection.pk(k());
-connection.pW(U());
-connection.pQ(this.W());
-string[] algorithms = (string[])(this.N());
+connection.pN(GetSshCert());
+connection.pM(GetExtraHostKeys());
+connection.pD(GetCompressionAlgorithmList());
+connection.pk(GetEncryptionAlgorithmList());
+connection.pW(GetKexAlgorithmList());
+connection.pQ(this.GetMacAlgorithmList());
+string[] algorithms = (string[])(this.GetHostKeyAlgorithms());
 if(algorithms.Length == 0){
 throw new EngineException(1005, "The specified certificate does not support any configured SSHPublicKeyAlgorithms.");
 }
 connection.pC(algorithms);
-connection.pb(this.xx());
-connection.pt(this.xt());
-connection.pz(this.xE());
+connection.pb(this.GetSignatureAlgorithms());
+connection.pt(this.GetSendServerSigAlgs());
+connection.pz(this.GetLocalVersion());
 connection.SetMaxVersion(this.GetProtocolVersion());
 connection.SetPendingOutput(this.GetRootDirectory());
-connection.dR("LogDebug=" + (xg()).ToString());
-connection.dK(dR());
-connection.L(xB());
-connection.yk(this.xs());
-connection.f(xa());
-connection.b(this.xy());
-connection.D(this.xQ());
-connection.y(xc());
-connection.C(this.xh());
-connection.X(this.xR());
+connection.dR("LogDebug=" + (GetLogDebug()).ToString());
+connection.dK(GetSshLogLevel());
+connection.L(GetAuthMethods());
+connection.yk(this.GetRekeyThreshold());
+connection.f(GetServerKerberosSpn());
+connection.b(this.GetMaxAuthAttempts());
+connection.D(this.GetUserAuthBanner());
+connection.y(GetGssMechanisms());
+connection.C(this.GetReportSignatureStatus());
+connection.X(this.GetStatusMessage());
 return connection;
 }
 protected internal override void OnConnectionRequest(string address, int port, bool[] accept){
@@ -191,10 +191,10 @@ listener.FireError(connectionId, errorCode, description);
 }
 public override void OnUserAuthenticated(string connectionId, string user){
 base.OnUserAuthenticated(connectionId, user);
-mn(user);
+LogUserAuthenticated(user);
 }
 public override void OnAuthRequest(string connectionId, string user, string service, string authMethod, string authParam, bool[] accept, bool[] partialSuccess, string[] availableMethods, string keyAlgorithm){
-SftpSession3 session = (SftpSession3)(b()[(object)(connectionId)]);
+SftpSession3 session = (SftpSession3)(GetConnections()[(object)(connectionId)]);
 string[] homeDirectory = (string[])(new string[]{""});
 FireAuthRequest(connectionId, user, service, authMethod, authParam, accept, partialSuccess, availableMethods, homeDirectory, keyAlgorithm);
 if(accept[0] == true){
@@ -226,7 +226,7 @@ reader.N();
 reader.AW();
 reader.y();
 string subsystem = reader.AW();
-SftpSession3 session = GetHandle(connectionId);
+SftpSession3 session = GetSession(connectionId);
 LogInfo(connectionId, "Received channel request for subsystem " + subsystem + ".");
 if(StringHelper.hF(subsystem, "sftp")){
 if(session.GetEndpoint().Length == 0) session.SetEndpoint(channelId);
@@ -261,9 +261,9 @@ if(listener != null){
 listener.FireLog(connectionId, logLevel, message, logType);
 }
 }
-public override void OnDisconnecting(string connectionId, SshChannel3 channel){
-base.OnDisconnecting(connectionId, channel);
-this.t((bool)(false), (bool)(false));
+public override void OnChannelClosed(string connectionId, SshChannel3 channel){
+base.OnChannelClosed(connectionId, channel);
+this.ChangeConnection((bool)(false), (bool)(false));
 }
 public override void OnConnected(string connectionId, int statusCode, string description, int[] codes, string[] values, string[] names, string[] details){
 base.OnConnected(connectionId, statusCode, description, codes, values, names, details);

@@ -10,9 +10,9 @@ namespace SftpClient
         private bool _windowsPaths = false;
         private int _sftpVersion = 0;
         private int _requestedVersion = 3;
-        private int _permissionMask = 0;
+        private int _transferMode = 0;
         private int _bufferSize = 0;
-        private byte[] _pathEncoding = ByteConstants.s;
+        private byte[] _localEol = ByteConstants.s;
         private byte[] _newline = ByteConstants.B;
         private bool _dispatching = false;
         private int _lastRequestId = 0;
@@ -32,23 +32,23 @@ namespace SftpClient
         private string _languageTag = "";
         private IFileListOps _fileOps = null;
         private ITransferCallbacks _callbacks = null;
-        private bool _resumable = false;
+        private bool _realTimeUpload = false;
         private bool _preserveTimestamps = false;
         private bool _resolveLinks = false;
         private bool _autoResolvePath = true;
-        private bool _caseSensitive = true;
+        private bool _ignoreMaskCase = true;
         private int _realPathControl = 1;
-        private int _progressIntervalMs = 1;
+        private int _realTimeUploadAgeLimit = 1;
         private int _maxPendingRequests = 8;
         private long _startOffset = 0;
         private long _byteLimit = 0;
+        private long _freeSpace = 0;
         private long _totalSpace = 0;
-        private long _availableSpace = 0;
         private string _currentDirectory = "";
-        private string _remotePath = "";
+        private string _remoteFile = "";
         private string _localPath = "";
-        private string _filterPattern = "";
-        private string _timeZoneId = "";
+        private string _fileMaskDelimiter = "";
+        private string _fileTimeFormat = "";
         private string _sftpCommand = "";
         private SftpAttributes _cachedAttributes = null;
         private DataStream _downloadStream = null;
@@ -106,9 +106,9 @@ namespace SftpClient
             _requestedVersion = value;
         }
 
-        public void SetPermissionMask(int value)
+        public void SetTransferMode(int value)
         {
-            _permissionMask = value;
+            _transferMode = value;
         }
 
         public void SetBufferSize(int size)
@@ -118,14 +118,14 @@ namespace SftpClient
             _packetBuffer = new byte[capacity];
         }
 
-        public void SetPathEncoding(byte[] value)
+        public void SetLocalEolBytes(byte[] value)
         {
-            _pathEncoding = value;
+            _localEol = value;
         }
 
-        public void SetPathEncodingName(string value)
+        public void SetLocalEol(string value)
         {
-            _pathEncoding = StringHelper.AP(value);
+            _localEol = StringHelper.AP(value);
         }
 
         public void SetNewlineBytes(byte[] value)
@@ -148,9 +148,9 @@ namespace SftpClient
             _currentDirectory = value;
         }
 
-        public void SetRemotePath(string value)
+        public void SetRemoteFile(string value)
         {
-            _remotePath = value;
+            _remoteFile = value;
             _cachedAttributes = null;
         }
 
@@ -164,9 +164,9 @@ namespace SftpClient
             _sftpCommand = value;
         }
 
-        public void SetResumable(bool value)
+        public void SetRealTimeUpload(bool value)
         {
-            _resumable = value;
+            _realTimeUpload = value;
         }
 
         public void SetPreserveTimestamps(bool value)
@@ -184,19 +184,19 @@ namespace SftpClient
             _autoResolvePath = value;
         }
 
-        public void SetCaseSensitive(bool value)
+        public void SetIgnoreFileMaskCase(bool value)
         {
-            _caseSensitive = value;
+            _ignoreMaskCase = value;
         }
 
-        public void SetFilterPattern(string value)
+        public void SetFileMaskDelimiter(string value)
         {
-            _filterPattern = value;
+            _fileMaskDelimiter = value;
         }
 
-        public void SetTimeZoneId(string value)
+        public void SetFileTimeFormat(string value)
         {
-            _timeZoneId = value;
+            _fileTimeFormat = value;
         }
 
         public void SetDownloadStream(DataStream value)
@@ -219,9 +219,9 @@ namespace SftpClient
             _byteLimit = value;
         }
 
-        public void SetProgressIntervalMs(int value)
+        public void SetRealTimeUploadAgeLimit(int value)
         {
-            _progressIntervalMs = value;
+            _realTimeUploadAgeLimit = value;
         }
 
         public void SetCacheCleanupMs(int value)
@@ -249,9 +249,9 @@ namespace SftpClient
             return _currentDirectory;
         }
 
-        public string GetRemotePath()
+        public string GetRemoteFile()
         {
-            return _remotePath;
+            return _remoteFile;
         }
 
         public string GetLocalPath()
@@ -259,9 +259,9 @@ namespace SftpClient
             return _localPath;
         }
 
-        public bool IsResumable()
+        public bool IsRealTimeUpload()
         {
-            return _resumable;
+            return _realTimeUpload;
         }
 
         public bool IsPreserveTimestamps()
@@ -279,14 +279,14 @@ namespace SftpClient
             return _autoResolvePath;
         }
 
-        public bool IsCaseSensitive()
+        public bool IsIgnoreFileMaskCase()
         {
-            return _caseSensitive;
+            return _ignoreMaskCase;
         }
 
-        public string GetPathEncodingName()
+        public string GetLocalEol()
         {
-            return StringHelper.AV(_pathEncoding);
+            return StringHelper.AV(_localEol);
         }
 
         public string GetNewline()
@@ -294,14 +294,14 @@ namespace SftpClient
             return StringHelper.AV(_newline);
         }
 
-        public string GetFilterPattern()
+        public string GetFileMaskDelimiter()
         {
-            return _filterPattern;
+            return _fileMaskDelimiter;
         }
 
-        public string GetTimeZoneId()
+        public string GetFileTimeFormat()
         {
-            return _timeZoneId;
+            return _fileTimeFormat;
         }
 
         public string GetSftpCommand()
@@ -309,9 +309,9 @@ namespace SftpClient
             return _sftpCommand;
         }
 
-        public int GetPermissionMask()
+        public int GetTransferMode()
         {
-            return _permissionMask;
+            return _transferMode;
         }
 
         public int GetMaxPendingRequests()
@@ -324,19 +324,19 @@ namespace SftpClient
             return _byteLimit;
         }
 
+        public long GetFreeSpace()
+        {
+            return _freeSpace;
+        }
+
         public long GetTotalSpace()
         {
             return _totalSpace;
         }
 
-        public long GetAvailableSpace()
+        public int GetRealTimeUploadAgeLimit()
         {
-            return _availableSpace;
-        }
-
-        public int GetProgressIntervalMs()
-        {
-            return _progressIntervalMs;
+            return _realTimeUploadAgeLimit;
         }
 
         public int GetBufferSize()
@@ -382,7 +382,7 @@ namespace SftpClient
             }
         }
 
-        public void RemoveCachedRead(string path)
+        public void RemoveCachedHandle(string path)
         {
             if (_handleCache.Count == 0) return;
             bool isRead = true;
@@ -408,7 +408,7 @@ namespace SftpClient
                 path = FileHelpers.CombinePath(_windowsPaths, directory, fileName);
             }
 
-            RemoveCachedRead(path);
+            RemoveCachedHandle(path);
         }
 
         private void DequeueIncomingPacket()
@@ -780,9 +780,9 @@ namespace SftpClient
         {
         }
 
-        public void ExecuteAndWait(string directory, string fileName, long offset, int length, byte[] buffer)
+        public void UploadRange(string directory, string fileName, long offset, int length, byte[] buffer)
         {
-            SessionContext request = CreateReadRequest(directory, fileName, offset, length, buffer);
+            SessionContext request = CreateUploadRangeRequest(directory, fileName, offset, length, buffer);
             try
             {
                 while (!(request.ReadTimeout == 99))
@@ -800,7 +800,7 @@ namespace SftpClient
             }
         }
 
-        public SessionContext CreateReadRequest(string directory, string fileName, long offset, int length, byte[] buffer)
+        public SessionContext CreateUploadRangeRequest(string directory, string fileName, long offset, int length, byte[] buffer)
         {
             SessionContext request = new SessionContext();
             request.MaxPacketSize = 18;
@@ -815,9 +815,9 @@ namespace SftpClient
             return request;
         }
 
-        public int ExecuteTransfer(string directory, string fileName, long offset, int length, byte[] buffer)
+        public int DownloadRange(string directory, string fileName, long offset, int length, byte[] buffer)
         {
-            SessionContext request = CreateWriteRequest(directory, fileName, offset, length, buffer);
+            SessionContext request = CreateDownloadRangeRequest(directory, fileName, offset, length, buffer);
             try
             {
                 while (!(request.ReadTimeout == 99))
@@ -837,7 +837,7 @@ namespace SftpClient
             return request.RetryCount;
         }
 
-        public SessionContext CreateWriteRequest(string directory, string fileName, long offset, int length, byte[] buffer)
+        public SessionContext CreateDownloadRangeRequest(string directory, string fileName, long offset, int length, byte[] buffer)
         {
             SessionContext request = new SessionContext();
             request.MaxPacketSize = 17;
@@ -970,7 +970,7 @@ namespace SftpClient
                 {
                     int errorCode = request.LastError == null ? 0 : request.LastError.S();
                     string errorText = request.LastError == null ? "" : request.LastError.J();
-                    _callbacks.OnInfoMessage(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
+                    _callbacks.OnCreateFileComplete(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
                 }
 
                 request.ReadTimeout = 99;
@@ -1037,7 +1037,7 @@ namespace SftpClient
             {
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnVerboseMessage(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnDeleteFileComplete(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1105,7 +1105,7 @@ namespace SftpClient
             {
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnAlertMessage(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory, request.CipherAlgorithms);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnRenameFileComplete(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory, request.CipherAlgorithms);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1283,7 +1283,7 @@ namespace SftpClient
 
                         goto case 3;
                     case 3:
-                        SftpPacket openPacket = FileHelpers.CreateRequest(_currentDirectory, _remotePath, 14, _startOffset, _sftpVersion, _permissionMask, _overwrite, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
+                        SftpPacket openPacket = FileHelpers.CreateRequest(_currentDirectory, _remoteFile, 14, _startOffset, _sftpVersion, _transferMode, _overwrite, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
                         int openId = SendPacket(openPacket);
                         request.AddRequestId(openId);
                         request.ReadTimeout = 4;
@@ -1312,7 +1312,7 @@ namespace SftpClient
                         }
                         else
                         {
-                            string fullPath = FileHelpers.CombinePath(_windowsPaths, _currentDirectory, _remotePath);
+                            string fullPath = FileHelpers.CombinePath(_windowsPaths, _currentDirectory, _remoteFile);
                             setStatPacket = FileHelpers.CreateHeader(9);
                             setStatPacket.Q(fullPath, ((SessionBase)GetOwner()).GetCharset());
                         }
@@ -1383,7 +1383,7 @@ namespace SftpClient
             {
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnNoticeMessage(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnUpdateFileAttributesComplete(request.CertificatePath, errorCode, errorText, request.UserName, request.HomeDirectory);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1528,7 +1528,7 @@ namespace SftpClient
             {
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnSecretMessage(request.CertificatePath, errorCode, errorText, request.HomeDirectory);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnMakeDirectoryComplete(request.CertificatePath, errorCode, errorText, request.HomeDirectory);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1598,7 +1598,7 @@ namespace SftpClient
             {
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnDiagnosticMessage(request.CertificatePath, errorCode, errorText, request.MacAlgorithms, request.HomeDirectory);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnRemoveDirectoryComplete(request.CertificatePath, errorCode, errorText, request.MacAlgorithms, request.HomeDirectory);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1748,7 +1748,7 @@ namespace SftpClient
                 int errorCode = request.LastError == null ? 0 : request.LastError.S();
                 string errorText = request.LastError == null ? "" : request.LastError.J();
                 _callbacks.ForwardEndTransfer(request.CertificatePath, 1, "", request.UserName, request.HomeDirectory);
-                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnPromptMessage(request.CertificatePath, errorCode, errorText, request.HomeDirectory);
+                if (!StringHelper.AN(request.CertificatePath)) _callbacks.OnListDirectoryComplete(request.CertificatePath, errorCode, errorText, request.HomeDirectory);
                 request.ReadTimeout = 99;
                 this.RemoveRequest(request);
             }
@@ -1935,7 +1935,7 @@ namespace SftpClient
             }
         }
 
-        public void TakeOpenHandle()
+        public void CloseDirectoryHandle()
         {
             SessionContext request = CreateRequest(25);
             request.SessionBuffer = _openHandle;
@@ -2046,14 +2046,14 @@ namespace SftpClient
                             statvfsResponse.z();
                             statvfsResponse.z();
                             statvfsResponse.z();
-                            _totalSpace = freeBlocks * blockSize;
-                            _availableSpace = totalBlocks * blockSize;
+                            _freeSpace = freeBlocks * blockSize;
+                            _totalSpace = totalBlocks * blockSize;
                             request.ReadTimeout = 11;
                             goto case 11;
                         }
                         catch (SftpException statvfsError)
                         {
-                            this._totalSpace = _availableSpace = 0;
+                            this._freeSpace = _totalSpace = 0;
                             _callbacks.OnError(statvfsError.GetHashCode(), statvfsError.J());
                             request.LastError = statvfsError;
                         }
@@ -2100,13 +2100,13 @@ namespace SftpClient
                             bytesForUser = spaceResponse.z();
                             unusedForUser = spaceResponse.z();
                             spaceResponse.N();
-                            _totalSpace = unusedOnDevice > 0 ? unusedOnDevice : unusedForUser;
-                            _availableSpace = bytesOnDevice > 0 ? bytesOnDevice : bytesForUser;
+                            _freeSpace = unusedOnDevice > 0 ? unusedOnDevice : unusedForUser;
+                            _totalSpace = bytesOnDevice > 0 ? bytesOnDevice : bytesForUser;
                             request.LastError = null;
                         }
                         catch (SftpException spaceError)
                         {
-                            this._totalSpace = _availableSpace = 0;
+                            this._freeSpace = _totalSpace = 0;
                             request.LastError = spaceError;
                         }
 
@@ -2405,7 +2405,7 @@ namespace SftpClient
                 {
                     int errorCode = request.LastError == null ? 0 : request.LastError.S();
                     string errorText = request.LastError == null ? "" : request.LastError.J();
-                    _callbacks.OnDebugMessage(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
+                    _callbacks.OnDownloadComplete(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
                 }
 
                 request.ReadTimeout = 99;
@@ -2724,8 +2724,8 @@ namespace SftpClient
                 {
                     int errorCode = request.LastError == null ? 0 : request.LastError.S();
                     string errorText = request.LastError == null ? "" : request.LastError.J();
-                    if (request.MaxPacketSize == 5) _callbacks.OnWarningMessage(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
-                    if (request.MaxPacketSize == 4) _callbacks.OnTraceMessage(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
+                    if (request.MaxPacketSize == 5) _callbacks.OnAppendComplete(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
+                    if (request.MaxPacketSize == 4) _callbacks.OnUploadComplete(request.CertificatePath, errorCode, errorText, request.KeyExchangeAlgorithms, request.UserName, request.HomeDirectory);
                 }
 
                 request.ReadTimeout = 99;
@@ -2973,7 +2973,7 @@ namespace SftpClient
                         goto case 3;
                     }
                 case 1:
-                    SftpPacket openPacket = FileHelpers.BuildRequest(request.HomeDirectory, request.UserName, request.MaxPacketSize, request.BytesReceived, _sftpVersion, _permissionMask, 2, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
+                    SftpPacket openPacket = FileHelpers.BuildRequest(request.HomeDirectory, request.UserName, request.MaxPacketSize, request.BytesReceived, _sftpVersion, _transferMode, 2, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
                     int openId = SendPacket(openPacket);
                     request.AddRequestId(openId);
                     request.ReadTimeout = 2;
@@ -3020,7 +3020,7 @@ namespace SftpClient
                         try
                         {
                             int chunkLength = request.ErrorCount - (int)request.ConnectedTicks > _bufferSize ? _bufferSize : (request.ErrorCount - (int)request.ConnectedTicks);
-                            SftpPacket dataPacket = FileHelpers.CreateDataRequest(request.SessionKey, (request.BytesReceived), request.ChallengeBytes, (int)request.ConnectedTicks, chunkLength, _permissionMask, _pathEncoding, _newline);
+                            SftpPacket dataPacket = FileHelpers.CreateDataRequest(request.SessionKey, (request.BytesReceived), request.ChallengeBytes, (int)request.ConnectedTicks, chunkLength, _transferMode, _localEol, _newline);
                             int dataId = SendPacket(dataPacket);
                             request.BytesReceived += chunkLength;
                             request.ConnectedTicks += chunkLength;
@@ -3109,7 +3109,7 @@ namespace SftpClient
                         goto case 3;
                     }
                 case 1:
-                    SftpPacket openPacket = FileHelpers.CreateRequest(request.HomeDirectory, request.UserName, request.MaxPacketSize, request.BytesReceived, _sftpVersion, _permissionMask, _overwrite, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
+                    SftpPacket openPacket = FileHelpers.CreateRequest(request.HomeDirectory, request.UserName, request.MaxPacketSize, request.BytesReceived, _sftpVersion, _transferMode, _overwrite, _windowsPaths, "\\", ((ICharsetProvider)(GetOwner())).D());
                     int openId = SendPacket(openPacket);
                     request.AddRequestId(openId);
                     request.ReadTimeout = 2;
@@ -3406,7 +3406,7 @@ namespace SftpClient
                 {
                     if (GetOwner() is SecureTransferSession)
                     {
-                        ((SecureTransferSession)(GetOwner())).ReportInfo(packet, true);
+                        ((SecureTransferSession)(GetOwner())).LogPacket(packet, true);
                     }
                     else
                     {
@@ -3490,7 +3490,7 @@ namespace SftpClient
                 {
                     if (GetOwner() is SecureTransferSession)
                     {
-                        ((SecureTransferSession)(GetOwner())).ReportInfo(response, false);
+                        ((SecureTransferSession)(GetOwner())).LogPacket(response, false);
                     }
                     else
                     {
@@ -3566,8 +3566,8 @@ namespace SftpClient
 
         public void ApplyRequestSettings(SessionContext request)
         {
-            request.IsAuthenticated = _resumable;
-            request.AllowKeyAuth = _caseSensitive;
+            request.IsAuthenticated = _realTimeUpload;
+            request.AllowKeyAuth = _ignoreMaskCase;
             request.IsReadOnly = _overwrite;
             request.IsClosing = _preserveTimestamps;
             request.IsCompressed = _windowsPaths;
@@ -3575,22 +3575,22 @@ namespace SftpClient
             request.MinVersion = _requestedVersion;
             request.MaxRetries = _bufferSize;
             request.DirBufferSize = this._maxPendingRequests;
-            request.PendingRequests = _progressIntervalMs;
-            request.ExtensionCount = _permissionMask;
+            request.PendingRequests = _realTimeUploadAgeLimit;
+            request.ExtensionCount = _transferMode;
             request.StartTicks = _byteLimit;
-            request.Banner = _filterPattern;
-            request.Prompt = _timeZoneId;
+            request.Banner = _fileMaskDelimiter;
+            request.Prompt = _fileTimeFormat;
             request.KeyExchangeAlgorithms = _localPath;
             request.TimeoutTicks = _startOffset;
             request.WindowSize = _realPathControl;
             request.HomeDirectory = _currentDirectory;
-            request.UserName = _remotePath;
+            request.UserName = _remoteFile;
             request.InputStream = _downloadStream;
             request.OutputStream = _uploadStream;
-            request.ReadBuffer = _pathEncoding;
+            request.ReadBuffer = _localEol;
             request.WriteBuffer = _newline;
             request.ReadTimeout = 0;
-            request.CertificatePath = _callbacks.GetStatusText();
+            request.CertificatePath = _callbacks.NextOperationId();
         }
 
         protected internal void InitializeSession(SshClient client)

@@ -175,14 +175,14 @@ namespace SftpClient {
         ///<summary>
         ///<para>Returns the directory contents.</para>
         ///</summary>
-        public CertificateList GetGssapiMechanisms() {
+        public CertificateList GetDirectoryEntries() {
             return this.directoryEntries;
         }
 
         ///<summary>
         ///<para>Checks whether no operation is in progress.</para>
         ///</summary>
-        public bool IsAuthenticated() {
+        public bool IsIdle() {
             return (this.currentAction == 0);
         }
 
@@ -196,7 +196,7 @@ namespace SftpClient {
         ///<summary>
         ///<para>Directs whether file mask matching ignores case.</para>
         ///</summary>
-        public bool GetConnectionName() {
+        public bool GetIgnoreFileMaskCase() {
             return this.ignoreMaskCase;
         }
 
@@ -212,7 +212,7 @@ namespace SftpClient {
         ///<summary>
         ///<para>The size of the data chunks sent in file data packets.</para>
         ///</summary>
-        public int TryReconnect() {
+        public int GetMaxFileData() {
             return this.maxFileData;
         }
 
@@ -251,14 +251,14 @@ namespace SftpClient {
         /// <summary>
         ///<para>Specifies whether the file transfer should be an ASCII or Binary transfer.</para>
         /// </summary>
-        public int IsOverwriteEnabled() {
+        public int GetTransferMode() {
             return this.transferMode;
         }
 
         /// <summary>
         ///<para>Specifies whether existing files are overwritten.</para>
         /// </summary>
-        public void SetResumeEnabled(bool value) {
+        public void SetOverwrite(bool value) {
             this.overwrite = value;
             if (this.sftpChannel != null) this.sftpChannel.SetOverwriteTargets(value);
         }
@@ -266,7 +266,7 @@ namespace SftpClient {
         /// <summary>
         ///<para>Specifies whether existing files are overwritten.</para>
         /// </summary>
-        public bool GetUser() {
+        public bool GetOverwrite() {
             return this.overwrite;
         }
 
@@ -280,7 +280,7 @@ namespace SftpClient {
         /// <summary>
         ///<para>The local (destination) filename for downloads or the local (source) file name      for uploads.</para>
         /// </summary>
-        public String ResetForNewCommand() {
+        public String GetLocalFile() {
             return this.localFile;
         }
 
@@ -288,7 +288,7 @@ namespace SftpClient {
         ///<para>The remote (source) filename for downloads or the remote (destination) file name      for uploads.</para>
         /// </summary>
         public void SetRemoteFile2(String path) {
-            if (this.useSftpChannel) this.sftpChannel.SetRemotePath(path);
+            if (this.useSftpChannel) this.sftpChannel.SetRemoteFile(path);
             else this.remoteFile = path;
             this.fileAttributes = null;
         }
@@ -297,7 +297,7 @@ namespace SftpClient {
         ///<para>The remote (source) filename for downloads or the remote (destination) file name      for uploads.</para>
         /// </summary>
         public String GetRemoteFile() {
-            if (this.useSftpChannel) return this.sftpChannel.GetRemotePath();
+            if (this.useSftpChannel) return this.sftpChannel.GetRemoteFile();
             return this.remoteFile;
         }
 
@@ -366,13 +366,13 @@ namespace SftpClient {
             this.ResetState();
         }
 
-        public void ResumeUpload() {
+        public void StartAppend() {
             this.PerformAction(5);
         }
 
         public void TouchRemoteFile(String path) {
             if (this.useSftpChannel) {
-                this.sftpChannel.SetRemotePath(path);
+                this.sftpChannel.SetRemoteFile(path);
                 this.sftpChannel.OpenWriteHandle(false);
             } else {
                 this.SetPendingArgument(path);
@@ -382,7 +382,7 @@ namespace SftpClient {
 
         public void DeleteRemoteFile(String path) {
             if (this.useSftpChannel) {
-                this.sftpChannel.SetRemotePath(path);
+                this.sftpChannel.SetRemoteFile(path);
                 this.sftpChannel.DeleteRemoteFile(false);
             } else {
                 this.SetPendingArgument(path);
@@ -394,9 +394,9 @@ namespace SftpClient {
             this.PerformAction(3);
         }
 
-        public int TransferData(String directory, String path, long offset, int length, byte[] data) {
+        public int DownloadRange(String directory, String path, long offset, int length, byte[] data) {
             if (this.sftpChannel == null || this.openingChannel) this.EnsureSftpChannel();
-            return this.sftpChannel.ExecuteTransfer(directory, path, offset, length, data);
+            return this.sftpChannel.DownloadRange(directory, path, offset, length, data);
         }
 
         public override void Cancel() {
@@ -458,9 +458,9 @@ namespace SftpClient {
             this.PerformAction(4);
         }
 
-        public void WriteChannelData(String directory, String path, long offset, int length, byte[] data) {
+        public void UploadRange(String directory, String path, long offset, int length, byte[] data) {
             if (this.sftpChannel == null || this.openingChannel) this.EnsureSftpChannel();
-            this.sftpChannel.ExecuteAndWait(directory, path, offset, length, data);
+            this.sftpChannel.UploadRange(directory, path, offset, length, data);
         }
 
         public void SetUploadStream(TransferStream stream) {
@@ -480,7 +480,7 @@ namespace SftpClient {
             }
         }
 
-        public void ClearPendingRequests() {
+        public void ClearTransferQueue() {
             lock (this.SyncRoot) {
                 this.transferQueue.Clear();
             }
@@ -498,7 +498,7 @@ namespace SftpClient {
                 this.fileTimeFormat = request.GetValue();
             } else if (request.Is("TransferMode")) {
                 if (request.IsGet()) {
-                    return this.IsOverwriteEnabled().ToString() ?? "";
+                    return this.GetTransferMode().ToString() ?? "";
                 }
                 this.SetTransferMode(request.GetInt());
             } else if (request.Is("DisableRealPath")) {
@@ -508,7 +508,7 @@ namespace SftpClient {
                 this.SetRealPathResolution(!request.GetBool());
             } else if (request.Is("MaxFileData")) {
                 if (request.IsGet()) {
-                    return this.TryReconnect().ToString() ?? "";
+                    return this.GetMaxFileData().ToString() ?? "";
                 }
                 this.SetMaxFileData(request.GetInt());
             } else if (request.Is("ProtocolVersion")) {
@@ -518,7 +518,7 @@ namespace SftpClient {
                 this.protocolVersion = request.GetInt();
             } else if (request.Is("IgnoreFileMaskCasing")) {
                 if (request.IsGet()) {
-                    return this.GetConnectionName().ToString() ?? "";
+                    return this.GetIgnoreFileMaskCase().ToString() ?? "";
                 }
                 this.SetIgnoreFileMaskCase(request.GetBool());
             } else if (request.Is("StartByte")) {
@@ -623,8 +623,8 @@ namespace SftpClient {
             } else if ((request.Is("GetSpaceInfo")) && request.IsGet()) {
                 if (this.useSftpChannel) {
                     this.sftpChannel.QueryFileSystemSpace(false);
-                    this.freeSpace = this.sftpChannel.GetTotalSpace();
-                    this.totalSpace = this.sftpChannel.GetAvailableSpace();
+                    this.freeSpace = this.sftpChannel.GetFreeSpace();
+                    this.totalSpace = this.sftpChannel.GetTotalSpace();
                 } else {
                     this.PerformAction(16);
                 }
@@ -661,12 +661,12 @@ namespace SftpClient {
                 if (request.IsGet()) return this.useServerFileTime.ToString() ?? "";
                 this.useServerFileTime = request.GetBool();
             } else if ((request.Is("OpenFile")) && request.IsGet()) {
-                return StringHelper.ToHex(this.OpenRemoteFileHandle(this.sftpChannel.GetCurrentDirectory(), this.sftpChannel.GetRemotePath(), true));
+                return StringHelper.ToHex(this.OpenRemoteFileHandle(this.sftpChannel.GetCurrentDirectory(), this.sftpChannel.GetRemoteFile(), true));
             } else if ((request.Is("CloseFile")) && !request.IsGet()) {
                 this.CloseRemoteHandle(StringHelper.FromHex(request.GetRawValue()));
             } else if ((request.Is("SendFileData")) && !request.IsGet()) {
                 byte[] data = StringHelper.FromHex(request.GetRawValue());
-                this.sftpChannel.ExecuteAndWait(this.sftpChannel.GetCurrentDirectory(), this.sftpChannel.GetRemotePath(), this.startByte, data.Length, data);
+                this.sftpChannel.UploadRange(this.sftpChannel.GetCurrentDirectory(), this.sftpChannel.GetRemoteFile(), this.startByte, data.Length, data);
             } else if (request.Is("UseSFTPChannel") || request.Is("EnableDirectUpload")) {
                 if (request.IsGet()) return this.useSftpChannel.ToString() ?? "";
                 this.useSftpChannel = request.GetBool();
@@ -937,10 +937,10 @@ namespace SftpClient {
                     this.sftpChannel.SetWindow(channelId, this.GetMaxWindowSize(), this.GetMaxPacketSize());
                     ThreadHelper.Store(base._channels, channelId.ToString() ?? "", this.sftpChannel);
                     this.sftpChannel.SetOverwriteTargets(this.overwrite);
-                    this.sftpChannel.SetPermissionMask(this.transferMode);
+                    this.sftpChannel.SetTransferMode(this.transferMode);
                     this.sftpChannel.SetWindowsPaths(this.allowBackslash);
                     this.sftpChannel.SetBufferSize(this.maxFileData);
-                    this.sftpChannel.SetPathEncoding(this.localEol);
+                    this.sftpChannel.SetLocalEolBytes(this.localEol);
                     this.sftpChannel.SetRequestedVersion(this.protocolVersion);
                     this.sftpChannel.SetCacheCleanupMs(this.cacheCleanupMs);
                     this.sftpChannel.SetSftpCommand(this.sftpServerExec);
@@ -1554,7 +1554,7 @@ namespace SftpClient {
         /// </summary>
         public void CloseRemoteDirectory() {
             if (this.useSftpChannel) {
-                this.sftpChannel.TakeOpenHandle();
+                this.sftpChannel.CloseDirectoryHandle();
             } else {
                 this.CloseHandle(this.directoryHandle);
                 this.directoryHandle = ICharsetProvider.EmptyBytes;
@@ -3033,7 +3033,7 @@ namespace SftpClient {
             }
         }
 
-        public string GetStatusText() {
+        public string NextOperationId() {
             return "";
         }
 
@@ -3057,15 +3057,15 @@ namespace SftpClient {
             this.AddDirectoryEntry(entry);
         }
 
-        public void OnDebugMessage(string connectionId, int code, string first, string second, string third, string fourth) { }
-        public void OnTraceMessage(string connectionId, int code, string first, string second, string third, string fourth) { }
-        public void OnWarningMessage(string connectionId, int code, string first, string second, string third, string fourth) { }
-        public void OnInfoMessage(string connectionId, int code, string first, string second, string third) { }
-        public void OnVerboseMessage(string connectionId, int code, string first, string second, string third) { }
-        public void OnPromptMessage(string connectionId, int code, string first, string second) { }
-        public void OnSecretMessage(string connectionId, int code, string first, string second) { }
-        public void OnDiagnosticMessage(string connectionId, int code, string first, string second, string third) { }
-        public void OnAlertMessage(string connectionId, int code, string first, string second, string third, string fourth) { }
-        public void OnNoticeMessage(string connectionId, int code, string first, string second, string third) { }
+        public void OnDownloadComplete(string connectionId, int code, string first, string second, string third, string fourth) { }
+        public void OnUploadComplete(string connectionId, int code, string first, string second, string third, string fourth) { }
+        public void OnAppendComplete(string connectionId, int code, string first, string second, string third, string fourth) { }
+        public void OnCreateFileComplete(string connectionId, int code, string first, string second, string third) { }
+        public void OnDeleteFileComplete(string connectionId, int code, string first, string second, string third) { }
+        public void OnListDirectoryComplete(string connectionId, int code, string first, string second) { }
+        public void OnMakeDirectoryComplete(string connectionId, int code, string first, string second) { }
+        public void OnRemoveDirectoryComplete(string connectionId, int code, string first, string second, string third) { }
+        public void OnRenameFileComplete(string connectionId, int code, string first, string second, string third, string fourth) { }
+        public void OnUpdateFileAttributesComplete(string connectionId, int code, string first, string second, string third) { }
     }
 }

@@ -55,49 +55,49 @@ namespace SftpClient
         }
 
         // The component's properties.
-        public new Hashtable b() { return connections; }
-        public void b(string value) { authMethods = value ?? ""; }
-        public string xB() { return authMethods; }
-        public void J(string value) { keyboardInteractiveMessage = value ?? ""; }
-        public string xk() { return keyboardInteractiveMessage; }
-        public CertificateList xU() { return keyboardPrompts; }
-        public NativeCertificate Q() { return sshCert; }
-        public void y(NativeCertificate value)
+        public new Hashtable GetConnections() { return connections; }
+        public void SetAuthMethods(string value) { authMethods = value ?? ""; }
+        public string GetAuthMethods() { return authMethods; }
+        public void SetKeyboardInteractiveMessage(string value) { keyboardInteractiveMessage = value ?? ""; }
+        public string GetKeyboardInteractiveMessage() { return keyboardInteractiveMessage; }
+        public CertificateList GetKeyboardInteractivePrompts() { return keyboardPrompts; }
+        public NativeCertificate GetSshCert() { return sshCert; }
+        public void SetSshCert(NativeCertificate value)
         {
             if (value != null && !value.HasPrivateKey()) throw new EngineException(223, "SSHCert must have a private key.");
             sshCert = value;
         }
-        public void r(string value) { compressionAlgorithms = value ?? ""; }
-        public string L() { return compressionAlgorithms; }
-        public void o(string value) { encryptionAlgorithms = value ?? ""; }
-        public new string o() { return encryptionAlgorithms; }
-        public void a(bool value) { useUtf8 = value; }
+        public void SetSshCompressionAlgorithms(string value) { compressionAlgorithms = value ?? ""; }
+        public string GetSshCompressionAlgorithms() { return compressionAlgorithms; }
+        public void SetSshEncryptionAlgorithms(string value) { encryptionAlgorithms = value ?? ""; }
+        public new string GetSshEncryptionAlgorithms() { return encryptionAlgorithms; }
+        public void SetUseUtf8(bool value) { useUtf8 = value; }
         public bool UsesUtf8() { return useUtf8; }
         // Socket receive and send buffer sizes, copied into each accepted connection.
-        public void kG(int value) { SetInBufferSize(value); }
-        public void kD(int value) { SetOutBufferSize(value); }
+        public void SetConnectionInBufferSize(int value) { SetInBufferSize(value); }
+        public void SetConnectionOutBufferSize(int value) { SetOutBufferSize(value); }
 
         // What CreateConnection copies into each connection.
-        protected internal CertificateList h() { return extraHostKeys; }
-        protected internal string[] a() { return List(compressionAlgorithms, SshAlgorithms.CompressionAlgorithms); }
-        protected internal string[] k() { return List(encryptionAlgorithms, SshAlgorithms.CipherAlgorithms); }
-        protected internal string[] U() { return List(kexAlgorithms, SshAlgorithms.AllKeyExchangeAlgorithms); }
-        protected internal string[] W() { return List(macAlgorithms, SshAlgorithms.MacAlgorithms); }
-        protected internal string xx() { return signatureAlgorithms.Length > 0 ? signatureAlgorithms : string.Join(",", SshAlgorithms.SignatureAlgorithms); }
-        protected internal bool xt() { return sendServerSigAlgs; }
-        protected internal string xE() { return localVersion; }
-        protected internal bool xg() { return logDebug; }
-        protected internal int dR() { return sshLogLevel; }
-        protected internal long xs() { return rekeyThreshold; }
-        protected internal string xa() { return GetKerberosSpn(); }
-        protected internal int xy() { return maxAuthAttempts; }
-        protected internal string xQ() { return userAuthBanner; }
-        protected internal int xc() { return gssMechanisms; }
-        protected internal bool xh() { return reportSignatureStatus; }
-        protected internal string xR() { return statusMessage; }
+        protected internal CertificateList GetExtraHostKeys() { return extraHostKeys; }
+        protected internal string[] GetCompressionAlgorithmList() { return List(compressionAlgorithms, SshAlgorithms.CompressionAlgorithms); }
+        protected internal string[] GetEncryptionAlgorithmList() { return List(encryptionAlgorithms, SshAlgorithms.CipherAlgorithms); }
+        protected internal string[] GetKexAlgorithmList() { return List(kexAlgorithms, SshAlgorithms.AllKeyExchangeAlgorithms); }
+        protected internal string[] GetMacAlgorithmList() { return List(macAlgorithms, SshAlgorithms.MacAlgorithms); }
+        protected internal string GetSignatureAlgorithms() { return signatureAlgorithms.Length > 0 ? signatureAlgorithms : string.Join(",", SshAlgorithms.SignatureAlgorithms); }
+        protected internal bool GetSendServerSigAlgs() { return sendServerSigAlgs; }
+        protected internal string GetLocalVersion() { return localVersion; }
+        protected internal bool GetLogDebug() { return logDebug; }
+        protected internal int GetSshLogLevel() { return sshLogLevel; }
+        protected internal long GetRekeyThreshold() { return rekeyThreshold; }
+        protected internal string GetServerKerberosSpn() { return GetKerberosSpn(); }
+        protected internal int GetMaxAuthAttempts() { return maxAuthAttempts; }
+        protected internal string GetUserAuthBanner() { return userAuthBanner; }
+        protected internal int GetGssMechanisms() { return gssMechanisms; }
+        protected internal bool GetReportSignatureStatus() { return reportSignatureStatus; }
+        protected internal string GetStatusMessage() { return statusMessage; }
 
         // The host-key algorithms the host keys can sign with, in the configured order.
-        protected internal string[] N()
+        protected internal string[] GetHostKeyAlgorithms()
         {
             CertificateList keys = new CertificateList();
             if (sshCert != null) keys.Add(sshCert);
@@ -171,7 +171,7 @@ namespace SftpClient
         }
 
         // The connection of an id, or null.
-        protected internal ClientConnection2 M(string connectionId)
+        protected internal ClientConnection2 FindConnection(string connectionId)
         {
             lock (syncRoot) { return (ClientConnection2)ThreadHelper.Get(connections, connectionId); }
         }
@@ -181,24 +181,24 @@ namespace SftpClient
         {
             int dot = channelId.LastIndexOf('.');
             if (dot < 0) return null;
-            SshTransportBase connection = M(channelId.Substring(0, dot)) as SshTransportBase;
+            SshTransportBase connection = FindConnection(channelId.Substring(0, dot)) as SshTransportBase;
             return connection == null ? null : (SshChannel3)ThreadHelper.Get(connection.GetChannels(), channelId.Substring(dot + 1));
         }
 
         // DoEvents.
-        public void dK() { ApplyTimeoutToAll(0); }
+        public void DoEvents() { ApplyTimeoutToAll(0); }
 
         // ExchangeKeys: a new key exchange on one connection.
-        public void mJ(string connectionId)
+        public void ExchangeKeys(string connectionId)
         {
-            SshTransportBase connection = M(connectionId) as SshTransportBase;
+            SshTransportBase connection = FindConnection(connectionId) as SshTransportBase;
             if (connection == null) throw new EngineException(126, "Invalid connectionID.");
             connection.StartKeyExchange();
         }
 
-        internal void t(bool connect, bool wait) { CloseConnection(connect, wait); }
+        internal void ChangeConnection(bool connect, bool wait) { CloseConnection(connect, wait); }
 
-        internal void mn(string user) { LogServerMessage(0, "User " + user + " authenticated."); }
+        internal void LogUserAuthenticated(string user) { LogServerMessage(0, "User " + user + " authenticated."); }
 
         // Runs the SSH server side of a new connection on its own thread.
         protected internal override void ActivateSession(object connection)
@@ -224,12 +224,12 @@ namespace SftpClient
         public virtual void OnChannelRequest(string connectionId, string channelId, string requestType, byte[] packet, bool[] accept) {}
         public virtual void OnChannelData(string connectionId, string channelId, string dataType, byte[] data) {}
         public virtual void OnGlobalRequest(string connectionId, string request, byte[] data) {}
-        public virtual void OnDisconnecting(string connectionId, SshChannel3 channel) {}
+        public virtual void OnChannelClosed(string connectionId, SshChannel3 channel) {}
         public virtual void OnStatus(string connectionId, string message) {}
         public virtual void OnLog(string connectionId, int logLevel, string message, string logType) {}
 
         // What the connections report.
-        public string GetBanner() { return keyboardInteractiveMessage; }
+        public string GetKeyboardInteractiveInstructions() { return keyboardInteractiveMessage; }
         public CertificateList GetKeyboardPrompts() { return keyboardPrompts; }
 
         // The Connected event may name this connection's own host key (store type, store, password, subject).
@@ -239,7 +239,7 @@ namespace SftpClient
             int[] certStoreType = { 0 };
             string[] certStore = { "" }, certPassword = { "" }, certSubject = { "" };
             OnConnected(connectionId, code, description, certStoreType, certStore, certPassword, certSubject);
-            SshServerConnection connection = M(connectionId) as SshServerConnection;
+            SshServerConnection connection = FindConnection(connectionId) as SshServerConnection;
             if (code != 0 || connection == null || certSubject[0] == null || certSubject[0].Length == 0) return;
             try {
                 CertificateList key = new CertificateList();
@@ -268,7 +268,7 @@ namespace SftpClient
         public void FireServiceRequest(string connectionId, string service, bool[] accept) { OnServiceRequest(connectionId, service, accept); }
         public void FireChannelOpenRequest(string connectionId, string channelId, string channelType, byte[] data, bool[] accept) { OnOpenChannel(connectionId, channelId, channelType, data, accept); }
         public void FireChannelRequest(string connectionId, string channelId, string requestType, byte[] packet, bool[] accept) { OnChannelRequest(connectionId, channelId, requestType, packet, accept); }
-        public void FireChannelClosed(string connectionId, SshChannel3 channel) { OnDisconnecting(connectionId, channel); }
+        public void FireChannelClosed(string connectionId, SshChannel3 channel) { OnChannelClosed(connectionId, channel); }
         public void FireDebug(string connectionId, string message) { OnStatus(connectionId, message); }
         public void FireLog(string connectionId, int level, string message, string logType) { OnLog(connectionId, level, message, logType); }
 
@@ -280,7 +280,7 @@ namespace SftpClient
         {
             OnLog(connectionId, 2, "EOF on channel " + channelId + ".", "Info");
             SshChannel3 channel = FindChannel(channelId);
-            SshTransportBase connection = M(connectionId) as SshTransportBase;
+            SshTransportBase connection = FindConnection(connectionId) as SshTransportBase;
             if (channel != null && connection != null) connection.CloseChannel(channel);
         }
 

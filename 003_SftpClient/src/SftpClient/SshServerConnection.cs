@@ -286,7 +286,7 @@ namespace SftpClient
     
     public String GetServerBanner ()
     {
-      return _server.GetBanner();
+      return _server.GetKeyboardInteractiveInstructions();
     }
 
     public SftpClient.CertificateList GetAcceptAnyServerCert ()

@@ -87,7 +87,7 @@ namespace SftpClient
         public string Execute()
         {
             LastError = null;
-            TransferId = Async ? Session.GetStatusText() : "";
+            TransferId = Async ? Session.NextOperationId() : "";
             Step = 1;
             StartCommand();
             byte[] input = stdInData;

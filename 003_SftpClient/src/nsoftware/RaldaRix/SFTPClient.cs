@@ -62,7 +62,7 @@ namespace nsoftware.RaldaRix {
         
         obj.SetLocalPort(0);
         
-        obj.SetResumeEnabled(false);
+        obj.SetOverwrite(false);
         
         obj.SetRemoteFile2("");
         
@@ -669,7 +669,7 @@ namespace nsoftware.RaldaRix {
         try {
           // Each read builds a new DirEntryList from the engine's current entries, so the result
           // reflects the last listing at the time of the read.
-          return new DirEntryList(obj.GetGssapiMechanisms(), true); 
+          return new DirEntryList(obj.GetDirectoryEntries(), true); 
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -749,7 +749,7 @@ namespace nsoftware.RaldaRix {
     public bool Idle {
       get {
         try {
-          return obj.IsAuthenticated();
+          return obj.IsIdle();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -767,7 +767,7 @@ namespace nsoftware.RaldaRix {
     public string LocalFile {
       get {
         try {
-          return obj.ResetForNewCommand();
+          return obj.GetLocalFile();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -842,7 +842,7 @@ namespace nsoftware.RaldaRix {
     public bool Overwrite {
       get {
         try {
-          return obj.GetUser();
+          return obj.GetOverwrite();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -850,7 +850,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetResumeEnabled(value);
+          obj.SetOverwrite(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1191,7 +1191,7 @@ namespace nsoftware.RaldaRix {
     public void Append() {
       RTKCheck();
       try {
-        obj.ResumeUpload();
+        obj.StartAppend();
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1340,7 +1340,7 @@ namespace nsoftware.RaldaRix {
       // buffer must hold at least count bytes for the range read at startByte.
       RTKCheck();
       try {
-        return obj.TransferData(path, fileName, startByte, count, buffer);
+        return obj.DownloadRange(path, fileName, startByte, count, buffer);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1485,7 +1485,7 @@ namespace nsoftware.RaldaRix {
     public void ResetQueue() {
       RTKCheck();
       try {
-        obj.ClearPendingRequests();
+        obj.ClearTransferQueue();
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1591,7 +1591,7 @@ namespace nsoftware.RaldaRix {
     public void UploadRange(string path, string fileName, long startByte, int count, byte[] buffer) {
       RTKCheck();
       try {
-        obj.WriteChannelData(path, fileName, startByte, count, buffer);
+        obj.UploadRange(path, fileName, startByte, count, buffer);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");

@@ -66,13 +66,13 @@ namespace nsoftware.RaldaRix
 
 ((SftpClient.ICharsetProvider)obj).D("RaldaRix");
 ((SftpClient.ICharsetProvider)obj).o("9045");
-obj.b("password,publickey");
+obj.SetAuthMethods("password,publickey");
 obj.SetDefaultTimeout(60);
-obj.J("");
+obj.SetKeyboardInteractiveMessage("");
 obj.SetLocalPort(22);
 obj.SetRootDirectory("");
-obj.r("none,zlib");
-obj.o("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+obj.SetSshCompressionAlgorithms("none,zlib");
+obj.SetSshEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 			}
 			catch (SftpClient.EngineException)
 			{
@@ -997,7 +997,7 @@ if (rtk != null) {
 		public SFTPConnectionMap Connections {
 			get {
 				try {
-					return new SFTPConnectionMap(obj.b());
+					return new SFTPConnectionMap(obj.GetConnections());
 				}
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 				}
@@ -1013,14 +1013,14 @@ if (rtk != null) {
 		public string DefaultAuthMethods {
 			get {
 				try {
-					return obj.xB();
+					return obj.GetAuthMethods();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
 				} 
 			}
 			set {
-				try { obj.b(value); }
+				try { obj.SetAuthMethods(value); }
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 			}
 		}
@@ -1057,14 +1057,14 @@ if (rtk != null) {
 		public string KeyboardInteractiveMessage {
 			get {
 				try {
-					return obj.xk();
+					return obj.GetKeyboardInteractiveMessage();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
 				} 
 			}
 			set {
-				try { obj.J(value); }
+				try { obj.SetKeyboardInteractiveMessage(value); }
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 			}
 		}
@@ -1078,7 +1078,7 @@ if (rtk != null) {
 		public SSHPromptList KeyboardInteractivePrompts {
 			get {
 				try {
-					return new SSHPromptList(obj.xU(), false);
+					return new SSHPromptList(obj.GetKeyboardInteractivePrompts(), false);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1182,7 +1182,7 @@ if (rtk != null) {
 			get {
 				try
 				{
-					SftpClient.NativeCertificate ret0 = this.obj.Q();
+					SftpClient.NativeCertificate ret0 = this.obj.GetSshCert();
 					return ret0==null ? null : new Certificate(ret0);
 				}
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); } 
@@ -1190,7 +1190,7 @@ if (rtk != null) {
 			set {
 				try
 				{
-					this.obj.y(value == null ? null : value.Unwrap());
+					this.obj.SetSshCert(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); } 
 			}
@@ -1210,14 +1210,14 @@ if (rtk != null) {
 		public string SSHCompressionAlgorithms {
 			get {
 				try {
-					return obj.L();
+					return obj.GetSshCompressionAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
 				} 
 			}
 			set {
-				try { obj.r(value); }
+				try { obj.SetSshCompressionAlgorithms(value); }
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 			}
 		}
@@ -1232,14 +1232,14 @@ if (rtk != null) {
 		public string SSHEncryptionAlgorithms {
 			get {
 				try {
-					return obj.o();
+					return obj.GetSshEncryptionAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
 				} 
 			}
 			set {
-				try { obj.o(value); }
+				try { obj.SetSshEncryptionAlgorithms(value); }
 				catch(SftpClient.EngineException e) { throw new RaldaRixException(e, "SFTPServer"); }
 			}
 		}
@@ -1291,7 +1291,7 @@ RTKCheck();
 			public void DoEvents()
 			{RTKCheck();
 				try {
-					obj.dK();
+					obj.DoEvents();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1301,7 +1301,7 @@ RTKCheck();
 			public void ExchangeKeys(string connectionId)
 			{RTKCheck();
 				try {
-					obj.mJ(connectionId);
+					obj.ExchangeKeys(connectionId);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1327,7 +1327,7 @@ RTKCheck();
 			public void SetFileList(string connectionId, string[] list)
 			{RTKCheck();
 				try {
-					obj.SetUserPublicKeys(connectionId, list);
+					obj.SetFileList(connectionId, list);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");

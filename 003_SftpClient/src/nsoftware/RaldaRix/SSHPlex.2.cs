@@ -85,7 +85,7 @@ namespace nsoftware.RaldaRix {
       try {
         syncObj = new object();
         obj = new SftpClient.SecureTransferSession(this, syncObj);
-        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetMaxFileData(0); obj.SetRemoteFile3("0600");obj.SetFingerprintHashAlgorithm(""); obj.SetLocalPort(0); obj.SetBoolOption(false); obj.SetServerCaKey(""); obj.SetUserAuthMode(2); ((SftpClient.SshTransportBase)obj).SetPassword("none,zlib"); ((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");((SftpClient.SshTransportBase)obj).SetPendingArgument("");((SftpClient.SshClient)obj).SetPassword("");((SftpClient.SshTransportBase)obj).SetNextChannelId(22);obj.SetUser(""); obj.SetTransferOffset(0L); obj.SetTimeoutUnits(60); 
+        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetChannelType(0); obj.SetScpFilePermissions("0600");obj.SetLocalFile(""); obj.SetLocalPort(0); obj.SetOverwrite(false); obj.SetRemoteFileName(""); obj.SetUserAuthMode(2); ((SftpClient.SshTransportBase)obj).SetPassword("none,zlib"); ((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");((SftpClient.SshTransportBase)obj).SetPendingArgument("");((SftpClient.SshClient)obj).SetPassword("");((SftpClient.SshTransportBase)obj).SetNextChannelId(22);obj.SetUser(""); obj.SetStartByte(0L); obj.SetTimeoutUnits(60); 
       }
       catch(SftpClient.EngineException ) { }
       
@@ -799,14 +799,14 @@ if (value == "-") rtk = null; }
       // "SSHPlex", so callers see only one exception type.
       get {
         try {
-          return (SSHPlexChannelTypes)obj.GetPendingOutput();
+          return (SSHPlexChannelTypes)obj.GetChannelType();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetMaxFileData((int) value);
+          obj.SetChannelType((int) value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -834,7 +834,7 @@ if (value == "-") rtk = null; }
         try {
           // Each read builds a new DirEntryList wrapper. Keep one reference instead of reading the
           // property inside a loop.
-          return new DirEntryList(obj.IsOverwriteEnabled(), true);
+          return new DirEntryList(obj.GetDirectoryEntries(), true);
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -847,7 +847,7 @@ if (value == "-") rtk = null; }
     public SFTPFileAttributes FileAttributes {
       get {
         try {
-          SftpClient.SftpAttributes ret__val = obj.GetGssapiMechanisms();
+          SftpClient.SftpAttributes ret__val = obj.GetFileAttributes();
           // A null from the session maps to a null property, not an empty attributes object.
           return ret__val != null ? new SFTPFileAttributes(ret__val) : null;
         } catch(SftpClient.EngineException ex) {
@@ -878,14 +878,14 @@ if (value == "-") rtk = null; }
     public string FilePermissions {
       get {
         try {
-          return obj.FormatPermissions();
+          return obj.GetScpFilePermissions();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetRemoteFile3(value);
+          obj.SetScpFilePermissions(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -924,14 +924,14 @@ if (value == "-") rtk = null; }
     public string LocalFile {
       get {
         try {
-          return obj.TryReconnect();
+          return obj.GetLocalFile();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetFingerprintHashAlgorithm(value);
+          obj.SetLocalFile(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -998,14 +998,14 @@ if (value == "-") rtk = null; }
     public bool Overwrite {
       get {
         try {
-          return obj.GetMaxRetryCount();
+          return obj.GetOverwrite();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetBoolOption(value);
+          obj.SetOverwrite(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1018,14 +1018,14 @@ if (value == "-") rtk = null; }
     public string RemoteFile {
       get {
         try {
-          return obj.GetProtocolVersion();
+          return obj.GetRemoteFileName();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetServerCaKey(value);
+          obj.SetRemoteFileName(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1231,14 +1231,14 @@ if (value == "-") rtk = null; }
     public long StartByte {
       get {
         try {
-          return obj.GetConnectionName();
+          return obj.GetStartByte();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          obj.SetTransferOffset(value);
+          obj.SetStartByte(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1274,7 +1274,7 @@ if (value == "-") rtk = null; }
     // RaldaRixException.
     RTKCheck();
       try {
-        return obj.AppendContent();
+        return obj.AppendFileResult();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1294,7 +1294,7 @@ if (value == "-") rtk = null; }
     public void ChangeRemotePath(string remotePath) {
     RTKCheck();
       try {
-        obj.SetText(remotePath);
+        obj.ChangeRemotePath(remotePath);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1304,7 +1304,7 @@ if (value == "-") rtk = null; }
     public bool CheckFileExists() {
     RTKCheck();
       try {
-        return obj.GetServerCaKey();
+        return obj.CheckFileExists();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1392,7 +1392,7 @@ if (value == "-") rtk = null; }
     public string Download() {
     RTKCheck();
       try {
-        return obj.DownloadContent();
+        return obj.DownloadFileResult();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1402,7 +1402,7 @@ if (value == "-") rtk = null; }
     public string Execute(string command) {
     RTKCheck();
       try {
-        return obj.ExecuteCommandOutput(command);
+        return obj.ExecuteCommandResult(command);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1422,7 +1422,7 @@ if (value == "-") rtk = null; }
     public string ListDirectory() {
     RTKCheck();
       try {
-        return obj.ListDirectoryEntries();
+        return obj.ListDirectoryResult();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1452,7 +1452,7 @@ if (value == "-") rtk = null; }
     public string QueryRemotePath() {
     RTKCheck();
       try {
-        return obj.ReadResponse();
+        return obj.QueryRemotePath();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1482,7 +1482,7 @@ if (value == "-") rtk = null; }
     public void SendCommand(string command) {
     RTKCheck();
       try {
-        obj.QueueCommand(command);
+        obj.SendCommand(command);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1514,7 +1514,7 @@ if (value == "-") rtk = null; }
       try {
         // The argument is cast to TransferStream before it is passed on. Any other Stream type
         // throws InvalidCastException, which the catch below does not wrap.
-        obj.SetTransferFilter((SftpClient.TransferStream)downloadStream);
+        obj.SetDownloadStream((SftpClient.TransferStream)downloadStream);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1525,7 +1525,7 @@ if (value == "-") rtk = null; }
     RTKCheck();
       try {
         // The same cast applies to the upload stream: only a TransferStream is accepted.
-        obj.SetFilterMask((SftpClient.TransferStream)uploadStream);
+        obj.SetUploadStream((SftpClient.TransferStream)uploadStream);
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
@@ -1567,7 +1567,7 @@ if (value == "-") rtk = null; }
     public string Upload() {
     RTKCheck();
       try {
-        return obj.UploadContent();
+        return obj.UploadFileResult();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }
