@@ -243,9 +243,9 @@ namespace SftpClient
                         }
                     }
                     this.fileInfo.kf("Negotiated SFTP protocol draft version: " + Convert.ToString(this.owner.errorCode));
-                    // Closed is set only after negotiation has fully succeeded. Any exception
+                    // ChannelOpen is set only after negotiation has fully succeeded. Any exception
                     // before this point leaves it unset.
-                    this.owner.Closed = true;
+                    this.owner.ChannelOpen = true;
                 }
                 catch(Exception ex)
                 {

@@ -7,7 +7,7 @@ namespace SftpClient
     internal class SshChannel : SshChannel2
     {
         protected internal bool Active = false;
-        protected internal bool Closed = false;
+        protected internal bool ChannelOpen = false;
         protected internal int Counter = 0;
         protected internal string ChannelId = "";
         protected internal int WindowSize = 0;
@@ -37,9 +37,9 @@ namespace SftpClient
             return Active;
         }
 
-        public bool IsClosed2()
+        public bool IsOpen()
         {
-            return this.Closed;
+            return this.ChannelOpen;
         }
 
         public int GetWindowSize2()
@@ -55,7 +55,7 @@ namespace SftpClient
         public virtual async Task OpenAsync(SshEngine connection)
         {
             // Connection must be assigned before Handle is read from it.
-            this.Closed = true;
+            this.ChannelOpen = true;
             this.Connection = connection;
             this.Handle = this.Connection.Handle;
             this.SetSession(connection);
@@ -77,7 +77,7 @@ namespace SftpClient
         /// </summary>
         public void Reset()
         {
-            this.Closed = false;
+            this.ChannelOpen = false;
             Active = false;
             Counter = 0;
             WindowSize = 0;
