@@ -1,6 +1,6 @@
 namespace SftpClient {
   /// <summary>
-  /// Callbacks a transfer uses to report progress and messages to its owner.
+  /// Callbacks a transfer uses to report progress and the end of each operation to its owner.
   /// </summary>
   internal interface ITransferCallbacks {
     bool IsOpen();
@@ -15,15 +15,12 @@ namespace SftpClient {
     void ForwardStartTransfer(string requestId, int direction, string localFile, string remoteFile, string detail, string[] result);
     void ForwardEndTransfer(string requestId, int direction, string localFile, string remoteFile, string detail);
     void ForwardDirEntry(string requestId, KeyEntryInfo entry);
-    /// <summary>
-    /// The remote file comes before the local file here, unlike the trace and warning methods.
-    /// </summary>
-    void OnDownloadComplete(string requestId, int errorCode, string description, string remoteFile, string localFile, string detail);
+    void OnDownloadComplete(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
     void OnUploadComplete(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
     void OnAppendComplete(string requestId, int errorCode, string description, string localFile, string remoteFile, string detail);
     /// <summary>
-    /// These message methods differ only in which file or path arguments they carry, so match the
-    /// arguments when routing a message.
+    /// These completion methods differ only in which file or path arguments they carry, so match the
+    /// arguments when routing a completion.
     /// </summary>
     void OnCreateFileComplete(string requestId, int errorCode, string description, string fileName, string detail);
     void OnDeleteFileComplete(string requestId, int errorCode, string description, string fileName, string detail);
