@@ -166,7 +166,7 @@ namespace SftpClient {
         }
 
         ///<summary>
-        ///<para>Sets the local path.</para>
+        ///<para>Sets the path or name the next action works on.</para>
         ///</summary>
         public void SetPendingArgument(string value) {
             this.pendingArgument = value;

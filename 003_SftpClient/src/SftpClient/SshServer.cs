@@ -55,7 +55,7 @@ namespace SftpClient
         }
 
         // The component's properties.
-        public new Hashtable GetConnections() { return connections; }
+        public Hashtable GetConnections() { return connections; }
         public void SetAuthMethods(string value) { authMethods = value ?? ""; }
         public string GetAuthMethods() { return authMethods; }
         public void SetKeyboardInteractiveMessage(string value) { keyboardInteractiveMessage = value ?? ""; }
@@ -70,7 +70,7 @@ namespace SftpClient
         public void SetSshCompressionAlgorithms(string value) { compressionAlgorithms = value ?? ""; }
         public string GetSshCompressionAlgorithms() { return compressionAlgorithms; }
         public void SetSshEncryptionAlgorithms(string value) { encryptionAlgorithms = value ?? ""; }
-        public new string GetSshEncryptionAlgorithms() { return encryptionAlgorithms; }
+        public string GetSshEncryptionAlgorithms() { return encryptionAlgorithms; }
         public void SetUseUtf8(bool value) { useUtf8 = value; }
         public bool UsesUtf8() { return useUtf8; }
         // Socket receive and send buffer sizes, copied into each accepted connection.
@@ -185,10 +185,9 @@ namespace SftpClient
             return connection == null ? null : (SshChannel3)ThreadHelper.Get(connection.GetChannels(), channelId.Substring(dot + 1));
         }
 
-        // DoEvents.
         public void DoEvents() { ApplyTimeoutToAll(0); }
 
-        // ExchangeKeys: a new key exchange on one connection.
+        // A new key exchange on one connection.
         public void ExchangeKeys(string connectionId)
         {
             SshTransportBase connection = FindConnection(connectionId) as SshTransportBase;
