@@ -294,7 +294,7 @@ namespace SftpClient
 
 	internal sealed class TransferSession2 : SftpSession5, ITransferCallbacks {
 
-	public TransferSession2(object @as, object bd) : base(@as, bd) {}
+	public TransferSession2(object owner, object context) : base(owner, context) {}
 }
 
 }
