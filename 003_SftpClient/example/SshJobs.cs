@@ -161,7 +161,7 @@ internal static class SshJobs
         Print("downloaded file is byte-identical: " + Same(up, down));
         string more = LocalFile("sftp-more.bin", 5000);
         sftp.SetLocalFile(more);
-        sftp.StartAppend();                                                     // Append
+        sftp.StartAppend();                                                      // Append
         sftp.SetLocalFile(down);
         sftp.SetStartByte(100000);                                               // StartByte
         sftp.StartDownload();                                                    // Download resumes at StartByte
@@ -247,12 +247,12 @@ internal static class SshJobs
         Logon(plex, owner, host, port, user, key, true);
         Func<string, bool> run = id => Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
         plex.SetChannelType(3);                                                  // ChannelType = cstSftp
-        plex.SetOverwrite(true);                                                // Overwrite
+        plex.SetOverwrite(true);                                                 // Overwrite
         string up = LocalFile("plex-up.bin", 40000);
-        plex.SetLocalFile(up);                                    // LocalFile
-        plex.SetRemoteFileName("plex-job.bin");                                     // RemoteFile
-        run(plex.UploadFileResult());                                               // Upload
-        run(plex.ListDirectoryResult());                                        // ListDirectory
+        plex.SetLocalFile(up);                                                   // LocalFile
+        plex.SetRemoteFileName("plex-job.bin");                                  // RemoteFile
+        run(plex.UploadFileResult());                                            // Upload
+        run(plex.ListDirectoryResult());                                         // ListDirectory
         Print("listed plex-job.bin: " + owner.Listing.Contains("plex-job.bin"));
         plex.SetChannelType(1);                                                  // ChannelType = cstSExec
         run(plex.ExecuteCommandResult("wc -c < plex-job.bin"));                  // Execute
@@ -375,14 +375,14 @@ internal static class SshJobs
         int local = FreePort();
         server.SetLocalPort(local);                                              // LocalPort
         server.SetRootDirectory(root);                                           // RootDirectory
-        server.SetSshCert(Engines.Key(key));                                              // SSHCert (the host key)
+        server.SetSshCert(Engines.Key(key));                                     // SSHCert (the host key)
         server.Activate();                                                       // StartListening
         string batch = Path.Combine(Work, "sftp-batch");
         File.WriteAllText(batch, "ls -1\nput " + up + " uploaded.bin\nget served.txt " + got + "\n");
         var sftp = Process.Start(new ProcessStartInfo("sftp", "-b " + batch + " -i " + key + " -P " + local +
             " -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " + user + "@127.0.0.1")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-        Pump(server.DoEvents, () => sftp.HasExited);                                   // DoEvents
+        Pump(server.DoEvents, () => sftp.HasExited);                             // DoEvents
         Print("OpenSSH sftp exit code " + (sftp.HasExited ? sftp.ExitCode.ToString() : "(still running)") + ", said: " +
             (sftp.StandardOutput.ReadToEnd() + sftp.StandardError.ReadToEnd()).Replace("\n", " | "));
         Print("put arrived byte-identical: " + (File.Exists(Path.Combine(root, "uploaded.bin")) && Same(up, Path.Combine(root, "uploaded.bin"))));

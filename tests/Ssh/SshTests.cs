@@ -299,7 +299,7 @@ namespace Tests.Ssh
             plex.SetChannelType(3);
             string down = SshJobs.Fresh("plex-version.txt");
             plex.SetLocalFile(down);
-            plex.SetRemoteFileName("/proc/version");                    // procfs gives its files the size 0
+            plex.SetRemoteFileName("/proc/version");                 // procfs gives its files the size 0
             string download = plex.DownloadFileResult();
             Assert.True(SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
             Assert.Equal("", owner.Completed[download]);
