@@ -58,7 +58,7 @@ internal static class SshJobs
         engine.SetUser(user);
         if (withKey)
         {
-            ((SshTransportBase)engine).SetHostKey(Engines.Key(secret));
+            ((SshTransportBase)engine).SetSshCert(Engines.Key(secret));
             engine.SetUserAuthMode(3);
         }
         else
@@ -245,7 +245,7 @@ internal static class SshJobs
         var owner = new PlexOwner { Print = Print };
         var plex = Engines.Plex(owner);
         Logon(plex, owner, host, port, user, key, true);
-        Func<string, bool> run = id => Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
+        Func<string, bool> run = id => Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
         plex.SetChannelType(3);                                                  // ChannelType = cstSftp
         plex.SetOverwrite(true);                                                 // Overwrite
         string up = LocalFile("plex-up.bin", 40000);

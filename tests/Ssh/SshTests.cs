@@ -273,7 +273,7 @@ namespace Tests.Ssh
             var owner = new PlexOwner();
             var plex = Engines.Plex(owner);
             Sshd.Logon(plex, owner);
-            Func<string, bool> run = id => SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
+            Func<string, bool> run = id => SshJobs.Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(id); });
             plex.SetChannelType(3);
             plex.SetLocalFile(SshJobs.LocalFile("plex.bin", 40000));
             string remote = "plex-" + Guid.NewGuid().ToString("N");
@@ -301,7 +301,7 @@ namespace Tests.Ssh
             plex.SetLocalFile(down);
             plex.SetRemoteFileName("/proc/version");                 // procfs gives its files the size 0
             string download = plex.DownloadFileResult();
-            Assert.True(SshJobs.Pump(plex.DisposeChannels, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
+            Assert.True(SshJobs.Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
             Assert.Equal("", owner.Completed[download]);
             Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
             plex.Disconnect();

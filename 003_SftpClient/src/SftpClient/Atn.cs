@@ -469,7 +469,7 @@ internal sealed class CommandChannel : ExecChannel {
 		      PopThread();
             }
 
-		    ((ICharsetProvider) this).N();
+		    ((ICharsetProvider) this).CheckPendingErrorsAndEvents();
 		  }
 	    }
 	  }

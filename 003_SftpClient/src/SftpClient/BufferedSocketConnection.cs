@@ -406,7 +406,7 @@ namespace SftpClient{
             fy = UserBuffer;
             // When a user buffer is in place, the data is copied into it and the owner is told the
             // length through jin, because the array length no longer matches the data.
-            Owner.jin = iV;
+            Owner.UserBufferLength = iV;
           }
           else fy = new byte[iV];
           CopyFromRing( fy, iV);
@@ -431,7 +431,7 @@ namespace SftpClient{
 
           if ( UserBuffer != null) {
             fy = UserBuffer;
-            Owner.jin = bh;
+            Owner.UserBufferLength = bh;
           }
           else fy = new byte[bh];
           CopyFromRing( fy, bh);
@@ -500,7 +500,7 @@ namespace SftpClient{
 
           if ( UserBuffer != null) {
             cr = UserBuffer;
-            Owner.jin = cu;
+            Owner.UserBufferLength = cu;
           }
           else cr = new byte[cu];
           CopyFromRing( cr, cu);
@@ -532,7 +532,7 @@ namespace SftpClient{
       if ( !( WrapIndex( this.WriteIndex, -ReadIndex) < fz)) {
         if ( UserBuffer != null) {
           cx = UserBuffer;
-          Owner.jin = fz;
+          Owner.UserBufferLength = fz;
         }
         else cx = new byte[fz];
         CopyFromRing( cx, fz);
@@ -544,7 +544,7 @@ namespace SftpClient{
 
         if ( UserBuffer != null) {
           cx = UserBuffer;
-          Owner.jin = da;
+          Owner.UserBufferLength = da;
         }
         else cx = new byte[da];
         CopyFromRing( cx, da);
@@ -640,8 +640,8 @@ namespace SftpClient{
     //
     protected void FailWith( EngineException d) {
       if ( connectMode == 0) {
-        if ( Owner.izo == null) {
-          Owner.izo = d;
+        if ( Owner.PendingSessionError == null) {
+          Owner.PendingSessionError = d;
         }
       }
       OnError( d);
@@ -770,7 +770,7 @@ namespace SftpClient{
                   // ReadIndex is advanced before the callback, so reentrant calls never see the
                   // delivered data again.
                   this.ReadIndex = this.ScanIndex;
-                  this.Owner.RefreshTimers( bn == this.UserBuffer ? this.Owner.jin : bn.Length);
+                  this.Owner.RefreshTimers( bn == this.UserBuffer ? this.Owner.UserBufferLength : bn.Length);
                   DeliverData( bn, true);
                   continue;
                 }
@@ -784,7 +784,7 @@ namespace SftpClient{
 
                 if ( bn != null) {
                   ReadIndex = ScanIndex;
-                  Owner.RefreshTimers(bn == UserBuffer ? Owner.jin : bn.Length);
+                  Owner.RefreshTimers(bn == UserBuffer ? Owner.UserBufferLength : bn.Length);
                   DeliverData( bn, bo);
                   continue;
                 }
@@ -795,7 +795,7 @@ namespace SftpClient{
 
               if ( bn != null) {
                 this.ReadIndex = this.ScanIndex;
-                Owner.RefreshTimers(bn == UserBuffer ? Owner.jin : bn.Length);
+                Owner.RefreshTimers(bn == UserBuffer ? Owner.UserBufferLength : bn.Length);
                 DeliverData( bn, false);
                 continue;
               }
@@ -894,13 +894,13 @@ namespace SftpClient{
     // Pass a connection error to the event sink.
     //
     public virtual void OnError( EngineException d) {
-      Owner.BL( d);
+      Owner.OnTransportConnected( d);
     }
     //
     //===[ ReportDisconnect ]======================================================================
     //
     public virtual void ReportDisconnect( EngineException d) {
-      if ( Owner != null) Owner.BP( d);
+      if ( Owner != null) Owner.OnTransportDisconnected( d);
     }
     //
     //===[ DeliverData ]===========================================================================
@@ -908,31 +908,31 @@ namespace SftpClient{
     // Pass received data to the event sink.
     //
     public virtual void DeliverData( byte[] d, bool n) {
-      Owner.qD( d, n);
+      Owner.OnTransportDataIn( d, n);
     }
     //
     //===[ ReportFailure ]=========================================================================
     //
     public virtual void ReportFailure( EngineException d) {
-      Owner.Br( d);
+      Owner.OnTransportError( d);
     }
     //
     //===[ NotifyDisconnected ]====================================================================
     //
     public virtual void NotifyDisconnected() {
-      Owner.sL();
+      Owner.OnTransportReadyToSend();
     }
     //
     //===[ NotifyWouldBlock ]======================================================================
     //
     public virtual void NotifyWouldBlock() {
-      Owner.sd();
+      Owner.OnTransportWouldBlock();
     }
     //
     //===[ WriteBlock ]============================================================================
     //
     public virtual void WriteBlock( int d, byte[] n) {
-      Owner.qF( d, n);
+      Owner.OnTransportDataSent( d, n);
     }
     //
     //===[ ReadBytes ]=============================================================================

@@ -97,8 +97,8 @@ namespace SftpClient {
     public void WriteUInt32(long value) { WriteLong32(value); }
     public void Vm(long value) { WriteLong32(value); }
     public void Vu(long value) { WriteInt64(value); }
-    public void VT(int count) { WriteZeros(count); }
-    public void WriteRandomBytes(int count) { WriteZeros(count); }
+    public void VT(int count) { WriteRandom(count); }
+    public void WriteRandomBytes(int count) { WriteRandom(count); }
     public void VQ(byte[] buffer) { WriteBlock(buffer); }
     public void WriteBlob(byte[] buffer) { WriteBlock(buffer); }
     public void WriteBytes(byte[] buffer) { WriteBlock(buffer); }

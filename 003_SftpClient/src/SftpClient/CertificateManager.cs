@@ -18,7 +18,7 @@ namespace SftpClient {
   /// this selects the native Windows store paths over the managed fallbacks.
   /// </summary>
   internal bool CanUseInternalApi() {
-   return ICharsetProvider.W() && ICharsetProvider.K && !useInternalSecurityApi;
+   return ICharsetProvider.W() && ICharsetProvider.UsePlatformSecurityApi && !useInternalSecurityApi;
   }
 
   /// <summary>
@@ -1349,7 +1349,7 @@ namespace SftpClient {
    provType.AcquireContext(csp, (string)null, verifyContextFlag);
    string provName = "";
    while (NativeMethods.jaf(provType.GetProvider(), 2u, szProviderName, ref providerNameLength, flags)) {
-    this.N();
+    this.CheckPendingErrorsAndEvents();
     flags = 0u;
     provName = GetProviderName(szProviderName);
     providerNameLength = szProviderName.Length - 1;
@@ -1433,7 +1433,7 @@ else {
   output = new System.IO.StringWriter();
   if (CanUseInternalApi()) {
    if (!NativeMethods.P(65536, IntPtr.Zero, IntPtr.Zero, storeEnumCallback)) {
-    this.N();
+    this.CheckPendingErrorsAndEvents();
     string message = string.Format("Error enumerating certificate stores: {0}", NativeMethods.e());
     throw new EngineException(279, message);
    }
@@ -1448,7 +1448,7 @@ else {
   output = new System.IO.StringWriter();
   if (CanUseInternalApi()) {
    if (!NativeMethods.P(131072, IntPtr.Zero, IntPtr.Zero, storeEnumCallback)) {
-    this.N();
+    this.CheckPendingErrorsAndEvents();
     string message = string.Format("Error enumerating certificate stores: {0}", NativeMethods.e());
     throw new EngineException(279, message);
    }
@@ -1557,7 +1557,7 @@ else {
     }
    }
   }
-  CertEncoder.j(certChain, (ICharsetProvider.K && !useInternalSecurityApi), this.searchMachineStore, this.caCertFilePaths, status, errorInfo);
+  CertEncoder.j(certChain, (ICharsetProvider.UsePlatformSecurityApi && !useInternalSecurityApi), this.searchMachineStore, this.caCertFilePaths, status, errorInfo);
   foreach (NativeCertificate cert in certChain) {
    FireCertChain(cert.GetEncoded(),
     cert.GetSubject(),
@@ -1599,7 +1599,7 @@ else {
  /// </summary>
  private bool OnSystemStoreEnumerated (IntPtr pvSystemStore, uint dwFlags, IntPtr pStoreInfo, IntPtr pReserved, IntPtr pvArg) {
   FireStoreList(Marshal.PtrToStringUni(pvSystemStore));
-  return izo == null;
+  return PendingSessionError == null;
  }
  internal void FireCertChain(byte[] certData, string subject, string issuer, string serialNumber, int trustStatus, int trustInfo) {
   if (events != null) {
@@ -1619,7 +1619,7 @@ else {
   }
   output.WriteLine("{0}\t{1}\t{2}\t{3}", keyContainer, keyType, algId, keyLen);
  }
- public override void TE (int errorCode, string description) {
+ public override void RaiseError (int errorCode, string description) {
   if (events != null) {
    events.FireError(errorCode, description);
   }

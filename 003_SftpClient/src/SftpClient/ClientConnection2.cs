@@ -12,7 +12,7 @@ namespace SftpClient
     internal abstract partial class ClientConnection2 : RecordingSession
     {
         protected internal TcpSocketClient Transport = null;
-        protected internal int jin = 0;
+        protected internal int UserBufferLength = 0;
         protected internal EngineException LastError = null;
         protected internal bool RetainReceiveBuffer = false;
         private FirewallSettings2 firewall = new FirewallSettings2();
@@ -47,7 +47,7 @@ namespace SftpClient
         public virtual void ClearEventTarget() { EventTarget = null; }
 
         internal bool IsClient() { return isClient; }
-        // The Firewall settings: with a proxy type and host, a client connects to the proxy (CloseConnection) and
+        // The Firewall settings: with a proxy type and host, a client connects to the proxy (ChangeConnection) and
         // runs its handshake there (ConnectThroughFirewall, from BL) before the SSH layer sees the connection.
         public FirewallSettings2 GetFirewall() { return firewall; }
         public void SetFirewall(FirewallSettings2 value) { firewall = value ?? new FirewallSettings2(); }
@@ -64,13 +64,13 @@ namespace SftpClient
 
         public virtual void SetConnected(bool connect)
         {
-            if (connect) ReleaseResources();
-            CloseConnection(connect, true);
+            if (connect) BeginBlockingCall();
+            ChangeConnection(connect, true);
         }
 
         // Connects (waiting for the connection when wait is set) or drops the connection. A client connects to
         // FirewallHost:FirewallPort when a proxy is set, to RemoteHost:RemotePort otherwise.
-        protected internal void CloseConnection(bool connect, bool wait)
+        protected internal void ChangeConnection(bool connect, bool wait)
         {
             if (connect && isClient) {
                 Transport.SetRemoteHost(UsesFirewall() ? firewall.GetHost() : remoteHost);
@@ -80,7 +80,7 @@ namespace SftpClient
         }
 
         // Processes pending events for up to the given number of milliseconds.
-        internal virtual void HandleDisconnect(int timeout)
+        internal virtual void PollEvents(int timeout)
         {
             lock (izr) {
                 StartPoll();
@@ -103,19 +103,19 @@ namespace SftpClient
         protected internal override void ProcessEvents() { lock (izr) ((BufferedSocketConnection)Transport).ProcessReceive(); }
 
         // The components' DoEvents.
-        public virtual void DisposeChannels() { HandleDisconnect(0); }
+        public virtual void PollEvents() { PollEvents(0); }
 
-        public override void Dispose(bool disposing) { SetEnabled(disposing); }
+        public override void Dispose(bool disposing) { DisposeCore(disposing); }
 
         // Ends what is running when the object is disposed.
         public virtual void CloseOperations(bool disposing)
         {
-            if (disposing && IsConnected()) CloseConnection(false, false);
+            if (disposing && IsConnected()) ChangeConnection(false, false);
             base.Dispose(disposing);
         }
 
         // CloseStreamAfterTransfer: whether a caller's stream is closed after a transfer.
-        public bool IsOpen() { return closeStreamsAfterUse; }
+        public bool GetCloseStreamAfterTransfer() { return closeStreamsAfterUse; }
 
         // KerberosSPN: the service principal for GSSAPI; empty means host/<host>@<realm>.
         public string GetKerberosSpn() { return kerberosSpn; }
@@ -139,7 +139,7 @@ namespace SftpClient
 
         public virtual void ResetOnReset()
         {
-            if (IsConnected()) CloseConnection(false, false);
+            if (IsConnected()) ChangeConnection(false, false);
             lock (izr) {
                 remoteHost = "";
                 remotePort = 0;
@@ -153,11 +153,11 @@ namespace SftpClient
         public string GetRemoteHostName() { return remoteHost; }
         public void SetRemotePort(int value) { Transport.SetRemotePort(value); remotePort = value; }
         public int GetRemotePortNumber() { return remotePort; }
-        public string GetRemoteIp() { return Transport.GetConnectedSocket(); }
+        public string GetRemoteIp() { return Transport.GetRemoteHost(); }
         public virtual void SetLocalHost(string value) { Transport.SetLocalHost(value); }
-        public virtual string GetLocalHost() { return Transport.IsInitialized(); }
+        public virtual string GetLocalHost() { return Transport.GetLocalHost(); }
         public virtual void SetLocalPort(int value) { Transport.SetLocalPort(value); }
-        public virtual int GetLocalPort() { return Transport.IsDetached(); }
+        public virtual int GetLocalPort() { return Transport.GetLocalPort(); }
         public void SetReceiveBufferSize(int value) { Transport.SetReceiveBufferSize(value); }
 
         public void SetNoDelay(bool value)
@@ -226,11 +226,11 @@ namespace SftpClient
         }
 
         // Events, overridden by the engines.
-        public virtual void OnConnected(int code, string description) { TY(code, description); }
-        public virtual void OnDisconnected(int code, string description) { TR(code, description); }
-        public virtual void OnReadyToSend() { dx(); }
-        public virtual void ProcessInput(byte[] data, bool isFinal) { TA(data, isFinal); }
-        public virtual void OnError(int code, string description) { TE(code, description); }
+        public virtual void OnConnected(int code, string description) { RaiseConnected(code, description); }
+        public virtual void OnDisconnected(int code, string description) { RaiseDisconnected(code, description); }
+        public virtual void OnReadyToSend() { RaiseReadyToSend(); }
+        public virtual void ProcessInput(byte[] data, bool isFinal) { RaiseDataIn(data, isFinal); }
+        public virtual void OnError(int code, string description) { RaiseError(code, description); }
         public virtual void OnLog(int level, string message, string logType) { NotifyDebug(level, message, logType); }
         public virtual void OnConnectionStatus(string eventName, int code, string description, string detail) {}
 
@@ -246,10 +246,10 @@ namespace SftpClient
         protected internal void HandleProcessingError(EngineException error)
         {
             lock (izr) {
-                if (izo == null) izo = error;
+                if (PendingSessionError == null) PendingSessionError = error;
             }
             FireError(error.GetCode(), error.Message);
-            CloseConnection(false, false);
+            ChangeConnection(false, false);
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace SftpClient
         }
 
         // Callbacks from the TcpSocketClient.
-        internal void BL(EngineException error)
+        internal void OnTransportConnected(EngineException error)
         {
             if (error == null && UsesFirewall()) {
                 try {
@@ -396,9 +396,9 @@ namespace SftpClient
                 } catch (Exception e) {
                     // The proxy's refusal ends the connect as a refused connection does: the waiting caller gets it.
                     error = e as EngineException ?? new EngineException(e);
-                    if (izo == null) izo = error;
+                    if (PendingSessionError == null) PendingSessionError = error;
                     OnConnected(error.GetCode(), error.Message);
-                    CloseConnection(false, false);
+                    ChangeConnection(false, false);
                     return;
                 }
             }
@@ -413,7 +413,7 @@ namespace SftpClient
             }
         }
 
-        internal void BP(EngineException error)
+        internal void OnTransportDisconnected(EngineException error)
         {
             lock (izr) {
                 connected = false;
@@ -424,7 +424,7 @@ namespace SftpClient
             else OnDisconnected(error.GetCode(), error.Message);
         }
 
-        internal void qD(byte[] data, bool isFinal)
+        internal void OnTransportDataIn(byte[] data, bool isFinal)
         {
             Touch();
             if (IsSingleLineMode()) {
@@ -437,11 +437,11 @@ namespace SftpClient
             ProcessInput(data, isFinal);
         }
 
-        internal void Br(EngineException error) { FireError(error.GetCode(), error.Message); }
-        internal void sL() { readyToSend = true; OnReadyToSend(); }
+        internal void OnTransportError(EngineException error) { FireError(error.GetCode(), error.Message); }
+        internal void OnTransportReadyToSend() { readyToSend = true; OnReadyToSend(); }
         // A send that would block: the writer learns it from error 135 and waits for sL.
-        internal void sd() { readyToSend = false; }
+        internal void OnTransportWouldBlock() { readyToSend = false; }
         // Data written to the socket; RecordScriptCommand has already logged it.
-        internal void qF(int count, byte[] data) {}
+        internal void OnTransportDataSent(int count, byte[] data) {}
     }
 }

@@ -8,9 +8,9 @@ namespace SftpClient
     internal abstract partial class ClientConnection2
     {
         // LocalHost as set by a listener (TcpServer).
-        protected internal new string K = "";
+        protected internal new string ConfiguredLocalHost = "";
         protected internal TcpSocketClient m { get { return Transport; } }
-        protected internal bool disposed { get { return izq; } }
+        protected internal bool disposed { get { return IsDisposed; } }
         protected internal string charset { get { return GetCharset(); } }
         public int PreferredDHGroupBits = 2048;
 
@@ -52,7 +52,7 @@ namespace SftpClient
         public void SetSslAuthMode(int value)
         {
             lock (izr) {
-                if (value != sslStartMode) { sslStartMode = value; du(); }
+                if (value != sslStartMode) { sslStartMode = value; OnSslStartModeChanged(); }
             }
         }
         public bool GetSslRenegotiation() { return sslRenegotiation; }
@@ -94,17 +94,17 @@ namespace SftpClient
 
         // SSL is on when a start mode other than none is set (VR).
         public bool IsSslEnabled() { return sslStartMode != 3; }
-        internal bool VR() { return IsSslEnabled(); }
+        internal bool UsesSsl() { return IsSslEnabled(); }
         // The start mode in effect: automatic (0) acts as implicit (1).
-        internal int Vk() { return effectiveStartMode; }
-        internal void VJ() { effectiveStartMode = sslStartMode == 0 ? 1 : sslStartMode; }
-        internal NativeCertificate VG() { return GetSslCert(); }
-        internal string BV() { return GetSslEnabledCipherSuites(); }
+        internal int GetEffectiveSslStartMode() { return effectiveStartMode; }
+        internal void ResolveSslStartMode() { effectiveStartMode = sslStartMode == 0 ? 1 : sslStartMode; }
+        internal NativeCertificate GetSslCertificate() { return GetSslCert(); }
+        internal string GetSslCipherSuites() { return GetSslEnabledCipherSuites(); }
         // TLS 1.3 (protocol bits 0x3000) needs the platform provider on Windows 10 and later.
         public bool IsTls13Supported() { return !ICharsetProvider.IsWindows() || Environment.OSVersion.Version.Major >= 10; }
 
         // SSL 2.0/3.0 are not offered (error 278).
-        internal void sN()
+        internal void CheckSslProtocols()
         {
             if ((sslEnabledProtocols & 48) != 0 && (sslEnabledProtocols & 12) != 0) throw new EngineException(278, "Unsupported SSL protocols enabled: SSL 3.0, SSL 2.0");
             if ((sslEnabledProtocols & 48) != 0) throw new EngineException(278, "Unsupported SSL protocol enabled: SSL 3.0");
@@ -112,7 +112,7 @@ namespace SftpClient
         }
 
         // Each ','-separated name must select a cipher suite the TLS engine knows ("*" allows all).
-        internal static void qG(string provider, string cipherSuites) { ValidateCipherSuites(provider, cipherSuites); }
+        internal static void CheckCipherSuites(string provider, string cipherSuites) { ValidateCipherSuites(provider, cipherSuites); }
         internal static void ValidateCipherSuites(string provider, string cipherSuites)
         {
             if (cipherSuites == null || cipherSuites.Trim() == "*") return;
@@ -123,19 +123,19 @@ namespace SftpClient
         }
 
         // Socket settings, on the transport.
-        public bool GetKeepAlive() { return Transport.GetAutoReceive(); }
+        public bool GetKeepAlive() { return Transport.GetKeepAlive(); }
         public void SetKeepAlive(bool value) { Transport.SetKeepAlive(value); }
-        public bool GetLinger() { return Transport.GetPendingLength(); }
+        public bool GetLinger() { return Transport.GetLingerEnabled(); }
         public void SetLinger(bool value) { Transport.SetLingerEnabled(value); }
         public bool GetTcpNoDelay() { return noDelay; }
         public void SetTcpNoDelay(bool value) { SetNoDelay(value); }
-        public int GetKeepAliveInterval() { return Transport.ProcessReceive(); }
+        public int GetKeepAliveInterval() { return Transport.GetKeepAliveInterval(); }
         public void SetKeepAliveInterval(int value) { Transport.SetKeepAliveInterval(value); }
-        public int GetKeepAliveTime() { return Transport.GetSavedState(); }
+        public int GetKeepAliveTime() { return Transport.GetKeepAliveTime(); }
         public void SetKeepAliveTime(int value) { Transport.SetKeepAliveTime(value); }
-        public int GetOutBufferSize() { return Transport.IsSuspended(); }
+        public int GetOutBufferSize() { return Transport.GetSendBufferSize(); }
         public void SetOutBufferSize(int value) { Transport.SetSendBufferSize(value); }
-        public int GetInBufferSize() { return Transport.GetReadLimit(); }
+        public int GetInBufferSize() { return Transport.GetReceiveBufferSize(); }
         public void SetInBufferSize(int value) { Transport.SetReceiveBufferSize(value); }
         public int GetKeepAliveRetryCount() { return keepAliveRetryCount; }
         public void SetKeepAliveRetryCount(int value) { keepAliveRetryCount = value; }
@@ -157,9 +157,9 @@ namespace SftpClient
         public void SetOwner(object owner) { SetEventTarget(owner); }
         public void SetClientSide(bool value) { isClient = value; }
         public void SetConnectionTimeout(int value) { SetTimeoutUnits(value); }
-        internal bool VB() { return Transport.IsLineMode(); }
-        internal int Vi() { return Transport.GetTerminator(); }
-        internal void du(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
+        internal bool UsesIPv6() { return Transport.GetUseIPv6(); }
+        internal int GetIPVersion() { return Transport.GetIPVersion(); }
+        internal void SleepMilliseconds(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
 
         // IdleTimeout (seconds): ApplyTimeoutToAll drops a connection idle for longer.
         public int GetIdleTimeout() { return idleTimeout; }
@@ -168,7 +168,7 @@ namespace SftpClient
         {
             if (idleTimeout > 0 && IsConnected() && StreamUtil.CurrentUnixMilliseconds() - lastActivity > idleTimeout * 1000L) {
                 LogEvent(2, "Idle timeout reached, closing the connection.", "Info");
-                CloseConnection(false, false);
+                ChangeConnection(false, false);
             }
         }
         internal void Touch() { lastActivity = StreamUtil.CurrentUnixMilliseconds(); }
@@ -193,71 +193,71 @@ namespace SftpClient
         // The listener's commands on one connection.
         public void SendText(string text) { WriteBytes(StringHelper.GetBytes(text, GetCharset())); }
         public void SendBytes(byte[] data) { WriteBytes(data); }
-        public void Disconnect(bool wait) { CloseConnection(false, wait); }
-        public void SetActive(bool connect, bool wait) { CloseConnection(connect, wait); }
+        public void Disconnect(bool wait) { ChangeConnection(false, wait); }
+        public void SetActive(bool connect, bool wait) { ChangeConnection(connect, wait); }
         // Sends what is left in the stream.
-        internal void km(TransferStream stream)
+        internal void SendStreamContents(TransferStream stream)
         {
             byte[] buffer = new byte[16384];
             int count;
             while ((count = stream.Read(buffer, 0, buffer.Length)) > 0) WriteBytes(buffer, 0, count, 1);
         }
-        internal string HH() { return GetLocalHost(); }
+        internal string GetLocalHostName() { return GetLocalHost(); }
 
         // Config(name=value) of the connection.
-        public string dR(string setting) { return GetOrSetConfig(setting); }
+        public string Config(string setting) { return GetOrSetConfig(setting); }
         protected internal void SetClientMode(bool value) { SetClientSide(value); }
         // The name a server connection authenticates under with GSSAPI (Kerberos).
-        public virtual string GetHostBanner() { return ""; }
-        public virtual void SetHostBanner(string value) {}
+        public virtual string GetServerSpn() { return ""; }
+        public virtual void SetServerSpn(string value) {}
         // Log lines (OnLog) of a connection as the server reports them.
         public virtual void NotifyDebug(int level, string message, string logType) {}
 
         // Listener hooks.
         public virtual void Reset() {}
-        public virtual void SetEnabled(bool disposing)
+        public virtual void DisposeCore(bool disposing)
         {
             if (disposing && idleTimer != null) idleTimer.SetActive(false);
             CloseOperations(disposing);
         }
-        public virtual void SetAccepting(bool value) { dx(value); }
-        public virtual bool IsAccepting() { return ds(); }
+        public virtual void SetAccepting(bool value) { SetAcceptingCore(value); }
+        public virtual bool IsAccepting() { return IsAcceptingCore(); }
         public virtual void LogServerMessage(int code, string description) {}
-        public override void TE(int code, string description) { LogServerMessage(code, description); }
+        public override void RaiseError(int code, string description) { LogServerMessage(code, description); }
 
         // Server-side connection events, raised from the ClientConnection2 events below.
-        public virtual void dx(bool value) {}
-        public virtual bool ds() { return false; }
-        public virtual void du() {}
-        public virtual void TY(int code, string description) {}
-        public virtual void dx() {}
-        public virtual void TA(byte[] data, bool isFinal) {}
-        public virtual void TR(int code, string description) {}
+        public virtual void SetAcceptingCore(bool value) {}
+        public virtual bool IsAcceptingCore() { return false; }
+        public virtual void OnSslStartModeChanged() {}
+        public virtual void RaiseConnected(int code, string description) {}
+        public virtual void RaiseReadyToSend() {}
+        public virtual void RaiseDataIn(byte[] data, bool isFinal) {}
+        public virtual void RaiseDisconnected(int code, string description) {}
         // SSL server authentication and SSL status.
-        public virtual void TH(byte[] certificate, string subject, string issuer, string status, bool[] accept) {}
-        public virtual void dw(string message) {}
+        public virtual void RaiseSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) {}
+        public virtual void RaiseSslStatus(string message) {}
 
         // The TLS callbacks, as queued by OperationQueue.
-        internal void Ba(string message) { dw(message); }
-        internal void r(byte[] certificate, string subject, string issuer, string status, bool[] accept) { TH(certificate, subject, issuer, status, accept); }
-        internal void BQ(EngineException error) { BL(error); }
-        internal void BD(EngineException error) { BP(error); }
-        internal void qP(string name, EngineException error) { if (error != null) Br(error); else dw(name); }
-        internal void Q(EngineException error, object first, object second) { if (error != null) Br(error); }
+        internal void OnQueuedSslStatus(string message) { RaiseSslStatus(message); }
+        internal void OnQueuedSslServerAuthentication(byte[] certificate, string subject, string issuer, string status, bool[] accept) { RaiseSslServerAuthentication(certificate, subject, issuer, status, accept); }
+        internal void OnQueuedConnected(EngineException error) { OnTransportConnected(error); }
+        internal void OnQueuedDisconnected(EngineException error) { OnTransportDisconnected(error); }
+        internal void OnQueuedStatus(string name, EngineException error) { if (error != null) OnTransportError(error); else RaiseSslStatus(name); }
+        internal void OnQueuedError(EngineException error, object first, object second) { if (error != null) OnTransportError(error); }
         // TLS negotiation ended: an error drops the connection.
-        internal void BI(EngineException error)
+        internal void OnSslHandshakeEnded(EngineException error)
         {
             if (error == null) {
-                dw("SSL handshake complete.");
+                RaiseSslStatus("SSL handshake complete.");
             } else {
                 LastError = error;
-                dw("SSL connection broken.");
+                RaiseSslStatus("SSL connection broken.");
                 FireError(error.GetCode(), error.Message);
-                CloseConnection(false, false);
+                ChangeConnection(false, false);
             }
         }
         // The native TLS stream (SecureStream) aborted the session: the connection closes.
-        internal void BL() { CloseConnection(false, false); }
+        internal void OnTlsAborted() { ChangeConnection(false, false); }
     }
 
     // The address a listener binds to when no local host is set and the default one fails.

@@ -92,14 +92,14 @@ private void ResetDefaults()
 /// This is Dispose(disposing): disposing a component that has not been disposed yet first
 /// closes every existing connection. Otherwise it only passes the value to the base class.
 /// </summary>
-public override void SetEnabled(bool value)
+public override void DisposeCore(bool value)
 {
         if(value && !disposed)
         {
                 ShutdownConnections();
         }
 
-        base.SetEnabled(value);
+        base.DisposeCore(value);
 
 }
 

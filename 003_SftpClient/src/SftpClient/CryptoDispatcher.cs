@@ -87,11 +87,11 @@ namespace SftpClient {
 		}
 
 		public static bool IsPlatformMode() {
-			return ICharsetProvider.izi == 1;
+			return ICharsetProvider.CryptoApiMode == 1;
 		}
 
 		public static bool IsManagedMode() {
-			return ICharsetProvider.izi == 2;
+			return ICharsetProvider.CryptoApiMode == 2;
 		}
 
 		/// <summary>
@@ -749,7 +749,7 @@ namespace SftpClient {
 			// Random source mode 2 uses the process-wide Hash_DRBG dispatcher, which cannot run
 			// under FIPS. The shared dispatchers are set up lazily on first use, and this setup is
 			// not synchronised.
-			if (ICharsetProvider.q == 2) {
+			if (ICharsetProvider.RngAlgorithm == 2) {
 				if (IsFipsEnforced()) {
 					throw new EngineException("Hash_DRBG is not supported in FIPS mode.");
 				}
@@ -964,11 +964,11 @@ namespace SftpClient {
 		}
 
 		public static bool IsDesAllowed() {
-			return ICharsetProvider.w;
+			return ICharsetProvider.AllowWeakAlgorithms;
 		}
 
 		public static bool AllowsLegacyCipherOverride() {
-			return !IsFipsEnforced() || ICharsetProvider.izk == true;
+			return !IsFipsEnforced() || ICharsetProvider.Allow3Des == true;
 		}
 
 		public static bool IsNonFipsCompliant() {

@@ -248,7 +248,7 @@ namespace SftpClient
 						if (padding == PaddingMode.ISO10126)
 						{
 							// ISO10126 is refused unless the ByteConstants.w switch is on.
-							if (!ByteConstants.w)
+							if (!ByteConstants.AllowWeakAlgorithms)
 							{
 								throw new SftpException(702, "ISO10126 is deprecated.");
 							}

@@ -207,8 +207,8 @@ internal abstract class ExecChannel : SshClient {
 
           // An error recorded in izo while a chunk was being sent stops the file early without
           // throwing.
-          if (izo != null) {
-            LogInfo("[StdInFile] " + izo.J());
+          if (PendingSessionError != null) {
+            LogInfo("[StdInFile] " + PendingSessionError.J());
             stopped = true;
             break;
           }
@@ -295,7 +295,7 @@ internal abstract class ExecChannel : SshClient {
     pendingCommandText = "";
     channelClosed = false;
 
-    ReleaseResources();
+    BeginBlockingCall();
   }
 
   protected internal override void OnChannelClosed(SshChannel3 ch) /* throws EngineException */ {

@@ -25,14 +25,14 @@ namespace SftpClient {
     public static bool izj { get { return useFipsMode; } }
     public static bool FipsMode { get { return useFipsMode; } }
     public static bool FipsModeEnabled { get { return useFipsMode; } }
-    public static int izi { get { return cryptoApiMode; } }
-    public static int q { get { return rngAlgorithm; } }
-    public static bool w { get { return allowWeakAlgorithms; } }
-    public static bool izk { get { return allow3Des; } }
-    public static bool K { get { return usePlatformSecurityApi; } }
-    public static byte[] k { get { return lineFeedByte; } }
+    public static int CryptoApiMode { get { return cryptoApiMode; } }
+    public static int RngAlgorithm { get { return rngAlgorithm; } }
+    public static bool AllowWeakAlgorithms { get { return allowWeakAlgorithms; } }
+    public static bool Allow3Des { get { return allow3Des; } }
+    public static bool UsePlatformSecurityApi { get { return usePlatformSecurityApi; } }
+    public static byte[] LineFeed { get { return lineFeedByte; } }
     public static byte[] s { get { return lineFeedByte; } }
-    public static byte[] B { get { return crlfBytes; } }
+    public static byte[] CrLf { get { return crlfBytes; } }
     /// <summary>Text files on this machine end lines with CR LF, on the server with LF.</summary>
     public static byte[] DefaultLocalEol { get { return crlfBytes; } }
     public static byte[] DefaultServerEol { get { return lineFeedByte; } }
@@ -52,8 +52,8 @@ namespace SftpClient {
     protected internal object _syncRoot { get { return syncObject; } }
     protected internal object syncRoot { get { return syncObject; } }
     protected internal object protocolLock { get { return syncObject; } }
-    protected internal SshException izo { get { return pendingError; } set { pendingError = value; } }
-    protected internal bool izq { get { return isDisposed; } }
+    protected internal SshException PendingSessionError { get { return pendingError; } set { pendingError = value; } }
+    protected internal bool IsDisposed { get { return isDisposed; } }
 
     public object GetSyncRoot() { return syncObject; }
     public void SetSyncRoot(object lockObject) { SetSyncObject(lockObject); }
@@ -69,13 +69,13 @@ namespace SftpClient {
     public void o(string number) { SetBuildNumber(number); }
 
     public void I(Exception error) { SetError(error); }
-    public void N() { ThrowPendingErrors(); ProcessEvents(); }
+    public void CheckPendingErrorsAndEvents() { ThrowPendingErrors(); ProcessEvents(); }
     /// <summary>Handles input that waits for this thread (a wait's N()); ClientConnection2 hands on its socket's.</summary>
     protected internal virtual void ProcessEvents() {}
     public int h(string first, string second) { return CompareIgnoreCase(first, second); }
 
     /// <summary>Reports an error to whoever listens; nothing does here.</summary>
-    public virtual void TE(int code, string message) {}
+    public virtual void RaiseError(int code, string message) {}
     /// <summary>MarkupParser's report of a parse error it goes on past (SessionBase's OnStatus).</summary>
     public virtual void ReportError(int code, string message) { OnStatus(code, message); }
     /// <summary>Sets the charset (SessionBase's SetCharsetOption).</summary>
@@ -83,8 +83,8 @@ namespace SftpClient {
 
     public virtual void Reset(bool all) {}
     public virtual void Release(bool all) {}
-    public virtual void dA(bool value) {}
-    public virtual bool BY() { return false; }
+    public virtual void SetGuiAvailable(bool value) {}
+    public virtual bool IsGuiAvailable() { return false; }
 
     public virtual void Dispose(bool disposing) {}
     public override void DisposeManaged(bool disposing) { Dispose(disposing); }

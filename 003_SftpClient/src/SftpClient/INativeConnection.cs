@@ -31,19 +31,19 @@ namespace SftpClient
 			return "*";
 		}
 
-		public override void dx(bool value)
+		public override void SetAcceptingCore(bool value)
 		{
 			accepting = value;
 		}
 
-		public override bool ds()
+		public override bool IsAcceptingCore()
 		{
 			return accepting;
 		}
 		
 		public void SendStream(TransferStream stream)
 		{
-			km(stream);
+			SendStreamContents(stream);
 		}
 	
 		public string GetConnectionId()
@@ -68,25 +68,25 @@ namespace SftpClient
 
 		public string GetReceivedText()
 		{
-			return HH();
+			return GetLocalHostName();
 		}
 
-		public override void du()
+		public override void OnSslStartModeChanged()
 		{
-			this.skipState = VR() ? 16 : 0;
+			this.skipState = UsesSsl() ? 16 : 0;
 		}
 
-		public override void TY(int code, string description)
+		public override void RaiseConnected(int code, string description)
 		{
 			listener.HandleConnected(ConnectionId, code, description);
 		}
 
-		public override void dx()
+		public override void RaiseReadyToSend()
 		{
 			listener.HandleReadyToSend(ConnectionId);
 		}
 
-		public override void TA(byte[] data, bool isEnd)
+		public override void RaiseDataIn(byte[] data, bool isEnd)
 		{
 			if (this.skipState > 0 && data[0] == 0x14 && data[1] == 0x00 && data[2] == 0x00 && data[3] == 0x0c)
 			{
@@ -99,22 +99,22 @@ namespace SftpClient
 			}
 		}
 		
-		public override void TR(int code, string description)
+		public override void RaiseDisconnected(int code, string description)
 		{
 			listener.HandleClosed(ConnectionId, code, description);
 		}
 
-		public override void TE(int code, string description)
+		public override void RaiseError(int code, string description)
 		{
 			listener.HandleMessage(ConnectionId, code, description);
 		}
 
-		public override void TH(byte[] data, string first, string second, string third, bool[] flags)
+		public override void RaiseSslServerAuthentication(byte[] data, string first, string second, string third, bool[] flags)
 		{
 			listener.ForwardDataEvent(ConnectionId, data, first, second, third, flags);
 		}
 		
-		public override void dw(string text)
+		public override void RaiseSslStatus(string text)
 		{
 			listener.ForwardEvent(ConnectionId, text);
 		}

@@ -3,7 +3,7 @@ namespace SftpClient {
   /// Callbacks a transfer uses to report progress and the end of each operation to its owner.
   /// </summary>
   internal interface ITransferCallbacks {
-    bool IsOpen();
+    bool GetCloseStreamAfterTransfer();
     string NextOperationId();
     void OnError(int errorCode, string description);
     void ForwardError(string requestId, int errorCode, string description, string localFile, string remoteFile);

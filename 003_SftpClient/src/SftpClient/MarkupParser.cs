@@ -666,7 +666,7 @@ namespace SftpClient
                     this.Process(this.position + read);
                     if (this.checkPendingException)
                     {
-                        this.N();
+                        this.CheckPendingErrorsAndEvents();
                     }
                 }
                 // When a tree was built, the current node is moved to the root after parsing.
@@ -1667,7 +1667,7 @@ namespace SftpClient
             this.Scan(limit);
             if (this.checkPendingException)
             {
-                this.N();
+                this.CheckPendingErrorsAndEvents();
             }
         }
 

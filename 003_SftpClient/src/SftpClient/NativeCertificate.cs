@@ -42,7 +42,7 @@ namespace SftpClient
 		private bool		isEditable = false;
 		private bool		isLoaded = false;
 		private int			dnFormat = 0;
-		private bool		useInternalSecurityApi = !ICharsetProvider.K;
+		private bool		useInternalSecurityApi = !ICharsetProvider.UsePlatformSecurityApi;
 		private bool        persistPfxKey = true;
 		private bool		loadAnyPfxKey = false;
 		private string      thumbprint = "";
@@ -1246,7 +1246,7 @@ namespace SftpClient
 		
 		public bool UsesInternalSecurityApi ()
 		{
-			return useInternalSecurityApi || !ICharsetProvider.K;
+			return useInternalSecurityApi || !ICharsetProvider.UsePlatformSecurityApi;
 		}
 		
 		public bool IsRequestStore()

@@ -293,7 +293,7 @@ namespace SftpClient
 			AppendRange(buffer, offset, length);
 		}
 
-		public void WriteZeros(int count)
+		public void WriteRandom(int count)
 		{
 			EnsureCapacity(count);
 			// Despite the name, this pads with random bytes, not zeros.

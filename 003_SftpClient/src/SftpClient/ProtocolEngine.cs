@@ -99,7 +99,7 @@ internal sealed class ProtocolEngine : ExecChannel {
     lock (izr) {
       if (command == null || command.Length == 0) return;
       try {
-        ReleaseResources();
+        BeginBlockingCall();
         if (!IsConnected()) SetConnected(true);
         promptSeen = false;
         recent = "";

@@ -59,10 +59,10 @@ namespace SftpClient
             try {
                 try {
 
-                    dA(System.Threading.SynchronizationContext.Current != null);
+                    SetGuiAvailable(System.Threading.SynchronizationContext.Current != null);
                     return;
                 } catch (System.Exception) {}
-                dA(RecordingSession.DefaultGuiAvailable);
+                SetGuiAvailable(RecordingSession.DefaultGuiAvailable);
             } catch (EngineException) {}
         }
 
@@ -179,9 +179,9 @@ namespace SftpClient
             }
             else if (request.a("GuiAvailable")) {
                 if (request.U()) {
-                    return this.BY().ToString() ?? "";
+                    return this.IsGuiAvailable().ToString() ?? "";
                 }
-                this.dA(request.D());
+                this.SetGuiAvailable(request.D());
             }
             else if (request.a("RecordToFile")) {
                 if (request.U()) {
@@ -301,14 +301,14 @@ namespace SftpClient
             useCustomEventQueue = value;
         }
 
-        internal virtual void ReleaseResources()
+        internal virtual void BeginBlockingCall()
         {
             lock (izr) {
                 if (SynchronizeEvents) {
                     this.AttachCurrentThread();
                 }
                 StartWait();
-                izo = null;
+                PendingSessionError = null;
             }
         }
         
@@ -381,13 +381,13 @@ namespace SftpClient
         
         public override void Dispose(bool disposing)
         {
-            if (disposing && !izq) {
+            if (disposing && !IsDisposed) {
                 InterruptWaiters();
             }
         }
         
         // Sets the internal flag stating whether the GUI is available.
-        public override void dA(bool value)
+        public override void SetGuiAvailable(bool value)
         {
             lock (izr) {
                 guiAvailable = value;
@@ -398,7 +398,7 @@ namespace SftpClient
         }
         
         // Gets whether the GUI is available.
-        public override bool BY() {
+        public override bool IsGuiAvailable() {
             return guiAvailable;
         }
         
@@ -431,7 +431,7 @@ namespace SftpClient
                 if (milliseconds < 0) {
                     throw new EngineException(201, "Timeout.");
                 }
-                this.N();
+                this.CheckPendingErrorsAndEvents();
 
                 // Process events if the GUI is available.
                 if (guiAvailable) {
@@ -442,7 +442,7 @@ namespace SftpClient
                 if (milliseconds > 0) {
                     ThreadHelper.W(izr, milliseconds > 20 ? 20 : milliseconds);
                 }
-                this.N();
+                this.CheckPendingErrorsAndEvents();
             }
         }
         

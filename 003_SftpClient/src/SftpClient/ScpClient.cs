@@ -285,13 +285,13 @@ internal sealed class ScpClient : SshClient {
       interrupted = false;
     }
 
-    ReleaseResources();
+    BeginBlockingCall();
     try {
       switch (action) {
         case 1: {
           CloseScpChannel();
           base.StartSession();
-          ReleaseResources();
+          BeginBlockingCall();
           break;
         }
 
@@ -314,7 +314,7 @@ internal sealed class ScpClient : SshClient {
       PopThread();
       lock(izr){
         state = previousState;
-        ((ICharsetProvider)this).N();
+        ((ICharsetProvider)this).CheckPendingErrorsAndEvents();
       }
     }
   }
@@ -353,7 +353,7 @@ internal sealed class ScpClient : SshClient {
       string name = (string)names[i];
 
       CheckInterrupted();
-      HandleDisconnect(1);
+      PollEvents(1);
       try {
         string localPath = AppendSeparator(localDir, separatorChar) + name;
         string targetPath = AppendSeparator(remoteDir, '/') + name;
@@ -458,7 +458,7 @@ internal sealed class ScpClient : SshClient {
         CheckServerErrors();
 
         CheckInterrupted();
-        ((ICharsetProvider)this).N();
+        ((ICharsetProvider)this).CheckPendingErrorsAndEvents();
 
         byte[] buffer = new byte[1024];
         int count = source.Tx(buffer, 0, buffer.Length);
@@ -601,7 +601,7 @@ internal sealed class ScpClient : SshClient {
       StartScpCommand(options + QuotePath(source));
 
       // send 0-byte to remote server.
-      HandleException(izo, "", "", "", false);
+      HandleException(PendingSessionError, "", "", "", false);
       // The sink side must send a 0 byte before the remote scp starts sending.
       WriteChannelDataBlocking(channel, zeroByte);
 
@@ -616,7 +616,7 @@ internal sealed class ScpClient : SshClient {
           fileSize = -1;
           bytesTransferred = 0;
           expectingData = false;
-          izo = null;
+          PendingSessionError = null;
 
           //process until it reads a start signal from the remote.
           string line = "";
@@ -640,7 +640,7 @@ internal sealed class ScpClient : SshClient {
           }
 
           //clear the remote exception. (e.g. downloading dir without -r option)
-          HandleException(izo, "", "", "", false);
+          HandleException(PendingSessionError, "", "", "", false);
 
           if (line.StartsWith("T", System.StringComparison.Ordinal)) {
             //read the last modified and last accessed time.
@@ -772,7 +772,7 @@ internal sealed class ScpClient : SshClient {
               expectingData = true;
               WriteChannelDataBlocking(channel, zeroByte);
 
-              while (expectingData && izo == null) {
+              while (expectingData && PendingSessionError == null) {
                 ((RecordingSession)this).WaitUntilDeadline();
 
                 if (!IsConnected()) {
@@ -782,7 +782,7 @@ internal sealed class ScpClient : SshClient {
 
                 CheckInterrupted();
 
-                if (HandleException(izo, currentLocalFile, currentFileName, currentRemotePath, multiple)) {
+                if (HandleException(PendingSessionError, currentLocalFile, currentFileName, currentRemotePath, multiple)) {
                     break;
                 }
               }
@@ -793,7 +793,7 @@ internal sealed class ScpClient : SshClient {
               NotifyTransferEnd(1, currentLocalFile, currentFileName, currentRemotePath);
             }
             catch (EngineException ex) {
-              izo = ex;
+              PendingSessionError = ex;
             }
             finally {
               // finished
@@ -816,11 +816,11 @@ internal sealed class ScpClient : SshClient {
             //change the file time
             SyncFileTime(currentLocalFile, false);
 
-            if (izo != null) {
+            if (PendingSessionError != null) {
               // Error 201, or any error in a single-file download, ends the download here; other
               // per-file errors left in izo are cleared when the next entry starts.
-              if (izo.S() == 201 || !multiple) {
-                throw izo;
+              if (PendingSessionError.S() == 201 || !multiple) {
+                throw PendingSessionError;
               }
             }
 
@@ -856,7 +856,7 @@ internal sealed class ScpClient : SshClient {
     BufferUtil buffer = new BufferUtil();
     buffer.V((byte)1); //Sender sends E(rror) with error message.
     buffer.t(message);
-    buffer.Q(ICharsetProvider.k);
+    buffer.Q(ICharsetProvider.LineFeed);
     WriteChannelDataBlocking(channel, buffer.f());
   }
 
@@ -883,7 +883,7 @@ internal sealed class ScpClient : SshClient {
             incoming.y(0, 1);
             break;
           } else if(incoming.XR(0) == 1 || incoming.XR(0) == 2) { // this was an error signal or fatal error
-            lineEnd = incoming.XX(ICharsetProvider.k);
+            lineEnd = incoming.XX(ICharsetProvider.LineFeed);
 
             // An error line is only consumed once its terminator has arrived; until then the loop
             // waits for more data.
@@ -896,7 +896,7 @@ internal sealed class ScpClient : SshClient {
               throw new EngineException(code, message);
             }
           } else {  // this is a valid return string
-            lineEnd = incoming.XX(ICharsetProvider.k);
+            lineEnd = incoming.XX(ICharsetProvider.LineFeed);
 
             if (lineEnd > 0) {  // we've got at least one meaningful line in the buffer
               response = StringHelper.AI(incoming.L(0, lineEnd));
@@ -931,7 +931,7 @@ internal sealed class ScpClient : SshClient {
       if (incoming.XR(0) == 0) {  // this was an empty get
         incoming.y(0, 1);
       } else if (incoming.XR(0) == 1 || incoming.XR(0) == 2) { // this was an error signal or fatal error
-        lineEnd = incoming.XX(ICharsetProvider.k);
+        lineEnd = incoming.XX(ICharsetProvider.LineFeed);
 
         if (lineEnd > 0) {  // we've got at least one meaningful line in the buffer
 
@@ -942,7 +942,7 @@ internal sealed class ScpClient : SshClient {
           throw new EngineException(code, message);
         }
       } else {  // this is a valid return string
-        lineEnd = incoming.XX(ICharsetProvider.k);
+        lineEnd = incoming.XX(ICharsetProvider.LineFeed);
 
         if (lineEnd > 0) {  // we've got at least one meaningful line in the buffer
           incoming.y(0, lineEnd + 1);
@@ -1030,7 +1030,7 @@ internal sealed class ScpClient : SshClient {
         string message = "Cannot write LocalFile: " + EngineException.e(ex);
         // The write error is left in izo for the download loop, which checks izo while it waits,
         // because throwing here would not reach that loop.
-        izo = new EngineException(304, message);
+        PendingSessionError = new EngineException(304, message);
         expectingData = false;
       }
     } else {

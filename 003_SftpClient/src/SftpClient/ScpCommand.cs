@@ -459,7 +459,7 @@ namespace SftpClient {
 			bool wasAsync = Async;
 			EngineException error = LastError;
 			if (IsCloseSent()) {
-				if (sourceFile != null && Session != null && Session.IsOpen()) {
+				if (sourceFile != null && Session != null && Session.GetCloseStreamAfterTransfer()) {
 					try {
 						sourceFile.Close();
 					} catch (System.IO.IOException) {
@@ -505,8 +505,8 @@ namespace SftpClient {
 					item.LocalPath = "";
 					item.RemoteFile = GetFileNamePart(remotePath);
 					item.RemoteDirectory = GetDirectoryPart(remotePath);
-					// A caller stream is closed after sending only if the session reports IsOpen.
-					item.CloseWhenDone = Session.IsOpen();
+					// A caller stream is closed after sending only if the session reports GetCloseStreamAfterTransfer.
+					item.CloseWhenDone = Session.GetCloseStreamAfterTransfer();
 					uploadQueue.Add(item);
 				} else {
 					string directory = "";

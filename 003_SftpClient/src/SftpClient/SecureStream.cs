@@ -389,7 +389,7 @@ namespace SftpClient{
 		{
 			lock (sendLock)
 			{
-				N();
+				CheckPendingErrorsAndEvents();
 				bool flag = handshaking;
 				if (flag)
 				{
@@ -1201,7 +1201,7 @@ namespace SftpClient{
 				bool flag4 = provider != null;
 				if (flag4)
 				{
-					provider.TE(engineError.S(), error.Message);
+					provider.RaiseError(engineError.S(), error.Message);
 				}
 			}
 		}
@@ -1280,7 +1280,7 @@ namespace SftpClient{
 				bool flag2 = receiver is ClientConnection2;
 				if (flag2)
 				{
-					((ClientConnection2)receiver).BL();
+					((ClientConnection2)receiver).OnTlsAborted();
 				}
 			}
 		}
@@ -1476,7 +1476,7 @@ namespace SftpClient{
 			{
 				if (receiver is ClientConnection2)
 				{
-					((ClientConnection2)receiver).BI(error);
+					((ClientConnection2)receiver).OnSslHandshakeEnded(error);
 				}
 			}
 			if (stream != null)

@@ -1037,7 +1037,7 @@ namespace SftpClient {
             // Packets are logged only above level 1. Above level 2, more detail is requested from
             // the formatter.
             if (GetLogLevel() > 1) {
-                OnLog(GetLogLevel(), SftpSession5.FormatPacketLog(packet, outgoing, (GetLogLevel() > 2), ((SshTransportBase)this).GetFingerprintHashAlgorithm()), "Info");
+                OnLog(GetLogLevel(), SftpSession5.FormatPacketLog(packet, outgoing, (GetLogLevel() > 2), ((SshTransportBase)this).GetLogSftpFileData()), "Info");
             }
         }
         /// <summary>
@@ -1077,13 +1077,13 @@ namespace SftpClient {
         /// A disconnect error is caught and recorded rather than thrown, so every channel can still
         /// be failed with that code and have its pending data dispatched.
         /// </summary>
-        public override void DisposeChannels() {
+        public override void PollEvents() {
             EngineException error = null;
             System.Collections.Hashtable channels;
             CertificateList closedKeys;
             System.Collections.IEnumerator keys;
             try {
-                HandleDisconnect(0);
+                PollEvents(0);
             } catch (EngineException ex) {
                 error = ex;
             }
@@ -1135,13 +1135,13 @@ namespace SftpClient {
                     string operationId = (string)operationIds.Current;
                     this.CancelOperation(operationId);
                 }
-                while (ThreadHelper.GetCount((System.Collections.IDictionary)_pendingOperations) > 0) DisposeChannels();
+                while (ThreadHelper.GetCount((System.Collections.IDictionary)_pendingOperations) > 0) PollEvents();
             }
             base.CloseOperations(disposing);
         }
         protected internal override void OnChannelClosed(SshChannel3 channel) {
             // An SCP channel is put back into the channel table on close. This lets
-            // DisposeChannels still find it and drop it once EOF is sent.
+            // PollEvents still find it and drop it once EOF is sent.
             if ((object)channel is ScpCommand) ThreadHelper.Put(GetChannels(), channel.GetChannelArgs(), channel);
             ((ChannelCore)(object)channel).OnClosed();
         }

@@ -167,7 +167,7 @@ connection.pt(this.GetSendServerSigAlgs());
 connection.pz(this.GetLocalVersion());
 connection.SetMaxVersion(this.GetProtocolVersion());
 connection.SetPendingOutput(this.GetRootDirectory());
-connection.dR("LogDebug=" + (GetLogDebug()).ToString());
+connection.Config("LogDebug=" + (GetLogDebug()).ToString());
 connection.dK(GetSshLogLevel());
 connection.L(GetAuthMethods());
 connection.yk(this.GetRekeyThreshold());

@@ -13,7 +13,7 @@ namespace SftpClient
         private int _transferMode = 0;
         private int _bufferSize = 0;
         private byte[] _localEol = ByteConstants.s;
-        private byte[] _newline = ByteConstants.B;
+        private byte[] _newline = ByteConstants.CrLf;
         private bool _dispatching = false;
         private int _lastRequestId = 0;
         private ObjectList2 _requests = new ObjectList2();
@@ -2165,7 +2165,7 @@ namespace SftpClient
                         {
                             if (request.InputStream != null)
                             {
-                                request.IsEnabled = _callbacks.IsOpen();
+                                request.IsEnabled = _callbacks.GetCloseStreamAfterTransfer();
                             }
                             else
                             {
@@ -2463,7 +2463,7 @@ namespace SftpClient
                                         "Failed to skip '" + request.TimeoutTicks.ToString() + "' bytes for upload stream.");
                                 }
 
-                                request.IsEnabled = _callbacks.IsOpen();
+                                request.IsEnabled = _callbacks.GetCloseStreamAfterTransfer();
                                 try
                                 {
                                     request.LastActivityTicks = request.OutputStream.HA() + (request.MaxPacketSize == 4 ? request.TimeoutTicks : 0);

@@ -81,7 +81,7 @@ namespace SftpClient {
                 this.events = (IDirectoryEvents)owner;
             }
             this.ResetState();
-            base.SetBoolOption(false);
+            base.SetLogChannelData(false);
         }
 
         private void ResetState() {
@@ -412,7 +412,7 @@ namespace SftpClient {
         protected internal override void StartSession() {
             if (this.useSftpChannel) {
                 base.StartSession();
-                this.ReleaseResources();
+                this.BeginBlockingCall();
                 this.sftpChannel = null;
                 this.EnsureSftpChannel();
                 this.sftpChannel.ChangeDirectory("");
@@ -885,7 +885,7 @@ namespace SftpClient {
 
         public void LogPacket(ByteReader packet, bool outgoing) {
             if (this.GetLogLevel() > 1) {
-                this.OnLog(this.GetLogLevel(), SftpSession5.FormatPacketLog(packet, outgoing, this.GetLogLevel() > 2, ((SshTransportBase)this).GetFingerprintHashAlgorithm()), "Info");
+                this.OnLog(this.GetLogLevel(), SftpSession5.FormatPacketLog(packet, outgoing, this.GetLogLevel() > 2, ((SshTransportBase)this).GetLogSftpFileData()), "Info");
             }
         }
 
@@ -909,7 +909,7 @@ namespace SftpClient {
             }
             if (notTransferring) {
                 base.WaitForCompletion();
-                this.CloseConnection(false, false);
+                this.ChangeConnection(false, false);
             } else if (ThreadHelper.CurrentThread() != this.GetActiveThread()) {
                 int action = this.currentAction;
                 while (this.currentAction == action) this.WaitUntilDeadline();
@@ -970,7 +970,7 @@ namespace SftpClient {
                 this.currentAction = action;
                 this.interrupted = false;
             }
-            this.ReleaseResources();
+            this.BeginBlockingCall();
             this.lastError = null;
             try {
                 ByteReader request = null;
@@ -981,7 +981,7 @@ namespace SftpClient {
                 switch (action) {
                     case 1:
                         base.StartSession();
-                        this.ReleaseResources();
+                        this.BeginBlockingCall();
                         this.sftpChannel = null;
                         this.channel = this.OpenChannel2("session");
                         try {
@@ -1417,12 +1417,12 @@ namespace SftpClient {
         }
 
         private String SendRawPacket(String packetText) {
-            byte[] data = this.ExecuteCommandOutput(packetText);
+            byte[] data = this.DecodePacket(packetText);
             ByteReader packet = new ByteReader();
             packet.WriteInt32(0);
             packet.WriteBytes(data);
             ByteReader response = this.SendAndReceive(packet, (byte)0, -1, "");
-            return this.DecodeRequestString(response.GetBytes());
+            return this.EncodePacket(response.GetBytes());
         }
 
         protected internal override bool IsKeyExchangeComplete() {
@@ -2169,7 +2169,7 @@ namespace SftpClient {
                         }
 
                         if (!singleRequest) {
-                            this.HandleDisconnect(0);
+                            this.PollEvents(0);
                             this.StartQueuedTransfers(transfers);
                         }
 
@@ -2190,7 +2190,7 @@ namespace SftpClient {
             bool firstTransfer = false;
             byte[] buffer, sentData; EngineException error;
             lock (this.SyncRoot) {
-                this.ReleaseResources();
+                this.BeginBlockingCall();
                 if (!(this.transferQueue.Count > 0)) {
                     single = true;
                     firstTransfer = true;
@@ -2545,7 +2545,7 @@ namespace SftpClient {
             bool single = false;
             CertificateList pendingWrites = null;
             lock (this.SyncRoot) {
-                this.ReleaseResources();
+                this.BeginBlockingCall();
                 if (this.transferQueue.Count > 0) {
                     this.StartQueuedTransfers(transfers);
                 } else {
@@ -2674,7 +2674,7 @@ namespace SftpClient {
                                             this.WritePacket(request);
                                             pendingWrites.Add(this.requestId);
                                             if (pendingWrites.GetSize() > 200) {
-                                                this.HandleDisconnect(0);
+                                                this.PollEvents(0);
                                             }
                                             while (this.receivedPackets.Count > 0) {
                                                 try {
@@ -2762,7 +2762,7 @@ namespace SftpClient {
                         }
 
                         if (pendingWrites == null) {
-                            this.HandleDisconnect(0);
+                            this.PollEvents(0);
                             this.StartQueuedTransfers(transfers);
                         }
 
@@ -2983,7 +2983,7 @@ namespace SftpClient {
         protected internal override void OnChannelClosed(SshChannel3 closedChannel) {
             base.OnChannelClosed(closedChannel);
             if (!this.disconnecting) {
-                this.CloseConnection(false, false);
+                this.ChangeConnection(false, false);
             }
         }
 

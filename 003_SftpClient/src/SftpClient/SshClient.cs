@@ -27,7 +27,7 @@ internal class SshClient : SshTransportBase {
   private static extern nint SendMessage(nint window, int message, nint wParam, ref NativeHandleInfo lParam);
 
 
-  private NativeCertificate _hostKey = null;
+  private NativeCertificate _acceptServerHostKey = null;
   private bool _acceptAnyServerCert = false;
   private string _acceptedFingerprints = "";
   private string _serverCaKey = "";
@@ -77,7 +77,7 @@ internal class SshClient : SshTransportBase {
   }
 
   private void ResetFields() {
-    _hostKey = null;
+    _acceptServerHostKey = null;
     _acceptAnyServerCert = false;
     _acceptedFingerprints = "";
     _serverCaKey = "";
@@ -100,7 +100,7 @@ internal class SshClient : SshTransportBase {
     _retryCount = 0;
     _reconnectEnabled = false;
     _reconnecting = false;
-    this.RenameRemoteFileResult( "SSH-2.0-RaldaRix Client 2024" );
+    this.SetLocalVersion( "SSH-2.0-RaldaRix Client 2024" );
     base._dhMinSize = 2048;
 
   }
@@ -125,7 +125,7 @@ _sshEvents = null;
 
 
   public bool IsAuthenticated() {
-    return _delayedCompression;
+    return _authenticated;
   }
 
   public int GetAutoReconnect() {
@@ -140,8 +140,8 @@ _sshEvents = null;
     return this._retryInterval;
   }
 
-  public NativeCertificate GetHostKey() {
-    return _hostKey;
+  public NativeCertificate GetAcceptServerHostKey() {
+    return _acceptServerHostKey;
   }
 
   public bool GetAcceptAnyServerCert() {
@@ -172,8 +172,8 @@ _sshEvents = null;
     this._autoReconnect = value;
   }
 
-  public void SetHostKey( NativeCertificate value ) {
-    _hostKey = value;
+  public void SetAcceptServerHostKey( NativeCertificate value ) {
+    _acceptServerHostKey = value;
   }
 
   public void SetAcceptAnyServerCert( bool value ) {
@@ -238,7 +238,7 @@ _sshEvents = null;
     if (IsConnected()) return;
     bool[] cancel = new bool[1];
     int remaining = this.GetMaxRetryCount() <= 0 ? -1 : this.GetMaxRetryCount() - _retryCount - 1;
-    CheckReconnect(base.IsAuthenticated(), base.GetAcceptAnyServerCert(), _retryCount + 1, remaining, this.GetMaxRetryCount(), GetRetryInterval(), 0, 0, cancel);
+    CheckReconnect(base.GetSshHost(), base.GetSshPort(), _retryCount + 1, remaining, this.GetMaxRetryCount(), GetRetryInterval(), 0, 0, cancel);
     if (cancel[0]) {
       _reconnectEnabled = false;
     } else {
@@ -290,10 +290,10 @@ _sshEvents = null;
     }
   }
 
-  internal override void HandleDisconnect( int timeout ) {
+  internal override void PollEvents( int timeout ) {
     Exception error = null;
     try {
-      base.HandleDisconnect( timeout );
+      base.PollEvents( timeout );
     } catch ( Exception ex ) {
       error = ex;
     }
@@ -301,7 +301,7 @@ _sshEvents = null;
     if (!_reconnecting && _reconnectEnabled && (this.GetAutoReconnect() > 0)) {
       if (error != null) {
         OnError(EngineException.k(error), EngineException.e(error));
-        ReleaseResources();
+        BeginBlockingCall();
       }
 
       lock (izr) {
@@ -354,7 +354,7 @@ _sshEvents = null;
       if ( request.U() ) {
           return this.GetLocalVersion();
       } else {
-          this.RenameRemoteFileResult( request.P() );
+          this.SetLocalVersion( request.P() );
       }
     }
     else if ( ( request.a( "ServerSSHVersion" ) || request.a( "ServerSSHVersionString" ) ) && request.U() ) {
@@ -439,7 +439,7 @@ _sshEvents = null;
     }
     else if ( request.a( "SSHPubKeyAuthSigAlgorithms" ) ) {
       if ( request.U() ) {
-          return base.GetHostKey();
+          return base.GetSignatureAlgorithms();
       } else {
           this.SetSignatureAlgorithms( request.P() );
       }
@@ -546,8 +546,8 @@ _sshEvents = null;
   public virtual void Connect( string host, int port ) {
     lock ( izr ) {
       try {
-        this.SetPendingArgument(host);
-        base.SetNextChannelId(port);
+        this.SetSshHost(host);
+        base.SetSshPort(port);
         SetConnected(true);
       } finally {
         if (this.GetAutoReconnect() == 2) {
@@ -641,12 +641,12 @@ _sshEvents = null;
   }
 
   protected internal override void StartSession() {
-    ReleaseResources();
+    BeginBlockingCall();
     this._serverHostKey = null;
 
-    this.SetEol( ICharsetProvider.B );
+    this.SetEol( ICharsetProvider.CrLf );
     SetSingleLineMode( true );
-    base.CloseConnection( true, true );
+    base.ChangeConnection( true, true );
     base.StartSession();
     AuthenticateUser( "ssh-connection" );
     PopThread();
@@ -880,8 +880,8 @@ public override void SendVersionString( string value ) {
     if ( _serverHostKey == null ) {
       _serverHostKey = hostKey;
       bool[] accept = new bool[] { _acceptAnyServerCert };
-      if ( _hostKey != null ) {
-        IValueWriterBase trustedKey = _hostKey.GetPublicKeyObject();
+      if ( _acceptServerHostKey != null ) {
+        IValueWriterBase trustedKey = _acceptServerHostKey.GetPublicKeyObject();
         IValueWriterBase serverKey = _serverHostKey.GetPublicKeyObject();
         if ( ( trustedKey != null ) && ( serverKey != null ) ) {
           accept[0] = trustedKey.Equals( serverKey );
@@ -996,7 +996,7 @@ public override void SendVersionString( string value ) {
   private string SelectSignatureAlgorithm() {
     string separator = ",";
     string configured = separator;
-    string algorithms = base.GetHostKey();
+    string algorithms = base.GetSignatureAlgorithms();
     if( algorithms != null ) {
       configured = algorithms + configured;
     }
@@ -1046,7 +1046,7 @@ public override void SendVersionString( string value ) {
         ( GetHostKeyType() == 3 ) &&
         ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp256" ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp384" ) || StringHelper.hF( algorithm, "ecdsa-sha2-nistp521" ) )
       ) {
-        byte[] keyBlob = EncodeHostKeyBlob( GetHostKeyCertificate() );
+        byte[] keyBlob = EncodeHostKeyBlob( GetSshCert() );
         ByteReader keyReader = new ByteReader( keyBlob );
 
         return keyReader.AW();
@@ -1060,11 +1060,11 @@ public override void SendVersionString( string value ) {
         return "ssh-ed25519";
       }
 
-      if ( ( GetHostKeyType() == 1 ) && ( ! GetHostKeyCertificate().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
+      if ( ( GetHostKeyType() == 1 ) && ( ! GetSshCert().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-rsa" ) ) ) {
         return "x509v3-sign-rsa";
       }
 
-      if ( ( GetHostKeyType() == 2 ) && ( ! GetHostKeyCertificate().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
+      if ( ( GetHostKeyType() == 2 ) && ( ! GetSshCert().IsNativeKey() ) && ( StringHelper.hF( algorithm, "x509v3-sign-dss" ) ) ) {
         return "x509v3-sign-dss";
       }
     }
@@ -1116,13 +1116,13 @@ public override void SendVersionString( string value ) {
       if ( GetUserAuthMode() == 99 ) {
         LogInfo( "Attempting custom authentication." );
         while ( true ) {
-          string[] authPacket = new string[] { DecodeRequestString( response.I() ) };
+          string[] authPacket = new string[] { EncodePacket( response.I() ) };
           OnSshCustomAuth( authPacket );
 
           request = new ByteReader();
           request.Vp(0);
           request.Va(0);
-          request.e( ExecuteCommandOutput(authPacket[ 0 ]) );
+          request.e( DecodePacket(authPacket[ 0 ]) );
 
           response = SendAndWait( request, ICharsetProvider.izg );
           if ( SshTransportBase.GetMessageType( response ) == 52 || SshTransportBase.GetMessageType( response ) == 51 ) {
@@ -1157,17 +1157,17 @@ public override void SendVersionString( string value ) {
           string hashAlgorithm = "";
           Pkcs11Token token = null;
 
-          if ( ( GetHostKeyCertificate() != null ) && GetHostKeyCertificate().cR() ) {
+          if ( ( GetSshCert() != null ) && GetSshCert().cR() ) {
             try {
               token = new Pkcs11Token( null, izr );
-              token.LoadCertificate( GetHostKeyCertificate() );
-              keyType = GetHostKeyCertificate().GetKeyAlgorithmId();
+              token.LoadCertificate( GetSshCert() );
+              keyType = GetSshCert().GetKeyAlgorithmId();
               if ( keyType == 1 ) {
                 signatureAlgorithm = "ssh-rsa";
               } else if ( keyType == 2 ) {
                 signatureAlgorithm = "ssh-dss";
               } else if ( keyType == 3 ) {
-                int curve = ( (CipherKey)( CertEncoder.ToEcKey( GetHostKeyCertificate() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.ToEcKey( GetSshCert() ) ) ).iva;
                 if ( curve == 0 ) {
                   hashAlgorithm = "SHA256";
                   signatureAlgorithm = "ecdsa-sha2-nistp256";
@@ -1179,7 +1179,7 @@ public override void SendVersionString( string value ) {
                   signatureAlgorithm = "ecdsa-sha2-nistp521";
                 }
               } else if ( keyType == 4 ) {
-                int curve = ( (CipherKey)( CertEncoder.ToEdKey( GetHostKeyCertificate() ) ) ).iva;
+                int curve = ( (CipherKey)( CertEncoder.ToEdKey( GetSshCert() ) ) ).iva;
                 if ( curve == 3 ) {
                   signatureAlgorithm = "ssh-ed25519";
                 } else if ( curve == 4 ) {
@@ -1187,7 +1187,7 @@ public override void SendVersionString( string value ) {
                 }
               }
 
-              publicKeyBlob = EncodeHostKeyBlob( GetHostKeyCertificate() );
+              publicKeyBlob = EncodeHostKeyBlob( GetSshCert() );
             } catch ( Exception ) {
               if ( token.IsLoggedIn() )
                 token.Logout();
@@ -1275,7 +1275,7 @@ public override void SendVersionString( string value ) {
         if ( _doNotRepeatAuthMethods ) {
           tried[ 3 ] = true;
         }
-      } else if ( ICharsetProvider.K && StringHelper.hx( methods, "gssapi-keyex" ) && SshAlgorithms.IsGssAlgorithm( base.KexAlgorithm ) && ! tried[ 6 ] && ICharsetProvider.W()) {
+      } else if ( ICharsetProvider.UsePlatformSecurityApi && StringHelper.hx( methods, "gssapi-keyex" ) && SshAlgorithms.IsGssAlgorithm( base.KexAlgorithm ) && ! tried[ 6 ] && ICharsetProvider.W()) {
         methodName = "GSS-API KeyExchange";
         LogInfo( "Attempting GSS-API KeyExchange authentication." );
 
@@ -1295,7 +1295,7 @@ public override void SendVersionString( string value ) {
         if ( _doNotRepeatAuthMethods ) {
           tried[ 6 ] = true;
         }
-      } else if ( ICharsetProvider.K && StringHelper.hx( methods, "gssapi-with-mic" ) && ( GetUserAuthMode() == 5 ) && ! tried[ 5 ] && ICharsetProvider.W()) {
+      } else if ( ICharsetProvider.UsePlatformSecurityApi && StringHelper.hx( methods, "gssapi-with-mic" ) && ( GetUserAuthMode() == 5 ) && ! tried[ 5 ] && ICharsetProvider.W()) {
         methodName = "GSS-API with MIC";
         LogInfo( "Attempting GSS-API with MIC authentication." );
 
@@ -1337,7 +1337,7 @@ public override void SendVersionString( string value ) {
 
             string principal = GetKerberosSpn();
             if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
-              principal = "host/" + base.IsAuthenticated() + "@" + realm;
+              principal = "host/" + base.GetSshHost() + "@" + realm;
             }
 
             if ( isKerberos ) {
@@ -1514,7 +1514,7 @@ public override void SendVersionString( string value ) {
             continue;
           }
 
-          if ( _tryAllAuthMethods && ( !( ( !StringHelper.hx( methods, "password" ) || tried[ 2 ] || _password == null || _password.Length <= 0 ) && ( !StringHelper.hx( methods, "publickey" ) || tried[ 3 ] || ( ( GetHostKeyType() == 0 ) && ( _pageantAuthMode != 2 ) && ! ( pageantWindow != System.IntPtr.Zero ) ) ) && ( !StringHelper.hx( methods, "gssapi-with-mic" ) || tried[ 5 ] || !ICharsetProvider.K || ( GetUserAuthMode() != 5 ) ) ) || ( StringHelper.hx( methods, "keyboard-interactive" ) && !tried[ 4 ] ) ) ) {
+          if ( _tryAllAuthMethods && ( !( ( !StringHelper.hx( methods, "password" ) || tried[ 2 ] || _password == null || _password.Length <= 0 ) && ( !StringHelper.hx( methods, "publickey" ) || tried[ 3 ] || ( ( GetHostKeyType() == 0 ) && ( _pageantAuthMode != 2 ) && ! ( pageantWindow != System.IntPtr.Zero ) ) ) && ( !StringHelper.hx( methods, "gssapi-with-mic" ) || tried[ 5 ] || !ICharsetProvider.UsePlatformSecurityApi || ( GetUserAuthMode() != 5 ) ) ) || ( StringHelper.hx( methods, "keyboard-interactive" ) && !tried[ 4 ] ) ) ) {
             LogInfo( methodName + " authentication failed." );
             continue;
           }
@@ -1522,7 +1522,7 @@ public override void SendVersionString( string value ) {
           string reason = "";
           if (methodName.Equals("Public key") && _serverSigAlgs.Length > 0) {
             bool found = false;
-            string[] clientAlgorithms = StringHelper.f(base.GetHostKey(), ",", true, true);
+            string[] clientAlgorithms = StringHelper.f(base.GetSignatureAlgorithms(), ",", true, true);
             string[] serverAlgorithms = StringHelper.f(_serverSigAlgs, ",", true, true);
             for (int index = 0; index < clientAlgorithms.Length; index++) {
               string algorithm = clientAlgorithms[index].Trim();
@@ -1548,7 +1548,7 @@ public override void SendVersionString( string value ) {
 
     if ( ServerCompressionAlgorithm.Equals( "zlib@openssh.com" ) ) EnableCompression();
     LogInfo( "Successfully authenticated user for service \"" + service + "\"." );
-    _delayedCompression = true;
+    _authenticated = true;
   }
 
   protected internal void RequestPtyForChannel( SshChannel3 channel, string terminalType, int width, int height, bool usePixels, string modes ) {
@@ -1685,7 +1685,7 @@ public override void SendVersionString( string value ) {
 
     string principal = GetKerberosSpn();
     if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
-      principal = "host/" + base.IsAuthenticated() + "@" + realm;
+      principal = "host/" + base.GetSshHost() + "@" + realm;
     }
 
     if ( isKerberos ) {
@@ -1722,7 +1722,7 @@ public override void SendVersionString( string value ) {
 
     string principal = GetKerberosSpn();
     if ( isKerberos && ( ( principal == null ) || ( principal.Length == 0 ) ) ) {
-      principal = "host/" + base.IsAuthenticated() + "@" + realm;
+      principal = "host/" + base.GetSshHost() + "@" + realm;
     }
 
     if ( isKerberos ) {
@@ -2152,7 +2152,7 @@ public override void SendVersionString( string value ) {
       _channelEvents.FireDisconnected( code, description );
     }
 
-    _delayedCompression = false;
+    _authenticated = false;
 
     Hashtable channels = GetChannels();
     IEnumerator keys = ThreadHelper.P( channels );

@@ -38,29 +38,29 @@ internal sealed class SshEngine2 : ConnectionListener {
   // The SSH client settings of the component.
   public int GetSshAuthMode() { return ssh.GetUserAuthMode(); }
   public void SetSshAuthMode(int value) { ssh.SetUserAuthMode(value); }
-  public string GetSshCompressionAlgorithms() { return ssh.IsOverwriteEnabled(); }
-  public void SetSshCompressionAlgorithms(string value) { ((SshTransportBase)ssh).SetPassword(value); }
-  public string GetSshEncryptionAlgorithms() { return ((SshTransportBase)ssh).GetPendingOutput(); }
-  public void SetSshEncryptionAlgorithms(string value) { ((SshTransportBase)ssh).SetServerCaKey(value); }
-  public string GetSshHost() { return ((SshTransportBase)ssh).IsAuthenticated(); }
-  public void SetSshHost(string value) { ssh.SetPendingArgument(value); }
-  public int GetSshPort() { return ((SshTransportBase)ssh).GetAcceptAnyServerCert(); }
-  public void SetSshPort(int value) { ((SshTransportBase)ssh).SetNextChannelId(value); }
+  public string GetSshCompressionAlgorithms() { return ssh.GetCompressionAlgorithms(); }
+  public void SetSshCompressionAlgorithms(string value) { ((SshTransportBase)ssh).SetCompressionAlgorithms(value); }
+  public string GetSshEncryptionAlgorithms() { return ((SshTransportBase)ssh).GetEncryptionAlgorithms(); }
+  public void SetSshEncryptionAlgorithms(string value) { ((SshTransportBase)ssh).SetEncryptionAlgorithms(value); }
+  public string GetSshHost() { return ((SshTransportBase)ssh).GetSshHost(); }
+  public void SetSshHost(string value) { ssh.SetSshHost(value); }
+  public int GetSshPort() { return ((SshTransportBase)ssh).GetSshPort(); }
+  public void SetSshPort(int value) { ((SshTransportBase)ssh).SetSshPort(value); }
   public string GetSshUser() { return ssh.GetUser(); }
   public void SetSshUser(string value) { ssh.SetUser(value); }
   public string GetSshPassword() { return ssh.GetPassword(); }
   public void SetSshPassword(string value) { ssh.SetPassword(value); }
-  public NativeCertificate GetSshCert() { return ssh.GetHostKeyCertificate(); }
-  public void SetSshCert(NativeCertificate value) { ((SshTransportBase)ssh).SetHostKey(value); }
-  public NativeCertificate GetAcceptServerHostKey() { return ssh.GetHostKey(); }
-  public void SetAcceptServerHostKey(NativeCertificate value) { ssh.SetHostKey(value); }
+  public NativeCertificate GetSshCert() { return ssh.GetSshCert(); }
+  public void SetSshCert(NativeCertificate value) { ((SshTransportBase)ssh).SetSshCert(value); }
+  public NativeCertificate GetAcceptServerHostKey() { return ssh.GetAcceptServerHostKey(); }
+  public void SetAcceptServerHostKey(NativeCertificate value) { ssh.SetAcceptServerHostKey(value); }
   public string GetSshForwardHost() { return forwardHost; }
   public void SetSshForwardHost(string value) { forwardHost = value ?? ""; }
   public int GetSshForwardPort() { return forwardPort; }
   public void SetSshForwardPort(int value) { forwardPort = value; }
 
-  public byte[] DecodePacket(string packet) { return ssh.ExecuteCommandOutput(packet); }
-  public string EncodePacket(byte[] packet) { return ssh.DecodeRequestString(packet); }
+  public byte[] DecodePacket(string packet) { return ssh.DecodePacket(packet); }
+  public string EncodePacket(byte[] packet) { return ssh.EncodePacket(packet); }
   public string GetSshParam(byte[] payload, string field) { return ssh.ReadRequestFieldText(payload, field); }
   public byte[] GetSshParamBytes(byte[] payload, string field) { return ssh.ReadRequestField(payload, field); }
   public byte[] SetSshParam(byte[] payload, string fieldType, string fieldValue) { return ssh.WriteRequestField(payload, fieldType, fieldValue); }

@@ -195,7 +195,7 @@ namespace SftpClient
             connection.StartKeyExchange();
         }
 
-        internal void ChangeConnection(bool connect, bool wait) { CloseConnection(connect, wait); }
+        internal void ChangeConnection(bool connect, bool wait) { base.ChangeConnection(connect, wait); }
 
         internal void LogUserAuthenticated(string user) { LogServerMessage(0, "User " + user + " authenticated."); }
 
@@ -248,7 +248,7 @@ namespace SftpClient
                 connection.pC(HostKeyAlgorithms(key));
             } catch (EngineException ex) {
                 OnError(connectionId, ex.GetCode(), ex.Message);
-                connection.CloseConnection(false, false);
+                connection.ChangeConnection(false, false);
             }
         }
 

@@ -67,12 +67,12 @@ namespace SftpClient
       _authMethods = s;
     }
 
-    public override String GetHostBanner ()
+    public override String GetServerSpn ()
     {
       return _hostBanner;
     }
 
-    public override void SetHostBanner (String s)
+    public override void SetServerSpn (String s)
     {
       _hostBanner = s;
     }
@@ -112,7 +112,7 @@ namespace SftpClient
     {
       if (value)
       {
-        SetEol (ICharsetProvider.B);
+        SetEol (ICharsetProvider.CrLf);
         SetSingleLineMode (true);
       }
       SetConnected (value);
@@ -121,8 +121,8 @@ namespace SftpClient
     // The channel window and the largest packet, in units of 32 KiB.
     protected internal void SetWindowSize (int window, int packet)
     {
-      dR ("MaxWindowSize=" + (window * 32768));
-      dR ("MaxPacketSize=" + (packet * 32768));
+      Config ("MaxWindowSize=" + (window * 32768));
+      Config ("MaxPacketSize=" + (packet * 32768));
     }
 
     // After sign-in the connection's packets are processed as they arrive.
@@ -140,7 +140,7 @@ namespace SftpClient
     }
 
     // The server's settings, copied in when the connection is accepted (SftpServer.CreateConnection).
-    public void pN (NativeCertificate hostKey) { SetHostKey (hostKey); }
+    public void pN (NativeCertificate hostKey) { SetSshCert (hostKey); }
     public void pM (SftpClient.CertificateList hostKeys) { SetExtraHostKeys (hostKeys); }
     public void pD (String[] algorithms) { SetCompressionAlgorithmList (algorithms); }
     public void pk (String[] algorithms) { SetEncryptionAlgorithmList (algorithms); }
@@ -149,11 +149,11 @@ namespace SftpClient
     public void pC (String[] algorithms) { SetPublicKeyAlgorithmList (algorithms); }
     public void pb (String algorithms) { SetSignatureAlgorithms (algorithms); }
     public void pt (bool value) { SetUseWindowAdjust (value); }
-    public void pz (String version) { RenameRemoteFileResult (version); }
+    public void pz (String version) { SetLocalVersion (version); }
     public void dK (int level) { SetLogLevel (level); }
     public void L (String methods) { SetClientUser (methods); }
     public void yk (long threshold) { SetRekeyThreshold (threshold); }
-    public void f (String spn) { SetHostBanner (spn); }
+    public void f (String spn) { SetServerSpn (spn); }
     public void b (int attempts) { SetMaxAuthAttempts (attempts); }
     public void D (String banner) { _pendingOutput = banner ?? ""; }
     public void y (int mechanisms) { SetNextChannelId (mechanisms); }
@@ -194,7 +194,7 @@ namespace SftpClient
         LogInfo(message);
         try
         {
-          this.CloseConnection(false, false);
+          this.ChangeConnection(false, false);
         }
         catch (EngineException) {}
       }
@@ -631,7 +631,7 @@ namespace SftpClient
         // Holds one extension entry, which lists the signature algorithms the server accepts.
         sig_pkt.WriteUInt32(1);
         sig_pkt.WriteString("server-sig-algs");
-        sig_pkt.WriteString(base.GetHostKey());
+        sig_pkt.WriteString(base.GetSignatureAlgorithms());
         SendPacket (sig_pkt, true);
       }
     }
@@ -989,7 +989,7 @@ namespace SftpClient
           }
         }
         // Delayed compression is recorded as on only when sign-in succeeded.
-        _delayedCompression = success[0];
+        _authenticated = success[0];
         if (success[0])
         {
           SendPacket (SftpClient.SshTransportBase.CreateMessage (52));
@@ -1038,7 +1038,7 @@ namespace SftpClient
       SftpClient.Asn1Codec asn = new SftpClient.Asn1Codec ();
       asn.WriteObjectId (oid);
       token.WriteBlob (asn.EncodeToBytes ());
-      String target = (kerberos.IsKerberos() ? GetHostBanner() : "");
+      String target = (kerberos.IsKerberos() ? GetServerSpn() : "");
       bool continueNeeded = true;
       // Tokens are exchanged until the context is complete. The last output token is sent on its
       // own only when no further client token is expected.
@@ -1310,7 +1310,7 @@ namespace SftpClient
     
     public override void OnDisconnected (int i, String s)
     {
-      _delayedCompression = false;
+      _authenticated = false;
       if (_server != null)
       {
         _server.FireDisconnected(connectionName, i, s);

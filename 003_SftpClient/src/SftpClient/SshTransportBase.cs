@@ -65,7 +65,7 @@ namespace SftpClient
 
         protected internal bool FailOnBadSshVersion = true;
 
-        protected internal string _remoteVersion = null;
+        protected internal string _localVersion = null;
 
         protected internal string KexAlgorithm = "";
 
@@ -251,7 +251,7 @@ namespace SftpClient
 
         protected internal int _kexCount = 0;
 
-        protected internal bool _delayedCompression = false;
+        protected internal bool _authenticated = false;
 
         private bool _sendEofBeforeClose = true;
 
@@ -315,7 +315,7 @@ namespace SftpClient
         {
             this._incomingPackets = new CertificateList();
             this.FailOnBadSshVersion = true;
-            this._remoteVersion = null;
+            this._localVersion = null;
             this.KexAlgorithm = "";
             this.ServerHostKeyAlgorithm = "";
             this._channels = new Hashtable();
@@ -421,22 +421,22 @@ namespace SftpClient
             this._maxChannelCount = 1024;
             this._defaultChannelIdleTimeout = 0;
             this._logLevel = 1;
-            this._delayedCompression = false;
+            this._authenticated = false;
         }
 
-        public int GetMaxRetryCount()
+        public int GetSshKeepAliveInterval()
         {
             return this._keepAliveInterval;
         }
-        public int ResetForNewCommand()
+        public int GetKeepAliveCountMax()
         {
             return this._keepAliveCountMax;
         }
-        public string IsAuthenticated()
+        public string GetSshHost()
         {
             return GetRemoteHostName();
         }
-        public int GetAcceptAnyServerCert()
+        public int GetSshPort()
         {
             return GetRemotePortNumber();
         }
@@ -445,45 +445,45 @@ namespace SftpClient
             return this._logLevel;
         }
 
-        public bool GetFingerprintHashAlgorithm()
+        public bool GetLogSftpFileData()
         {
             return this._logSftpFileData;
         }
 
-        public string IsOverwriteEnabled()
+        public string GetCompressionAlgorithms()
         {
-            return StringHelper.Join(",", GetConnectionName());
+            return StringHelper.Join(",", GetCompressionAlgorithmList());
         }
-        public string GetPendingOutput()
+        public string GetEncryptionAlgorithms()
         {
-            return StringHelper.Join(",", FormatPermissions());
+            return StringHelper.Join(",", GetEncryptionAlgorithmList());
         }
-        public string GetProtocolVersion()
+        public string GetKexAlgorithms()
         {
-            return StringHelper.Join(",", GetActiveDirectory());
+            return StringHelper.Join(",", GetKexAlgorithmList());
         }
-        public string GetPassword()
+        public string GetMacAlgorithms()
         {
             return StringHelper.Join(",", GetMacAlgorithmList());
         }
-        public string GetFilePermissions()
+        public string GetPublicKeyAlgorithms()
         {
             return StringHelper.Join(",", GetPublicKeyAlgorithmList());
         }
-        public string GetHostKey()
+        public string GetSignatureAlgorithms()
         {
             return StringHelper.Join(",", GetSignatureAlgorithmList());
         }
 
-        public string[] GetConnectionName()
+        public string[] GetCompressionAlgorithmList()
         {
             return this._compressionAlgorithms;
         }
-        public string[] FormatPermissions()
+        public string[] GetEncryptionAlgorithmList()
         {
             return SshAlgorithms.FilterEncryption(_encryptionAlgorithms);
         }
-        public string[] GetActiveDirectory()
+        public string[] GetKexAlgorithmList()
         {
             return SshAlgorithms.FilterKeyExchange(this._kexAlgorithms);
         }
@@ -500,13 +500,13 @@ namespace SftpClient
             return SshAlgorithms.FilterSignature(this._signatureAlgorithms);
         }
 
-        public NativeCertificate GetHostKeyCertificate()
+        public NativeCertificate GetSshCert()
         {
             return this._hostKey;
         }
         public string GetLocalVersion()
         {
-            return this._remoteVersion;
+            return this._localVersion;
         }
         public Hashtable GetChannels()
         {
@@ -545,11 +545,11 @@ namespace SftpClient
             return this._strictKexSupported;
         }
 
-        public void SetMaxFileData(int value)
+        public void SetMaxPacketSize(int value)
         {
             this._maxPacketSize = value;
         }
-        public void SetKeepAliveInterval(int value)
+        public void SetSshKeepAliveInterval(int value)
         {
             this._keepAliveInterval = value;
         }
@@ -558,11 +558,11 @@ namespace SftpClient
             this._keepAliveCountMax = value;
         }
 
-        public void SetPendingArgument(string value)
+        public void SetSshHost(string value)
         {
             SetRemoteHost(value);
         }
-        public void SetNextChannelId(int value)
+        public void SetSshPort(int value)
         {
             this.SetRemotePort(value);
         }
@@ -570,7 +570,7 @@ namespace SftpClient
         {
             this._logLevel = level;
         }
-        public void SetBoolOption(bool value)
+        public void SetLogChannelData(bool value)
         {
             this._logChannelData = value;
         }
@@ -583,23 +583,23 @@ namespace SftpClient
             this._strictKexMode = value;
         }
 
-        public void SetPassword(string value)
+        public void SetCompressionAlgorithms(string value)
         {
             SetCompressionAlgorithmList(StringHelper.Split(value, ",", true));
         }
-        public void SetServerCaKey(string value)
+        public void SetEncryptionAlgorithms(string value)
         {
             SetEncryptionAlgorithmList(StringHelper.Split(value, ",", true));
         }
-        public void SetRemoteFile(string value)
+        public void SetKexAlgorithms(string value)
         {
             SetKexAlgorithmList(StringHelper.Split(value, ",", true));
         }
-        public void SetRootDirectory(string value)
+        public void SetMacAlgorithms(string value)
         {
             SetMacAlgorithmList(StringHelper.Split(value, ",", true));
         }
-        public void WriteText(string value)
+        public void SetPublicKeyAlgorithms(string value)
         {
             SetPublicKeyAlgorithmList(StringHelper.Split(value, ",", true));
         }
@@ -635,7 +635,7 @@ namespace SftpClient
         {
             this._useWindowAdjust = value;
         }
-        public void SetHostKey(NativeCertificate certificate)
+        public void SetSshCert(NativeCertificate certificate)
         {
             if (certificate != null && !certificate.HasPrivateKey())
             {
@@ -651,14 +651,14 @@ namespace SftpClient
         {
             this._extraHostKeys.Clear();
         }
-        public void RenameRemoteFileResult(string version)
+        public void SetLocalVersion(string version)
         {
             if (!MatchesVersionPattern(version, this._versionPattern))
             {
                 string text = "Unrecognized remote SSH version string format: " + version;
                 throw new EngineException(1002, text);
             }
-            this._remoteVersion = version;
+            this._localVersion = version;
         }
         public bool IsKeyReexchangeInProgress()
         {
@@ -671,16 +671,16 @@ namespace SftpClient
             InitializeFields();
         }
 
-        internal override void HandleDisconnect(int code)
+        internal override void PollEvents(int code)
         {
-            base.HandleDisconnect(code);
+            base.PollEvents(code);
             OnKeepAliveTick();
         }
         protected internal void OnKeepAliveTick()
         {
             if (IsKeyExchangeComplete() && IsConnected())
             {
-                if (GetMaxRetryCount() > 0)
+                if (GetSshKeepAliveInterval() > 0)
                 {
                     lock (_syncRoot)
                     {
@@ -728,15 +728,15 @@ namespace SftpClient
         {
             if (!this._sendingKeepAlive && StreamUtil.CurrentUnixMilliseconds() > this._nextKeepAliveTime)
             {
-                this._nextKeepAliveTime = StreamUtil.CurrentUnixMilliseconds() + GetMaxRetryCount() * 1000;
+                this._nextKeepAliveTime = StreamUtil.CurrentUnixMilliseconds() + GetSshKeepAliveInterval() * 1000;
                 this._sendingKeepAlive = true;
                 this._keepAliveCount++;
                 try
                 {
-                    if (ResetForNewCommand() > 0 && this._keepAliveCount > ResetForNewCommand())
+                    if (GetKeepAliveCountMax() > 0 && this._keepAliveCount > GetKeepAliveCountMax())
                     {
                         this.FireError(1039, "SSH keep alive limit reached.");
-                        CloseConnection(false, false);
+                        ChangeConnection(false, false);
                     }
                     else
                     {
@@ -785,7 +785,7 @@ namespace SftpClient
                 {
                     return GetLocalVersion();
                 }
-                RenameRemoteFileResult(request.GetValue());
+                SetLocalVersion(request.GetValue());
             }
             else if (request.IsName("KeyRenegotiationThreshold"))
             {
@@ -819,41 +819,41 @@ namespace SftpClient
             {
                 if (request.IsGet())
                 {
-                    return GetPendingOutput();
+                    return GetEncryptionAlgorithms();
                 }
-                SetServerCaKey(request.GetValue());
+                SetEncryptionAlgorithms(request.GetValue());
             }
             else if (request.IsName("SSHMacAlgorithms"))
             {
                 if (request.IsGet())
                 {
-                    return GetPassword();
+                    return GetMacAlgorithms();
                 }
-                SetRootDirectory(request.GetValue());
+                SetMacAlgorithms(request.GetValue());
             }
             else if (request.IsName("SSHCompressionAlgorithms"))
             {
                 if (request.IsGet())
                 {
-                    return IsOverwriteEnabled();
+                    return GetCompressionAlgorithms();
                 }
-                SetPassword(request.GetValue());
+                SetCompressionAlgorithms(request.GetValue());
             }
             else if (request.IsName("SSHKeyExchangeAlgorithms"))
             {
                 if (request.IsGet())
                 {
-                    return GetProtocolVersion();
+                    return GetKexAlgorithms();
                 }
-                SetRemoteFile(request.GetValue());
+                SetKexAlgorithms(request.GetValue());
             }
             else if (request.IsName("SSHPublicKeyAlgorithms"))
             {
                 if (request.IsGet())
                 {
-                    return GetFilePermissions();
+                    return GetPublicKeyAlgorithms();
                 }
-                WriteText(request.GetValue());
+                SetPublicKeyAlgorithms(request.GetValue());
             }
             else if (request.IsName("PuttyCompatible"))
             {
@@ -1072,13 +1072,13 @@ namespace SftpClient
         {
             GetChannel(channelId).SetReadThreshold(threshold);
         }
-        public void QueueChannelData(string channelId, byte[] data)
+        public void SendChannelData(string channelId, byte[] data)
         {
             GetChannel(channelId).DeliverAll(data);
         }
-        public void QueueChannelText(string channelId, string text)
+        public void SendChannelText(string channelId, string text)
         {
-            QueueChannelData(channelId, StringHelper.GetBytes(text, ((ICharsetProvider)this).GetCharset()));
+            SendChannelData(channelId, StringHelper.GetBytes(text, ((ICharsetProvider)this).GetCharset()));
         }
         public void SendChannelBytes(string channelId, byte[] data)
         {
@@ -1108,11 +1108,11 @@ namespace SftpClient
         {
             return ChannelRequestCodec.WriteRequestField(data, field, value);
         }
-        public string DecodeRequestString(byte[] data)
+        public string EncodePacket(byte[] data)
         {
             return ChannelRequestCodec.DecodeString(data);
         }
-        public byte[] ExecuteCommandOutput(string value)
+        public byte[] DecodePacket(string value)
         {
             return ChannelRequestCodec.EncodeString(value);
         }
@@ -1310,7 +1310,7 @@ namespace SftpClient
                 string text2 = "Error encrypting packet: " + EngineException.MessageOf(ex4);
                 try
                 {
-                    CloseConnection(false, false);
+                    ChangeConnection(false, false);
                 }
                 finally
                 {
@@ -1346,7 +1346,7 @@ namespace SftpClient
                     {
                         try
                         {
-                            CloseConnection(false, false);
+                            ChangeConnection(false, false);
                         }
                         finally
                         {
@@ -1426,7 +1426,7 @@ namespace SftpClient
         protected internal void DisconnectWithReason(int reasonCode, string description)
         {
             SendDisconnect(reasonCode, description);
-            CloseConnection(false, false);
+            ChangeConnection(false, false);
         }
         protected internal bool VerifySignature(NativeCertificate key, string algorithm, byte[] signatureBlob, byte[] data)
         {
@@ -1887,7 +1887,7 @@ namespace SftpClient
         }
         protected internal virtual void StartSession()
         {
-            this._delayedCompression = false;
+            this._authenticated = false;
             if (ByteConstants.FipsMode && _dhMaxSize > 4096)
             {
                 _dhMaxSize = 4096;
@@ -1938,15 +1938,15 @@ namespace SftpClient
             this._kexCount = 0;
             this._serverSigAlgs = "";
             this._extInfoSupported = false;
-            ReleaseResources();
+            BeginBlockingCall();
             ExchangeVersions();
             StartKeyExchange();
         }
         protected internal void ExchangeVersions()
         {
-            SendVersionString(this._remoteVersion);
-            this.LogInfo("Sending local version: \"" + this._remoteVersion + "\".");
-            WriteLine(this._remoteVersion);
+            SendVersionString(this._localVersion);
+            this.LogInfo("Sending local version: \"" + this._localVersion + "\".");
+            WriteLine(this._localVersion);
             string line = null;
             string banner = "";
             while (true)
@@ -1979,14 +1979,14 @@ namespace SftpClient
         protected internal void PrepareAlgorithmNegotiation()
         {
             this.LogInfo("Preparing algorithm negotiation.");
-            string kexList = GetProtocolVersion() + ((base.IsClient() && this._canAcceptData) ? ",ext-info-c" : "");
+            string kexList = GetKexAlgorithms() + ((base.IsClient() && this._canAcceptData) ? ",ext-info-c" : "");
             if (this._kexCount == 0 && this._strictKexMode != 0)
             {
                 kexList = kexList + (base.IsClient() ? ",kex-strict-c-v00@openssh.com" : ",kex-strict-s-v00@openssh.com");
             }
-            string hostKeyList = GetFilePermissions();
-            string cipherList = GetPendingOutput();
-            string macList = GetPassword();
+            string hostKeyList = GetPublicKeyAlgorithms();
+            string cipherList = GetEncryptionAlgorithms();
+            string macList = GetMacAlgorithms();
             ByteReader message = CreateMessage(20);
             message.WriteRandomBytes(16);
             message.WriteString(kexList);
@@ -2140,10 +2140,10 @@ namespace SftpClient
             string[] serverCompression = StringHelper.SplitSimple(packet.ReadString(), ",");
             LogAlgorithms(false, kexAlgorithms, hostKeyAlgorithms, clientCiphers, clientMacs, clientCompression);
             this._extInfoSupported = StringHelper.Contains(kexAlgorithms, "ext-info-c");
-            this.KexAlgorithm = NegotiateOrThrow(GetActiveDirectory(), kexAlgorithms, "key exchange");
+            this.KexAlgorithm = NegotiateOrThrow(GetKexAlgorithmList(), kexAlgorithms, "key exchange");
             this.ServerHostKeyAlgorithm = NegotiateOrThrow(GetPublicKeyAlgorithmList(), hostKeyAlgorithms, "server host key");
-            this.ClientEncryptionAlgorithm = NegotiateOrThrow(FormatPermissions(), clientCiphers, "client encryption");
-            this.ServerEncryptionAlgorithm = NegotiateOrThrow(FormatPermissions(), serverCiphers, "server encryption");
+            this.ClientEncryptionAlgorithm = NegotiateOrThrow(GetEncryptionAlgorithmList(), clientCiphers, "client encryption");
+            this.ServerEncryptionAlgorithm = NegotiateOrThrow(GetEncryptionAlgorithmList(), serverCiphers, "server encryption");
             if (IsAeadAlgorithm(this.ClientEncryptionAlgorithm))
             {
                 this.ClientMacAlgorithm = "none";
@@ -2986,7 +2986,7 @@ namespace SftpClient
             {
                 return EncodeHostKeyBlob(this._hostKey);
             }
-            return GetHostKeyCertificate().GetPublicKeyBlob();
+            return GetSshCert().GetPublicKeyBlob();
         }
         public SshChannel3 OpenDirectTcpIp(string host, int port, string originHost, int originPort)
         {
@@ -3324,7 +3324,7 @@ namespace SftpClient
         protected internal virtual bool DispatchMessage(ByteReader packet)
         {
             SshChannel3 channel = null;
-            this._nextKeepAliveTime = StreamUtil.CurrentUnixMilliseconds() + GetMaxRetryCount() * 1000;
+            this._nextKeepAliveTime = StreamUtil.CurrentUnixMilliseconds() + GetSshKeepAliveInterval() * 1000;
             this._keepAliveCount = 0;
             if (this._keyReexchangeInProgress && GetMessageType(packet) == 20)
             {
@@ -3450,7 +3450,7 @@ namespace SftpClient
                         OnKeysEstablished();
                     }
                     LogInfo("Key exchange complete.");
-                    if (this._delayedCompression && this.ServerCompressionAlgorithm.Equals("zlib@openssh.com"))
+                    if (this._authenticated && this.ServerCompressionAlgorithm.Equals("zlib@openssh.com"))
                     {
                         EnableCompression();
                     }
@@ -3486,11 +3486,11 @@ namespace SftpClient
                         string description = packet.ReadString();
                         packet.ReadString();
                         LogInfo("Disconnected: [" + reasonCode + "] " + description);
-                        CloseConnection(false, false);
+                        ChangeConnection(false, false);
                         break;
                     }
                 case 90:
-                    if (!this._delayedCompression)
+                    if (!this._authenticated)
                     {
                         return false;
                     }
@@ -4044,7 +4044,7 @@ namespace SftpClient
                 text = text + "\r\n    Compression algorithms: \r\n        " + StringHelper.JoinWith(compression, ",\r\n        ");
                 if (local)
                 {
-                    string[] signatureAlgorithms = StringHelper.SplitSimple(GetHostKey(), ",");
+                    string[] signatureAlgorithms = StringHelper.SplitSimple(GetSignatureAlgorithms(), ",");
                     text = text + "\r\n    Public key signature algorithms: \r\n        " + StringHelper.JoinWith(signatureAlgorithms, ",\r\n        ");
                 }
                 LogInfoMessage(2, text);

@@ -277,26 +277,26 @@ internal sealed class OperationQueue {
       pending = 0;
       switch (current) {
         case 2:
-          owner.Ba(password);
+          owner.OnQueuedSslStatus(password);
           break;
         case 3:
-          owner.r(data, fileName, memberName, password, flags);
+          owner.OnQueuedSslServerAuthentication(data, fileName, memberName, password, flags);
           break;
         // No Queue method sets 6, so this branch runs only if pending is set to 6 elsewhere.
         case 6:
-          owner.Q(error, arg1, arg2);
+          owner.OnQueuedError(error, arg1, arg2);
           break;
         case 8:
-          owner.BI(error);
+          owner.OnSslHandshakeEnded(error);
           break;
         case 4:
-          owner.BQ(error);
+          owner.OnQueuedConnected(error);
           break;
         case 7:
-          owner.qP(name, error);
+          owner.OnQueuedStatus(name, error);
           break;
         case 5:
-          owner.BD(error);
+          owner.OnQueuedDisconnected(error);
           break;
       }
 
@@ -380,7 +380,7 @@ internal abstract class TcpServer : ClientConnection2 {
         throw new EngineException(107, "Cannot change LocalHost when Listening is true.");
       }
       else {
-        K = value;
+        ConfiguredLocalHost = value;
         m.SetLocalHost(value);
       }
     }
@@ -399,8 +399,8 @@ internal abstract class TcpServer : ClientConnection2 {
       if (isListening) {
         return ThreadHelper.U(serverSocket);
       }
-      if (K != null && K.Length > 0) {
-        return K;
+      if (ConfiguredLocalHost != null && ConfiguredLocalHost.Length > 0) {
+        return ConfiguredLocalHost;
       }
       if (useDefaultHost) {
         return GetDefaultHost();
@@ -437,17 +437,17 @@ internal abstract class TcpServer : ClientConnection2 {
   public virtual void SetListening(bool value) {
     if (value) { // start
       if (isListening) Stop();
-      VJ();
+      ResolveSslStartMode();
 
       // Check security
-      if (Vk() == 1 || Vk() == 0) {
-        if (VG() == null) {
+      if (GetEffectiveSslStartMode() == 1 || GetEffectiveSslStartMode() == 0) {
+        if (GetSslCertificate() == null) {
           const string certificateMessage = "A valid certificate is required before the server can be activated.";
           throw new EngineException(282, certificateMessage);
         }
 
-        sN();
-        ClientConnection2.qG(((ICharsetProvider)this).b(), BV());
+        CheckSslProtocols();
+        ClientConnection2.CheckCipherSuites(((ICharsetProvider)this).b(), GetSslCipherSuites());
       }
 
       IPAddress address = null;
@@ -459,7 +459,7 @@ internal abstract class TcpServer : ClientConnection2 {
       Exception createError = null;
 
       try {
-        address = VB() ? IPAddress.IPv6Any : IPAddress.Any;
+        address = UsesIPv6() ? IPAddress.IPv6Any : IPAddress.Any;
         if (localHost.Length > 0) {
           // A literal IP address is used directly; otherwise DNS is queried and an address of the
           // requested family is preferred, falling back to the first result.
@@ -468,7 +468,7 @@ internal abstract class TcpServer : ClientConnection2 {
             // select the address family that was specified by the caller
             address = localHostInfo.AddressList[0]; // just one is OK here.
             for (int i = 0; i < localHostInfo.AddressList.Length; i++) {
-              if (localHostInfo.AddressList[i].AddressFamily == (VB() ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork)) {
+              if (localHostInfo.AddressList[i].AddressFamily == (UsesIPv6() ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork)) {
                 address = localHostInfo.AddressList[i];
                 break;
               }
@@ -508,7 +508,7 @@ internal abstract class TcpServer : ClientConnection2 {
         try {
           // With dual mode 2 an IPv6 socket also accepts IPv4 connections; platforms that reject
           // the option keep their default.
-          if (address.AddressFamily == AddressFamily.InterNetworkV6 && Vi() == 2) {
+          if (address.AddressFamily == AddressFamily.InterNetworkV6 && GetIPVersion() == 2) {
             this.serverSocket.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.IPv6Only, false);
           }
         }
@@ -571,7 +571,7 @@ internal abstract class TcpServer : ClientConnection2 {
 
             //We move to next port in the list
             localPort = currentPort;
-            TE(code, message);
+            RaiseError(code, message);
             continue;
           }
         }
@@ -587,7 +587,7 @@ internal abstract class TcpServer : ClientConnection2 {
         // This returns only after ListenLoop sets isListening, so callers never see Listening as
         // true before the accept thread runs.
         while (!isListening) {
-          du(1);
+          SleepMilliseconds(1);
         }
       }
       catch (EngineException ex) {
@@ -684,7 +684,7 @@ internal abstract class TcpServer : ClientConnection2 {
           // When no slot is free, the connection is shut down and closed at once and an error
           // event is raised.
           if (!HasFreeSlot()) {
-            TE(0, "Out of connection slots.");
+            RaiseError(0, "Out of connection slots.");
             try {
               pendingConnection.Shutdown(SocketShutdown.Both);
             }
@@ -727,7 +727,7 @@ internal abstract class TcpServer : ClientConnection2 {
             }
             catch (Exception) { }
             string message = "Listening error: " + EngineException.e(ex);
-            TE(0, message);
+            RaiseError(0, message);
             I(ex);
             continue;
           }
@@ -738,7 +738,7 @@ internal abstract class TcpServer : ClientConnection2 {
       catch (IOException) {
       }
       catch (Exception ex) {
-        TE(0, EngineException.e(ex));
+        RaiseError(0, EngineException.e(ex));
         continue;
       }
     }

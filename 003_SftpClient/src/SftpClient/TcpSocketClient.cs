@@ -192,7 +192,7 @@ namespace SftpClient
 		#region properties
 		#region InternalProps
         /// <summary>Returns the remote host address.</summary>
-		public string GetConnectedSocket() 
+		public string GetRemoteHost() 
 		{ 
 			lock (SyncRoot)
 			{
@@ -250,7 +250,7 @@ namespace SftpClient
     			remoteResolveToken = new Object();
 				try
 				{
-	    			this.Owner.ReleaseResources();
+	    			this.Owner.BeginBlockingCall();
 	    			this.Owner.LastError = null;
     				new Thread(new ThreadStart(this.ResolveRemoteHostThread)).Start();
 					// Waits for the resolver's NotifyAll. Also stops when the resolver records an
@@ -266,7 +266,7 @@ namespace SftpClient
         	}
 		}
         /// <summary>Returns the local host address.</summary>
-		public string IsInitialized() 
+		public string GetLocalHost() 
 		{ 
 			lock (SyncRoot)
 			{
@@ -313,7 +313,7 @@ namespace SftpClient
     			localResolveToken = new Object();
 				try
 				{
-	    			this.Owner.ReleaseResources();
+	    			this.Owner.BeginBlockingCall();
     				new Thread(new ThreadStart(this.ResolveLocalHostThread)).Start();
 					// Also stops when the resolver records an error, because localAddress then
 					// stays null.
@@ -327,7 +327,7 @@ namespace SftpClient
         	}
 		}	
     	/// <summary>Returns The port used on the local host.</summary>
-		public int IsDetached() 
+		public int GetLocalPort() 
 		{ 
 			lock (SyncRoot)
 			{
@@ -382,7 +382,7 @@ namespace SftpClient
             ipVersion = a? IPVersionIPv6 : IPVersionIPv4;
 		}
         /// <summary>Whether the Tcp connection will use IP version IPv6 or IPv4.</summary>
-        public bool IsLineMode() 
+        public bool GetUseIPv6() 
         { 
             return useIPv6;
 		}
@@ -397,7 +397,7 @@ namespace SftpClient
             happyEyeballs = (ipVersion == IPVersionHappyEyeballs)? new HappyEyeballsConnector() : null;
 		}
         /// <summary>Whether the Tcp connection will use IP version IPvAuto, IPv4, IPv6 or HappyEyeballs.</summary>
-        public int GetTerminator() 
+        public int GetIPVersion() 
         { 
             return ipVersion;
 		}
@@ -444,7 +444,7 @@ namespace SftpClient
 			}
 		}
 		
-		public int GetReadLimit() 
+		public int GetReceiveBufferSize() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -470,7 +470,7 @@ namespace SftpClient
 			}
 		}
 		
-		public int IsSuspended() 
+		public int GetSendBufferSize() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -518,7 +518,7 @@ namespace SftpClient
 			}
 		}
 		
-		public bool GetPendingLength() 
+		public bool GetLingerEnabled() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -532,7 +532,7 @@ namespace SftpClient
 			this.SetLingerEnabled(this.lingerEnabled);
 		}
 
-		public int GetRateLimit() 
+		public int GetLingerTimeout() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -575,7 +575,7 @@ namespace SftpClient
 			}
 		}
 		
-		public bool GetAutoReceive() 
+		public bool GetKeepAlive() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -594,7 +594,7 @@ namespace SftpClient
 			}
 		}
 
-		public int GetSavedState() 
+		public int GetKeepAliveTime() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -611,7 +611,7 @@ namespace SftpClient
 			}
 		}
 		
-		public int ProcessReceive() 
+		public int GetKeepAliveInterval() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -637,7 +637,7 @@ namespace SftpClient
 			}
 		}
 
-		public bool ReadLine() 
+		public bool GetDebugEnabled() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -657,7 +657,7 @@ namespace SftpClient
 			}
 		}
 
-		public bool ReadAvailable() 
+		public bool GetBlocking() 
 		{ 
 			lock (SyncRoot)
 			{		
@@ -670,7 +670,7 @@ namespace SftpClient
 			}
 		}
 
-		public bool GetFreeSpace() 
+		public bool HasPendingData() 
 		{ 
 			return (base.HasData());
 		}
@@ -731,7 +731,7 @@ namespace SftpClient
 						// After a failed BeginReceive, a stop that is pending while data is still
 						// buffered is deferred so the buffered data is not lost. Otherwise the
 						// connection is dropped.
-						if (PendingStop && this.GetFreeSpace())
+						if (PendingStop && this.HasPendingData())
 						{
 							StopRequested = true;
 						}
@@ -974,7 +974,7 @@ namespace SftpClient
 			}
 			else
 			{
-				if (GetTerminator() == IPVersionHappyEyeballs)
+				if (GetIPVersion() == IPVersionHappyEyeballs)
 				{
 					Owner.LogEvent(3, "HappyEyeballs: Local Address: " + localHost + ", Remote Address: " + remoteHost, "Info");
 					this.happyEyeballs.UpdateAddresses(localHost, remoteHost);
@@ -1118,7 +1118,7 @@ namespace SftpClient
 			// Records which address family worked so the next HappyEyeballs connect to the same
 			// hosts skips probing. A failure clears the cached hosts so the next attempt probes
 			// again.
-			if (GetTerminator() == IPVersionHappyEyeballs)
+			if (GetIPVersion() == IPVersionHappyEyeballs)
 			{
 				if (PendingError == null)
 				{

@@ -312,7 +312,7 @@ namespace SftpClient {
             if (receiver != null) {
                 ICharsetProvider provider = receiver as ICharsetProvider;
                 if (provider != null) {
-                    provider.TE(code, message);
+                    provider.RaiseError(code, message);
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace SftpClient {
             }
             if (receiver != null) {
                 ICharsetProvider provider = receiver as ICharsetProvider;
-                if (provider != null) provider.TE(error.S(), ex.Message);
+                if (provider != null) provider.RaiseError(error.S(), ex.Message);
             }
             if (handshakeState != 10) {
                 this.NotifyCompleted(error);
@@ -356,7 +356,7 @@ namespace SftpClient {
                 if (receiver is ClientConnection2) {
                     ClientConnection2 client = (ClientConnection2)receiver;
                     lastException = error;
-                    client.BI(error);
+                    client.OnSslHandshakeEnded(error);
                 }
             }
             if (stream != null) {

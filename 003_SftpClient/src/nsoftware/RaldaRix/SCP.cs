@@ -76,11 +76,11 @@ namespace nsoftware.RaldaRix
 				obj.SetRemoteFile("");
 				obj.SetRemotePath("");
 				obj.SetUserAuthMode(2);
-				((SshTransportBase)obj).SetPassword("none,zlib");
-				((SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
-				obj.SetPendingArgument("");
+				((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+				((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetSshHost("");
 				obj.SetPassword("");
-				((SshTransportBase)obj).SetNextChannelId(22);
+				((SshTransportBase)obj).SetSshPort(22);
 				obj.SetUser("");
 				obj.SetTimeoutUnits(60);
 			} catch (EngineException) {
@@ -789,7 +789,7 @@ namespace nsoftware.RaldaRix
 		public Certificate SSHAcceptServerHostKey {
 			get {
 				try {
-					NativeCertificate cert = obj.GetHostKey();
+					NativeCertificate cert = obj.GetAcceptServerHostKey();
 					// Each read wraps the client certificate in a new Certificate object.
 					return cert != null ? new Certificate(cert) : null;
 				} catch (EngineException ex) {
@@ -798,7 +798,7 @@ namespace nsoftware.RaldaRix
 			}
 			set {
 				try {
-					obj.SetHostKey(value != null ? value.Unwrap() : null);
+					obj.SetAcceptServerHostKey(value != null ? value.Unwrap() : null);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -845,7 +845,7 @@ namespace nsoftware.RaldaRix
 		public Certificate SSHCert {
 			get {
 				try {
-					NativeCertificate cert = obj.GetHostKeyCertificate();
+					NativeCertificate cert = obj.GetSshCert();
 					return cert != null ? new Certificate(cert) : null;
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
@@ -853,7 +853,7 @@ namespace nsoftware.RaldaRix
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetHostKey(value != null ? value.Unwrap() : null);
+					((SftpClient.SshTransportBase)obj).SetSshCert(value != null ? value.Unwrap() : null);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -873,14 +873,14 @@ namespace nsoftware.RaldaRix
 		public string SSHCompressionAlgorithms {
 			get {
 				try {
-					return ((SshTransportBase)obj).IsOverwriteEnabled();
+					return ((SshTransportBase)obj).GetCompressionAlgorithms();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetPassword(value);
+					((SshTransportBase)obj).SetCompressionAlgorithms(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -895,14 +895,14 @@ namespace nsoftware.RaldaRix
 		public string SSHEncryptionAlgorithms {
 			get {
 				try {
-					return obj.GetPendingOutput();
+					return obj.GetEncryptionAlgorithms();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetServerCaKey(value);
+					((SshTransportBase)obj).SetEncryptionAlgorithms(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -917,14 +917,14 @@ namespace nsoftware.RaldaRix
 		public string SSHHost {
 			get {
 				try {
-					return ((SshTransportBase)obj).IsAuthenticated();
+					return ((SshTransportBase)obj).GetSshHost();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					obj.SetPendingArgument(value);
+					obj.SetSshHost(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -961,14 +961,14 @@ namespace nsoftware.RaldaRix
 		public int SSHPort {
 			get {
 				try {
-					return ((SshTransportBase)obj).GetAcceptAnyServerCert();
+					return ((SshTransportBase)obj).GetSshPort();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetNextChannelId(value);
+					((SshTransportBase)obj).SetSshPort(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -1056,7 +1056,7 @@ namespace nsoftware.RaldaRix
 		public byte[] DecodePacket(string encodedPacket) {
 			RTKCheck();
 			try {
-				return obj.ExecuteCommandOutput(encodedPacket);
+				return obj.DecodePacket(encodedPacket);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}
@@ -1083,7 +1083,7 @@ namespace nsoftware.RaldaRix
 		public string EncodePacket(byte[] packet) {
 			RTKCheck();
 			try {
-				return obj.DecodeRequestString(packet);
+				return obj.EncodePacket(packet);
 			} catch (EngineException ex) {
 				throw new RaldaRixException(ex, "SCP");
 			}

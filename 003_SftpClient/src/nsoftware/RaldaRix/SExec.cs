@@ -99,11 +99,11 @@ namespace nsoftware.RaldaRix {
 				obj.o("9045");
 				obj.SetLocalPort(0);
 				obj.SetUserAuthMode(2);
-				((SftpClient.SshTransportBase)obj).SetPassword("none,zlib");
-				((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
-				obj.SetPendingArgument("");
+				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetSshHost("");
 				obj.SetPassword("");
-				((SftpClient.SshTransportBase)obj).SetNextChannelId(22);
+				((SftpClient.SshTransportBase)obj).SetSshPort(22);
 				obj.SetUser("");
 				obj.SetTimeoutUnits(60);
 			}
@@ -890,7 +890,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-					SftpClient.NativeCertificate val = obj.GetHostKey();
+					SftpClient.NativeCertificate val = obj.GetAcceptServerHostKey();
 					return val == null ? null : new Certificate(val);
 				}
 				catch(SftpClient.EngineException e)
@@ -901,7 +901,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.SetHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
+				obj.SetAcceptServerHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -955,7 +955,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-					SftpClient.NativeCertificate val = obj.GetHostKeyCertificate();
+					SftpClient.NativeCertificate val = obj.GetSshCert();
 					return val == null ? null : new Certificate(val);
 				}
 				catch(SftpClient.EngineException e)
@@ -965,7 +965,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetHostKey(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
+				((SftpClient.SshTransportBase)obj).SetSshCert(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -988,7 +988,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.IsOverwriteEnabled();
+				return obj.GetCompressionAlgorithms();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -997,7 +997,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetPassword(value);
+				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1017,7 +1017,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return obj.GetPendingOutput();
+				return obj.GetEncryptionAlgorithms();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1026,7 +1026,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetServerCaKey(value);
+				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1046,7 +1046,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.SshTransportBase)obj).IsAuthenticated();
+				return ((SftpClient.SshTransportBase)obj).GetSshHost();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1055,7 +1055,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				obj.SetPendingArgument(value);
+				obj.SetSshHost(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1104,7 +1104,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.SshTransportBase)obj).GetAcceptAnyServerCert();
+				return ((SftpClient.SshTransportBase)obj).GetSshPort();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1113,7 +1113,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetNextChannelId(value);
+				((SftpClient.SshTransportBase)obj).SetSshPort(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1216,7 +1216,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.ExecuteCommandOutput(encodedPacket);
+				return obj.DecodePacket(encodedPacket);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}
@@ -1242,7 +1242,7 @@ namespace nsoftware.RaldaRix {
 			RTKCheck();
 			try
 			{
-				return obj.DecodeRequestString(packet);
+				return obj.EncodePacket(packet);
 			}
 			catch(SftpClient.EngineException e)
 			{	throw new RaldaRixException(e, "SExec");}

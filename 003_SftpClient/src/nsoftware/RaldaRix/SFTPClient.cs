@@ -68,14 +68,14 @@ namespace nsoftware.RaldaRix {
         
         ((SshClient)obj).SetUserAuthMode(2);
         
-        ((SshTransportBase)obj).SetPassword("none,zlib");
+        ((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
         
-        ((SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+        ((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
         
-        ((SshTransportBase)obj).SetPendingArgument(""); 
+        ((SshTransportBase)obj).SetSshHost(""); 
         obj.SetPassword("");
         
-        ((SshTransportBase)obj).SetNextChannelId(22); 
+        ((SshTransportBase)obj).SetSshPort(22); 
         obj.SetUser("");
         
         obj.SetStartByte(0L); 
@@ -911,7 +911,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHAcceptServerHostKey {
       get {
         try {
-          NativeCertificate sdkobj = obj.GetHostKey();
+          NativeCertificate sdkobj = obj.GetAcceptServerHostKey();
           return (sdkobj != null) ? new Certificate(sdkobj) : null;
         }
         catch(EngineException ex) {
@@ -920,7 +920,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetHostKey((value != null) ? value.Unwrap() : null);
+          obj.SetAcceptServerHostKey((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -966,7 +966,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHCert {
       get {
         try {
-          NativeCertificate sdkobj = obj.GetHostKeyCertificate();
+          NativeCertificate sdkobj = obj.GetSshCert();
           return (sdkobj != null) ? new Certificate(sdkobj) : null;
         }
         catch(EngineException ex) {
@@ -975,7 +975,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetHostKey((value != null) ? value.Unwrap() : null);
+          ((SftpClient.SshTransportBase)obj).SetSshCert((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -996,7 +996,7 @@ namespace nsoftware.RaldaRix {
     public string SSHCompressionAlgorithms {
       get {
         try {
-          return ((SshTransportBase)obj).IsOverwriteEnabled();
+          return ((SshTransportBase)obj).GetCompressionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1004,7 +1004,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetPassword(value);
+          ((SshTransportBase)obj).SetCompressionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1021,7 +1021,7 @@ namespace nsoftware.RaldaRix {
     public string SSHEncryptionAlgorithms {
       get {
         try {
-          return obj.GetPendingOutput();
+          return obj.GetEncryptionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1029,7 +1029,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetServerCaKey(value);
+          ((SshTransportBase)obj).SetEncryptionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1046,7 +1046,7 @@ namespace nsoftware.RaldaRix {
     public string SSHHost {
       get {
         try {
-          return ((SshTransportBase)obj).IsAuthenticated();
+          return ((SshTransportBase)obj).GetSshHost();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1054,7 +1054,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetPendingArgument(value);
+          ((SshTransportBase)obj).SetSshHost(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1096,7 +1096,7 @@ namespace nsoftware.RaldaRix {
     public int SSHPort {
       get {
         try {
-          return ((SshTransportBase)obj).GetAcceptAnyServerCert();
+          return ((SshTransportBase)obj).GetSshPort();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1104,7 +1104,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetNextChannelId(value);
+          ((SshTransportBase)obj).SetSshPort(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1277,7 +1277,7 @@ namespace nsoftware.RaldaRix {
     public byte[] DecodePacket(string encodedPacket) {
       RTKCheck();
       try {
-        return obj.ExecuteCommandOutput(encodedPacket);
+        return obj.DecodePacket(encodedPacket);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");
@@ -1353,7 +1353,7 @@ namespace nsoftware.RaldaRix {
     public string EncodePacket(byte[] packet) {
       RTKCheck();
       try {
-        return obj.DecodeRequestString(packet);
+        return obj.EncodePacket(packet);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SFTPClient");

@@ -1265,7 +1265,7 @@ if (rtk != null) {
 					SftpClient.LicenseHelper.J(rtk);
 RTKCheck();
 				try {
-					return obj.dR(configurationString);
+					return obj.Config(configurationString);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");

@@ -82,14 +82,14 @@ namespace nsoftware.RaldaRix {
 				obj.SetLocalPort(0);
 				// This mode value matches the amPassword default declared on SSHAuthMode.
 				obj.SetUserAuthMode(2);
-				((SftpClient.SshTransportBase)obj).SetPassword("none,zlib");
-				((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
-				obj.SetPendingArgument("");
-				obj.SetRemoteFile("curve25519-sha256,curve25519-sha256@libssh.org,diffie-hellman-group-exchange-sha256,diffie-hellman-group14-sha256,diffie-hellman-group16-sha512,diffie-hellman-group18-sha512,ecdh-sha2-nistp256,ecdh-sha2-nistp384,ecdh-sha2-nistp521,diffie-hellman-group-exchange-sha1,diffie-hellman-group14-sha1,diffie-hellman-group1-sha1,gss-group14-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group16-sha512-toWM5Slw5Ew8Mqkay+al2g==,gss-nistp256-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-curve25519-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group14-sha1-toWM5Slw5Ew8Mqkay+al2g==,gss-gex-sha1-toWM5Slw5Ew8Mqkay+al2g==");
-				obj.SetRootDirectory("hmac-sha2-256,hmac-sha2-512,hmac-sha1,hmac-md5,hmac-ripemd160,hmac-sha1-96,hmac-md5-96,hmac-sha2-256-96,hmac-sha2-512-96,hmac-ripemd160-96,hmac-sha2-256-etm@openssh.com,hmac-sha2-512-etm@openssh.com,hmac-sha2-256-96-etm@openssh.com,hmac-sha2-512-96-etm@openssh.com,umac-64@openssh.com,umac-64-etm@openssh.com,umac-128@openssh.com,umac-128-etm@openssh.com");
+				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetSshHost("");
+				obj.SetKexAlgorithms("curve25519-sha256,curve25519-sha256@libssh.org,diffie-hellman-group-exchange-sha256,diffie-hellman-group14-sha256,diffie-hellman-group16-sha512,diffie-hellman-group18-sha512,ecdh-sha2-nistp256,ecdh-sha2-nistp384,ecdh-sha2-nistp521,diffie-hellman-group-exchange-sha1,diffie-hellman-group14-sha1,diffie-hellman-group1-sha1,gss-group14-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group16-sha512-toWM5Slw5Ew8Mqkay+al2g==,gss-nistp256-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-curve25519-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group14-sha1-toWM5Slw5Ew8Mqkay+al2g==,gss-gex-sha1-toWM5Slw5Ew8Mqkay+al2g==");
+				obj.SetMacAlgorithms("hmac-sha2-256,hmac-sha2-512,hmac-sha1,hmac-md5,hmac-ripemd160,hmac-sha1-96,hmac-md5-96,hmac-sha2-256-96,hmac-sha2-512-96,hmac-ripemd160-96,hmac-sha2-256-etm@openssh.com,hmac-sha2-512-etm@openssh.com,hmac-sha2-256-96-etm@openssh.com,hmac-sha2-512-96-etm@openssh.com,umac-64@openssh.com,umac-64-etm@openssh.com,umac-128@openssh.com,umac-128-etm@openssh.com");
 				obj.SetPassword("");
-				((SftpClient.SshTransportBase)obj).SetNextChannelId(22);
-				obj.WriteText("ssh-ed25519,ecdsa-sha2-nistp256,ecdsa-sha2-nistp384,ecdsa-sha2-nistp521,rsa-sha2-256,rsa-sha2-512,ssh-rsa,ssh-ed448,ssh-dss,x509v3-sign-rsa,x509v3-sign-dss");
+				((SftpClient.SshTransportBase)obj).SetSshPort(22);
+				obj.SetPublicKeyAlgorithms("ssh-ed25519,ecdsa-sha2-nistp256,ecdsa-sha2-nistp384,ecdsa-sha2-nistp521,rsa-sha2-256,rsa-sha2-512,ssh-rsa,ssh-ed448,ssh-dss,x509v3-sign-rsa,x509v3-sign-dss");
 				obj.SetUser("");
 				// This stores 60 as the value read back by Timeout, matching its declared default.
 				obj.SetTimeoutUnits(60);
@@ -1438,7 +1438,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					NativeCertificate ret = obj.GetHostKey();
+					NativeCertificate ret = obj.GetAcceptServerHostKey();
 					// Without an accepted host key this returns null. The designer then skips
 					// serializing the property.
 					return ret == null ? null : new Certificate(ret);
@@ -1451,7 +1451,7 @@ namespace nsoftware.RaldaRix {
 				try {
 					// Assigning null clears the accepted host key, leaving the decision to the
 					// server authentication event.
-					obj.SetHostKey(value == null ? null : value.Unwrap());
+					obj.SetAcceptServerHostKey(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1505,7 +1505,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					NativeCertificate ret = obj.GetHostKeyCertificate();
+					NativeCertificate ret = obj.GetSshCert();
 					return ret == null ? null : new Certificate(ret);
 				}
 				catch(SftpClient.EngineException e) {
@@ -1514,7 +1514,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetHostKey(value == null ? null : value.Unwrap());
+					((SftpClient.SshTransportBase)obj).SetSshCert(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1538,7 +1538,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return obj.IsOverwriteEnabled();
+					return obj.GetCompressionAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1546,7 +1546,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetPassword(value);
+					((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1566,7 +1566,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return obj.GetPendingOutput();
+					return obj.GetEncryptionAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1574,7 +1574,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetServerCaKey(value);
+					((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1594,7 +1594,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).IsAuthenticated();
+					return ((SftpClient.SshTransportBase)obj).GetSshHost();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1602,7 +1602,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.SetPendingArgument(value);
+					obj.SetSshHost(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1622,7 +1622,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return obj.GetProtocolVersion();
+					return obj.GetKexAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1630,7 +1630,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.SetRemoteFile(value);
+					obj.SetKexAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1650,7 +1650,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).GetPassword();
+					return ((SftpClient.SshTransportBase)obj).GetMacAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1658,7 +1658,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.SetRootDirectory(value);
+					obj.SetMacAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1706,7 +1706,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).GetAcceptAnyServerCert();
+					return ((SftpClient.SshTransportBase)obj).GetSshPort();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1714,7 +1714,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetNextChannelId(value);
+					((SftpClient.SshTransportBase)obj).SetSshPort(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1734,7 +1734,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return obj.GetFilePermissions();
+					return obj.GetPublicKeyAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1742,7 +1742,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					obj.WriteText(value);
+					obj.SetPublicKeyAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1884,7 +1884,7 @@ namespace nsoftware.RaldaRix {
 		public byte[] DecodePacket(string encodedPacket){
 			RTKCheck();
 			try {
-				return obj.ExecuteCommandOutput(encodedPacket);
+				return obj.DecodePacket(encodedPacket);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -1926,7 +1926,7 @@ namespace nsoftware.RaldaRix {
 		public string EncodePacket(byte[] packet){
 			RTKCheck();
 			try {
-				return obj.DecodeRequestString(packet);
+				return obj.EncodePacket(packet);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2091,7 +2091,7 @@ namespace nsoftware.RaldaRix {
 		public void SendChannelData(string channelId, byte[] data){
 			RTKCheck();
 			try {
-				obj.QueueChannelData(channelId, data);
+				obj.SendChannelData(channelId, data);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");
@@ -2119,7 +2119,7 @@ namespace nsoftware.RaldaRix {
 		public void SendText(string channelId, string text){
 			RTKCheck();
 			try {
-				obj.QueueChannelText(channelId, text);
+				obj.SendChannelText(channelId, text);
 			}
 			catch(SftpClient.EngineException e) {
 				throw new RaldaRixException(e, "SSHClient");

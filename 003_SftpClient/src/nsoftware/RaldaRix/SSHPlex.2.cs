@@ -85,7 +85,7 @@ namespace nsoftware.RaldaRix {
       try {
         syncObj = new object();
         obj = new SftpClient.SecureTransferSession(this, syncObj);
-        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetChannelType(0); obj.SetScpFilePermissions("0600");obj.SetLocalFile(""); obj.SetLocalPort(0); obj.SetOverwrite(false); obj.SetRemoteFileName(""); obj.SetUserAuthMode(2); ((SftpClient.SshTransportBase)obj).SetPassword("none,zlib"); ((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");((SftpClient.SshTransportBase)obj).SetPendingArgument("");((SftpClient.SshClient)obj).SetPassword("");((SftpClient.SshTransportBase)obj).SetNextChannelId(22);obj.SetUser(""); obj.SetStartByte(0L); obj.SetTimeoutUnits(60); 
+        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetChannelType(0); obj.SetScpFilePermissions("0600");obj.SetLocalFile(""); obj.SetLocalPort(0); obj.SetOverwrite(false); obj.SetRemoteFileName(""); obj.SetUserAuthMode(2); ((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib"); ((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");((SftpClient.SshTransportBase)obj).SetSshHost("");((SftpClient.SshClient)obj).SetPassword("");((SftpClient.SshTransportBase)obj).SetSshPort(22);obj.SetUser(""); obj.SetStartByte(0L); obj.SetTimeoutUnits(60); 
       }
       catch(SftpClient.EngineException ) { }
       
@@ -1038,7 +1038,7 @@ if (value == "-") rtk = null; }
     public Certificate SSHAcceptServerHostKey {
       get {
         try {
-          SftpClient.NativeCertificate ret__val = obj.GetHostKey();
+          SftpClient.NativeCertificate ret__val = obj.GetAcceptServerHostKey();
           // The Certificate wrapper is created only when the session holds a key. Otherwise the
           // property is null.
           return ret__val != null ? new Certificate(ret__val) : null;
@@ -1048,7 +1048,7 @@ if (value == "-") rtk = null; }
       }
       set  {
         try {
-          obj.SetHostKey( value != null ? value.Unwrap() : null );
+          obj.SetAcceptServerHostKey( value != null ? value.Unwrap() : null );
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1085,7 +1085,7 @@ if (value == "-") rtk = null; }
     public Certificate SSHCert {
       get {
         try {
-          SftpClient.NativeCertificate ret__val = obj.GetHostKeyCertificate();
+          SftpClient.NativeCertificate ret__val = obj.GetSshCert();
           return ret__val != null ? new Certificate(ret__val) : null;
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
@@ -1094,7 +1094,7 @@ if (value == "-") rtk = null; }
       set  {
         try {
           // Assigning null clears the certificate in the session.
-          ((SftpClient.SshTransportBase)obj).SetHostKey( value != null ? value.Unwrap() : null );
+          ((SftpClient.SshTransportBase)obj).SetSshCert( value != null ? value.Unwrap() : null );
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1111,14 +1111,14 @@ if (value == "-") rtk = null; }
     public string SSHCompressionAlgorithms {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).IsOverwriteEnabled();
+          return ((SftpClient.SshTransportBase)obj).GetCompressionAlgorithms();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetPassword(value);
+          ((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1131,14 +1131,14 @@ if (value == "-") rtk = null; }
     public string SSHEncryptionAlgorithms {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetPendingOutput();
+          return ((SftpClient.SshTransportBase)obj).GetEncryptionAlgorithms();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetServerCaKey(value);
+          ((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1151,14 +1151,14 @@ if (value == "-") rtk = null; }
     public string SSHHost {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).IsAuthenticated();
+          return ((SftpClient.SshTransportBase)obj).GetSshHost();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetPendingArgument(value);
+          ((SftpClient.SshTransportBase)obj).SetSshHost(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1191,14 +1191,14 @@ if (value == "-") rtk = null; }
     public int SSHPort {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetAcceptAnyServerCert();
+          return ((SftpClient.SshTransportBase)obj).GetSshPort();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetNextChannelId(value);
+          ((SftpClient.SshTransportBase)obj).SetSshPort(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1382,7 +1382,7 @@ if (value == "-") rtk = null; }
     public void DoEvents() {
     RTKCheck();
       try {
-        obj.DisposeChannels();
+        obj.PollEvents();
       } catch(SftpClient.EngineException ex) {
         throw new RaldaRixException(ex, "SSHPlex");
       }

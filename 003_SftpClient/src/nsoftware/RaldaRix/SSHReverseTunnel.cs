@@ -77,11 +77,11 @@ namespace nsoftware.RaldaRix {
         // 2 is the integer value of the enum member that SSHAuthMode declares as its default,
         // amPassword.
         obj.SetUserAuthMode(2);
-        ((SshTransportBase)obj).SetPassword("none,zlib");
-        ((SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
-        obj.SetPendingArgument("");
+        ((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+        ((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+        obj.SetSshHost("");
         obj.SetPassword("");
-        ((SshTransportBase)obj).SetNextChannelId(22);
+        ((SshTransportBase)obj).SetSshPort(22);
         obj.SetUser("");
         obj.SetTimeoutUnits(60);
         
@@ -1079,7 +1079,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHAcceptServerHostKey {
       get {
         try {
-          NativeCertificate aa  = ((SshClient)obj).GetHostKey();
+          NativeCertificate aa  = ((SshClient)obj).GetAcceptServerHostKey();
           return aa != null ? new Certificate(aa) : null;
         }
         catch(EngineException ex) {
@@ -1088,7 +1088,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetHostKey(value != null ? value.Unwrap() : null);
+          obj.SetAcceptServerHostKey(value != null ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1143,7 +1143,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHCert {
       get {
         try {
-          NativeCertificate aa = obj.GetHostKeyCertificate();
+          NativeCertificate aa = obj.GetSshCert();
           return aa != null ? new Certificate(aa) : null;
         }
         catch(EngineException ex) {
@@ -1152,7 +1152,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetHostKey(value != null ? value.Unwrap() : null);
+          ((SshTransportBase)obj).SetSshCert(value != null ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1175,7 +1175,7 @@ namespace nsoftware.RaldaRix {
     public String SSHCompressionAlgorithms {
       get {
         try {
-          return obj.IsOverwriteEnabled();
+          return obj.GetCompressionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1183,7 +1183,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetPassword(value);
+          ((SshTransportBase)obj).SetCompressionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1202,7 +1202,7 @@ namespace nsoftware.RaldaRix {
     public String SSHEncryptionAlgorithms {
       get {
         try {
-          return ((SshTransportBase)obj).GetPendingOutput();
+          return ((SshTransportBase)obj).GetEncryptionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1210,7 +1210,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetServerCaKey(value);
+          ((SshTransportBase)obj).SetEncryptionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1229,7 +1229,7 @@ namespace nsoftware.RaldaRix {
     public String SSHHost {
       get {
         try {
-          return ((SshTransportBase)obj).IsAuthenticated();
+          return ((SshTransportBase)obj).GetSshHost();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1237,7 +1237,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetPendingArgument(value);
+          obj.SetSshHost(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1283,7 +1283,7 @@ namespace nsoftware.RaldaRix {
     public Int32 SSHPort {
       get {
         try {
-          return ((SshTransportBase)obj).GetAcceptAnyServerCert();
+          return ((SshTransportBase)obj).GetSshPort();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1291,7 +1291,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetNextChannelId(value);
+          ((SshTransportBase)obj).SetSshPort(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1412,7 +1412,7 @@ namespace nsoftware.RaldaRix {
     public byte[] DecodePacket(string encodedPacket) {
       RTKCheck();
       try {
-        return obj.ExecuteCommandOutput(encodedPacket);
+        return obj.DecodePacket(encodedPacket);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1435,7 +1435,7 @@ namespace nsoftware.RaldaRix {
     public string EncodePacket(byte[] packet) {
       RTKCheck();
       try {
-        return obj.DecodeRequestString(packet);
+        return obj.EncodePacket(packet);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1499,7 +1499,7 @@ namespace nsoftware.RaldaRix {
     public void SendChannelData(String channelId, byte[] data) {
       RTKCheck();
       try {
-        obj.QueueChannelData(channelId, data);
+        obj.SendChannelData(channelId, data);
       }
       catch(EngineException ex) {
         throw new RaldaRixException(ex, "SSHReverseTunnel");

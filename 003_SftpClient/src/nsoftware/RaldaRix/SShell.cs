@@ -94,13 +94,13 @@ obj.SetLocalPort(0);
 // The engine's auth mode is seeded with 2, and SSHAuthMode's DefaultValue is amPassword. Keep the
 // two in step.
 obj.SetUserAuthMode(2);
-((SftpClient.SshTransportBase)obj).SetPassword("none,zlib");
-((SftpClient.SshTransportBase)obj).SetServerCaKey("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 // Host, password and user are seeded with "", matching the DefaultValue of their properties.
 // Timeout is seeded with 0, also matching its DefaultValue.
-obj.SetPendingArgument("");
+obj.SetSshHost("");
 obj.SetPassword("");
-((SftpClient.SshTransportBase)obj).SetNextChannelId(22);
+((SftpClient.SshTransportBase)obj).SetSshPort(22);
 obj.SetUser("");
 obj.SetTimeoutUnits(0);
 
@@ -845,7 +845,7 @@ obj.SetTimeoutUnits(0);
 				try {
 				// A null from the engine is returned as null, so no wrapper is built when no host
 				// key has been set.
-				SftpClient.NativeCertificate pp = obj.GetHostKey();
+				SftpClient.NativeCertificate pp = obj.GetAcceptServerHostKey();
 				return pp == null ? null : new RaldaRix.Certificate(pp);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
@@ -853,7 +853,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					obj.SetHostKey(value == null ? null : value.Unwrap());
+					obj.SetAcceptServerHostKey(value == null ? null : value.Unwrap());
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -900,7 +900,7 @@ obj.SetTimeoutUnits(0);
 		public Certificate SSHCert {
 			get {
 				try {
-				SftpClient.NativeCertificate pp = obj.GetHostKeyCertificate();
+				SftpClient.NativeCertificate pp = obj.GetSshCert();
 				return pp == null ? null : new RaldaRix.Certificate(pp);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
@@ -908,7 +908,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetHostKey(value == null ? null : value.Unwrap());
+					((SftpClient.SshTransportBase)obj).SetSshCert(value == null ? null : value.Unwrap());
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -932,14 +932,14 @@ obj.SetTimeoutUnits(0);
 		public string SSHCompressionAlgorithms {
 			get {
 				try {
-					return (string) obj.IsOverwriteEnabled();
+					return (string) obj.GetCompressionAlgorithms();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetPassword((string) value);
+					((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -955,14 +955,14 @@ obj.SetTimeoutUnits(0);
 		public string SSHEncryptionAlgorithms {
 			get {
 				try {
-					return (string) obj.GetPendingOutput();
+					return (string) obj.GetEncryptionAlgorithms();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetServerCaKey((string) value);
+					((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -978,14 +978,14 @@ obj.SetTimeoutUnits(0);
 		public string SSHHost {
 			get {
 				try {
-					return (string) ((SftpClient.SshTransportBase)obj).IsAuthenticated();
+					return (string) ((SftpClient.SshTransportBase)obj).GetSshHost();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					obj.SetPendingArgument((string) value);
+					obj.SetSshHost((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1024,14 +1024,14 @@ obj.SetTimeoutUnits(0);
 		public int SSHPort {
 			get {
 				try {
-					return (int) ((SftpClient.SshTransportBase)obj).GetAcceptAnyServerCert();
+					return (int) ((SftpClient.SshTransportBase)obj).GetSshPort();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetNextChannelId((int) value);
+					((SftpClient.SshTransportBase)obj).SetSshPort((int) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1136,7 +1136,7 @@ obj.SetTimeoutUnits(0);
 		public byte[] DecodePacket(string encodedPacket) {
 			RTKCheck();
 			try {
-				return (byte[]) obj.ExecuteCommandOutput(encodedPacket);
+				return (byte[]) obj.DecodePacket(encodedPacket);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
@@ -1180,7 +1180,7 @@ obj.SetTimeoutUnits(0);
 		public string EncodePacket(byte[] packet) {
 			RTKCheck();
 			try {
-				return (string) obj.DecodeRequestString(packet);
+				return (string) obj.EncodePacket(packet);
 			} catch (SftpClient.EngineException ce) {
 				throw new RaldaRixException(ce, "SShell");
 			}
