@@ -405,7 +405,7 @@ namespace SftpClient{
           if ( UserBuffer != null) {
             fy = UserBuffer;
             // When a user buffer is in place, the data is copied into it and the owner is told the
-            // length through jin, because the array length no longer matches the data.
+            // length through UserBufferLength, because the array length no longer matches the data.
             Owner.UserBufferLength = iV;
           }
           else fy = new byte[iV];

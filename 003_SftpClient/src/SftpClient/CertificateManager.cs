@@ -1595,7 +1595,7 @@ else {
 
  /// <summary>
  /// Native store-enumeration callback: reports each system store name, and its return value tells
- /// the native enumerator whether to go on; it continues only while izo is null.
+ /// the native enumerator whether to go on; it continues only while PendingSessionError is null.
  /// </summary>
  private bool OnSystemStoreEnumerated (IntPtr pvSystemStore, uint dwFlags, IntPtr pStoreInfo, IntPtr pReserved, IntPtr pvArg) {
   FireStoreList(Marshal.PtrToStringUni(pvSystemStore));

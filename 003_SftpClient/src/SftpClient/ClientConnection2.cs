@@ -5,8 +5,8 @@ namespace SftpClient
 {
     /// <summary>
     /// The sync engine's connection base: owns the TcpSocketClient, which shares this object's lock
-    /// and calls back through BL (connected), BP (disconnected), qD (data in), Br (error), sL (ready
-    /// to send), sd (send would block), qF (data sent) and jin (length of data in a user buffer).
+    /// and calls back through the OnTransport* methods (connected, disconnected, data in, error, ready
+    /// to send, send would block, data sent) and UserBufferLength (length of data in a user buffer).
     /// A connection made from an accepted socket is the server side (IsClient is false).
     /// </summary>
     internal abstract partial class ClientConnection2 : RecordingSession
@@ -48,7 +48,7 @@ namespace SftpClient
 
         internal bool IsClient() { return isClient; }
         // The Firewall settings: with a proxy type and host, a client connects to the proxy (ChangeConnection) and
-        // runs its handshake there (ConnectThroughFirewall, from BL) before the SSH layer sees the connection.
+        // runs its handshake there (ConnectThroughFirewall, from OnTransportConnected) before the SSH layer sees the connection.
         public FirewallSettings2 GetFirewall() { return firewall; }
         public void SetFirewall(FirewallSettings2 value) { firewall = value ?? new FirewallSettings2(); }
         internal bool UsesFirewall() { return firewall.GetProxyType() != 0 && firewall.GetHost().Length > 0; }
@@ -99,7 +99,7 @@ namespace SftpClient
         public virtual void CloseChannel() { WaitForCompletion(); }
         public virtual void Cancel() { WaitForCompletion(); }
 
-        // Received data waits for the active thread (RunProcessing), so a wait's N() hands it on here.
+        // Received data waits for the active thread (RunProcessing), so a wait's CheckPendingErrorsAndEvents() hands it on here.
         protected internal override void ProcessEvents() { lock (izr) ((BufferedSocketConnection)Transport).ProcessReceive(); }
 
         // The components' DoEvents.
@@ -208,7 +208,7 @@ namespace SftpClient
         }
 
         // Reads one line (without its line end) in single-line mode. Processing is let through for
-        // one line at a time (qD pauses it again), so what follows the line stays buffered until
+        // one line at a time (OnTransportDataIn pauses it again), so what follows the line stays buffered until
         // the caller leaves single-line mode or accepts data.
         protected internal string ReadLine(int maxLength)
         {
@@ -439,7 +439,7 @@ namespace SftpClient
 
         internal void OnTransportError(EngineException error) { FireError(error.GetCode(), error.Message); }
         internal void OnTransportReadyToSend() { readyToSend = true; OnReadyToSend(); }
-        // A send that would block: the writer learns it from error 135 and waits for sL.
+        // A send that would block: the writer learns it from error 135 and waits for OnTransportReadyToSend.
         internal void OnTransportWouldBlock() { readyToSend = false; }
         // Data written to the socket; RecordScriptCommand has already logged it.
         internal void OnTransportDataSent(int count, byte[] data) {}

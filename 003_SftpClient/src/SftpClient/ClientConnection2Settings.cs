@@ -92,7 +92,7 @@ namespace SftpClient
         public byte[] GetHostKey() { return hostKey; }
         public void SetHostKey(byte[] value) { hostKey = value ?? ICharsetProvider.EmptyBytes; }
 
-        // SSL is on when a start mode other than none is set (VR).
+        // SSL is on when a start mode other than none is set (UsesSsl).
         public bool IsSslEnabled() { return sslStartMode != 3; }
         internal bool UsesSsl() { return IsSslEnabled(); }
         // The start mode in effect: automatic (0) acts as implicit (1).

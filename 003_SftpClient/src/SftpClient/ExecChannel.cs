@@ -205,7 +205,7 @@ internal abstract class ExecChannel : SshClient {
           total += count;
           LogInfo("[StdInFile] " + total + " bytes sent for \"" + fileName + "\".");
 
-          // An error recorded in izo while a chunk was being sent stops the file early without
+          // An error recorded in PendingSessionError while a chunk was being sent stops the file early without
           // throwing.
           if (PendingSessionError != null) {
             LogInfo("[StdInFile] " + PendingSessionError.J());

@@ -70,7 +70,7 @@ namespace SftpClient {
 
     public void I(Exception error) { SetError(error); }
     public void CheckPendingErrorsAndEvents() { ThrowPendingErrors(); ProcessEvents(); }
-    /// <summary>Handles input that waits for this thread (a wait's N()); ClientConnection2 hands on its socket's.</summary>
+    /// <summary>Handles input that waits for this thread (a wait's CheckPendingErrorsAndEvents()); ClientConnection2 hands on its socket's.</summary>
     protected internal virtual void ProcessEvents() {}
     public int h(string first, string second) { return CompareIgnoreCase(first, second); }
 

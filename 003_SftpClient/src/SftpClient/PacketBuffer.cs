@@ -296,7 +296,6 @@ namespace SftpClient
 		public void WriteRandom(int count)
 		{
 			EnsureCapacity(count);
-			// Despite the name, this pads with random bytes, not zeros.
 			CryptoDispatcher.FillRandomBytes(data, this.position, count);
 			this.position += count;
 			dataLength += count;

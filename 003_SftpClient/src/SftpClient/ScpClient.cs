@@ -818,7 +818,7 @@ internal sealed class ScpClient : SshClient {
 
             if (PendingSessionError != null) {
               // Error 201, or any error in a single-file download, ends the download here; other
-              // per-file errors left in izo are cleared when the next entry starts.
+              // per-file errors left in PendingSessionError are cleared when the next entry starts.
               if (PendingSessionError.S() == 201 || !multiple) {
                 throw PendingSessionError;
               }
@@ -1028,7 +1028,7 @@ internal sealed class ScpClient : SshClient {
         }
       } catch (System.IO.IOException ex) {
         string message = "Cannot write LocalFile: " + EngineException.e(ex);
-        // The write error is left in izo for the download loop, which checks izo while it waits,
+        // The write error is left in PendingSessionError for the download loop, which checks it while it waits,
         // because throwing here would not reach that loop.
         PendingSessionError = new EngineException(304, message);
         expectingData = false;
