@@ -43,7 +43,7 @@ namespace SftpClient
             }
             PacketBuffer random = new PacketBuffer();
             random.WriteLong32(ClockSource.y() / 1000L);
-            random.WriteZeros(28);
+            random.WriteRandom(28);
             if (isClient)
             {
                 context.MasterSecret = random.ToArray();

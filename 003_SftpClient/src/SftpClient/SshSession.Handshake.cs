@@ -90,8 +90,8 @@ namespace SftpClient
 
             /* Construct SSH_MSG_KEXINIT for algorithm negotiation meta-packet. */
             packet = CreateMessage(20);
-            // Sixteen zero bytes fill the cookie field at the start of SSH_MSG_KEXINIT.
-            packet.WriteZeros(16);
+            // Sixteen random bytes fill the cookie field at the start of SSH_MSG_KEXINIT.
+            packet.WriteRandom(16);
             packet.WriteString(clientAlgorithms);
             packet.WriteString(firstNameList);
             packet.WriteString(secondNameList);
