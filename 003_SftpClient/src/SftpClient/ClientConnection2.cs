@@ -58,7 +58,7 @@ namespace SftpClient
         public virtual bool IsConnected()
         {
             lock (izr) {
-                return connected && ((BufferedSocketConnection)Transport).GetConnectedSocket() != null;
+                return connected && Transport.GetConnectedSocket() != null;
             }
         }
 
@@ -100,7 +100,7 @@ namespace SftpClient
         public virtual void Cancel() { WaitForCompletion(); }
 
         // Received data waits for the active thread (RunProcessing), so a wait's CheckPendingErrorsAndEvents() hands it on here.
-        protected internal override void ProcessEvents() { lock (izr) ((BufferedSocketConnection)Transport).ProcessReceive(); }
+        protected internal override void ProcessEvents() { lock (izr) Transport.ProcessReceive(); }
 
         // The components' DoEvents.
         public virtual void PollEvents() { PollEvents(0); }
@@ -164,7 +164,7 @@ namespace SftpClient
         {
             lock (izr) {
                 noDelay = value;
-                Socket socket = (Socket)((BufferedSocketConnection)Transport).GetConnectedSocket();
+                Socket socket = (Socket)Transport.GetConnectedSocket();
                 if (socket != null) socket.NoDelay = value;
             }
         }
@@ -181,16 +181,16 @@ namespace SftpClient
             Transport.SetSuppressed(value);
             if (!value && acceptData) Transport.SetProcessing(true);
         }
-        public bool IsSingleLineMode() { return ((BufferedSocketConnection)Transport).IsLineMode(); }
+        public bool IsSingleLineMode() { return Transport.IsLineMode(); }
         public void SetEol(byte[] value) { Transport.SetTerminator(value); }
         public void SetEol(byte[] value, int offset, int length) { SetEol(StringHelper.CopyRange(value, offset, length)); }
-        public byte[] GetEol() { return ((BufferedSocketConnection)Transport).GetTerminator(); }
+        public byte[] GetEol() { return Transport.GetTerminator(); }
         public bool GetAcceptData() { return acceptData; }
         // MaxLineLength: how much is gathered while no line end is found.
         public int GetMaxLineLength() { return ((BufferedSocketConnection)Transport).GetBufferSize(); }
-        public void SetMaxLineLength(int value) { ((BufferedSocketConnection)Transport).SetBufferSize(value); }
+        public void SetMaxLineLength(int value) { Transport.SetBufferSize(value); }
         // RecordLength: the size of the blocks handed to ProcessInput (0: whatever has arrived).
-        public int GetRecordLength() { return ((BufferedSocketConnection)Transport).GetReadLimit(); }
+        public int GetRecordLength() { return Transport.GetReadLimit(); }
         public bool GetReadyToSend() { return readyToSend; }
 
         // Sending.
@@ -199,7 +199,7 @@ namespace SftpClient
         protected internal void WriteBuffered(byte[] data, int mode) { Transport.SendChunk(data, 0, data.Length, mode); }
         // Throws error 135 when the socket cannot take the data now; GetBytesSent tells how much went.
         protected internal void WriteNonBlocking(byte[] data, int offset, int length) { Transport.SendInternal(data, offset, length, 1, false); }
-        protected internal int GetBytesSent() { return ((BufferedSocketConnection)Transport).GetPendingLength(); }
+        protected internal int GetBytesSent() { return Transport.GetPendingLength(); }
 
         protected internal void WriteLine(string line)
         {
@@ -309,7 +309,7 @@ namespace SftpClient
         // other type). Each reply is read off the socket before the SSH layer sees any data; a refusal is error 118.
         private void ConnectThroughFirewall()
         {
-            Socket socket = (Socket)((BufferedSocketConnection)Transport).GetConnectedSocket();
+            Socket socket = (Socket)Transport.GetConnectedSocket();
             socket.ReceiveTimeout = TimeoutUnits * MillisPerUnit;
             byte[] user = StringHelper.GetBytes(firewall.GetUser()), password = StringHelper.GetBytes(firewall.GetPassword());
             byte[] port = { (byte)(remotePort >> 8), (byte)remotePort }, reply;

@@ -405,14 +405,14 @@ _sshEvents = null;
     }
     else if ( request.a( "PreferredDHGroupBits" ) ) {
       if ( request.U() ) {
-          return ((SshTransportBase)this)._dhMinSize.ToString() ?? "";
+          return _dhMinSize.ToString() ?? "";
       } else {
           base._dhMinSize = SshAlgorithms.NormalizeKeySize( request.V() );
       }
     }
     else if ( request.a( "MaxDHGroupBits" ) ) {
       if ( request.U() ) {
-          return ((SshTransportBase)this)._dhMaxSize.ToString() ?? "";
+          return _dhMaxSize.ToString() ?? "";
       } else {
           base._dhMaxSize = SshAlgorithms.NormalizeMaxKeySize( request.V() );
       }
@@ -427,7 +427,7 @@ _sshEvents = null;
     else if ( request.a( "UpdateTerminalSize" ) && !request.U() ) {
         string[] parts = StringHelper.hh( request.P(), "," );
         if ( parts.Length == 4 ) {
-          SendWindowChange( GetChannel(parts[0]), (int)StringHelper.AR( parts[1] ), (int)StringHelper.AR( parts[2] ), ( ((ICharsetProvider)this).h( parts[3], "true" ) ) == 0 );
+          SendWindowChange( GetChannel(parts[0]), (int)StringHelper.AR( parts[1] ), (int)StringHelper.AR( parts[2] ), ( h( parts[3], "true" ) ) == 0 );
         }
     }
     else if ( request.a( "SignedSSHCert" ) ) {
@@ -1609,7 +1609,7 @@ public override void SendVersionString( string value ) {
     request.Vc( service );
     request.X( true );
     if ( ( parameter != null ) && ( parameter.Length > 0 ) ) {
-      request.Q( parameter, ((ICharsetProvider)this).D() );
+      request.Q( parameter, D() );
     }
 
     ByteReader response = SendAndWait( request, new byte[] { 99, 100 } );

@@ -1078,7 +1078,7 @@ namespace SftpClient
         }
         public void SendChannelText(string channelId, string text)
         {
-            SendChannelData(channelId, StringHelper.GetBytes(text, ((ICharsetProvider)this).GetCharset()));
+            SendChannelData(channelId, StringHelper.GetBytes(text, GetCharset()));
         }
         public void SendChannelBytes(string channelId, byte[] data)
         {

@@ -76,14 +76,14 @@ namespace nsoftware.RaldaRix {
 		public string Eol {
 			get {
 				try {
-					return global::SftpClient.TextDecoder2.GetString(obj.GetEol(), ((ICharsetProvider)obj).GetCharset());
+					return global::SftpClient.TextDecoder2.GetString(obj.GetEol(), obj.GetCharset());
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetEol(TextDecoder2.GetBytes(value, ((ICharsetProvider)obj).GetCharset()));
+					obj.SetEol(TextDecoder2.GetBytes(value, obj.GetCharset()));
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -110,7 +110,7 @@ namespace nsoftware.RaldaRix {
 					// The getter reads through a cast to RecordingSession while the setter goes
 					// through the interface, so reading throws InvalidCastException when the
 					// engine object is not a RecordingSession.
-					return ((RecordingSession)obj).GetPollInterval();
+					return obj.GetPollInterval();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -213,7 +213,7 @@ namespace nsoftware.RaldaRix {
 				try {
 					// Same cast pattern as IdleTimeout: reading requires the engine object to be a
 					// RecordingSession, but writing does not.
-					return ((RecordingSession)obj).GetTimeoutUnits();
+					return obj.GetTimeoutUnits();
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
@@ -250,14 +250,14 @@ namespace nsoftware.RaldaRix {
 		public string UserData {
 			get {
 				try {
-					return global::SftpClient.TextDecoder2.GetString(obj.GetUserData(), ((ICharsetProvider)obj).GetCharset());
+					return global::SftpClient.TextDecoder2.GetString(obj.GetUserData(), obj.GetCharset());
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}
 			}
 			set {
 				try {
-					obj.SetUserData(TextDecoder2.GetBytes(value, ((ICharsetProvider)obj).GetCharset()));
+					obj.SetUserData(TextDecoder2.GetBytes(value, obj.GetCharset()));
 				} catch (global::SftpClient.EngineException e) {
 					throw new RaldaRixException(e);
 				}

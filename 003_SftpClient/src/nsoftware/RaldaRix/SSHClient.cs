@@ -82,13 +82,13 @@ namespace nsoftware.RaldaRix {
 				obj.SetLocalPort(0);
 				// This mode value matches the amPassword default declared on SSHAuthMode.
 				obj.SetUserAuthMode(2);
-				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetCompressionAlgorithms("none,zlib");
+				obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 				obj.SetSshHost("");
 				obj.SetKexAlgorithms("curve25519-sha256,curve25519-sha256@libssh.org,diffie-hellman-group-exchange-sha256,diffie-hellman-group14-sha256,diffie-hellman-group16-sha512,diffie-hellman-group18-sha512,ecdh-sha2-nistp256,ecdh-sha2-nistp384,ecdh-sha2-nistp521,diffie-hellman-group-exchange-sha1,diffie-hellman-group14-sha1,diffie-hellman-group1-sha1,gss-group14-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group16-sha512-toWM5Slw5Ew8Mqkay+al2g==,gss-nistp256-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-curve25519-sha256-toWM5Slw5Ew8Mqkay+al2g==,gss-group14-sha1-toWM5Slw5Ew8Mqkay+al2g==,gss-gex-sha1-toWM5Slw5Ew8Mqkay+al2g==");
 				obj.SetMacAlgorithms("hmac-sha2-256,hmac-sha2-512,hmac-sha1,hmac-md5,hmac-ripemd160,hmac-sha1-96,hmac-md5-96,hmac-sha2-256-96,hmac-sha2-512-96,hmac-ripemd160-96,hmac-sha2-256-etm@openssh.com,hmac-sha2-512-etm@openssh.com,hmac-sha2-256-96-etm@openssh.com,hmac-sha2-512-96-etm@openssh.com,umac-64@openssh.com,umac-64-etm@openssh.com,umac-128@openssh.com,umac-128-etm@openssh.com");
 				obj.SetPassword("");
-				((SftpClient.SshTransportBase)obj).SetSshPort(22);
+				obj.SetSshPort(22);
 				obj.SetPublicKeyAlgorithms("ssh-ed25519,ecdsa-sha2-nistp256,ecdsa-sha2-nistp384,ecdsa-sha2-nistp521,rsa-sha2-256,rsa-sha2-512,ssh-rsa,ssh-ed448,ssh-dss,x509v3-sign-rsa,x509v3-sign-dss");
 				obj.SetUser("");
 				// This stores 60 as the value read back by Timeout, matching its declared default.
@@ -1282,7 +1282,7 @@ namespace nsoftware.RaldaRix {
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public object SyncRoot
 		{
-			get { return ((SftpClient.ICharsetProvider) obj).GetSyncRoot(); }
+			get { return obj.GetSyncRoot(); }
 			// The engine stores the new root itself; the getter reads it back from the engine, not
 			// from a field here.
 			set { obj.SetSyncRoot(value); }
@@ -1514,7 +1514,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetSshCert(value == null ? null : value.Unwrap());
+					obj.SetSshCert(value == null ? null : value.Unwrap());
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1546,7 +1546,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
+					obj.SetCompressionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1574,7 +1574,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
+					obj.SetEncryptionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1594,7 +1594,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).GetSshHost();
+					return obj.GetSshHost();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1650,7 +1650,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).GetMacAlgorithms();
+					return obj.GetMacAlgorithms();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1706,7 +1706,7 @@ namespace nsoftware.RaldaRix {
 		{
 			get {
 				try {
-					return ((SftpClient.SshTransportBase)obj).GetSshPort();
+					return obj.GetSshPort();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
@@ -1714,7 +1714,7 @@ namespace nsoftware.RaldaRix {
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetSshPort(value);
+					obj.SetSshPort(value);
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SSHClient");
