@@ -58,7 +58,7 @@ internal static class SshJobs
         engine.SetUser(user);
         if (withKey)
         {
-            ((SshTransportBase)engine).SetSshCert(Engines.Key(secret));
+            engine.SetSshCert(Engines.Key(secret));
             engine.SetUserAuthMode(3);
         }
         else

@@ -214,11 +214,11 @@ internal static class Engines
     {
         obj.SetLocalPort(0);
         obj.SetUserAuthMode(2);
-        ((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-        ((SshTransportBase)obj).SetEncryptionAlgorithms(Ciphers);
-        ((SshTransportBase)obj).SetSshHost("");
+        obj.SetCompressionAlgorithms("none,zlib");
+        obj.SetEncryptionAlgorithms(Ciphers);
+        obj.SetSshHost("");
         obj.SetPassword("");
-        ((SshTransportBase)obj).SetSshPort(22);
+        obj.SetSshPort(22);
         obj.SetUser("");
         obj.SetTimeoutUnits(timeout);
     }
