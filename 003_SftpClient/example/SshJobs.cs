@@ -387,7 +387,7 @@ internal static class SshJobs
             (sftp.StandardOutput.ReadToEnd() + sftp.StandardError.ReadToEnd()).Replace("\n", " | "));
         Print("put arrived byte-identical: " + (File.Exists(Path.Combine(root, "uploaded.bin")) && Same(up, Path.Combine(root, "uploaded.bin"))));
         Print("got served.txt: " + (File.Exists(got) ? File.ReadAllText(got).Trim() : "(missing)"));
-        ((ConnectionListener)server).Shutdown();                                 // Shutdown
+        server.Shutdown();                                 // Shutdown
         server.Deactivate();                                                     // StopListening
     }
 

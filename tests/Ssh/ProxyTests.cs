@@ -36,7 +36,7 @@ namespace Tests.Ssh
         public void SftpLogsOnAndListsThroughEachProxyType(int line)
         {
             LogonThrough(Firewalls[line]);
-            var socket = (Socket)((BufferedSocketConnection)sftp.Transport).GetConnectedSocket();
+            var socket = (Socket)sftp.Transport.GetConnectedSocket();
             Assert.Equal(sftp.GetFirewall().GetPort(), ((IPEndPoint)socket.RemoteEndPoint).Port);   // the engine's peer is the proxy
             sftp.RequestDirectoryListing();
             Assert.Contains("..", owner.Listing);

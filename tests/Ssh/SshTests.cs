@@ -403,7 +403,7 @@ namespace Tests.Ssh
             }
             finally
             {
-                ((ConnectionListener)server).Shutdown();
+                server.Shutdown();
                 server.Deactivate();
             }
         }

@@ -201,7 +201,7 @@ namespace nsoftware.RaldaRix {
         CertMgrCertChainEventArgs e = new CertMgrCertChainEventArgs();
         // The charset is copied into the args so string fields decode the same way the component's
         // properties do.
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -237,7 +237,7 @@ namespace nsoftware.RaldaRix {
     public void FireCertList(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, bool hasPrivateKey) {
       if (OnCertList != null) {
         CertMgrCertListEventArgs e = new CertMgrCertListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -266,7 +266,7 @@ namespace nsoftware.RaldaRix {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         CertMgrErrorEventArgs e = new CertMgrErrorEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         
@@ -293,7 +293,7 @@ namespace nsoftware.RaldaRix {
     public void FireKeyList(string keyContainer, int keyType, string algId, int keyLen) {
       if (OnKeyList != null) {
         CertMgrKeyListEventArgs e = new CertMgrKeyListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._KeyContainer = keyContainer;
         e._KeyType = keyType;
         e._AlgId = algId;
@@ -321,7 +321,7 @@ namespace nsoftware.RaldaRix {
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) {
         CertMgrLogEventArgs e = new CertMgrLogEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -348,7 +348,7 @@ namespace nsoftware.RaldaRix {
     public void FireStoreList(string certStore) {
       if (OnStoreList != null) {
         CertMgrStoreListEventArgs e = new CertMgrStoreListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._CertStore = certStore;
         
         try {
@@ -428,7 +428,7 @@ namespace nsoftware.RaldaRix {
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [DescriptionAttribute("Gets or sets an object that can be used to synchronize access to this component.")]
     public Object SyncRoot { 
-      get { return ((ICharsetProvider)obj).GetSyncRoot(); }
+      get { return obj.GetSyncRoot(); }
       set { obj.SetSyncRoot(value); }
     }
 
@@ -517,7 +517,7 @@ namespace nsoftware.RaldaRix {
       // engine's current charset, so changing the charset changes how existing bytes read back.
       get {
         try {
-          return TextDecoder2.Decode(obj.GetStoreContent(), ((ICharsetProvider)obj).GetCharset());
+          return TextDecoder2.Decode(obj.GetStoreContent(), obj.GetCharset());
         }
         catch (EngineException ex) {
           throw new RaldaRixException(ex, "CertMgr");
@@ -525,7 +525,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          obj.SetStoreContent(TextDecoder2.Encode(value, ((ICharsetProvider)obj).GetCharset()));
+          obj.SetStoreContent(TextDecoder2.Encode(value, obj.GetCharset()));
         }
         catch (EngineException ex) {
           throw new RaldaRixException(ex, "CertMgr");
@@ -618,7 +618,7 @@ namespace nsoftware.RaldaRix {
     public string ExportedCert { 
       get {
         try {
-          return TextDecoder2.Decode(obj.GetExportedCertData(), ((ICharsetProvider)obj).GetCharset());
+          return TextDecoder2.Decode(obj.GetExportedCertData(), obj.GetCharset());
         }
         catch (EngineException ex) {
           throw new RaldaRixException(ex, "CertMgr");

@@ -76,11 +76,11 @@ namespace nsoftware.RaldaRix
 				obj.SetRemoteFile("");
 				obj.SetRemotePath("");
 				obj.SetUserAuthMode(2);
-				((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-				((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetCompressionAlgorithms("none,zlib");
+				obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 				obj.SetSshHost("");
 				obj.SetPassword("");
-				((SshTransportBase)obj).SetSshPort(22);
+				obj.SetSshPort(22);
 				obj.SetUser("");
 				obj.SetTimeoutUnits(60);
 			} catch (EngineException) {
@@ -201,7 +201,7 @@ namespace nsoftware.RaldaRix
 				// Every Fire method checks for subscribers first, so no args are built when
 				// nothing listens. The args take the client's charset so that string values are
 				// decoded the same way as the client's data.
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._StatusCode = statusCode;
 				args._Description = description;
 				try {
@@ -226,7 +226,7 @@ namespace nsoftware.RaldaRix
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 			if (OnConnectionStatus != null) {
 				SCPConnectionStatusEventArgs args = new SCPConnectionStatusEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._ConnectionEvent = connectionEvent;
 				args._StatusCode = statusCode;
 				args._Description = description;
@@ -249,7 +249,7 @@ namespace nsoftware.RaldaRix
 		public void FireDisconnected(int statusCode, string description) {
 			if (OnDisconnected != null) {
 				SCPDisconnectedEventArgs args = new SCPDisconnectedEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._StatusCode = statusCode;
 				args._Description = description;
 				try {
@@ -271,7 +271,7 @@ namespace nsoftware.RaldaRix
 		public void FireEndTransfer(int direction, string localFile, string remoteFile, string remotePath) {
 			if (OnEndTransfer != null) {
 				SCPEndTransferEventArgs args = new SCPEndTransferEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._Direction = direction;
 				args._LocalFile = localFile;
 				args._RemoteFile = remoteFile;
@@ -295,7 +295,7 @@ namespace nsoftware.RaldaRix
 		public void FireError(int errorCode, string description, string localFile, string remoteFile, string remotePath) {
 			if (OnError != null) {
 				SCPErrorEventArgs args = new SCPErrorEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._ErrorCode = errorCode;
 				args._Description = description;
 				args._LocalFile = localFile;
@@ -321,7 +321,7 @@ namespace nsoftware.RaldaRix
 		public void FireLog(int logLevel, string message, string logType) {
 			if (OnLog != null) {
 				SCPLogEventArgs args = new SCPLogEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._LogLevel = logLevel;
 				args._Message = message;
 				args._LogType = logType;
@@ -344,7 +344,7 @@ namespace nsoftware.RaldaRix
 		public void FireSSHCustomAuth(string[] packet) {
 			if (OnSSHCustomAuth != null) {
 				SCPSSHCustomAuthEventArgs args = new SCPSSHCustomAuthEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				// packet must contain at least one element. Its first slot is both the input and
 				// the output.
 				args._Packet = packet[0];
@@ -371,7 +371,7 @@ namespace nsoftware.RaldaRix
 		public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) {
 			if (OnSSHKeyboardInteractive != null) {
 				SCPSSHKeyboardInteractiveEventArgs args = new SCPSSHKeyboardInteractiveEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._Name = name;
 				args._Instructions = instructions;
 				args._Prompt = prompt;
@@ -400,7 +400,7 @@ namespace nsoftware.RaldaRix
 		public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (OnSSHServerAuthentication != null) {
 				SCPSSHServerAuthenticationEventArgs args = new SCPSSHServerAuthenticationEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._HostKeyB = hostKey;
 				args._Fingerprint = fingerprint;
 				args._KeyAlgorithm = keyAlgorithm;
@@ -433,7 +433,7 @@ namespace nsoftware.RaldaRix
 		public void FireSSHStatus(string message) {
 			if (OnSSHStatus != null) {
 				SCPSSHStatusEventArgs args = new SCPSSHStatusEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._Message = message;
 				try {
 					if (invoker != null && invoker != SynchronizationContext.Current) {
@@ -454,7 +454,7 @@ namespace nsoftware.RaldaRix
 		public void FireStartTransfer(int direction, string localFile, string remoteFile, string remotePath, string[] filePermissions) {
 			if (OnStartTransfer != null) {
 				SCPStartTransferEventArgs args = new SCPStartTransferEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._Direction = direction;
 				args._LocalFile = localFile;
 				args._RemoteFile = remoteFile;
@@ -484,7 +484,7 @@ namespace nsoftware.RaldaRix
 		public void FireTransfer(int direction, string localFile, string remoteFile, string remotePath, long bytesTransferred, int percentDone, byte[] text) {
 			if (OnTransfer != null) {
 				SCPTransferEventArgs args = new SCPTransferEventArgs();
-				args.Charset = ((ICharsetProvider)obj).GetCharset();
+				args.Charset = obj.GetCharset();
 				args._Direction = direction;
 				args._LocalFile = localFile;
 				args._RemoteFile = remoteFile;
@@ -573,7 +573,7 @@ namespace nsoftware.RaldaRix
 			// Reads and writes the client's lock object. This is separate from syncObj, which
 			// serializes marshalled events.
 			get {
-				return ((ICharsetProvider)obj).GetSyncRoot();
+				return obj.GetSyncRoot();
 			}
 			set {
 				obj.SetSyncRoot(value);
@@ -853,7 +853,7 @@ namespace nsoftware.RaldaRix
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetSshCert(value != null ? value.Unwrap() : null);
+					obj.SetSshCert(value != null ? value.Unwrap() : null);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -873,14 +873,14 @@ namespace nsoftware.RaldaRix
 		public string SSHCompressionAlgorithms {
 			get {
 				try {
-					return ((SshTransportBase)obj).GetCompressionAlgorithms();
+					return obj.GetCompressionAlgorithms();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetCompressionAlgorithms(value);
+					obj.SetCompressionAlgorithms(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -902,7 +902,7 @@ namespace nsoftware.RaldaRix
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetEncryptionAlgorithms(value);
+					obj.SetEncryptionAlgorithms(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -917,7 +917,7 @@ namespace nsoftware.RaldaRix
 		public string SSHHost {
 			get {
 				try {
-					return ((SshTransportBase)obj).GetSshHost();
+					return obj.GetSshHost();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -939,7 +939,7 @@ namespace nsoftware.RaldaRix
 		public string SSHPassword {
 			get {
 				try {
-					return ((SshClient)obj).GetPassword();
+					return obj.GetPassword();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -961,14 +961,14 @@ namespace nsoftware.RaldaRix
 		public int SSHPort {
 			get {
 				try {
-					return ((SshTransportBase)obj).GetSshPort();
+					return obj.GetSshPort();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
 			}
 			set {
 				try {
-					((SshTransportBase)obj).SetSshPort(value);
+					obj.SetSshPort(value);
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}
@@ -1005,7 +1005,7 @@ namespace nsoftware.RaldaRix
 		public int Timeout {
 			get {
 				try {
-					return ((RecordingSession)obj).GetTimeoutUnits();
+					return obj.GetTimeoutUnits();
 				} catch (EngineException ex) {
 					throw new RaldaRixException(ex, "SCP");
 				}

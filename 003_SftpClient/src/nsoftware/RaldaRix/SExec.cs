@@ -99,11 +99,11 @@ namespace nsoftware.RaldaRix {
 				obj.o("9045");
 				obj.SetLocalPort(0);
 				obj.SetUserAuthMode(2);
-				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+				obj.SetCompressionAlgorithms("none,zlib");
+				obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 				obj.SetSshHost("");
 				obj.SetPassword("");
-				((SftpClient.SshTransportBase)obj).SetSshPort(22);
+				obj.SetSshPort(22);
 				obj.SetUser("");
 				obj.SetTimeoutUnits(60);
 			}
@@ -242,7 +242,7 @@ namespace nsoftware.RaldaRix {
 				
 					// The Charset is taken from the engine each time an event fires, so a later
 					// change to the charset applies to the next event.
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._StatusCode = statusCode;
 					e._Description = description;
 
@@ -281,7 +281,7 @@ namespace nsoftware.RaldaRix {
 			if (OnConnectionStatus != null) {
 					SExecConnectionStatusEventArgs e = new SExecConnectionStatusEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._ConnectionEvent = connectionEvent;
 					e._StatusCode = statusCode;
 					e._Description = description;
@@ -315,7 +315,7 @@ namespace nsoftware.RaldaRix {
 			if (OnDisconnected != null) {
 					SExecDisconnectedEventArgs e = new SExecDisconnectedEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._StatusCode = statusCode;
 					e._Description = description;
 
@@ -348,7 +348,7 @@ namespace nsoftware.RaldaRix {
 			if (OnError != null) {
 					SExecErrorEventArgs e = new SExecErrorEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._ErrorCode = errorCode;
 					e._Description = description;
 
@@ -381,7 +381,7 @@ namespace nsoftware.RaldaRix {
 			if (OnLog != null) {
 					SExecLogEventArgs e = new SExecLogEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._LogLevel = logLevel;
 					e._Message = message;
 					e._LogType = logType;
@@ -415,7 +415,7 @@ namespace nsoftware.RaldaRix {
 			if (OnSSHCustomAuth != null) {
 					SExecSSHCustomAuthEventArgs e = new SExecSSHCustomAuthEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					// Only element 0 is read and written. The caller must pass an array with at
 					// least one element.
 					e._Packet = packet[0];
@@ -453,7 +453,7 @@ namespace nsoftware.RaldaRix {
 			if (OnSSHKeyboardInteractive != null) {
 					SExecSSHKeyboardInteractiveEventArgs e = new SExecSSHKeyboardInteractiveEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._Name = name;
 					e._Instructions = instructions;
 					e._Prompt = prompt;
@@ -492,7 +492,7 @@ namespace nsoftware.RaldaRix {
 			if (OnSSHServerAuthentication != null) {
 					SExecSSHServerAuthenticationEventArgs e = new SExecSSHServerAuthenticationEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._HostKeyB = hostKey;
 					e._Fingerprint = fingerprint;
 					e._KeyAlgorithm = keyAlgorithm;
@@ -533,7 +533,7 @@ namespace nsoftware.RaldaRix {
 			if (OnSSHStatus != null) {
 					SExecSSHStatusEventArgs e = new SExecSSHStatusEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._Message = message;
 
 				try {
@@ -565,7 +565,7 @@ namespace nsoftware.RaldaRix {
 			if (OnStderr != null) {
 					SExecStderrEventArgs e = new SExecStderrEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._TextB = text;
 
 				try {
@@ -597,7 +597,7 @@ namespace nsoftware.RaldaRix {
 			if (OnStdout != null) {
 					SExecStdoutEventArgs e = new SExecStdoutEventArgs();
 				
-					e.Charset= ((SftpClient.ICharsetProvider)obj).D();
+					e.Charset= obj.D();
 					e._TextB = text;
 
 				try {
@@ -706,7 +706,7 @@ namespace nsoftware.RaldaRix {
 		    {
 			    // SyncRoot is stored in the engine and is a separate object from the private
 			    // syncObj used for marshalling events.
-			    return ((SftpClient.ICharsetProvider)obj).o();
+			    return obj.o();
 		    }
 
 		    set
@@ -965,7 +965,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetSshCert(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
+				obj.SetSshCert(value==null?(SftpClient.NativeCertificate)null:value.Unwrap());
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -997,7 +997,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
+				obj.SetCompressionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1026,7 +1026,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
+				obj.SetEncryptionAlgorithms(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1046,7 +1046,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.SshTransportBase)obj).GetSshHost();
+				return obj.GetSshHost();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1104,7 +1104,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.SshTransportBase)obj).GetSshPort();
+				return obj.GetSshPort();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1113,7 +1113,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				((SftpClient.SshTransportBase)obj).SetSshPort(value);
+				obj.SetSshPort(value);
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1133,7 +1133,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.SshClient)obj).GetUser();
+				return obj.GetUser();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}
@@ -1162,7 +1162,7 @@ namespace nsoftware.RaldaRix {
 			{
 				try
 				{
-				return ((SftpClient.RecordingSession)obj).GetTimeoutUnits();
+				return obj.GetTimeoutUnits();
 				}
 				catch(SftpClient.EngineException e)
 				{	throw new RaldaRixException(e, "SExec");}

@@ -66,16 +66,16 @@ namespace nsoftware.RaldaRix {
         
         obj.SetRemoteFile2("");
         
-        ((SshClient)obj).SetUserAuthMode(2);
+        obj.SetUserAuthMode(2);
         
-        ((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
+        obj.SetCompressionAlgorithms("none,zlib");
         
-        ((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+        obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
         
-        ((SshTransportBase)obj).SetSshHost(""); 
+        obj.SetSshHost(""); 
         obj.SetPassword("");
         
-        ((SshTransportBase)obj).SetSshPort(22); 
+        obj.SetSshPort(22); 
         obj.SetUser("");
         
         obj.SetStartByte(0L); 
@@ -197,7 +197,7 @@ namespace nsoftware.RaldaRix {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         SFTPClientConnectedEventArgs e = new SFTPClientConnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._StatusCode = statusCode;
         e._Description = description;
         
@@ -225,7 +225,7 @@ namespace nsoftware.RaldaRix {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         SFTPClientConnectionStatusEventArgs e = new SFTPClientConnectionStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -252,7 +252,7 @@ namespace nsoftware.RaldaRix {
     public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime, bool isSymlink) {
       if (OnDirList != null) {
         SFTPClientDirListEventArgs e = new SFTPClientDirListEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._DirEntry = dirEntry;
         e._FileName = fileName;
         e._IsDir = isDir;
@@ -282,7 +282,7 @@ namespace nsoftware.RaldaRix {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         SFTPClientDisconnectedEventArgs e = new SFTPClientDisconnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._StatusCode = statusCode;
         e._Description = description;
         
@@ -308,7 +308,7 @@ namespace nsoftware.RaldaRix {
     public void FireEndTransfer(int direction, string localFile, string remoteFile) {
       if (OnEndTransfer != null) {
         SFTPClientEndTransferEventArgs e = new SFTPClientEndTransferEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._Direction = direction;
         e._LocalFile = localFile;
         e._RemoteFile = remoteFile;
@@ -335,7 +335,7 @@ namespace nsoftware.RaldaRix {
     public void FireError(int errorCode, string description, string localFile, string remoteFile) {
       if (OnError != null) {
         SFTPClientErrorEventArgs e = new SFTPClientErrorEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._ErrorCode = errorCode;
         e._Description = description;
         e._LocalFile = localFile;
@@ -362,7 +362,7 @@ namespace nsoftware.RaldaRix {
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) {
         SFTPClientLogEventArgs e = new SFTPClientLogEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -389,7 +389,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHCustomAuth(string[] packet) {
       if (OnSSHCustomAuth != null) {
         SFTPClientSSHCustomAuthEventArgs e = new SFTPClientSSHCustomAuthEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         // The packet is passed in and out through element 0 of the array; the array must have at
         // least one element.
         e._Packet = packet[0];
@@ -418,7 +418,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) {
       if (OnSSHKeyboardInteractive != null) {
         SFTPClientSSHKeyboardInteractiveEventArgs e = new SFTPClientSSHKeyboardInteractiveEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._Name = name;
         e._Instructions = instructions;
         e._Prompt = prompt;
@@ -449,7 +449,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSHServerAuthentication != null) {
         SFTPClientSSHServerAuthenticationEventArgs e = new SFTPClientSSHServerAuthenticationEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._HostKeyB = hostKey;
         e._Fingerprint = fingerprint;
         e._KeyAlgorithm = keyAlgorithm;
@@ -482,7 +482,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHStatus(string message) {
       if (OnSSHStatus != null) {
         SFTPClientSSHStatusEventArgs e = new SFTPClientSSHStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._Message = message;
         
         try {
@@ -507,7 +507,7 @@ namespace nsoftware.RaldaRix {
     public void FireStartTransfer(int direction, string localFile, string remoteFile) {
       if (OnStartTransfer != null) {
         SFTPClientStartTransferEventArgs e = new SFTPClientStartTransferEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._Direction = direction;
         e._LocalFile = localFile;
         e._RemoteFile = remoteFile;
@@ -534,7 +534,7 @@ namespace nsoftware.RaldaRix {
     public void FireTransfer(int direction, string localFile, string remoteFile, long bytesTransferred, int percentDone, byte[] text, bool[] cancel) {
       if (OnTransfer != null) {
         SFTPClientTransferEventArgs e = new SFTPClientTransferEventArgs();
-        e.Charset = ((ICharsetProvider)obj).D();
+        e.Charset = obj.D();
         e._Direction = direction;
         e._LocalFile = localFile;
         e._RemoteFile = remoteFile;
@@ -635,7 +635,7 @@ namespace nsoftware.RaldaRix {
     {
       // Reads and writes go to the engine, so this is independent of the private syncObj used for
       // event marshaling.
-      get { return ((ICharsetProvider)obj).o(); }
+      get { return obj.o(); }
       set { obj.dY(value); }
     }
                                         
@@ -949,7 +949,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshClient)obj).SetUserAuthMode((int)value);
+          obj.SetUserAuthMode((int)value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -975,7 +975,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetSshCert((value != null) ? value.Unwrap() : null);
+          obj.SetSshCert((value != null) ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -996,7 +996,7 @@ namespace nsoftware.RaldaRix {
     public string SSHCompressionAlgorithms {
       get {
         try {
-          return ((SshTransportBase)obj).GetCompressionAlgorithms();
+          return obj.GetCompressionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1004,7 +1004,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetCompressionAlgorithms(value);
+          obj.SetCompressionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1029,7 +1029,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetEncryptionAlgorithms(value);
+          obj.SetEncryptionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1046,7 +1046,7 @@ namespace nsoftware.RaldaRix {
     public string SSHHost {
       get {
         try {
-          return ((SshTransportBase)obj).GetSshHost();
+          return obj.GetSshHost();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1054,7 +1054,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetSshHost(value);
+          obj.SetSshHost(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1096,7 +1096,7 @@ namespace nsoftware.RaldaRix {
     public int SSHPort {
       get {
         try {
-          return ((SshTransportBase)obj).GetSshPort();
+          return obj.GetSshPort();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1104,7 +1104,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetSshPort(value);
+          obj.SetSshPort(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1121,7 +1121,7 @@ namespace nsoftware.RaldaRix {
     public string SSHUser {
       get {
         try {
-          return ((SshClient)obj).GetUser();
+          return obj.GetUser();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");
@@ -1171,7 +1171,7 @@ namespace nsoftware.RaldaRix {
     public int Timeout {
       get {
         try {
-          return ((RecordingSession)obj).GetTimeoutUnits();
+          return obj.GetTimeoutUnits();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SFTPClient");

@@ -186,7 +186,7 @@ if (rtk != null) {
 			if (OnConnected != null)
 			{
 				SFTPServerConnectedEventArgs args = new SFTPServerConnectedEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._StatusCode = statusCode;
 				args._Description = description;
@@ -227,7 +227,7 @@ if (rtk != null) {
 			if (OnConnectionRequest != null)
 			{
 				SFTPServerConnectionRequestEventArgs args = new SFTPServerConnectionRequestEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._Address = address;
 				args._Port = port;
 				args._Accept = accept[0];
@@ -261,7 +261,7 @@ if (rtk != null) {
 			if (OnDirCreate != null)
 			{
 				SFTPServerDirCreateEventArgs args = new SFTPServerDirCreateEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -308,7 +308,7 @@ if (rtk != null) {
 			if (OnDirList != null)
 			{
 				SFTPServerDirListEventArgs args = new SFTPServerDirListEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -344,7 +344,7 @@ if (rtk != null) {
 			if (OnDirRemove != null)
 			{
 				SFTPServerDirRemoveEventArgs args = new SFTPServerDirRemoveEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -380,7 +380,7 @@ if (rtk != null) {
 			if (OnDisconnected != null)
 			{
 				SFTPServerDisconnectedEventArgs args = new SFTPServerDisconnectedEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._StatusCode = statusCode;
 				args._Description = description;
@@ -413,7 +413,7 @@ if (rtk != null) {
 			if (OnError != null)
 			{
 				SFTPServerErrorEventArgs args = new SFTPServerErrorEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._ErrorCode = errorCode;
 				args._Description = description;
@@ -445,7 +445,7 @@ if (rtk != null) {
 			if (OnFileClose != null)
 			{
 				SFTPServerFileCloseEventArgs args = new SFTPServerFileCloseEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -481,7 +481,7 @@ if (rtk != null) {
 			if (OnFileOpen != null)
 			{
 				SFTPServerFileOpenEventArgs args = new SFTPServerFileOpenEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -532,7 +532,7 @@ if (rtk != null) {
 			if (OnFileRead != null)
 			{
 				SFTPServerFileReadEventArgs args = new SFTPServerFileReadEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Handle = handle;
@@ -569,7 +569,7 @@ if (rtk != null) {
 			if (OnFileRemove != null)
 			{
 				SFTPServerFileRemoveEventArgs args = new SFTPServerFileRemoveEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -605,7 +605,7 @@ if (rtk != null) {
 			if (OnFileRename != null)
 			{
 				SFTPServerFileRenameEventArgs args = new SFTPServerFileRenameEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -643,7 +643,7 @@ if (rtk != null) {
 			if (OnFileWrite != null)
 			{
 				SFTPServerFileWriteEventArgs args = new SFTPServerFileWriteEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Handle = handle;
@@ -680,7 +680,7 @@ if (rtk != null) {
 			if (OnGetAttributes != null)
 			{
 				SFTPServerGetAttributesEventArgs args = new SFTPServerGetAttributesEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -738,7 +738,7 @@ if (rtk != null) {
 			if (OnLog != null)
 			{
 				SFTPServerLogEventArgs args = new SFTPServerLogEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._LogLevel = logLevel;
 				args._Message = message;
@@ -772,7 +772,7 @@ if (rtk != null) {
 			if (OnResolvePath != null)
 			{
 				SFTPServerResolvePathEventArgs args = new SFTPServerResolvePathEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._OriginalPath = originalPath;
@@ -810,7 +810,7 @@ if (rtk != null) {
 			if (OnSetAttributes != null)
 			{
 				SFTPServerSetAttributesEventArgs args = new SFTPServerSetAttributesEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Path = path;
@@ -857,7 +857,7 @@ if (rtk != null) {
 			if (OnSSHStatus != null)
 			{
 				SFTPServerSSHStatusEventArgs args = new SFTPServerSSHStatusEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._Message = message;
 				try
@@ -889,7 +889,7 @@ if (rtk != null) {
 			if (OnSSHUserAuthRequest != null)
 			{
 				SFTPServerSSHUserAuthRequestEventArgs args = new SFTPServerSSHUserAuthRequestEventArgs();
-				args.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				args.Charset = obj.D();
 				args._ConnectionId = connectionId;
 				args._User = user;
 				args._Service = service;
@@ -961,7 +961,7 @@ if (rtk != null) {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public object SyncRoot
 		{
-			get { return ((SftpClient.ICharsetProvider)obj).o(); }
+			get { return obj.o(); }
 			set { obj.dY(value); }
 		}
 
@@ -976,7 +976,7 @@ if (rtk != null) {
 		public int ConnectionBacklog {
 			get {
 				try {
-					return ((SftpClient.TcpServer)obj).GetBacklog();
+					return obj.GetBacklog();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1035,7 +1035,7 @@ if (rtk != null) {
 		public int DefaultTimeout {
 			get {
 				try {
-					return ((SftpClient.ConnectionListener)obj).GetDefaultTimeout();
+					return obj.GetDefaultTimeout();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1097,7 +1097,7 @@ if (rtk != null) {
 		public bool Listening {
 			get {
 				try {
-					return ((SftpClient.TcpServer)obj).IsListening();
+					return obj.IsListening();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1340,7 +1340,7 @@ RTKCheck();
 			public void Shutdown()
 			{RTKCheck();
 				try {
-					((SftpClient.ConnectionListener)obj).Shutdown();
+					obj.Shutdown();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1353,7 +1353,7 @@ RTKCheck();
 			public void StartListening()
 			{RTKCheck();
 				try {
-					((SftpClient.ConnectionListener)obj).Activate();
+					obj.Activate();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");
@@ -1366,7 +1366,7 @@ RTKCheck();
 			public void StopListening()
 			{RTKCheck();
 				try {
-					((SftpClient.ConnectionListener)obj).Deactivate();
+					obj.Deactivate();
 				}
 				catch(SftpClient.EngineException e) {
 					throw new RaldaRixException(e, "SFTPServer");

@@ -267,7 +267,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientConnectedEventArgs e = new SSHClientConnectedEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._StatusCode = statusCode;
 			e._Description = description;
 
@@ -327,7 +327,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientConnectionStatusEventArgs e = new SSHClientConnectionStatusEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ConnectionEvent = connectionEvent;
 			e._StatusCode = statusCode;
 			e._Description = description;
@@ -383,7 +383,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientDisconnectedEventArgs e = new SSHClientDisconnectedEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._StatusCode = statusCode;
 			e._Description = description;
 
@@ -438,7 +438,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientErrorEventArgs e = new SSHClientErrorEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 
@@ -492,7 +492,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientLogEventArgs e = new SSHClientLogEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._LogLevel = logLevel;
 			e._Message = message;
 			e._LogType = logType;
@@ -548,7 +548,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelClosedEventArgs e = new SSHClientSSHChannelClosedEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 
 			try {
@@ -602,7 +602,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelDataEventArgs e = new SSHClientSSHChannelDataEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 			e._ChannelDataB = channelData;
 			e._ChannelDataEOLFound = channelDataEOLFound;
@@ -658,7 +658,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelEOFEventArgs e = new SSHClientSSHChannelEOFEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 
 			try {
@@ -712,7 +712,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelOpenedEventArgs e = new SSHClientSSHChannelOpenedEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 
 			try {
@@ -766,7 +766,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelOpenRequestEventArgs e = new SSHClientSSHChannelOpenRequestEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 			e._Service = service;
 			e._ParametersB = parameters;
@@ -829,7 +829,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelReadyToSendEventArgs e = new SSHClientSSHChannelReadyToSendEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 
 			try {
@@ -883,7 +883,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelRequestEventArgs e = new SSHClientSSHChannelRequestEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 			e._RequestType = requestType;
 			e._PacketB = packet;
@@ -944,7 +944,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHChannelRequestedEventArgs e = new SSHClientSSHChannelRequestedEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._ChannelId = channelId;
 			e._RequestType = requestType;
 			e._PacketB = packet;
@@ -1000,7 +1000,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHCustomAuthEventArgs e = new SSHClientSSHCustomAuthEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			// The packet is exchanged by reference through packet[0], so a handler can replace the
 			// custom auth data the engine sends.
 			e._Packet = packet[0];
@@ -1058,7 +1058,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHKeyboardInteractiveEventArgs e = new SSHClientSSHKeyboardInteractiveEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._Name = name;
 			e._Instructions = instructions;
 			e._Prompt = prompt;
@@ -1120,7 +1120,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHServerAuthenticationEventArgs e = new SSHClientSSHServerAuthenticationEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._HostKeyB = hostKey;
 			e._Fingerprint = fingerprint;
 			e._KeyAlgorithm = keyAlgorithm;
@@ -1186,7 +1186,7 @@ namespace nsoftware.RaldaRix {
 				return;
 
 			SSHClientSSHStatusEventArgs e = new SSHClientSSHStatusEventArgs();
-			e.Charset = ((ICharsetProvider)this.obj).GetCharset();
+			e.Charset = this.obj.GetCharset();
 			e._Message = message;
 
 			try {

@@ -85,7 +85,7 @@ namespace nsoftware.RaldaRix {
       try {
         syncObj = new object();
         obj = new SftpClient.SecureTransferSession(this, syncObj);
-        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetChannelType(0); obj.SetScpFilePermissions("0600");obj.SetLocalFile(""); obj.SetLocalPort(0); obj.SetOverwrite(false); obj.SetRemoteFileName(""); obj.SetUserAuthMode(2); ((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib"); ((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");((SftpClient.SshTransportBase)obj).SetSshHost("");((SftpClient.SshClient)obj).SetPassword("");((SftpClient.SshTransportBase)obj).SetSshPort(22);obj.SetUser(""); obj.SetStartByte(0L); obj.SetTimeoutUnits(60); 
+        obj.SetProductName("RaldaRix"); obj.SetBuildNumber("9045"); obj.SetChannelType(0); obj.SetScpFilePermissions("0600");obj.SetLocalFile(""); obj.SetLocalPort(0); obj.SetOverwrite(false); obj.SetRemoteFileName(""); obj.SetUserAuthMode(2); obj.SetCompressionAlgorithms("none,zlib"); obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");obj.SetSshHost("");obj.SetPassword("");obj.SetSshPort(22);obj.SetUser(""); obj.SetStartByte(0L); obj.SetTimeoutUnits(60); 
       }
       catch(SftpClient.EngineException ) { }
       
@@ -206,7 +206,7 @@ if (value == "-") rtk = null; }
     public void FireAppendComplete(string operationId, int errorCode, string errorDescription, string localFile, string remoteFile, string remotePath) {
       if (OnAppendComplete != null) { 
         SSHPlexAppendCompleteEventArgs e = new SSHPlexAppendCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           // Events are posted only when a context is set and it is not the current one. If the
@@ -228,7 +228,7 @@ if (value == "-") rtk = null; }
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) { 
         SSHPlexConnectedEventArgs e = new SSHPlexConnectedEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;e._Description = description;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -247,7 +247,7 @@ if (value == "-") rtk = null; }
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) { 
         SSHPlexConnectionStatusEventArgs e = new SSHPlexConnectionStatusEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;e._StatusCode = statusCode;e._Description = description;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -266,7 +266,7 @@ if (value == "-") rtk = null; }
     public void FireCreateFileComplete(string operationId, int errorCode, string errorDescription, string remoteFile, string remotePath) {
       if (OnCreateFileComplete != null) { 
         SSHPlexCreateFileCompleteEventArgs e = new SSHPlexCreateFileCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -285,7 +285,7 @@ if (value == "-") rtk = null; }
     public void FireDeleteFileComplete(string operationId, int errorCode, string errorDescription, string remoteFile, string remotePath) {
       if (OnDeleteFileComplete != null) { 
         SSHPlexDeleteFileCompleteEventArgs e = new SSHPlexDeleteFileCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -304,7 +304,7 @@ if (value == "-") rtk = null; }
     public void FireDirList(string operationId, string dirEntry, string fileName, bool isDir, long fileSize, string fileTime, bool isSymlink) {
       if (OnDirList != null) { 
         SSHPlexDirListEventArgs e = new SSHPlexDirListEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._DirEntry = dirEntry;e._FileName = fileName;e._IsDir = isDir;e._FileSize = fileSize;e._FileTime = fileTime;e._IsSymlink = isSymlink;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -323,7 +323,7 @@ if (value == "-") rtk = null; }
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) { 
         SSHPlexDisconnectedEventArgs e = new SSHPlexDisconnectedEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;e._Description = description;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -342,7 +342,7 @@ if (value == "-") rtk = null; }
     public void FireDownloadComplete(string operationId, int errorCode, string errorDescription, string localFile, string remoteFile, string remotePath) {
       if (OnDownloadComplete != null) { 
         SSHPlexDownloadCompleteEventArgs e = new SSHPlexDownloadCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -361,7 +361,7 @@ if (value == "-") rtk = null; }
     public void FireEndTransfer(string operationId, int direction, string localFile, string remoteFile, string remotePath) {
       if (OnEndTransfer != null) { 
         SSHPlexEndTransferEventArgs e = new SSHPlexEndTransferEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._Direction = direction;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -380,7 +380,7 @@ if (value == "-") rtk = null; }
     public void FireError(string operationId, int errorCode, string description, string localFile, string remoteFile) {
       if (OnError != null) { 
         SSHPlexErrorEventArgs e = new SSHPlexErrorEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._operationId = operationId;e._ErrorCode = errorCode;e._Description = description;e._LocalFile = localFile;e._RemoteFile = remoteFile;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -399,7 +399,7 @@ if (value == "-") rtk = null; }
     public void FireExecuteComplete(string operationId, int errorCode, string errorDescription, int exitStatus) {
       if (OnExecuteComplete != null) { 
         SSHPlexExecuteCompleteEventArgs e = new SSHPlexExecuteCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._ExitStatus = exitStatus;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -418,7 +418,7 @@ if (value == "-") rtk = null; }
     public void FireListDirectoryComplete(string operationId, int errorCode, string errorDescription, string remotePath) {
       if (OnListDirectoryComplete != null) { 
         SSHPlexListDirectoryCompleteEventArgs e = new SSHPlexListDirectoryCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -437,7 +437,7 @@ if (value == "-") rtk = null; }
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) { 
         SSHPlexLogEventArgs e = new SSHPlexLogEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._LogLevel = logLevel;e._Message = message;e._LogType = logType;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -456,7 +456,7 @@ if (value == "-") rtk = null; }
     public void FireMakeDirectoryComplete(string operationId, int errorCode, string errorDescription, string remotePath) {
       if (OnMakeDirectoryComplete != null) { 
         SSHPlexMakeDirectoryCompleteEventArgs e = new SSHPlexMakeDirectoryCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -475,7 +475,7 @@ if (value == "-") rtk = null; }
     public void FireRemoveDirectoryComplete(string operationId, int errorCode, string errorDescription, string directoryName, string remotePath) {
       if (OnRemoveDirectoryComplete != null) { 
         SSHPlexRemoveDirectoryCompleteEventArgs e = new SSHPlexRemoveDirectoryCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._DirectoryName = directoryName;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -494,7 +494,7 @@ if (value == "-") rtk = null; }
     public void FireRenameFileComplete(string operationId, int errorCode, string errorDescription, string remoteFile, string remotePath, string newFileName) {
       if (OnRenameFileComplete != null) { 
         SSHPlexRenameFileCompleteEventArgs e = new SSHPlexRenameFileCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemoteFile = remoteFile;e._RemotePath = remotePath;e._NewFileName = newFileName;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -513,7 +513,7 @@ if (value == "-") rtk = null; }
     public void FireSSHCustomAuth(string[] packet) {
       if (OnSSHCustomAuth != null) { 
         SSHPlexSSHCustomAuthEventArgs e = new SSHPlexSSHCustomAuthEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         // Handlers work with single-element arrays as in/out slots. Element 0 is copied into the
         // event args, and the handler's value is written back after it returns. The array must
         // hold at least one element.
@@ -538,7 +538,7 @@ if (value == "-") rtk = null; }
     public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) {
       if (OnSSHKeyboardInteractive != null) { 
         SSHPlexSSHKeyboardInteractiveEventArgs e = new SSHPlexSSHKeyboardInteractiveEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;e._Instructions = instructions;e._Prompt = prompt;e._Response = response[0];e._EchoResponse = echoResponse;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -560,7 +560,7 @@ if (value == "-") rtk = null; }
     public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSHServerAuthentication != null) { 
         SSHPlexSSHServerAuthenticationEventArgs e = new SSHPlexSSHServerAuthenticationEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HostKeyB = hostKey;e._Fingerprint = fingerprint;e._KeyAlgorithm = keyAlgorithm;e._CertSubject = certSubject;e._CertIssuer = certIssuer;e._Status = status;e._Accept = accept[0];
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -582,7 +582,7 @@ if (value == "-") rtk = null; }
     public void FireSSHStatus(string message) {
       if (OnSSHStatus != null) { 
         SSHPlexSSHStatusEventArgs e = new SSHPlexSSHStatusEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Message = message;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -601,7 +601,7 @@ if (value == "-") rtk = null; }
     public void FireStartTransfer(string operationId, int direction, string localFile, string remoteFile, string remotePath, string[] filePermissions) {
       if (OnStartTransfer != null) { 
         SSHPlexStartTransferEventArgs e = new SSHPlexStartTransferEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._Direction = direction;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;e._FilePermissions = filePermissions[0];
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -622,7 +622,7 @@ if (value == "-") rtk = null; }
     public void FireStderr(string operationId, byte[] text) {
       if (OnStderr != null) { 
         SSHPlexStderrEventArgs e = new SSHPlexStderrEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._TextB = text;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -641,7 +641,7 @@ if (value == "-") rtk = null; }
     public void FireStdout(string operationId, byte[] text) {
       if (OnStdout != null) { 
         SSHPlexStdoutEventArgs e = new SSHPlexStdoutEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._TextB = text;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -660,7 +660,7 @@ if (value == "-") rtk = null; }
     public void FireTransfer(string operationId, int direction, string localFile, string remoteFile, string remotePath, long bytesTransferred, int percentDone, byte[] text, bool[] cancel) {
       if (OnTransfer != null) { 
         SSHPlexTransferEventArgs e = new SSHPlexTransferEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._Direction = direction;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;e._BytesTransferred = bytesTransferred;e._PercentDone = percentDone;e._TextB = text;e._Cancel = cancel[0];
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -681,7 +681,7 @@ if (value == "-") rtk = null; }
     public void FireUpdateFileAttributesComplete(string operationId, int errorCode, string errorDescription, string remoteFile, string remotePath) {
       if (OnUpdateFileAttributesComplete != null) { 
         SSHPlexUpdateFileAttributesCompleteEventArgs e = new SSHPlexUpdateFileAttributesCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -700,7 +700,7 @@ if (value == "-") rtk = null; }
     public void FireUploadComplete(string operationId, int errorCode, string errorDescription, string localFile, string remoteFile, string remotePath) {
       if (OnUploadComplete != null) { 
         SSHPlexUploadCompleteEventArgs e = new SSHPlexUploadCompleteEventArgs();
-        e.Charset = ((SftpClient.ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._OperationId = operationId;e._ErrorCode = errorCode;e._ErrorDescription = errorDescription;e._LocalFile = localFile;e._RemoteFile = remoteFile;e._RemotePath = remotePath;
         try { 
           if ((invoker != null) && !(invoker == SynchronizationContext.Current)) {
@@ -784,7 +784,7 @@ if (value == "-") rtk = null; }
       // Both get and set go to the session, so the sync object lives in the session and not in
       // this wrapper.
       get {
-        return ((SftpClient.ICharsetProvider)obj).GetSyncRoot();
+        return obj.GetSyncRoot();
       }
       set {
         obj.SetSyncRoot(value);
@@ -1094,7 +1094,7 @@ if (value == "-") rtk = null; }
       set  {
         try {
           // Assigning null clears the certificate in the session.
-          ((SftpClient.SshTransportBase)obj).SetSshCert( value != null ? value.Unwrap() : null );
+          obj.SetSshCert( value != null ? value.Unwrap() : null );
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1111,14 +1111,14 @@ if (value == "-") rtk = null; }
     public string SSHCompressionAlgorithms {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetCompressionAlgorithms();
+          return obj.GetCompressionAlgorithms();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms(value);
+          obj.SetCompressionAlgorithms(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1131,14 +1131,14 @@ if (value == "-") rtk = null; }
     public string SSHEncryptionAlgorithms {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetEncryptionAlgorithms();
+          return obj.GetEncryptionAlgorithms();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms(value);
+          obj.SetEncryptionAlgorithms(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1151,14 +1151,14 @@ if (value == "-") rtk = null; }
     public string SSHHost {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetSshHost();
+          return obj.GetSshHost();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetSshHost(value);
+          obj.SetSshHost(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1178,7 +1178,7 @@ if (value == "-") rtk = null; }
       }
       set {
         try {
-          ((SftpClient.SshClient)obj).SetPassword(value);
+          obj.SetPassword(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1191,14 +1191,14 @@ if (value == "-") rtk = null; }
     public int SSHPort {
       get {
         try {
-          return ((SftpClient.SshTransportBase)obj).GetSshPort();
+          return obj.GetSshPort();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
       }
       set {
         try {
-          ((SftpClient.SshTransportBase)obj).SetSshPort(value);
+          obj.SetSshPort(value);
         }      catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }
@@ -1251,7 +1251,7 @@ if (value == "-") rtk = null; }
     public int Timeout {
       get {
         try {
-          return ((SftpClient.RecordingSession)obj).GetTimeoutUnits();
+          return obj.GetTimeoutUnits();
         } catch(SftpClient.EngineException ex) {
           throw new RaldaRixException(ex, "SSHPlex");
         }

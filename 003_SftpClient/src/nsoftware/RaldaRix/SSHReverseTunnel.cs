@@ -77,11 +77,11 @@ namespace nsoftware.RaldaRix {
         // 2 is the integer value of the enum member that SSHAuthMode declares as its default,
         // amPassword.
         obj.SetUserAuthMode(2);
-        ((SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-        ((SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+        obj.SetCompressionAlgorithms("none,zlib");
+        obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
         obj.SetSshHost("");
         obj.SetPassword("");
-        ((SshTransportBase)obj).SetSshPort(22);
+        obj.SetSshPort(22);
         obj.SetUser("");
         obj.SetTimeoutUnits(60);
         
@@ -233,7 +233,7 @@ namespace nsoftware.RaldaRix {
       // nothing beyond this null check.
       if (OnConnected != null) {
         SSHReverseTunnelConnectedEventArgs e = new SSHReverseTunnelConnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
 
@@ -270,7 +270,7 @@ namespace nsoftware.RaldaRix {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         SSHReverseTunnelConnectionStatusEventArgs e = new SSHReverseTunnelConnectionStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -304,7 +304,7 @@ namespace nsoftware.RaldaRix {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         SSHReverseTunnelDisconnectedEventArgs e = new SSHReverseTunnelDisconnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
 
@@ -337,7 +337,7 @@ namespace nsoftware.RaldaRix {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         SSHReverseTunnelErrorEventArgs e = new SSHReverseTunnelErrorEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
 
@@ -372,7 +372,7 @@ namespace nsoftware.RaldaRix {
     public void FireLog(int logLevel, string message, string logType) {
       if (OnLog != null) {
         SSHReverseTunnelLogEventArgs e = new SSHReverseTunnelLogEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -406,7 +406,7 @@ namespace nsoftware.RaldaRix {
     public void FireReconnectAttempt(string host, int port, int retryCount, int retriesRemaining, int maxRetryCount, int retryInterval, int retryType, int remoteListeningPort, bool[] cancel) {
       if (OnReconnectAttempt != null) {
         SSHReverseTunnelReconnectAttemptEventArgs e = new SSHReverseTunnelReconnectAttemptEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Host = host;
         e._Port = port;
         e._RetryCount = retryCount;
@@ -452,7 +452,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelClosed(string channelId) {
       if (OnSSHChannelClosed != null) {
         SSHReverseTunnelSSHChannelClosedEventArgs e = new SSHReverseTunnelSSHChannelClosedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
 
           try {
@@ -484,7 +484,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelData(string channelId, byte[] channelData, bool channelDataEOLFound) {
       if (OnSSHChannelData != null) {
         SSHReverseTunnelSSHChannelDataEventArgs e = new SSHReverseTunnelSSHChannelDataEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
         e._ChannelDataB = channelData;
         e._ChannelDataEOLFound = channelDataEOLFound;
@@ -518,7 +518,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelEOF(string channelId) {
       if (OnSSHChannelEOF != null) {
         SSHReverseTunnelSSHChannelEOFEventArgs e = new SSHReverseTunnelSSHChannelEOFEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
 
           try {
@@ -550,7 +550,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelOpened(string channelId) {
       if (OnSSHChannelOpened != null) {
         SSHReverseTunnelSSHChannelOpenedEventArgs e = new SSHReverseTunnelSSHChannelOpenedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
 
           try {
@@ -582,7 +582,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelOpenRequest(string channelId, string service, string connectedAddress, int connectedPort, string originAddress, int originPort, bool[] accept) {
       if (OnSSHChannelOpenRequest != null) {
         SSHReverseTunnelSSHChannelOpenRequestEventArgs e = new SSHReverseTunnelSSHChannelOpenRequestEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
         e._Service = service;
         e._ConnectedAddress = connectedAddress;
@@ -624,7 +624,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelReadyToSend(string channelId) {
       if (OnSSHChannelReadyToSend != null) {
         SSHReverseTunnelSSHChannelReadyToSendEventArgs e = new SSHReverseTunnelSSHChannelReadyToSendEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
 
           try {
@@ -656,7 +656,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelRequest(string channelId, string requestType, byte[] packet, bool[] success) {
       if (OnSSHChannelRequest != null) {
         SSHReverseTunnelSSHChannelRequestEventArgs e = new SSHReverseTunnelSSHChannelRequestEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
         e._RequestType = requestType;
         e._PacketB = packet;
@@ -695,7 +695,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHChannelRequested(string channelId, string requestType, byte[] packet) {
       if (OnSSHChannelRequested != null) {
         SSHReverseTunnelSSHChannelRequestedEventArgs e = new SSHReverseTunnelSSHChannelRequestedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ChannelId = channelId;
         e._RequestType = requestType;
         e._PacketB = packet;
@@ -729,7 +729,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHCustomAuth(string[] packet) {
       if (OnSSHCustomAuth != null) {
         SSHReverseTunnelSSHCustomAuthEventArgs e = new SSHReverseTunnelSSHCustomAuthEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Packet = packet[0];
 
           try {
@@ -765,7 +765,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) {
       if (OnSSHKeyboardInteractive != null) {
         SSHReverseTunnelSSHKeyboardInteractiveEventArgs e = new SSHReverseTunnelSSHKeyboardInteractiveEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Instructions = instructions;
         e._Prompt = prompt;
@@ -805,7 +805,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSHServerAuthentication != null) {
         SSHReverseTunnelSSHServerAuthenticationEventArgs e = new SSHReverseTunnelSSHServerAuthenticationEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HostKeyB = hostKey;
         e._Fingerprint = fingerprint;
         e._KeyAlgorithm = keyAlgorithm;
@@ -847,7 +847,7 @@ namespace nsoftware.RaldaRix {
     public void FireSSHStatus(string message) {
       if (OnSSHStatus != null) {
         SSHReverseTunnelSSHStatusEventArgs e = new SSHReverseTunnelSSHStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Message = message;
 
           try {
@@ -933,7 +933,7 @@ namespace nsoftware.RaldaRix {
     [Browsable(false)]
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     public Object SyncRoot {
-      get { return ((ICharsetProvider)obj).GetSyncRoot(); }
+      get { return obj.GetSyncRoot(); }
       set { obj.SetSyncRoot(value); }
     }
     #endregion SyncRoot
@@ -1079,7 +1079,7 @@ namespace nsoftware.RaldaRix {
     public Certificate SSHAcceptServerHostKey {
       get {
         try {
-          NativeCertificate aa  = ((SshClient)obj).GetAcceptServerHostKey();
+          NativeCertificate aa  = obj.GetAcceptServerHostKey();
           return aa != null ? new Certificate(aa) : null;
         }
         catch(EngineException ex) {
@@ -1152,7 +1152,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetSshCert(value != null ? value.Unwrap() : null);
+          obj.SetSshCert(value != null ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1183,7 +1183,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetCompressionAlgorithms(value);
+          obj.SetCompressionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1202,7 +1202,7 @@ namespace nsoftware.RaldaRix {
     public String SSHEncryptionAlgorithms {
       get {
         try {
-          return ((SshTransportBase)obj).GetEncryptionAlgorithms();
+          return obj.GetEncryptionAlgorithms();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1210,7 +1210,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetEncryptionAlgorithms(value);
+          obj.SetEncryptionAlgorithms(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1229,7 +1229,7 @@ namespace nsoftware.RaldaRix {
     public String SSHHost {
       get {
         try {
-          return ((SshTransportBase)obj).GetSshHost();
+          return obj.GetSshHost();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1283,7 +1283,7 @@ namespace nsoftware.RaldaRix {
     public Int32 SSHPort {
       get {
         try {
-          return ((SshTransportBase)obj).GetSshPort();
+          return obj.GetSshPort();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1291,7 +1291,7 @@ namespace nsoftware.RaldaRix {
       }
       set {
         try {
-          ((SshTransportBase)obj).SetSshPort(value);
+          obj.SetSshPort(value);
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1310,7 +1310,7 @@ namespace nsoftware.RaldaRix {
     public String SSHUser {
       get {
         try {
-          return ((SshClient)obj).GetUser();
+          return obj.GetUser();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");
@@ -1337,7 +1337,7 @@ namespace nsoftware.RaldaRix {
     public Int32 Timeout {
       get {
         try {
-          return ((RecordingSession)obj).GetTimeoutUnits();
+          return obj.GetTimeoutUnits();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHReverseTunnel");

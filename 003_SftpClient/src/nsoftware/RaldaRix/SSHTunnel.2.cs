@@ -209,7 +209,7 @@ using SftpClient;
     public void FireConnected(string connectionId, int statusCode, string description) {
       if (connectedHandler != null) {
         SSHTunnelConnectedEventArgs e = new SSHTunnelConnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -251,7 +251,7 @@ using SftpClient;
     public void FireConnectionRequest(string address, int port, bool[] accept) {
       if (connectionRequestHandler != null) {
         SSHTunnelConnectionRequestEventArgs e = new SSHTunnelConnectionRequestEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Address = address;
         e._Port = port;
         e._Accept = accept[0];
@@ -291,7 +291,7 @@ using SftpClient;
     public void FireDataIn(string connectionId, byte[] text, bool EOL) {
       if (dataInHandler != null) {
         SSHTunnelDataInEventArgs e = new SSHTunnelDataInEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionId = connectionId;
         e._TextB = text;
         e._EOL = EOL;
@@ -328,7 +328,7 @@ using SftpClient;
     public void FireDisconnected(string connectionId, int statusCode, string description) {
       if (disconnectedHandler != null) {
         SSHTunnelDisconnectedEventArgs e = new SSHTunnelDisconnectedEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionId = connectionId;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -365,7 +365,7 @@ using SftpClient;
     public void FireError(string connectionId, int errorCode, string description) {
       if (errorHandler != null) {
         SSHTunnelErrorEventArgs e = new SSHTunnelErrorEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionId = connectionId;
         e._ErrorCode = errorCode;
         e._Description = description;
@@ -402,7 +402,7 @@ using SftpClient;
     public void FireLog(int logLevel, string message, string logType) {
       if (logHandler != null) {
         SSHTunnelLogEventArgs e = new SSHTunnelLogEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -439,7 +439,7 @@ using SftpClient;
     public void FireReconnectAttempt(string host, int port, int retryCount, int retriesRemaining, int maxRetryCount, int retryInterval, int retryType, int remoteListeningPort, bool[] cancel) {
       if (reconnectAttemptHandler != null) {
         SSHTunnelReconnectAttemptEventArgs e = new SSHTunnelReconnectAttemptEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Host = host;
         e._Port = port;
         e._RetryCount = retryCount;
@@ -483,7 +483,7 @@ using SftpClient;
     public void FireSSHCustomAuth(string[] packet) {
       if (sshCustomAuthHandler != null) {
         SSHTunnelSSHCustomAuthEventArgs e = new SSHTunnelSSHCustomAuthEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Packet = packet[0];
         try {
           if (invoker != null && invoker != System.Threading.SynchronizationContext.Current)
@@ -519,7 +519,7 @@ using SftpClient;
     public void FireSSHKeyboardInteractive(string name, string instructions, string prompt, string[] response, bool echoResponse) {
       if (sshKeyboardInteractiveHandler != null) {
         SSHTunnelSSHKeyboardInteractiveEventArgs e = new SSHTunnelSSHKeyboardInteractiveEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Instructions = instructions;
         e._Prompt = prompt;
@@ -559,7 +559,7 @@ using SftpClient;
     public void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) {
       if (sshServerAuthenticationHandler != null) {
         SSHTunnelSSHServerAuthenticationEventArgs e = new SSHTunnelSSHServerAuthenticationEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HostKeyB = hostKey;
         e._Fingerprint = fingerprint;
         e._KeyAlgorithm = keyAlgorithm;
@@ -601,7 +601,7 @@ using SftpClient;
     public void FireSSHStatus(string message) {
       if (sshStatusHandler != null) {
         SSHTunnelSSHStatusEventArgs e = new SSHTunnelSSHStatusEventArgs();
-        e.Charset = ((ICharsetProvider)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Message = message;
         try {
           if (invoker != null && invoker != System.Threading.SynchronizationContext.Current)
@@ -681,7 +681,7 @@ using SftpClient;
     [Browsable(false)]
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     [DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Hidden)]
-    public object SyncRoot { get { return ((ICharsetProvider)obj).GetSyncRoot();} set { obj.SetSyncRoot(value); }}
+    public object SyncRoot { get { return obj.GetSyncRoot();} set { obj.SetSyncRoot(value); }}
     [Browsable(false)]
     [Category("SSHTunnel")]
     [DefaultValue(false)]
@@ -708,7 +708,7 @@ using SftpClient;
     public int ConnectionBacklog {
       get {
         try {
-          return ((TcpServer)obj).GetBacklog();
+          return obj.GetBacklog();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -772,7 +772,7 @@ using SftpClient;
         try {
           // Converted with the engine's current charset, so changing the charset later changes how
           // the same bytes read back.
-          return TextDecoder2.Decode(obj.GetDefaultEol(), ((ICharsetProvider)obj).GetCharset());
+          return TextDecoder2.Decode(obj.GetDefaultEol(), obj.GetCharset());
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -780,7 +780,7 @@ using SftpClient;
       }
       set {
         try {
-          obj.SetDefaultEol(TextDecoder2.Encode(value, ((ICharsetProvider)obj).GetCharset()));
+          obj.SetDefaultEol(TextDecoder2.Encode(value, obj.GetCharset()));
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -830,7 +830,7 @@ using SftpClient;
     public int DefaultTimeout {
       get {
         try {
-          return ((ConnectionListener)obj).GetDefaultTimeout();
+          return obj.GetDefaultTimeout();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -930,7 +930,7 @@ using SftpClient;
     public bool Listening {
       get {
         try {
-          return ((TcpServer)obj).IsListening();
+          return obj.IsListening();
         }
         catch(EngineException ex) {
           throw new RaldaRixException(ex, "SSHTunnel");
@@ -1315,7 +1315,7 @@ using SftpClient;
     public void Disconnect(string connectionId) {
       RTKCheck();
       try {
-        ((ConnectionListener)obj).CloseConnection(connectionId);
+        obj.CloseConnection(connectionId);
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "SSHTunnel");
@@ -1382,7 +1382,7 @@ using SftpClient;
     public void Shutdown() {
       RTKCheck();
       try {
-        ((ConnectionListener)obj).Shutdown();
+        obj.Shutdown();
       }
       catch (EngineException ex) {
         throw new RaldaRixException(ex, "SSHTunnel");

@@ -94,13 +94,13 @@ obj.SetLocalPort(0);
 // The engine's auth mode is seeded with 2, and SSHAuthMode's DefaultValue is amPassword. Keep the
 // two in step.
 obj.SetUserAuthMode(2);
-((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms("none,zlib");
-((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
+obj.SetCompressionAlgorithms("none,zlib");
+obj.SetEncryptionAlgorithms("aes256-ctr,aes192-ctr,aes128-ctr,3des-ctr,arcfour256,arcfour128,arcfour,aes256-gcm@openssh.com,aes128-gcm@openssh.com,chacha20-poly1305@openssh.com");
 // Host, password and user are seeded with "", matching the DefaultValue of their properties.
 // Timeout is seeded with 0, also matching its DefaultValue.
 obj.SetSshHost("");
 obj.SetPassword("");
-((SftpClient.SshTransportBase)obj).SetSshPort(22);
+obj.SetSshPort(22);
 obj.SetUser("");
 obj.SetTimeoutUnits(0);
 
@@ -256,7 +256,7 @@ obj.SetTimeoutUnits(0);
 				SShellConnectedEventArgs e = new SShellConnectedEventArgs();
 				// Charset is taken from the engine for each event. This lets the argument object
 				// decode its byte fields with the engine's current setting.
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._StatusCode = statusCode;
 					e._Description = description;
@@ -292,7 +292,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwj != null) {
 				SShellConnectionStatusEventArgs e = new SShellConnectionStatusEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._ConnectionEvent = connectionEvent;
 					e._StatusCode = statusCode;
@@ -324,7 +324,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwk != null) {
 				SShellDisconnectedEventArgs e = new SShellDisconnectedEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._StatusCode = statusCode;
 					e._Description = description;
@@ -355,7 +355,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwl != null) {
 				SShellErrorEventArgs e = new SShellErrorEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._ErrorCode = errorCode;
 					e._Description = description;
@@ -387,7 +387,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwm != null) {
 				SShellLogEventArgs e = new SShellLogEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._LogLevel = logLevel;
 					e._Message = message;
@@ -425,7 +425,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwn != null) {
 				SShellSSHCustomAuthEventArgs e = new SShellSSHCustomAuthEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._Packet = packet[0];
 				}
@@ -463,7 +463,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwo != null) {
 				SShellSSHKeyboardInteractiveEventArgs e = new SShellSSHKeyboardInteractiveEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._Name = name;
 					e._Instructions = instructions;
@@ -504,7 +504,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwp != null) {
 				SShellSSHServerAuthenticationEventArgs e = new SShellSSHServerAuthenticationEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._HostKeyB = hostKey;
 					e._Fingerprint = fingerprint;
@@ -542,7 +542,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwq != null) {
 				SShellSSHStatusEventArgs e = new SShellSSHStatusEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._Message = message;
 				}
@@ -572,7 +572,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kwr != null) {
 				SShellStderrEventArgs e = new SShellStderrEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._TextB = text;
 				}
@@ -602,7 +602,7 @@ obj.SetTimeoutUnits(0);
 		{
 			if (kws != null) {
 				SShellStdoutEventArgs e = new SShellStdoutEventArgs();
-				e.Charset = ((SftpClient.ICharsetProvider)obj).D();
+				e.Charset = obj.D();
 				{
 					e._TextB = text;
 				}
@@ -707,7 +707,7 @@ obj.SetTimeoutUnits(0);
 			get {
 				// The lock object is held by the engine. The setter replaces it there, and the
 				// getter reads it back from the engine, not from syncObj.
-				return ((SftpClient.ICharsetProvider)obj).o();
+				return obj.o();
 			}
 			set {
 				obj.dY(value);
@@ -908,7 +908,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetSshCert(value == null ? null : value.Unwrap());
+					obj.SetSshCert(value == null ? null : value.Unwrap());
 				} catch (SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -939,7 +939,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetCompressionAlgorithms((string) value);
+					obj.SetCompressionAlgorithms((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -962,7 +962,7 @@ obj.SetTimeoutUnits(0);
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetEncryptionAlgorithms((string) value);
+					obj.SetEncryptionAlgorithms((string) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -978,7 +978,7 @@ obj.SetTimeoutUnits(0);
 		public string SSHHost {
 			get {
 				try {
-					return (string) ((SftpClient.SshTransportBase)obj).GetSshHost();
+					return (string) obj.GetSshHost();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1024,14 +1024,14 @@ obj.SetTimeoutUnits(0);
 		public int SSHPort {
 			get {
 				try {
-					return (int) ((SftpClient.SshTransportBase)obj).GetSshPort();
+					return (int) obj.GetSshPort();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
 			}
 			set {
 				try {
-					((SftpClient.SshTransportBase)obj).SetSshPort((int) value);
+					obj.SetSshPort((int) value);
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1047,7 +1047,7 @@ obj.SetTimeoutUnits(0);
 		public string SSHUser {
 			get {
 				try {
-					return (string) ((SftpClient.SshClient)obj).GetUser();
+					return (string) obj.GetUser();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
@@ -1070,7 +1070,7 @@ obj.SetTimeoutUnits(0);
 		public int Timeout {
 			get {
 				try {
-					return (int) ((SftpClient.RecordingSession)obj).GetTimeoutUnits();
+					return (int) obj.GetTimeoutUnits();
 				} catch(SftpClient.EngineException ce) {
 					throw new RaldaRixException(ce, "SShell");
 				}
