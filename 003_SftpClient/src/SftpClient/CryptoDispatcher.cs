@@ -699,21 +699,6 @@ namespace SftpClient {
 			}
 		}
 
-		public void FillWithNonZeroRandom(byte[] buffer, int offset, int count) {
-			// A null buffer or a zero count does nothing.
-			if (buffer == null || count == 0) return;
-			if (offset == 0 && count == buffer.Length) {
-				this.RandomEngine().GetNonZeroBytes(buffer);
-			} else {
-				// Fills into a temporary buffer and copies it in, because GetNonZeroBytes fills a
-				// whole array. The count is clamped to the space left after the offset.
-				count = System.Math.Min(count, buffer.Length - offset);
-				byte[] temp = new byte[count];
-				this.RandomEngine().GetNonZeroBytes(temp);
-				System.Array.Copy(temp, 0, buffer, offset, count);
-			}
-		}
-
 		private void FillWithRandom(byte[] buffer, int offset, int count) {
 			if (buffer == null || count == 0) return;
 			count = System.Math.Min(count, buffer.Length - offset);

@@ -970,7 +970,7 @@ namespace SftpClient
             return result;
         }
 
-        public void FillNonZeroRandom(byte[] c, int d, int e)
+        public void FillRandom(byte[] c, int d, int e)
         {
             checked
             {
@@ -1048,7 +1048,7 @@ namespace SftpClient
                     {
                         drbgRng.InitRng("hash_drbg");
                     }
-                    drbgRng.FillNonZeroRandom(c, d, e);
+                    drbgRng.FillRandom(c, d, e);
                 }
                 else
                 {
@@ -1058,7 +1058,7 @@ namespace SftpClient
                         {
                             fipsRng.InitRng("rng");
                         }
-                        fipsRng.FillNonZeroRandom(c, d, e);
+                        fipsRng.FillRandom(c, d, e);
                     }
                     else
                     {
@@ -1068,7 +1068,7 @@ namespace SftpClient
                         {
                             CryptoFacade.sharedRng.InitRng("rng");
                         }
-                        CryptoFacade.sharedRng.FillNonZeroRandom(c, d, e);
+                        CryptoFacade.sharedRng.FillRandom(c, d, e);
                     }
                 }
             }
