@@ -195,8 +195,6 @@ namespace SftpClient
             connection.StartKeyExchange();
         }
 
-        internal void ChangeConnection(bool connect, bool wait) { base.ChangeConnection(connect, wait); }
-
         internal void LogUserAuthenticated(string user) { LogServerMessage(0, "User " + user + " authenticated."); }
 
         // Runs the SSH server side of a new connection on its own thread.
