@@ -846,14 +846,7 @@ namespace SftpClient
 						{
 							byte[] buffer = new byte[1024];
 							int count = 0;
-							try
-							{
-								count = await current.Output.e(buffer, 0, buffer.Length);
-							}
-							catch (Exception)
-							{
-								throw;
-							}
+							count = await current.Output.e(buffer, 0, buffer.Length);
 
 							// A read failure ends this entry through the outer catch, so only a
 							// successful read reaches here.

@@ -204,20 +204,13 @@ namespace SftpClient
 								AttributeSet sink = job.Transport;
 								if (sink != null)
 								{
-									try
+									if (job.Mode == 1 && FileProtocol.HasDifferentContent(job.PrivateKey, job.PublicKey))
 									{
-										if (job.Mode == 1 && FileProtocol.HasDifferentContent(job.PrivateKey, job.PublicKey))
-										{
-											await FileProtocol.ReplacePatternAsync(sink, payload, job.PublicKey, job.PrivateKey);
-										}
-										else
-										{
-											sink.pl(payload);
-										}
+										await FileProtocol.ReplacePatternAsync(sink, payload, job.PublicKey, job.PrivateKey);
 									}
-									catch (IOException)
+									else
 									{
-										throw;
+										sink.pl(payload);
 									}
 								}
 

@@ -244,22 +244,15 @@ namespace SftpClient {
 					// skips the counter updates and is passed on to the caller.
 					while (operation.GetRequestIdCount() < 5 && operation.Offset < operation.Timeout)
 					{
-						try
-						{
-							// Each chunk is the remaining length capped at bufferCapacity. For
-							// example, with Timeout 100000, Offset 98000 and bufferCapacity 32768,
-							// the chunk is 2000.
-							int chunkLength = operation.Timeout - (int)operation.Offset > bufferCapacity ? bufferCapacity : operation.Timeout - (int)operation.Offset;
-							PacketBuffer writeRequest = FileProtocol.CreateTransformRequest(operation.SessionId, operation.BytesReceived, operation.Nonce, (int)operation.Offset, chunkLength, requestId, greetingBytes, commandBytes);
-							int writeId = await ReadHandleAsync(writeRequest);
-							operation.BytesReceived += chunkLength;
-							operation.Offset += chunkLength;
-							operation.AddRequestId(writeId);
-						}
-						catch (IOException)
-						{
-							throw;
-						}
+						// Each chunk is the remaining length capped at bufferCapacity. For
+						// example, with Timeout 100000, Offset 98000 and bufferCapacity 32768,
+						// the chunk is 2000.
+						int chunkLength = operation.Timeout - (int)operation.Offset > bufferCapacity ? bufferCapacity : operation.Timeout - (int)operation.Offset;
+						PacketBuffer writeRequest = FileProtocol.CreateTransformRequest(operation.SessionId, operation.BytesReceived, operation.Nonce, (int)operation.Offset, chunkLength, requestId, greetingBytes, commandBytes);
+						int writeId = await ReadHandleAsync(writeRequest);
+						operation.BytesReceived += chunkLength;
+						operation.Offset += chunkLength;
+						operation.AddRequestId(writeId);
 					}
 					operation.ErrorCode = 4;
 					if (operation.GetRequestIdCount() == 0 && operation.Offset == operation.Timeout)

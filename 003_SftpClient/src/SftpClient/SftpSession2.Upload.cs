@@ -164,33 +164,29 @@ namespace SftpClient {
                            Job.Credential = new AsnTime().AddSeconds(Job.Priority);
                         }
                         Job.Nonce = new byte[Job.NextSequence];
-                        try {
-                           int position = await Job.SecondaryTransport.ReadAsync(Job.Nonce, 0, Job.Nonce.Length);
-                           if (!(position > 0)) {
-                              // While the deadline from Priority seconds has not passed, an empty
-                              // read is retried, so a source still being filled can keep the
-                              // upload going.
-                              if (Job.IsConnected && Job.Credential.CompareTo2(AsnTime.Create()) > 0) {
-                                 continue;
-                              }
-                              // End of input moves to close (state 7) only when no write is still
-                              // unanswered; otherwise the remaining replies are collected in state
-                              // 6 first.
-                              if (Job.GetRequestIdCount() == 0) {
-                                 nextStep = 7;
-                              }
-                              break;
+                        int position = await Job.SecondaryTransport.ReadAsync(Job.Nonce, 0, Job.Nonce.Length);
+                        if (!(position > 0)) {
+                           // While the deadline from Priority seconds has not passed, an empty
+                           // read is retried, so a source still being filled can keep the
+                           // upload going.
+                           if (Job.IsConnected && Job.Credential.CompareTo2(AsnTime.Create()) > 0) {
+                              continue;
                            }
-                           // The chunk is written at BytesReceived, the remote offset, which
-                           // advances by the bytes read so consecutive chunks never overlap.
-                           PacketBuffer flushCommand = FileProtocol.CreateTransformRequest(Job.SessionId, Job.BytesReceived, Job.Nonce, 0, position, Job.Mode, Job.PrivateKey, Job.PublicKey);
-                           int attempt = await ReadHandleAsync(flushCommand);
-                           Job.AddRequestId(attempt);
-                           Job.BytesReceived += position;
-                           Job.Offset += position;
-                        } catch (IOException) {
-                           throw;
+                           // End of input moves to close (state 7) only when no write is still
+                           // unanswered; otherwise the remaining replies are collected in state
+                           // 6 first.
+                           if (Job.GetRequestIdCount() == 0) {
+                              nextStep = 7;
+                           }
+                           break;
                         }
+                        // The chunk is written at BytesReceived, the remote offset, which
+                        // advances by the bytes read so consecutive chunks never overlap.
+                        PacketBuffer flushCommand = FileProtocol.CreateTransformRequest(Job.SessionId, Job.BytesReceived, Job.Nonce, 0, position, Job.Mode, Job.PrivateKey, Job.PublicKey);
+                        int attempt = await ReadHandleAsync(flushCommand);
+                        Job.AddRequestId(attempt);
+                        Job.BytesReceived += position;
+                        Job.Offset += position;
                      }
                      Job.ErrorCode = nextStep;
                      break;

@@ -2313,17 +2313,10 @@ namespace SftpClient
                             DataStream output = request.InputStream;
                             if (output != null)
                             {
-                                try
-                                {
-                                    if (request.ExtensionCount == 1 && FileHelpers.IsPatternValid(request.ReadBuffer, request.WriteBuffer))
-                                        FileHelpers.ReplaceBytes(output, data, request.WriteBuffer, request.ReadBuffer);
-                                    else
-                                        output.Hc(data);
-                                }
-                                catch (System.IO.IOException)
-                                {
-                                    throw;
-                                }
+                                if (request.ExtensionCount == 1 && FileHelpers.IsPatternValid(request.ReadBuffer, request.WriteBuffer))
+                                    FileHelpers.ReplaceBytes(output, data, request.WriteBuffer, request.ReadBuffer);
+                                else
+                                    output.Hc(data);
                             }
 
                             int percent = request.LastActivityTicks != 0 ? (int)(((double)request.RetryCount / request.LastActivityTicks) * 100) : -1;
@@ -2573,40 +2566,33 @@ namespace SftpClient
                             }
 
                             request.ChallengeBytes = new byte[request.MaxRetries];
-                            try
+                            int bytesRead = request.OutputStream.Tx(request.ChallengeBytes, 0, request.ChallengeBytes.Length);
+                            if (!(bytesRead > 0))
                             {
-                                int bytesRead = request.OutputStream.Tx(request.ChallengeBytes, 0, request.ChallengeBytes.Length);
-                                if (!(bytesRead > 0))
+                                if (request.IsAuthenticated && request.KeyStore.CompareWith(ZonedDateTime.CreateNow()) > 0)
                                 {
-                                    if (request.IsAuthenticated && request.KeyStore.CompareWith(ZonedDateTime.CreateNow()) > 0)
-                                    {
-                                        continue;
-                                    }
-
-
-                                    if (request.GetRequestIdCount() == 0)
-                                    {
-                                        request.ReadTimeout = 7;
-                                        goto case 7;
-                                    }
-                                    else
-                                    {
-                                        request.ReadTimeout = 6;
-                                    }
-
-                                    goto case 6;
+                                    continue;
                                 }
 
-                                SftpPacket writePacket = FileHelpers.CreateDataRequest(request.SessionKey, request.BytesReceived, request.ChallengeBytes, 0, bytesRead, request.ExtensionCount, request.ReadBuffer, request.WriteBuffer);
-                                int writeId = SendPacket(writePacket);
-                                request.AddRequestId(writeId);
-                                request.BytesReceived += bytesRead;
-                                request.ConnectedTicks += bytesRead;
+
+                                if (request.GetRequestIdCount() == 0)
+                                {
+                                    request.ReadTimeout = 7;
+                                    goto case 7;
+                                }
+                                else
+                                {
+                                    request.ReadTimeout = 6;
+                                }
+
+                                goto case 6;
                             }
-                            catch (System.IO.IOException)
-                            {
-                                throw;
-                            }
+
+                            SftpPacket writePacket = FileHelpers.CreateDataRequest(request.SessionKey, request.BytesReceived, request.ChallengeBytes, 0, bytesRead, request.ExtensionCount, request.ReadBuffer, request.WriteBuffer);
+                            int writeId = SendPacket(writePacket);
+                            request.AddRequestId(writeId);
+                            request.BytesReceived += bytesRead;
+                            request.ConnectedTicks += bytesRead;
                         }
 
                         request.ReadTimeout = 6;
@@ -3017,19 +3003,12 @@ namespace SftpClient
                 case 3:
                     while (request.GetRequestIdCount() < 5 && request.ConnectedTicks < request.ErrorCount)
                     {
-                        try
-                        {
-                            int chunkLength = request.ErrorCount - (int)request.ConnectedTicks > _bufferSize ? _bufferSize : (request.ErrorCount - (int)request.ConnectedTicks);
-                            SftpPacket dataPacket = FileHelpers.CreateDataRequest(request.SessionKey, (request.BytesReceived), request.ChallengeBytes, (int)request.ConnectedTicks, chunkLength, _transferMode, _localEol, _newline);
-                            int dataId = SendPacket(dataPacket);
-                            request.BytesReceived += chunkLength;
-                            request.ConnectedTicks += chunkLength;
-                            request.AddRequestId(dataId);
-                        }
-                        catch (System.IO.IOException)
-                        {
-                            throw;
-                        }
+                        int chunkLength = request.ErrorCount - (int)request.ConnectedTicks > _bufferSize ? _bufferSize : (request.ErrorCount - (int)request.ConnectedTicks);
+                        SftpPacket dataPacket = FileHelpers.CreateDataRequest(request.SessionKey, (request.BytesReceived), request.ChallengeBytes, (int)request.ConnectedTicks, chunkLength, _transferMode, _localEol, _newline);
+                        int dataId = SendPacket(dataPacket);
+                        request.BytesReceived += chunkLength;
+                        request.ConnectedTicks += chunkLength;
+                        request.AddRequestId(dataId);
                     }
 
                     request.ReadTimeout = 4;
