@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ugc_fwupdate_cli.Services;
+using ugc_fwupdate_cli.Utility;
 using Xunit;
 using static Tests.Cli.CliTests;
 
@@ -183,6 +184,33 @@ namespace Tests.Cli
             Assert.Equal(0, code);
             Assert.Contains("gasifier: " + version, versions);
             Assert.DoesNotContain(version, Gc990.VersionJson(22));
+        }
+
+        [Fact]
+        public void TheHostKeyIsRecordedOnFirstUseAndAnotherKeyIsRefused()
+        {
+            string file = Path.GetTempFileName();
+            string previous = AppConfigHelper.GetValueByKey("knownhosts");
+            AppConfigHelper.SetValueByKey("knownhosts", file);
+            try
+            {
+                Assert.Equal(0, Run("version", "ip=127.0.0.1").Code);
+                string hostKey = string.Join(" ", File.ReadAllText(Gc990.Home + "/host_ed25519.pub").Split(' ').Take(2));
+                Assert.Equal("127.0.0.1 " + hostKey + "\n", File.ReadAllText(file));
+
+                string other = "127.0.0.1 ssh-ed25519 AAAAC3NzaC1lZDI1NTE5AAAAIM8zCIn8kYwaFxINyEA8jinxaqwxeHC20EvL1vDgsz7h\n";
+                File.WriteAllText(file, other);
+                var (code, output) = Run("version", "ip=127.0.0.1");
+
+                Assert.Equal(-1, code);
+                Assert.Contains("The host key of 127.0.0.1 differs from the one recorded in " + file, output);
+                Assert.Equal(other, File.ReadAllText(file));
+            }
+            finally
+            {
+                AppConfigHelper.SetValueByKey("knownhosts", previous ?? "");
+                File.Delete(file);
+            }
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using Renci.SshNet;
 using System;
 using System.Threading;
+using ugc_fwupdate_cli.Utility;
 
 namespace ugc_fwupdate_cli.Services
 {
@@ -17,7 +18,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, Console.WriteLine); };
                     client.Connect();
                     SendCleanLogCommand(client);
                     client.Disconnect();

@@ -360,7 +360,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 try
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
                     bool isConnected = client.IsConnected;
                     client.Disconnect();
@@ -383,7 +383,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 try
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
 
                     client.Connect();
                     string lsStore = client.RunCommand("ls /mnt/store").Result;
@@ -422,7 +422,7 @@ namespace ugc_fwupdate_cli.Services
                 try
                 {
                     bool? returnValue = null;
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
 
                     try
@@ -518,6 +518,7 @@ namespace ugc_fwupdate_cli.Services
             PrintAndLog("Start to upload firmware");
             using (ScpClient client = new ScpClient(HostIp, Port, UserName, PrivateKeyFileArray))
             {
+                client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                 client.Connect();
                 client.Upload(new System.IO.FileInfo(FirmwareFileSourcePath), FirmwareFileTargetPath);
                 client.Disconnect();
@@ -575,7 +576,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
 
                     /*检查是否处于恢复模式*/
@@ -621,7 +622,7 @@ namespace ugc_fwupdate_cli.Services
 
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
                     try
                     {
@@ -667,7 +668,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
                     StatusUpdate?.Invoke(this, "Start to install firmware...This will take a few minutes.");
                     ProgressUpdate?.Invoke(this, 45);
@@ -680,7 +681,7 @@ namespace ugc_fwupdate_cli.Services
 
                 using (var client = new SshClient(HostIp, Port, UserName, PrivateKeyFileArray))
                 {
-                    client.HostKeyReceived += (sender, e) => { e.CanTrust = true; };
+                    client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(HostIp, Port, e, message => PrintAndLog(message)); };
                     client.Connect();
                     if (Reboot)
                     {

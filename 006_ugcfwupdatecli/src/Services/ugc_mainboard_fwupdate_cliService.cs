@@ -143,7 +143,7 @@ namespace ugc_fwupdate_cli.Services
             {
                 sshClient.HostKeyReceived += (object sender, HostKeyEventArgs e) =>
                 {
-                    e.CanTrust = true;
+                    e.CanTrust = KnownHosts.Check(this.HostIp, this.Port, e, message => this.PrintAndLog(message));
                 };
                 sshClient.Connect();
 

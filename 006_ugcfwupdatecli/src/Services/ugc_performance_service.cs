@@ -56,7 +56,7 @@ namespace ugc_fwupdate_cli.Services
                     {
                         sshClient.HostKeyReceived += (object sender, Renci.SshNet.Common.HostKeyEventArgs e) =>
                         {
-                            e.CanTrust = true;
+                            e.CanTrust = KnownHosts.Check(this.HostIp, this.Port, e, Console.WriteLine);
                         };
                         sshClient.Connect();
                         Console.WriteLine("Start to record performance from " + HostIp);
