@@ -63,5 +63,13 @@ namespace Tests.Cli
             Assert.Equal(-1, code);
             Assert.Contains("Ip should not be null", output);
         }
+
+        [Theory]
+        [InlineData("clean_log")]
+        [InlineData("reboot")]
+        public void UnreachableInstrumentFails(string command)
+        {
+            Assert.Equal(-1, Run(command, "ip=127.0.0.1", "port=1").Code);
+        }
     }
 }

@@ -95,7 +95,11 @@ namespace ugc_fwupdate_cli.CommandHandler
             operation.Port = tempPort;
 
             operation.UserName = account;
-            operation.CleanLog();
+            if (!operation.CleanLog())
+            {
+                result.ResultCode = Models.ResultCode.ERROR;
+                result.Message = "Clean log failed";
+            }
             return result;
         }
     }

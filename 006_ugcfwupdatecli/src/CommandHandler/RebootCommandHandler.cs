@@ -23,7 +23,11 @@ namespace ugc_fwupdate_cli.CommandHandler
                 Password = "",
                 PrivateKeyFileArray = AppConfigHelper.GetPrivateKey()
             };
-            operation.Reboot();
+            if (!operation.Reboot())
+            {
+                return new CommandResult { ResultCode = ResultCode.ERROR, Message = "Cann't connect to " + args.Ip };
+            }
+
             return new CommandResult { ResultCode = ResultCode.OK, Message = "Success" };
         }
     }

@@ -12,7 +12,7 @@ namespace ugc_fwupdate_cli.Services
         public string UserName { get; set; }
         public string Password { get; set; }
         public PrivateKeyFile[] PrivateKeyFileArray { get; set; }
-        public void CleanLog()
+        public bool CleanLog()
         {
             try
             {
@@ -26,7 +26,10 @@ namespace ugc_fwupdate_cli.Services
             }
             catch (Exception)
             {
+                return false;
             }
+
+            return true;
         }
 
         protected bool SendCleanLogCommand(SshClient client)

@@ -12,8 +12,9 @@ namespace ugc_fwupdate_cli.Services
         public string Password { get; set; }
         public PrivateKeyFile[] PrivateKeyFileArray { get; set; }
 
-        public void Reboot()
+        public bool Reboot()
         {
+            bool connected = false;
             try
             {
                 using (SshClient sshClient = new SshClient(this.HostIp, this.Port, this.UserName, PrivateKeyFileArray))
@@ -23,6 +24,7 @@ namespace ugc_fwupdate_cli.Services
                         e.CanTrust = KnownHosts.Check(this.HostIp, this.Port, e, Console.WriteLine);
                     };
                     sshClient.Connect();
+                    connected = true;
                     this.SendRebootForRecoveryModeCommand(sshClient, 0);
                     sshClient.Disconnect();
                 }
@@ -31,6 +33,8 @@ namespace ugc_fwupdate_cli.Services
             {
 
             }
+
+            return connected;
         }
 
         protected bool SendRebootForRecoveryModeCommand(SshClient client,int mode)
