@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -77,6 +78,40 @@ namespace Tests.Plugin990
                 device = control.FirmwareUpdateComponents.Single();
                 Assert.Equal("Mobile Version", device.CurrentVersion);
                 Assert.Equal("6.0.2", Shown(control, "version:Charge Board"));
+            }
+        }
+
+        [Fact]
+        public void AHostKeyOtherThanTheRecordedOneIsRefused_AnUnrecordedHostIsRecorded()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "gc990-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + folder + "/other").WaitForExit();
+            string knownHosts = folder + "/known_hosts", defaultFile = FirmwareConnectorSshNet.KnownHostsFile;
+            string other = Instrument.Address + " " + string.Join(" ", File.ReadAllText(folder + "/other.pub").Split(' ').Take(2)) + "\n";
+            File.WriteAllText(knownHosts, other);
+            FirmwareConnectorSshNet.KnownHostsFile = knownHosts;
+            try
+            {
+                using (var window = new MainWindow())
+                {
+                    var control = Open(window);
+                    Gc990.RebootToGolden(0);
+                    Connect(control);
+                    Assert.Empty(control.FirmwareUpdateComponents);
+                    Gui.WaitFor(() => Shown(control, "logBox").Contains(Instrument.Address + " differs from the one recorded in " + knownHosts), 10);
+                    Assert.Equal(other, File.ReadAllText(knownHosts));
+
+                    File.Delete(knownHosts);
+                    Connect(control);
+                    Assert.Single(control.FirmwareUpdateComponents);
+                    string hostKey = string.Join(" ", File.ReadAllText(Gc990.Home + "/host_ed25519.pub").Split(' ').Take(2));
+                    Assert.Equal(Instrument.Address + " " + hostKey + Environment.NewLine, File.ReadAllText(knownHosts));
+                }
+            }
+            finally
+            {
+                FirmwareConnectorSshNet.KnownHostsFile = defaultFile;
             }
         }
 
