@@ -252,7 +252,7 @@ namespace SftpClient {
               AesKeyGenerator keyAgreement = new AesKeyGenerator();
               keyAgreement.SetPassword(encryptionPassword);
               keyAgreement.DeriveKey(0, key, iv, false);
-              var cipher = CryptoHelper.CreateCipher("AES", key, iv, System.Security.Cryptography.CipherMode.ECB, System.Security.Cryptography.PaddingMode.PKCS7, 128, true);
+              var cipher = CryptoHelper.CreateCipher("AES", key, iv, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, 128, true);
               mg = new CryptoReadStream(mg, cipher);
               key = null;
               iv = null;
@@ -408,7 +408,7 @@ namespace SftpClient {
               AesKeyGenerator keyAgreement = new AesKeyGenerator();
               keyAgreement.SetPassword(encryptionPassword);
               keyAgreement.DeriveKey(0, key, iv, false);
-              var cipher = CryptoHelper.CreateCipher("AES", key, iv, System.Security.Cryptography.CipherMode.ECB, System.Security.Cryptography.PaddingMode.PKCS7, 128, false);
+              var cipher = CryptoHelper.CreateCipher("AES", key, iv, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7, 128, false);
               stream = new EncryptingStream(stream, cipher);
               key = null;
               iv = null;
