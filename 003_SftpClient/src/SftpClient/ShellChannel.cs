@@ -24,7 +24,7 @@ namespace SftpClient {
     protected internal SshChannel2 Channel = null;
     protected internal byte[] EncodedTerminalModes = new byte[1];
     protected internal int ExitStatus = 0;
-    protected internal string ExitSignal = "";
+    protected internal string ErrorMessage = "";
     protected internal bool EofSent = false;
     protected internal ByteStream StdInStream = null;
     protected internal int TerminalWidth = 80;
@@ -45,7 +45,7 @@ namespace SftpClient {
       Channel = null;
       EncodedTerminalModes = new byte[1];
       ExitStatus = 0;
-      ExitSignal = "";
+      ErrorMessage = "";
       EofSent = false;
       TerminalWidth = 80;
       TerminalHeight = 24;
@@ -151,8 +151,8 @@ namespace SftpClient {
       return ExitStatus;
     }
 
-    public string GetExitSignal() {
-      return ExitSignal;
+    public string GetErrorMessage() {
+      return ErrorMessage;
     }
 
     async public Task SendDataAsync(byte[] data) {
@@ -377,10 +377,10 @@ namespace SftpClient {
         }
         else if (requestType.Equals("exit-signal")) {
           // exit-signal payload: signal name, core-dumped flag, error message, language tag. Only
-          // the message is kept as ExitSignal; the other fields are read only to move past them.
+          // the message is kept as ErrorMessage; the other fields are read only to move past them.
           packet.ReadDecoded();
           packet.ReadBool();
-          ExitSignal = packet.ReadEncoded("UTF-8");
+          ErrorMessage = packet.ReadEncoded("UTF-8");
           packet.ReadDecoded();
         }
         else if ((dT()) && (requestType.Equals("keepalive@openssh.com"))) {
