@@ -140,6 +140,32 @@ namespace Tests.Ssh
         }
 
         [Fact]
+        public void QueuedUploadsGoOnPastOneThatFails()
+        {
+            Sshd.Logon(sftp, owner);
+            string dir = InNewFolder();
+            string up = SshJobs.LocalFile("queued.bin", 100000);
+            sftp.SetOverwrite(true);
+            sftp.EnqueuePair(up, "/dev/full");                         // every write fails: the disk is full
+            sftp.EnqueuePair(up, "a.bin");
+            sftp.EnqueuePair(up, "b.bin");
+            sftp.StartUpload();
+            Assert.Single(owner.Errors);
+            foreach (string name in new[] { "a.bin", "b.bin" })
+            {
+                string down = SshJobs.Fresh("queued-" + name);
+                sftp.SetLocalFile(down);
+                sftp.SetRemoteFile2(name);
+                sftp.StartDownload();
+                Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(down));
+                sftp.DeleteRemoteFile(name);
+            }
+            sftp.ChangeDirectory("..");
+            sftp.RemoveRemoteDirectory(dir);
+            sftp.Disconnect();
+        }
+
+        [Fact]
         public void DownloadRangeOfAMissingFileFails()
         {
             Sshd.Logon(sftp, owner);

@@ -2306,6 +2306,7 @@ namespace SftpClient {
                         for (int i = 0; i < transfers.Count; i++) {
                             TransferState transfer = null;
                             bool finished = false;
+                            error = null;
 
                             if (!this.IsConnected()) {
                                 string message = "Connection closed unexpectedly.";
