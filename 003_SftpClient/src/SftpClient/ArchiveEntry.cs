@@ -229,7 +229,7 @@ namespace SftpClient
 
         public string ToPermissionString()
         { // Stringify mode
-            byte[] chars = StringUtil.yp("-");
+            byte[] chars = StringUtil.yp("-rwxrwxrwx");
             if ((IsDirectory) || (GetKind() == 2))
                 chars[0] = (byte)'d';
             if ((IsSymlink) || (GetKind() == 3))
