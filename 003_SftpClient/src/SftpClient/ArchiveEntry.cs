@@ -141,7 +141,7 @@ namespace SftpClient
         {
             int validFlags = 0;
             if (version >= 6)
-                validFlags = Flags & 0x7C0D; // Valid flags
+                validFlags = Flags & 0x7BFD; // Valid flags
             else if (version >= 5)
                 validFlags = Flags & 0x3fd;
             else if (version >= 4)
