@@ -1784,6 +1784,7 @@ namespace SftpClient {
             }
             if (!this.IsConnected()) {
                 String message = "Connection closed unexpectedly.";
+                this.CloseTransfers(transfers);
                 throw new EngineException(32000, message);
             }
             lock (this.SyncRoot) {
@@ -2061,6 +2062,7 @@ namespace SftpClient {
 
             if (!this.IsConnected()) {
                 String message = "Connection closed unexpectedly.";
+                this.CloseTransfers(transfers);
                 throw new EngineException(32000, message);
             }
             lock (this.SyncRoot) {
@@ -2246,6 +2248,7 @@ namespace SftpClient {
 
             if (!this.IsConnected()) {
                 string message = "Connection closed unexpectedly.";
+                this.CloseTransfers(transfers);
                 throw new EngineException(32000, message);
             }
 
@@ -2616,6 +2619,7 @@ namespace SftpClient {
 
             if (!this.IsConnected()) {
                 string message = "Connection closed unexpectedly.";
+                this.CloseTransfers(transfers);
                 throw new EngineException(32000, message);
             }
             lock (this.SyncRoot) {

@@ -67,6 +67,7 @@ namespace SftpClient {
       if (!Tw())
       {
         string closedMessage = "Connection closed unexpectedly.";
+        await Yr(items);
         throw new SshException(32000, closedMessage);
       }
 

@@ -137,7 +137,10 @@ namespace SftpClient
       }
 
       if (!(IsConnected()))
+      {
+        await ReleaseItemsAsync (requestQueue);
         throw new SshException(32000, "Connection closed unexpectedly.");
+      }
 
       byte[] readBuffer = new byte[bufferSize] ;
       byte[] lastChunk = null ;
