@@ -384,11 +384,11 @@ namespace Tests.Ssh
     /// <summary>SFTPServer's engine (SftpServer) serves a folder to OpenSSH's sftp client; the owner decides the login.</summary>
     public class SftpServerTests
     {
-        static (int Code, string Said) Sftp(int port, string batch)
+        static (int Code, string Said) Sftp(int port, string batch, string options = "")
         {
             string file = Path.Combine(SshJobs.Work, "batch");
             File.WriteAllText(file, batch);
-            var start = new ProcessStartInfo("sftp", "-b " + file + " -i " + Sshd.Key + " -P " + port +
+            var start = new ProcessStartInfo("sftp", options + "-b " + file + " -i " + Sshd.Key + " -P " + port +
                 " -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -o LogLevel=ERROR " + Sshd.User + "@127.0.0.1")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (var sftp = Process.Start(start))
@@ -422,6 +422,12 @@ namespace Tests.Ssh
                 Assert.Equal(File.ReadAllBytes(up), File.ReadAllBytes(Path.Combine(root, "uploaded.bin")));
                 Assert.Equal("served\n", File.ReadAllText(got));
                 Assert.Contains("user " + Sshd.User + " by publickey: accepted", owner.Operations);
+
+                string big = SshJobs.LocalFile("server-big.bin", 400000);  // sftp's reads of 300000 bytes are cut to what one reply may carry
+                File.Copy(big, Path.Combine(root, "big.bin"));
+                (code, said) = Sftp(port, "get big.bin " + got + "\n", "-B 300000 ");
+                Assert.True(code == 0, said);
+                Assert.Equal(File.ReadAllBytes(big), File.ReadAllBytes(got));
 
                 owner.PublicKey = "";                                   // the owner no longer accepts the key
                 Assert.NotEqual(0, Sftp(port, "ls\n").Code);

@@ -595,7 +595,7 @@ namespace SftpClient {
             int requestId = packet.ReadInt32();
             string handleName = packet.ReadDecoded();
             long offset = packet.ReadInt64();
-            int length = packet.ReadInt32();
+            int length = System.Math.Max(0, System.Math.Min(packet.ReadInt32(), 131072)); // at most the largest block (SftpSession2.AllocateBuffers); the client asks again for the rest
             int[] error = new int[1];
             byte[] data = new byte[length];
 

@@ -605,7 +605,7 @@ internal sealed class SftpSession3 : SshServerConnection, IFileListOps {
 		int sequenceno = packet.ReadInt();
 		string handle = packet.ReadString();
 		long offset = packet.ReadLong();
-		int length = packet.ReadInt();
+		int length = Math.Min(packet.ReadInt(), 131072); // at most the largest block (SftpSession4.SetBufferSize); the client asks again for the rest
 
 		int[] returnCode = new int[1];
 		if (length < 0 || offset < 0L) {

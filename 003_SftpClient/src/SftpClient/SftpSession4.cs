@@ -2910,7 +2910,7 @@ namespace SftpClient
             int requestId = packet.N();
             string handle = packet.AW();
             long offset = packet.z();
-            int length = packet.N();
+            int length = System.Math.Max(0, System.Math.Min(packet.N(), 131072)); // at most the largest block (SetBufferSize); the client asks again for the rest
             int[] status = new int[1];
             byte[] buffer = new byte[length];
             int bytesRead = _fileOps == null ? 0 : _fileOps.ReadFile(handle, offset, length, buffer, status);
