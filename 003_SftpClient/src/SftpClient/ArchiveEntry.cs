@@ -141,7 +141,7 @@ namespace SftpClient
         {
             int validFlags = 0;
             if (version >= 6)
-                validFlags = Flags & 0x7C0D; // Valid flags
+                validFlags = Flags & 0x7BFD; // Valid flags
             else if (version >= 5)
                 validFlags = Flags & 0x3fd;
             else if (version >= 4)
@@ -229,7 +229,7 @@ namespace SftpClient
 
         public string ToPermissionString()
         { // Stringify mode
-            byte[] chars = StringUtil.yp("-");
+            byte[] chars = StringUtil.yp("-rwxrwxrwx");
             if ((IsDirectory) || (GetKind() == 2))
                 chars[0] = (byte)'d';
             if ((IsSymlink) || (GetKind() == 3))
