@@ -429,6 +429,8 @@ namespace SftpClient
 					catch (Exception) {}
 				}
 
+				// Nothing was exported: keep no empty store, so the next call tries again.
+				exportStore = null;
 				throw new EngineException(288, "Cannot export certificate.");
 			}
 
