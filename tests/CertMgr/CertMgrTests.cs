@@ -95,6 +95,20 @@ namespace Tests.CertMgr
         }
 
         [Fact]
+        public void SshFingerprintOfADsaCertificateKey()
+        {
+            // Mono reads DSA keys of 1024 bits only.
+            pki.OpenSsl("dsaparam -out dsa.param 1024");
+            pki.OpenSsl("req -x509 -newkey dsa:dsa.param -nodes -keyout dsa.key -out dsa.pem -days 30 -subj /CN=dsa.test");
+            pki.OpenSsl("x509 -in dsa.pem -noout -pubkey -out dsa.pub");
+            File.WriteAllText(pki.Path("dsa.ssh"), pki.Run("ssh-keygen", "-i -m PKCS8 -f dsa.pub"));
+            string md5 = pki.Run("ssh-keygen", "-l -E md5 -f dsa.ssh").Split(' ')[1]; // "1024 MD5:xx:... no comment (DSA)"
+            CertificateManager obj = Engine();
+            obj.ReadCertificate(pki.Path("dsa.pem"));
+            Assert.Equal(md5, "MD5:" + obj.GetCertificate().GetFingerprint("MD5"));
+        }
+
+        [Fact]
         public void ReadCsr()
         {
             CertificateManager obj = Engine();

@@ -63,14 +63,17 @@ namespace Tests.CertMgr
         public string Path(string name) { return System.IO.Path.Combine(Dir, name); }
 
         /// <summary>Runs openssl in the folder and returns what it printed; a failure throws.</summary>
-        public string OpenSsl(string arguments)
+        public string OpenSsl(string arguments) { return Run("openssl", arguments); }
+
+        /// <summary>Runs a program in the folder and returns what it printed; a failure throws.</summary>
+        public string Run(string program, string arguments)
         {
-            using (Process p = Start("openssl", arguments))
+            using (Process p = Start(program, arguments))
             {
                 string output = p.StandardOutput.ReadToEnd();
                 string errors = p.StandardError.ReadToEnd();
                 p.WaitForExit();
-                if (p.ExitCode != 0) throw new InvalidOperationException("openssl " + arguments + ": " + errors);
+                if (p.ExitCode != 0) throw new InvalidOperationException(program + " " + arguments + ": " + errors);
                 return output;
             }
         }

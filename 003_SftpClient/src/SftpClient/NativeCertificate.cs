@@ -1138,7 +1138,7 @@ namespace SftpClient
 
 						if (dsapKeyInfo != null)
 						{
-							encoder.Vc("");
+							encoder.Vc("ssh-dss");
 							encoder.VQ(dsapKeyInfo.GetParameters().GetPrime().W ()); // p
 							encoder.VQ(dsapKeyInfo.GetParameters().GetSubprime().W ()); // q
 							encoder.VQ(dsapKeyInfo.GetParameters().GetGenerator().W ()); // g
