@@ -16,11 +16,13 @@ internal sealed class KeyAgreeRecipientInfo {
     reader.BeginTag(160);
     Originator.Decode(reader);
     reader.EndTag();
-    // The user keying material [1] is read unconditionally, so a message without it fails here.
-    reader.BeginTag(161);
-    
-    UserKeyingMaterial = reader.ReadBytes();
-    reader.EndTag();
+    // The user keying material [1] is optional and is read only when its tag is next.
+    if (reader.PeekTag() == 161) {
+      reader.BeginTag(161);
+      
+      UserKeyingMaterial = reader.ReadBytes();
+      reader.EndTag();
+    }
     KeyEncryptionAlgorithm.ReadFrom(reader);
     // Zero or more recipient encrypted keys are collected in order.
     reader.BeginSequence();

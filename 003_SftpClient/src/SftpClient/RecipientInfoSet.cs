@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace SftpClient
 {
 	/// <summary>
-	/// Decoded form of a [1] recipient structure: version, [0] originator, [1] content, algorithm,
+	/// Decoded form of a [1] recipient structure: version, [0] originator, optional [1] content, algorithm,
 	/// then a SEQUENCE of recipients.
 	/// </summary>
 	internal sealed class RecipientInfoSet
@@ -27,10 +27,13 @@ namespace SftpClient
 			reader.Q(160);
 			Originator.Decode(reader);
 			reader.de();
-			// The content is likewise under an explicit [1] wrapper.
-			reader.Q(161);
-			Content = reader.dz();
-			reader.de();
+			// The content, when present, is likewise under an explicit [1] wrapper.
+			if (reader.dl() == 161)
+			{
+				reader.Q(161);
+				Content = reader.dz();
+				reader.de();
+			}
 			UnprotectedAttrs.Read(reader);
 			reader.dk();
 			// Reads recipients until the inner sequence runs out; an empty sequence leaves the
