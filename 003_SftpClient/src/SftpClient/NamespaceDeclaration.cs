@@ -43,8 +43,8 @@ internal sealed class NamespaceDeclaration : SftpVersionInfo
   public override string ToString()
   {
     DescriptionBuilder sb = new DescriptionBuilder();
-    sb.Bi("");
-    if (!prefix.Equals("xmlns")) {
+    sb.Bi("xmlns");
+    if (!prefix.Equals("")) {
       sb.Bi(":" + prefix);
     }
     sb.Bi("=\"" + qname + "\"");
