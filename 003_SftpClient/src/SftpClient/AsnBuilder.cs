@@ -500,11 +500,11 @@ internal sealed class AsnTime
 				// check len
 				if (size == 13) // (Z)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmZ", str);
 				}
-				else if (size == 15) // (.ff Z)
+				else if (size == 15) // (ss Z)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmssZ", str);
 				}
 				else
 				{
@@ -516,11 +516,11 @@ internal sealed class AsnTime
 				// check len
 				if (size == 17) // (+0000)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmzzz", str);
 				}
-				else if (size == 19) // (.ff +0000)
+				else if (size == 19) // (ss +0000)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmsszzz", str);
 				}
 				else
 				{
@@ -585,27 +585,27 @@ internal sealed class AsnTime
 				// check length
 				if (size == 15)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHzzz", str);
 				}
 				else if (size == 17)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmzzz", str);
 				}
 				else if (size == 19)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmsszzz", str);
 				}
 				else if (size == 21)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmss.fzzz", str);
 				}
 				else if (size == 22)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmss.ffzzz", str);
 				}
 				else if (size == 23)
 				{
-					return date.SetFromString("", str);
+					return date.SetFromString("yyyyMMddHHmmss.fffzzz", str);
 				}
 				else
 				{

@@ -29,10 +29,10 @@ namespace SftpClient
                 length = text.Length;
                 if (text.EndsWith("Z", System.StringComparison.Ordinal)) {
                     if (length == 13) {
-                        return result.ParseInto("", text);
+                        return result.ParseInto("yyyyMMddHHmmZ", text);
                     }
                     else if (length == 15) {
-                        return result.ParseInto("", text);
+                        return result.ParseInto("yyyyMMddHHmmssZ", text);
                     }
                     else {
                         // Invalid UTCTime format
@@ -41,10 +41,10 @@ namespace SftpClient
                 }
                 else if (text.Contains("-") || text.Contains("+")) {
                     if (length == 17) {
-                        return result.ParseInto("", text);
+                        return result.ParseInto("yyyyMMddHHmmzzz", text);
                     }
                     else if (length == 19) {
-                        return result.ParseInto("", text);
+                        return result.ParseInto("yyyyMMddHHmmsszzz", text);
                     }
                     else {
                         // Invalid UTCTime format
@@ -96,22 +96,22 @@ namespace SftpClient
                     }
                 }
                 else if (size == 15) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHzzz", text);
                 }
                 else if (size == 17) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHmmzzz", text);
                 }
                 else if (size == 19) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHmmsszzz", text);
                 }
                 else if (size == 21) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHmmss.fzzz", text);
                 }
                 else if (size == 22) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHmmss.ffzzz", text);
                 }
                 else if (size == 23) {
-                    return result.ParseInto("", text);
+                    return result.ParseInto("yyyyMMddHHmmss.fffzzz", text);
                 }
                 else {
                     throw new EngineException(202, "Invalid UTCTime '" + original + "'");
