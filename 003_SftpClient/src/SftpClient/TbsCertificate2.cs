@@ -56,9 +56,6 @@ namespace SftpClient {
       ValidityPeriod.Encode(c);
       Subject.Encode(c);
       PublicKeyInfo.Encode(c);
-      // The sequence is wrapped before the optional fields are written, so those fields end up
-      // outside the sequence.
-      c.WrapInTag(base.Tag);
       if (IssuerUniqueId.IsPresent()) {
         IssuerUniqueId.SetTag(161);
         IssuerUniqueId.Encode(c);
@@ -74,6 +71,8 @@ namespace SftpClient {
         Extensions.Encode(c);
       }
 
+      // The sequence is wrapped after the optional fields, so they stay inside it.
+      c.WrapInTag(base.Tag);
       b.WriteEncoded(c.ToArray());
     }
 
