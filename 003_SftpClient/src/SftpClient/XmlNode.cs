@@ -167,13 +167,13 @@ internal sealed class XmlNode : SftpVersionInfo
             end = predicate.Length - 1;
             char quote = predicate[end];
             if (quote == '\"' || quote == '\'') {
-              while (predicate[start] == quote)
+              while (start < end && predicate[start] == quote)
                 start++;
             }
 
             quote = predicate[end];
             if (quote == '\"' || quote == '\'') {
-              while (predicate[end] == quote)
+              while (end >= start && predicate[end] == quote)
                 end--;
             }
 
