@@ -429,6 +429,8 @@ namespace SftpClient
 					catch (Exception) {}
 				}
 
+				// Nothing was exported: keep no empty store, so the next call tries again.
+				exportStore = null;
 				throw new EngineException(288, "Cannot export certificate.");
 			}
 
@@ -1136,7 +1138,7 @@ namespace SftpClient
 
 						if (dsapKeyInfo != null)
 						{
-							encoder.Vc("");
+							encoder.Vc("ssh-dss");
 							encoder.VQ(dsapKeyInfo.GetParameters().GetPrime().W ()); // p
 							encoder.VQ(dsapKeyInfo.GetParameters().GetSubprime().W ()); // q
 							encoder.VQ(dsapKeyInfo.GetParameters().GetGenerator().W ()); // g
