@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Agilent.Analytical.FirmwareUpdate;
 using Tests.Desktop;
 using Tests.Cli;
+using ugc_fwupdate_cli.Utility;
 using Xunit;
 
 namespace Tests.Plugin990
@@ -87,10 +88,10 @@ namespace Tests.Plugin990
             string folder = Path.Combine(Path.GetTempPath(), "gc990-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + folder + "/other").WaitForExit();
-            string knownHosts = folder + "/known_hosts", defaultFile = FirmwareConnectorSshNet.KnownHostsFile;
+            string knownHosts = folder + "/known_hosts", setting = AppConfigHelper.GetValueByKey("knownhosts");
             string other = Instrument.Address + " " + string.Join(" ", File.ReadAllText(folder + "/other.pub").Split(' ').Take(2)) + "\n";
             File.WriteAllText(knownHosts, other);
-            FirmwareConnectorSshNet.KnownHostsFile = knownHosts;
+            AppConfigHelper.SetValueByKey("knownhosts", knownHosts);
             try
             {
                 using (var window = new MainWindow())
@@ -106,12 +107,12 @@ namespace Tests.Plugin990
                     Connect(control);
                     Assert.Single(control.FirmwareUpdateComponents);
                     string hostKey = string.Join(" ", File.ReadAllText(Gc990.Home + "/host_ed25519.pub").Split(' ').Take(2));
-                    Assert.Equal(Instrument.Address + " " + hostKey + Environment.NewLine, File.ReadAllText(knownHosts));
+                    Assert.Equal(Instrument.Address + " " + hostKey + "\n", File.ReadAllText(knownHosts));
                 }
             }
             finally
             {
-                FirmwareConnectorSshNet.KnownHostsFile = defaultFile;
+                AppConfigHelper.SetValueByKey("knownhosts", setting ?? "");
             }
         }
 

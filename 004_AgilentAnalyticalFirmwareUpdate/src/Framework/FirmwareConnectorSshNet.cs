@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Renci.SshNet;
-using Renci.SshNet.Common;
+using ugc_fwupdate_cli.Utility;
 
 namespace Agilent.Analytical.FirmwareUpdate
 {
@@ -47,17 +47,11 @@ namespace Agilent.Analytical.FirmwareUpdate
     /// <summary>
     /// One SSH session to an instrument on port 22 (SSH.NET): runs commands and copies files by
     /// scp. Failures are reported through LogEntry and give null or false. The instrument's host
-    /// key is checked against KnownHostsFile.
+    /// key is checked by 006's KnownHosts.
     /// </summary>
     public class FirmwareConnectorSshNet
     {
         private const int SshPort = 22;
-
-        /// <summary>
-        /// The known-hosts file (OpenSSH's known_hosts lines) that host keys are checked against;
-        /// known_hosts beside the plug-in.
-        /// </summary>
-        public static string KnownHostsFile { get; set; } = Path.Combine(Path.GetDirectoryName(typeof(FirmwareConnectorSshNet).Assembly.Location), "known_hosts");
 
         public FirmwareConnectorSshNet(string address)
         {
@@ -72,7 +66,7 @@ namespace Agilent.Analytical.FirmwareUpdate
             try
             {
                 m_client = new SshClient(m_address, SshPort, user.ToString(), privateKeys);
-                m_client.HostKeyReceived += (sender, e) => { e.CanTrust = IsKnownHostKey(e); };
+                m_client.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(m_address, SshPort, e, message => OnLogEntry(message, null)); };
                 m_client.Connect();
                 return m_client.IsConnected;
             }
@@ -140,7 +134,7 @@ namespace Agilent.Analytical.FirmwareUpdate
             {
                 using (ScpClient scp = new ScpClient(m_client.ConnectionInfo))
                 {
-                    scp.HostKeyReceived += (sender, e) => { e.CanTrust = IsKnownHostKey(e); };
+                    scp.HostKeyReceived += (sender, e) => { e.CanTrust = KnownHosts.Check(m_address, SshPort, e, message => OnLogEntry(message, null)); };
                     scp.Connect();
                     scp.Upload(new FileInfo(path), destination.TrimEnd('/') + "/" + name);
                     scp.Disconnect();
@@ -153,44 +147,6 @@ namespace Agilent.Analytical.FirmwareUpdate
                 OnLogEntry("Sending '" + name + "' failed", ex);
                 return false;
             }
-        }
-
-        /// <summary>
-        /// Trusts a host key that KnownHostsFile records for this address. An address not in the file
-        /// yet is recorded there with its key and trusted (trust on first use); one recorded with a
-        /// different key is refused.
-        /// </summary>
-        private bool IsKnownHostKey(HostKeyEventArgs e)
-        {
-            // On port 22 a known_hosts line names the host alone (other ports: [host]:port).
-            string host = m_address;
-            string key = e.HostKeyName + " " + Convert.ToBase64String(e.HostKey);
-            bool known = false;
-            if (File.Exists(KnownHostsFile))
-            {
-                foreach (string line in File.ReadAllLines(KnownHostsFile))
-                {
-                    string[] fields = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (fields.Length >= 3 && Array.IndexOf(fields[0].Split(','), host) >= 0)
-                    {
-                        if (fields[1] + " " + fields[2] == key)
-                        {
-                            return true;
-                        }
-
-                        known = true;
-                    }
-                }
-            }
-
-            if (known)
-            {
-                OnLogEntry("The host key of " + host + " differs from the one recorded in " + KnownHostsFile, null);
-                return false;
-            }
-
-            File.AppendAllText(KnownHostsFile, host + " " + key + Environment.NewLine);
-            return true;
         }
 
         private void OnLogEntry(string entry, Exception exception)
