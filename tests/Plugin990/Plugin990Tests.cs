@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -85,11 +84,8 @@ namespace Tests.Plugin990
         [Fact]
         public void AHostKeyOtherThanTheRecordedOneIsRefused_AnUnrecordedHostIsRecorded()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "gc990-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Process.Start("ssh-keygen", "-q -t ed25519 -N \"\" -f " + folder + "/other").WaitForExit();
-            string knownHosts = folder + "/known_hosts", setting = AppConfigHelper.GetValueByKey("knownhosts");
-            string other = Instrument.Address + " " + string.Join(" ", File.ReadAllText(folder + "/other.pub").Split(' ').Take(2)) + "\n";
+            string knownHosts = Path.GetTempFileName(), setting = AppConfigHelper.GetValueByKey("knownhosts");
+            string other = Instrument.Address + " ssh-ed25519 AAAAC3NzaC1lZDI1NTE5AAAAIM8zCIn8kYwaFxINyEA8jinxaqwxeHC20EvL1vDgsz7h\n";
             File.WriteAllText(knownHosts, other);
             AppConfigHelper.SetValueByKey("knownhosts", knownHosts);
             try
@@ -113,6 +109,7 @@ namespace Tests.Plugin990
             finally
             {
                 AppConfigHelper.SetValueByKey("knownhosts", setting ?? "");
+                File.Delete(knownHosts);
             }
         }
 
