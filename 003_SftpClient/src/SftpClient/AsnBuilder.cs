@@ -875,7 +875,8 @@ internal sealed class AsnTime
 		return this;
 	}
 
-	// get time string with the given format/pattern as local time zone
+	// get time string with the given format/pattern as local time zone; a trailing zone pattern
+	// prints the time in its own zone with that zone's offset on that date
 	private string FormatLocal(string fmt)
 	{
 		if (fmt.EndsWith("zzz", StringComparison.Ordinal))
@@ -889,8 +890,9 @@ internal sealed class AsnTime
 			if (fmt.EndsWith("-XXxx", StringComparison.Ordinal))
 			{
 				fmt = StringUtil.P(fmt, 0, fmt.Length - 5);
+				temp = value;
 				
-				int os = (int)GetTimeZone().BaseUtcOffset.TotalMilliseconds;
+				int os = (int)GetTimeZone().GetUtcOffset(temp).TotalMilliseconds;
 				
 				if (os >= 0)
 				{
@@ -1007,13 +1009,13 @@ internal sealed class AsnTime
 	{
 		// construct the time use UTC
 		System.DateTime mark = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		return (long)(value.ToUniversalTime() - mark).TotalMilliseconds;
+		return (long)(this.ToUtc().ToDateTime() - mark).TotalMilliseconds;
 	}
 
 	// return time as UTC string, using the given format
 	public string FormatUtc(string str)
 	{
-		return FormatDateTime(value.ToUniversalTime(), str);
+		return FormatDateTime(this.ToUtc().ToDateTime(), str);
 	}
 
 	public AsnTime ToUtc()
@@ -1043,7 +1045,7 @@ internal sealed class AsnTime
 	// compare with another CDate object
 	public int CompareTo2(AsnTime RHS)
 	{
-		return this.ToDateTime().CompareTo(RHS.ToDateTime());
+		return this.ToUtc().ToDateTime().CompareTo(RHS.ToUtc().ToDateTime());
 	}
 
 	public static string[] SupportedFormats = { "ddd, d MMM yy HH:mm:ss zzz", "ddd, d MMM yyyy HH:mm:ss zzz", "d MMM yy HH:mm:ss zzz", "d MMM yyyy HH:mm:ss zzz", "MM/dd/yyyy HH:mm:ss", "ddd, d MMM yy HH:mm:ss zz", "ddd, d MMM yyyy HH:mm:ss zz", "ddd, d MMM yy HH:mm:ss zzz", "ddd, d MMM yyyy HH:mm:ss zzz", "ddd, d MMM yy HH:mm:ss z", "ddd, d MMM yyyy HH:mm:ss z", "ddd, dd MMM yyyy HH:mm:ss 'GMT'", "dddd, MMMM dd, yyyy h:mm:ss tt", "dddd, MMMM dd yyyy h:mm tt", "R", "s", "U", "u", "G", "g", "F", "f", "yyMMddHHmmssZ", "yyyyMMddHHmmssZ", "yyMMddHHmmsszzzz", "yyyyMMddHHmmsszzzz", "yyyyMMddHHmmssffff", "dd-MMM-yyyy HH:mm:ss", "yyyy'-'MM'-'dd HH':'mm':'ss", "MMM dd yyyy HH:mm:ss" };

@@ -311,8 +311,10 @@ namespace SftpClient
                 
                 if (format.EndsWith("-XXxx", System.StringComparison.Ordinal)) {
                     format = StringHelper.TZ(format, 0, format.Length - 5);
+                    // The time is printed in its own zone, with that zone's offset on that date.
+                    date = dateValue;
 
-                    int offsetMillis = (int) this.GetTimeZone().BaseUtcOffset.TotalMilliseconds;
+                    int offsetMillis = (int) this.GetTimeZone().GetUtcOffset(date).TotalMilliseconds;
                     
                     if (offsetMillis >= 0) {
                         int hours = offsetMillis / 3600000;
@@ -421,13 +423,13 @@ namespace SftpClient
         public long ToUnixMilliseconds()
         {
             System.DateTime epoch = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-            return (long)(dateValue.ToUniversalTime() - epoch).TotalMilliseconds;
+            return (long)(this.ToUtc().GetDateTime() - epoch).TotalMilliseconds;
         }
         
         // Formats the date in UTC.
         public string FormatUtc(string format)
         {
-            return FormatDate(dateValue.ToUniversalTime(), format);
+            return FormatDate(this.ToUtc().GetDateTime(), format);
         }
         
         // Gets the UTC date time from this date stamp.
@@ -460,7 +462,7 @@ namespace SftpClient
         // Compares this instance with other.
         public int CompareWith(ZonedDateTime other)
         {
-            return this.GetDateTime().CompareTo(Convert.ToDateTime(other.GetDateTime()));
+            return this.ToUtc().GetDateTime().CompareTo(Convert.ToDateTime(other.ToUtc().GetDateTime()));
         }
 
         public static string[] ParseFormats =
