@@ -689,9 +689,9 @@ namespace SftpClient
 			{
 				throw new EngineException(445, "Error encoding.");
 			}
-			// A leading byte of 0x80 or more would read as negative, so a zero byte is prefixed. A
-			// single-byte value is never padded.
-			bool needsPadding = data.Length > 1 && !((data[0] & 255) < 128);
+			// A leading byte of 0x80 or more, in a single-byte value too, would read as negative, so a
+			// zero byte is prefixed.
+			bool needsPadding = data.Length > 0 && !((data[0] & 255) < 128);
 			try
 			{
 				WriteHeader(output, tag, data.Length + (needsPadding ? 1 : 0));
