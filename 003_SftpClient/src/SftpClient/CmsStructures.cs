@@ -885,15 +885,16 @@ namespace SftpClient {
             return bb;
           }
           
-          // Primitive encoding.
+          // Primitive encoding; bytes an earlier partial call already streamed to the sink are not
+          // written again.
           if (Sink != null) {
-            Sink.Write(c, g, length);            
+            Sink.Write(c, g, length - BytesCopied);            
+            g += length - BytesCopied;
           }
           else {
             content = StringHelper.TR(c, g, length);
+            g += length;
           }
-          
-          g += length;
         }
         else if ((headerParsed) && (Sink != null)) {
           // Partial reads are allowed when piping to a sink.
