@@ -166,6 +166,20 @@ namespace Tests.Ssh
         }
 
         [Fact]
+        public void QueuedDownloadTakesItsOwnFileTimeFromTheListing()
+        {
+            Sshd.Logon(sftp, owner);
+            sftp.GetOrSetConfig("AsyncTransfer=false");
+            sftp.GetOrSetConfig("UseFxpStat=false");                  // attributes come from the folder's listing
+            sftp.GetOrSetConfig("PreserveFileTime=true");
+            string down = SshJobs.Fresh("queued-profile");
+            sftp.EnqueuePair(down, ".profile");                        // a file of the user's home with an old time
+            sftp.StartDownload();
+            Assert.Equal(File.GetLastWriteTimeUtc("/home/" + Sshd.User + "/.profile"), File.GetLastWriteTimeUtc(down));
+            sftp.Disconnect();
+        }
+
+        [Fact]
         public void DownloadRangeOfAMissingFileFails()
         {
             Sshd.Logon(sftp, owner);

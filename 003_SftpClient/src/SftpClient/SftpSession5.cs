@@ -1239,7 +1239,7 @@ namespace SftpClient {
                                 String name = response.ReadString(this.GetCharset());
                                 if (this.NegotiatedVersion <= 3) response.ReadString(this.GetCharset());
                                 SftpAttributes attributes = new SftpAttributes(response, this.NegotiatedVersion);
-                                if (name.Equals(this.remoteFile)) return attributes;
+                                if (path.Equals(FileHelpers.CombinePath(this.allowBackslash, this.remotePath, name))) return attributes;
                             }
                         } else if (SshTransportBase.GetMessageType(response) == 101) {
                             done = true;
@@ -1474,8 +1474,10 @@ namespace SftpClient {
             }
 
             ByteReader packet = null;
-            packet = (ByteReader)this.receivedPackets[0];
-            this.receivedPackets.RemoveAt(0);
+            lock (this.SyncRoot) {
+                packet = (ByteReader)this.receivedPackets[0];
+                this.receivedPackets.RemoveAt(0);
+            }
 
             int type = SshTransportBase.GetMessageType(packet);
             try {
