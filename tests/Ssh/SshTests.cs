@@ -486,6 +486,56 @@ namespace Tests.Ssh
             Assert.NotEqual("", owner.HostKeyFingerprint);
             Assert.False(sftp.IsConnected());
         }
+
+        // Leaves the host key to the engine's own verdict: accepted only if signed by the CA in SSHServerCaKey.
+        class CaOwner : SftpOwner, ISshEvents2
+        {
+            public new void FireSSHServerAuthentication(byte[] hostKey, string fingerprint, string keyAlgorithm, string certSubject, string certIssuer, string status, bool[] accept) { }
+        }
+
+        // Signs a new RSA host key with a new RSA CA (ssh-keygen -s with SIGN), serves one logon with its certificate
+        // from a second sshd in debug mode, and logs on trusting that CA: "" or the engine's error.
+        static string LogonToCertifiedHost(string sign)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(SshJobs.Work, "cert-" + Guid.NewGuid().ToString("N"))).FullName;
+            int port = SshJobs.FreePort();
+            File.WriteAllText(Path.Combine(dir, "keys.sh"), "set -e; cd " + dir + "\n" +
+                "ssh-keygen -q -t rsa -b 2048 -N '' -C ca -f ca\nssh-keygen -q -t rsa -b 2048 -N '' -f host\n" +
+                "ssh-keygen -q -s ca " + sign + " -I host -h -n 127.0.0.1 host.pub\n");
+            Process.Start(new ProcessStartInfo("bash", Path.Combine(dir, "keys.sh")) { UseShellExecute = false }).WaitForExit();
+            File.WriteAllText(Path.Combine(dir, "sshd_config"), "Port " + port + "\nListenAddress 127.0.0.1\nHostKey " + dir + "/host\n" +
+                "HostCertificate " + dir + "/host-cert.pub\nHostKeyAlgorithms +ssh-rsa-cert-v01@openssh.com\nPidFile " + dir + "/sshd.pid\n" +
+                "AuthorizedKeysFile " + Sshd.Key + ".pub\nAllowUsers " + Sshd.User + "\nStrictModes no\nUsePAM no\nSubsystem sftp /usr/lib/openssh/sftp-server\n");
+            string log = Path.Combine(dir, "sshd.log");
+            using (var sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-d -f " + dir + "/sshd_config -E " + log) { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.True(SshJobs.Pump(() => System.Threading.Thread.Sleep(100), () => File.Exists(log) && File.ReadAllText(log).Contains("Server listening")));
+                    var owner = new CaOwner();
+                    var sftp = Engines.Sftp(owner);
+                    sftp.SetServerCaKey(File.ReadAllText(Path.Combine(dir, "ca.pub")).Trim());
+                    SshJobs.Logon(sftp, owner, "127.0.0.1", port, Sshd.User, Sshd.Key, true);
+                    sftp.Disconnect();
+                    return "";
+                }
+                catch (EngineException e)
+                {
+                    return e.Message;
+                }
+                finally
+                {
+                    if (!sshd.WaitForExit(2000)) sshd.Kill();                  // it ends with its one connection
+                }
+            }
+        }
+
+        [Fact]
+        public void HostCertificateFromTheTrustedCaIsAccepted()
+        {
+            Assert.Equal("", LogonToCertifiedHost("-V -5m:+1h"));                  // the CA signs with rsa-sha2-512
+            Assert.Equal("", LogonToCertifiedHost("-t ssh-rsa -V always:forever"));  // valid before: all ones
+        }
     }
 
     /// <summary>The licence check stays in force: no key and a made-up key are both refused, before any connection.</summary>

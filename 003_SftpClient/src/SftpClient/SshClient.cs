@@ -868,7 +868,7 @@ public override void SendVersionString( string value ) {
       Hashtable certInfo = ParseCertificate( hostKeyBlob );
       hostKey = new NativeCertificate( 10, (byte[])( ThreadHelper.f( certInfo, "HostKey" ) ), "", "" );
       caKey = (byte[])( ThreadHelper.f( certInfo, "CAKey" ) );
-      certValid = StringHelper.hF( "true", (string)( ThreadHelper.f( certInfo, "Result" ) ) );
+      certValid = StringHelper.hF( "True", (string)( ThreadHelper.f( certInfo, "Result" ) ) );
     } else if ( SshTransportBase.IsCertificateAlgorithm( base.ServerHostKeyAlgorithm ) ) {
       hostKey = new NativeCertificate( hostKeyBlob );
       subject = hostKey.GetSubject();
@@ -1994,7 +1994,7 @@ public override void SendVersionString( string value ) {
       byte[] caModulus = caReader.AA();
 
       long now = StringHelper.e();
-      if ( ( now < validAfter ) || ( now > validBefore ) ) {
+      if ( ( (ulong)now < (ulong)validAfter ) || ( (ulong)now > (ulong)validBefore ) ) {
         LogInfo( "The server host key is expired.(valid after: " + FormatUnixTime( validAfter ) + "  valid before: " + FormatUnixTime( validBefore ) + ")." );
         ThreadHelper.e( result, "Result", "False" );
       } else {
@@ -2009,7 +2009,8 @@ public override void SendVersionString( string value ) {
         string signatureType = caReader.AW();
         byte[] signature = caReader.AA();
 
-        byte[] hash = CryptoDispatcher.ComputeHash( "SHA1", signedData );
+        string hashName = StringHelper.hF( signatureType, "rsa-sha2-512" ) ? "SHA512" : ( StringHelper.hF( signatureType, "rsa-sha2-256" ) ? "SHA256" : "SHA1" );
+        byte[] hash = CryptoDispatcher.ComputeHash( hashName, signedData );
 
         System.Security.Cryptography.RSAParameters rsaParameters = new System.Security.Cryptography.RSAParameters();
         rsaParameters.Exponent = caExponent;
@@ -2018,7 +2019,7 @@ public override void SendVersionString( string value ) {
         CryptoDispatcher rsa = new CryptoDispatcher();
         rsa.CreateRsaFromParameters( rsaParameters );
 
-        if ( ! rsa.VerifyRsaHash( signature, hash, "SHA1" ) ) {
+        if ( ! rsa.VerifyRsaHash( hash, signature, hashName ) ) {
           LogInfo( "Failed to verify signed host key." );
           ThreadHelper.e( result, "Result", "False" );
         }
