@@ -747,7 +747,7 @@ internal abstract partial class SshSession : ConnectionSettings
       }
     } else {
       System.Security.Cryptography.DSAParameters dsa = (System.Security.Cryptography.DSAParameters)parameters;
-      blob.WriteString("");
+      blob.WriteString("ssh-dss");
       blob.WriteBlock(new BigNum(1, dsa.P).D());
       blob.WriteBlock(new BigNum(1, dsa.Q).D());
       blob.WriteBlock(new BigNum(1, dsa.G).D());

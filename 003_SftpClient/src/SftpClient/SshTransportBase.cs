@@ -2931,7 +2931,7 @@ namespace SftpClient
             else
             {
                 DSAParameters dSAParameters = (DSAParameters)parameters;
-                writer.WriteString("");
+                writer.WriteString("ssh-dss");
                 byte[] prime = new ValueItem(1, dSAParameters.P).ToByteArray();
                 byte[] subprime = new ValueItem(1, dSAParameters.Q).ToByteArray();
                 byte[] generator = new ValueItem(1, dSAParameters.G).ToByteArray();
