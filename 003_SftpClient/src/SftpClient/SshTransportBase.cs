@@ -3573,18 +3573,12 @@ namespace SftpClient
             {
                 while (this._incomingPackets.Count > 0)
                 {
-                    try
+                    ByteReader queued = (ByteReader)this._incomingPackets[0];
+                    if (!DispatchMessage(queued) && GetMessageType(queued) != 82)
                     {
-                        ByteReader queued = (ByteReader)this._incomingPackets[0];
-                        if (!DispatchMessage(queued) && GetMessageType(queued) != 82)
-                        {
-                            break;
-                        }
+                        break;
                     }
-                    finally
-                    {
-                        this._incomingPackets.RemoveAt(0);
-                    }
+                    this._incomingPackets.RemoveAt(0);
                 }
             }
         }
