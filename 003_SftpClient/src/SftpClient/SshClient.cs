@@ -2091,12 +2091,12 @@ public override void SendVersionString( string value ) {
           bool hasToken = packet.y();
           if ( hasToken ) {
             _serverGssToken = packet.AA();
-            base._state = 3;
-            DeriveKeys();
-
-            if ( ! _sendLocalKeysAfterRemoteKeys )
-              OnKeysEstablished();
           }
+          base._state = 3;
+          DeriveKeys();
+
+          if ( ! _sendLocalKeysAfterRemoteKeys )
+            OnKeysEstablished();
 
           break;
         }
