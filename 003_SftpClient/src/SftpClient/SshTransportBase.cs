@@ -2931,7 +2931,7 @@ namespace SftpClient
             else
             {
                 DSAParameters dSAParameters = (DSAParameters)parameters;
-                writer.WriteString("");
+                writer.WriteString("ssh-dss");
                 byte[] prime = new ValueItem(1, dSAParameters.P).ToByteArray();
                 byte[] subprime = new ValueItem(1, dSAParameters.Q).ToByteArray();
                 byte[] generator = new ValueItem(1, dSAParameters.G).ToByteArray();
@@ -3573,18 +3573,12 @@ namespace SftpClient
             {
                 while (this._incomingPackets.Count > 0)
                 {
-                    try
+                    ByteReader queued = (ByteReader)this._incomingPackets[0];
+                    if (!DispatchMessage(queued) && GetMessageType(queued) != 82)
                     {
-                        ByteReader queued = (ByteReader)this._incomingPackets[0];
-                        if (!DispatchMessage(queued) && GetMessageType(queued) != 82)
-                        {
-                            break;
-                        }
+                        break;
                     }
-                    finally
-                    {
-                        this._incomingPackets.RemoveAt(0);
-                    }
+                    this._incomingPackets.RemoveAt(0);
                 }
             }
         }
