@@ -249,6 +249,10 @@ namespace Tests.Ssh
             Sshd.Logon(shell, owner);
             shell.Execute("echo shell-$((6*7))");
             Assert.True(SshJobs.Pump(shell.WaitBriefly, () => owner.Stdout.Contains("shell-42")), owner.Stdout);
+            // StripANSI drops a character-set designation, a horizontal cursor move and a title ended by ESC \.
+            shell.GetOrSetConfig("StripANSI=true");
+            shell.Execute("printf 'a\\033(Bb\\033[5Gc\\033]0;t\\033\\\\d\\n'");
+            Assert.True(SshJobs.Pump(shell.WaitBriefly, () => owner.Stdout.Contains("abcd")), owner.Stdout);
             shell.Disconnect();
         }
 

@@ -48,10 +48,15 @@ namespace SftpClient {
 
             if (inQuotes) return false;
 
-            // Title sequences end only at BEL, so every other byte, including letters that end
-            // other sequences, is buffered until then.
+            // Title sequences end only at BEL or at the string terminator ESC '\', so every other
+            // byte, including letters that end other sequences, is buffered until then.
             if (sequenceBuffer.o(OscTitlePrefix) || sequenceBuffer.o(OscWindowTitlePrefix)) {
-                return (b == 0x07) ? true : false;
+                return (b == 0x07 || (b == 0x5C && sequenceBuffer.V()[sequenceBuffer.Q() - 2] == 0x1B)) ? true : false;
+            } else if (sequenceBuffer.Q() == 2 && (sequenceBuffer.V()[0] == 0x28 || sequenceBuffer.V()[0] == 0x29)) {
+                // A character-set designation ends at the designator byte after its parenthesis,
+                // as in "(B".
+                Log(sequenceBuffer.V()[0] == 0x28 ? "Font Set G0" : "Font Set G1");
+                return true;
             } else {
                 string a = "";
 
@@ -79,9 +84,9 @@ namespace SftpClient {
                     else if (Matches("[?12l")) a = "Text Cursor Disable Blinking";
                     else if (Matches("[?25l")) a = "Text Cursor Enable Mode Hide";
                 } else if (b == 0x28) {
-                    if (Matches("(")) a = "Font Set G0";
+                    if (Matches("(")) return false;
                 } else if (b == 0x29) {
-                    if (Matches(")")) a = "Font Set G1";
+                    if (Matches(")")) return false;
                 } else if (b == 0x48) {
                     if (Matches("H")) a = "Set Tab";
                     else if (IsCsiWithParameters()) a = "Cursor Home";
@@ -135,7 +140,11 @@ namespace SftpClient {
                     if (IsCsiWithParameters()) a = "Set Attribute Mode";
                 } else if (b == 0x58) {
                     if (IsCsiWithParameters()) a = "Erase Character";
-                } else return false;
+                } else if (sequenceBuffer.Q() < 2 || !IsCsiWithParameters() || b < 0x40 || b > 0x7E) {
+                    // Any other byte from '@' to '~' is still the final byte of a sequence that
+                    // starts with '['.
+                    return false;
+                }
 
                 // The buffered bytes are logged, so an unrecognised sequence can still be
                 // identified.

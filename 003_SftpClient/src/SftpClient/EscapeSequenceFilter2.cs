@@ -54,14 +54,20 @@ namespace SftpClient
 
     /// <summary>
     /// Quoted text may contain terminator bytes, so the sequence cannot end while the quotes are
-    /// open. Sequences with the two prefixes end only at byte 7.
+    /// open. Sequences with the two prefixes end only at byte 7 or at the string terminator ESC '\'.
     /// </summary>
     private bool IsSequenceEnd (byte b)
     {
       if (b == 34) _inQuotes = !_inQuotes;
       if (_inQuotes) return false;
       if (_sequence.StartsWith(_oscTitle0) || _sequence.StartsWith(_oscTitle2))
-        return b == 7;
+        return b == 7 || (b == 92 && _sequence.ByteAt(_sequence.GetLength() - 2) == 27);
+      // A character-set designation ends at the designator byte after its parenthesis, as in "(B".
+      if (_sequence.GetLength() == 2 && (_sequence.ByteAt(0) == 40 || _sequence.ByteAt(0) == 41))
+      {
+        OnModeChange(_sequence.ByteAt(0) == 40 ? ("Font Set G0") : ("Font Set G1"));
+        return true;
+      }
       String label = ("");
       if (b == 99)
       {
@@ -94,11 +100,11 @@ namespace SftpClient
       }
       else if (b == 40)
       {
-        if (Matches("(")) label = ("Font Set G0");
+        if (Matches("(")) return false;
       }
       else if (b == 41)
       {
-        if (Matches(")")) label = ("Font Set G1");
+        if (Matches(")")) return false;
       }
       else if (b == 72)
       {
@@ -190,7 +196,8 @@ namespace SftpClient
       {
         if (IsNumericSequence()) label = ("Erase Character");
       }
-      else
+      // Any other byte from '@' to '~' is still the final byte of a sequence that starts with '['.
+      else if (_sequence.GetLength() < 2 || !IsNumericSequence() || b < 64 || b > 126)
         return false;
       // A recognised final byte always ends the sequence, even when its text matches no known
       // form.
