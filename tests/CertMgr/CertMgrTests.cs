@@ -124,11 +124,13 @@ namespace Tests.CertMgr
             CertificateManager obj = Engine();
             Store(obj, 6, pki.Path("created.pem"), "");
             obj.GetOrSetConfig("BasicConstraints=30030101ff");
+            obj.GetOrSetConfig("CertUsage=Digital Signature, Certificate Signing");
             obj.CreateCertificate("CN=Created Root, O=Cert Jobs", 5);
             Assert.True(obj.GetCertificate().HasPrivateKey());
             Assert.Contains("created.pem: OK", pki.OpenSsl("verify -CAfile created.pem created.pem"));
             Assert.Equal(pki.OpenSsl("x509 -in created.pem -noout -modulus"), pki.OpenSsl("rsa -in created.pem -noout -modulus"));
             Assert.Equal("05", X509("created.pem", "-serial"));
+            Assert.Contains("Digital Signature, Certificate Sign", pki.OpenSsl("x509 -in created.pem -noout -ext keyUsage"));
 
             obj = Engine();
             Store(obj, 2, pki.Path("created.pfx"), "secret");

@@ -392,11 +392,10 @@ namespace SftpClient {
    }
    else {
     byte[] extVal = null;
-    // The string is applied to an existing certificate, but without one the numeric V() value is
-    // used, as for CertUsageFlags.
-    if (request.V() != 0) {
+    // Without a certificate the usage names are stored as the bits CertUsageFlags would take.
+    if (CertEncoder.oG(request.P()) != 0) {
      Asn1BitString v = new Asn1BitString();
-     v.content = StringHelper.P ( request.V(), 2);
+     v.content = StringHelper.P ( CertEncoder.oG(request.P()), 2);
      extVal = v.GetEncoded();
     }
     SetCustomExtension("2.5.29.15", extVal);
