@@ -3573,12 +3573,23 @@ namespace SftpClient
             {
                 while (this._incomingPackets.Count > 0)
                 {
-                    ByteReader queued = (ByteReader)this._incomingPackets[0];
-                    if (!DispatchMessage(queued) && GetMessageType(queued) != 82)
+                    bool leftForReader = false;
+                    try
                     {
-                        break;
+                        ByteReader queued = (ByteReader)this._incomingPackets[0];
+                        leftForReader = !DispatchMessage(queued) && GetMessageType(queued) != 82;
+                        if (leftForReader)
+                        {
+                            break;
+                        }
                     }
-                    this._incomingPackets.RemoveAt(0);
+                    finally
+                    {
+                        if (!leftForReader)
+                        {
+                            this._incomingPackets.RemoveAt(0);
+                        }
+                    }
                 }
             }
         }
