@@ -350,6 +350,22 @@ namespace Tests.Ssh
             Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
             plex.Disconnect();
         }
+
+        [Fact]
+        public void PlexDownloadToAFullDiskFails()
+        {
+            var owner = new PlexOwner();
+            var plex = Engines.Plex(owner);
+            Sshd.Logon(plex, owner);
+            plex.SetChannelType(3);
+            plex.SetOverwrite(true);
+            plex.SetLocalFile("/dev/full");                          // every write fails: the disk is full
+            plex.SetRemoteFileName("/etc/services");
+            string download = plex.DownloadFileResult();
+            Assert.True(SshJobs.Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
+            Assert.NotEqual("", owner.Completed[download]);
+            plex.Disconnect();
+        }
     }
 
     /// <summary>SSHTunnel (SshEngine2) and SSHReverseTunnel (SSHEngine): data both ways between a local service and sshd.</summary>

@@ -2313,10 +2313,17 @@ namespace SftpClient
                             DataStream output = request.InputStream;
                             if (output != null)
                             {
-                                if (request.ExtensionCount == 1 && FileHelpers.IsPatternValid(request.ReadBuffer, request.WriteBuffer))
-                                    FileHelpers.ReplaceBytes(output, data, request.WriteBuffer, request.ReadBuffer);
-                                else
-                                    output.Hc(data);
+                                try
+                                {
+                                    if (request.ExtensionCount == 1 && FileHelpers.IsPatternValid(request.ReadBuffer, request.WriteBuffer))
+                                        FileHelpers.ReplaceBytes(output, data, request.WriteBuffer, request.ReadBuffer);
+                                    else
+                                        output.Hc(data);
+                                }
+                                catch (System.IO.IOException writeError)
+                                {
+                                    throw new SftpException(304, "Cannot write LocalFile: " + SftpException.e(writeError));
+                                }
                             }
 
                             int percent = request.LastActivityTicks != 0 ? (int)(((double)request.RetryCount / request.LastActivityTicks) * 100) : -1;
@@ -2566,7 +2573,15 @@ namespace SftpClient
                             }
 
                             request.ChallengeBytes = new byte[request.MaxRetries];
-                            int bytesRead = request.OutputStream.Tx(request.ChallengeBytes, 0, request.ChallengeBytes.Length);
+                            int bytesRead;
+                            try
+                            {
+                                bytesRead = request.OutputStream.Tx(request.ChallengeBytes, 0, request.ChallengeBytes.Length);
+                            }
+                            catch (System.IO.IOException readError)
+                            {
+                                throw new SftpException(305, "Cannot read LocalFile: " + SftpException.e(readError));
+                            }
                             if (!(bytesRead > 0))
                             {
                                 if (request.IsAuthenticated && request.KeyStore.CompareWith(ZonedDateTime.CreateNow()) > 0)
