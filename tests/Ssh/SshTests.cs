@@ -123,6 +123,10 @@ namespace Tests.Ssh
             sftp.ApplyFileProperties();
             sftp.LoadFileProperties();
             Assert.Equal("-rw-r-----", sftp.GetFileProperties().ToPermissionString());
+            sftp.GetOrSetConfig("CopyRemoteData=destfile=c.bin");                          // the copy-data extension
+            sftp.GetOrSetConfig("CopyRemoteData=destfile=c.bin;writeoffset=3000000000");   // into that copy, past 2 GB
+            Assert.Equal(3000001234, new FileInfo("/home/" + Sshd.User + "/" + dir + "/c.bin").Length);
+            sftp.DeleteRemoteFile("c.bin");
 
             sftp.RenameRemoteFile("renamed.bin");
             Assert.False(sftp.FileExists("f.bin"));

@@ -493,11 +493,10 @@ namespace SftpClient
                }
                else {
                   byte[] usage = null;
-                  // The no-certificate branch reads the request's value as a number even though
-                  // the certificate branch passes it as text to certificate.h.
-                  if (request.V () != 0) {
+                  // Without a certificate the usage names are stored as the bits CertUsageFlags would take.
+                  if (CertEncoder.oG (request.P ()) != 0) {
                      AsnEncoder encoder = new AsnEncoder ();
-                     encoder.cle = StringUtil.V (request.V (), 2);
+                     encoder.cle = StringUtil.V (CertEncoder.oG (request.P ()), 2);
                      usage = encoder.D ();
                   }
                   SetExtension ("2.5.29.15", usage);

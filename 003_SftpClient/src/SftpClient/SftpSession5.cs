@@ -690,14 +690,14 @@ namespace SftpClient {
                         }
                         else if (StringHelper.EqualsIgnoreCase(key, "length")) {
                             try {
-                                this.copyLength = int.Parse(value);
+                                this.copyLength = long.Parse(value);
                             } catch (Exception) {
                                 this.copyLength = 0L;
                             }
                         }
                         else if (StringHelper.EqualsIgnoreCase(key, "writeoffset")) {
                             try {
-                                this.copyWriteOffset = int.Parse(value);
+                                this.copyWriteOffset = long.Parse(value);
                             } catch (Exception) {
                                 this.copyWriteOffset = 0L;
                             }
