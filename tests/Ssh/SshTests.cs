@@ -350,6 +350,18 @@ namespace Tests.Ssh
             Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
             plex.Disconnect();
         }
+
+        [Fact]
+        public void X509KeyIsOfferedAsItsCertificateForX509AlgorithmsOnly()
+        {
+            string pem = SshJobs.Fresh("x509-key.pem");
+            Process.Start(new ProcessStartInfo("openssl", "req -x509 -newkey rsa:2048 -nodes -subj /CN=x509-key -keyout " + pem + " -out " + pem + ".crt") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+            File.AppendAllText(pem, File.ReadAllText(pem + ".crt"));
+            var sftp = Engines.Sftp(new SftpOwner());
+            sftp.SetSshCert(Engines.Key(pem));                                  // an RSA key with its X.509 certificate
+            Assert.Equal("CN=x509-key", new NativeCertificate(sftp.ChooseHostKey("x509v3-sign-rsa")).GetSubject());
+            Assert.Equal("ssh-rsa", new ByteReader(sftp.ChooseHostKey("rsa-sha2-256")).ReadString());
+        }
     }
 
     /// <summary>SSHTunnel (SshEngine2) and SSHReverseTunnel (SSHEngine): data both ways between a local service and sshd.</summary>

@@ -1052,7 +1052,7 @@ public override void SendVersionString( string value ) {
         return keyReader.AW();
       }
 
-      if ( ( GetHostKeyType() == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed448" ) ) ) {
+      if ( ( GetHostKeyType() == 4 ) && ( ( (CipherKey)( CertEncoder.ToEdKey( GetSshCert() ) ) ).iva == 4 ) && ( StringHelper.AN( algorithms ) || StringHelper.hF( algorithm, "ssh-ed448" ) ) ) {
         return "ssh-ed448";
       }
 

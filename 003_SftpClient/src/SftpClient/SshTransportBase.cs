@@ -2982,11 +2982,11 @@ namespace SftpClient
             {
                 this._hostKey = candidate;
             }
-            if (StringHelper.EqualsIgnoreCase("ssh-rsa", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-256", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-512", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-256-cert-v01@openssh.com", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-512-cert-v01@openssh.com", algorithm) || StringHelper.EqualsIgnoreCase("ssh-dss", algorithm) || GetHostKeyType() != 3 || GetHostKeyType() == 4)
+            if (StringHelper.EqualsIgnoreCase("ssh-rsa", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-256", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-512", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-256-cert-v01@openssh.com", algorithm) || StringHelper.EqualsIgnoreCase("rsa-sha2-512-cert-v01@openssh.com", algorithm) || StringHelper.EqualsIgnoreCase("ssh-dss", algorithm) || GetHostKeyType() == 3 || GetHostKeyType() == 4)
             {
                 return EncodeHostKeyBlob(this._hostKey);
             }
-            return GetSshCert().GetPublicKeyBlob();
+            return GetSshCert().GetRawData();
         }
         public SshChannel3 OpenDirectTcpIp(string host, int port, string originHost, int originPort)
         {
