@@ -2,7 +2,7 @@ namespace SftpClient
 {
 	/// <summary>
 	/// The key members of NativeCertificate that the SSH transport calls: whether the key stands
-	/// alone (no X.509 certificate around it), the SSH blob of an EC key, and the PKCS#11 store test.
+	/// alone (no X.509 certificate around it), the SSH blob of an X.509 key, and the PKCS#11 store test.
 	/// </summary>
 	internal sealed partial class NativeCertificate
 	{
@@ -11,16 +11,10 @@ namespace SftpClient
 			return GetRawData().Length == 0;
 		}
 
-		// string "ecdsa-sha2-nistpN", string "nistpN", string Q (RFC 5656).
+		// The blob of the x509v3-sign-* key types: the certificate's DER encoding.
 		public byte[] GetPublicKeyBlob()
 		{
-			CipherKey key = (CipherKey)CertEncoder.ToEcKey(this);
-			string curve = key.CurveId == 0 ? "nistp256" : key.CurveId == 1 ? "nistp384" : "nistp521";
-			ByteReader writer = new ByteReader();
-			writer.Vc("ecdsa-sha2-" + curve);
-			writer.Vc(curve);
-			writer.VQ(key.dB(false));
-			return writer.I();
+			return GetRawData();
 		}
 
 		// Whether the key lives on a PKCS#11 token (CertStoreTypes.cstPKCS11).

@@ -311,8 +311,8 @@ break ;
 case 5:request=FileProtocol.CreateHeader((byte)(14));
 request.WriteEncodedString(operation.Locale,(((SessionBase)(this.GetSession())).GetCharset()));
 request.WriteInt32(0);
-// The extra byte is added only when openFlags is 4 or more.
-if(openFlags>=4) {
+// The extra byte is added only when the agreed version (retryCount) is 4 or more.
+if(retryCount>=4) {
 request.WriteByte(2);
 }
 id=await ReadHandleAsync(request);

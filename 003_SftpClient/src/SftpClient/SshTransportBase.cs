@@ -2986,7 +2986,7 @@ namespace SftpClient
             {
                 return EncodeHostKeyBlob(this._hostKey);
             }
-            return GetSshCert().GetRawData();
+            return GetSshCert().GetPublicKeyBlob();
         }
         public SshChannel3 OpenDirectTcpIp(string host, int port, string originHost, int originPort)
         {
