@@ -1488,7 +1488,7 @@ namespace SftpClient
                         SftpPacket mkdirPacket = FileHelpers.CreateHeader(14);
                         mkdirPacket.Q(request.MacAlgorithms, ((ICharsetProvider)(GetOwner())).D());
                         mkdirPacket.Vp(0);
-                        if (_requestedVersion >= 4)
+                        if (_sftpVersion >= 4)
                         {
                             mkdirPacket.Va(2);
                         }
