@@ -339,7 +339,7 @@ namespace Tests.Ssh
         }
 
         [Fact]
-        public void PlexDownloadsAFileWhoseSizeIsReportedAsZero()
+        public void PlexDownloadsAFileWhoseSizeIsReportedAsZeroAndFailsOnAFullDisk()
         {
             var owner = new PlexOwner();
             var plex = Engines.Plex(owner);
@@ -352,20 +352,10 @@ namespace Tests.Ssh
             Assert.True(SshJobs.Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
             Assert.Equal("", owner.Completed[download]);
             Assert.Equal(File.ReadAllText("/proc/version"), File.ReadAllText(down));
-            plex.Disconnect();
-        }
-
-        [Fact]
-        public void PlexDownloadToAFullDiskFails()
-        {
-            var owner = new PlexOwner();
-            var plex = Engines.Plex(owner);
-            Sshd.Logon(plex, owner);
-            plex.SetChannelType(3);
             plex.SetOverwrite(true);
             plex.SetLocalFile("/dev/full");                          // every write fails: the disk is full
             plex.SetRemoteFileName("/etc/services");
-            string download = plex.DownloadFileResult();
+            download = plex.DownloadFileResult();
             Assert.True(SshJobs.Pump(plex.PollEvents, () => { lock (owner.Completed) return owner.Completed.ContainsKey(download); }));
             Assert.NotEqual("", owner.Completed[download]);
             plex.Disconnect();
